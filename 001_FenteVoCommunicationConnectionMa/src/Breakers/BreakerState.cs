@@ -1,0 +1,28 @@
+namespace FenteVo.Communication.ConnectionManager.Breakers
+{
+	/// <summary>
+	/// States of breaker
+	/// </summary>
+	public enum BreakerState
+	{
+		/// <summary>
+		/// Operation is OK
+		/// </summary>
+		Operation,
+
+		/// <summary>
+		/// Unsafe state
+		/// </summary>
+		Unsafe,
+
+		/// <summary>
+		/// Synchronization
+		/// </summary>
+		Synchronization,
+
+		/// <summary>
+		/// Init
+		/// </summary>
+		Init,
+	}
+}

@@ -1,0 +1,8 @@
+namespace FenteVo.Communication.Core
+{
+    public enum CipheringMethod
+    {
+        Blowfish,
+        Aes
+    }
+}

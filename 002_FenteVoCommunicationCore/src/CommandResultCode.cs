@@ -1,0 +1,12 @@
+namespace FenteVo.Communication.Core
+{
+    public enum CommandResultCode
+    {
+        Accepted,
+        InvalidArgument,
+        NotAccepted,
+        UnknownCommand,
+        CommunicationError,
+        VerificationError
+    }
+}

@@ -1,0 +1,17 @@
+namespace FenteVo.Communication.Core
+{
+    public enum ConnectionState
+    {
+        Opened,
+        Error,
+        Stopped,
+        ReadingHistory,
+        ReadingConfiguration,
+        WritingConfiguration,
+        ProgrammingFirmware,
+        RestartingController,
+        DetectingBaudRate,
+        DetectingControllerAddress,
+        Terminating
+    }
+}

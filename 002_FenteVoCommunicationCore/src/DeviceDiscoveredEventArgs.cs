@@ -1,0 +1,4 @@
+namespace FenteVo.Communication.Core
+{
+    public delegate void DeviceDiscoveredEventHandler(object sender, DeviceDiscoveredEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace FenteVo.Communication.Core
+{
+    enum ModuleIdentification
+    {
+        CMEthernet,
+        CMGprs,
+        CM4G
+    }
+}

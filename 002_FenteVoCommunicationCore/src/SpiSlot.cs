@@ -1,0 +1,10 @@
+namespace FenteVo.Communication.Core
+{
+    public enum SpiSlot
+    {
+        NotDefined,
+        A,
+        B,
+        AB
+    }
+}

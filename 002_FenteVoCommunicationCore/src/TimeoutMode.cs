@@ -1,0 +1,9 @@
+namespace FenteVo.Communication.Core
+{
+    public enum TimeoutMode
+    {
+        Standard,
+        Programming,
+        AutoDetect
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace FenteVo.Communication.DataContracts
+{
+    /// <summary>
+    /// Bit flags; 0x03 means both value and setpoint.
+    /// </summary>
+    [Flags]
+    public enum ControllerComObjectType : int
+    {
+        Value = 0x01,
+        Setpoint = 0x02,
+    }
+} 

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace FenteVo.Communication.DataContracts
+{
+	/// <summary>
+	/// Collection of <see cref="ControllerCommand"/>.
+	/// </summary>
+	public class ControllerCommandCollection : List<ControllerCommand>
+	{
+	}
+}

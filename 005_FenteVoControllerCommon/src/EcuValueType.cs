@@ -1,0 +1,12 @@
+namespace FenteVo.Controller.Common
+{
+    public enum EcuValueType
+    {
+        AnalogInput,
+        AnalogInputLong,
+        BinaryInput,
+        StringList,
+        BinaryOutput,
+        AnalogOutput
+    }
+}

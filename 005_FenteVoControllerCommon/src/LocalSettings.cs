@@ -1,0 +1,8 @@
+namespace FenteVo.Controller.Common
+{
+    public enum LocalSettings
+    {
+        Standard,
+        USFormat
+    }
+}

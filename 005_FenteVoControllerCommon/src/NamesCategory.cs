@@ -1,0 +1,38 @@
+namespace FenteVo.Controller.Common
+{
+    public enum NamesCategory
+    {
+        CommonNames,
+        FixedNames,
+        ParameterNames,
+        HistoryNames,
+        Dimensions,
+        DiagNames,
+        CommandNames,
+        BinaryPrefixNames,
+        ParameterLimitNames,
+        GroupNames,
+        HistoryPrefixNames,
+        HistoryReasonNames,
+        AlarmReasonNames,
+        CommonProtectionTypesNames,
+        AnalogProtectionTypesNames,
+        BinaryProtectionTypesNames,
+        AnalogProtectionNames,
+        BinaryProtectionNames,
+        ProtectionDirectionsNames,
+        BlockingTypesNames,
+        SensorGroupsNames,
+        OutputCurveNames,
+        SensorNames,
+        SensorHwConfigNames,
+        LogicalBinaryInputNames,
+        LogicalBinaryOutputNames,
+        LogicalAnalogInputNames,
+        BinaryInputNames,
+        AnalogInputNames,
+        HiddenFunctionNames,
+        ScreenTextNames,
+        ExtensionModuleNames
+    }
+}

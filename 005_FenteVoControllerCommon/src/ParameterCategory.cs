@@ -1,0 +1,8 @@
+namespace FenteVo.Controller.Common
+{
+    public enum ParameterCategory
+    {
+        P = 0,
+        R = 1
+    }
+}

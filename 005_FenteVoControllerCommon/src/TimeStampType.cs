@@ -1,0 +1,10 @@
+namespace FenteVo.Controller.Common
+{
+    public enum TimeStampType
+    {
+        RealTimeClock = 0,
+        RealTimeClockWithMilliseconds,
+        EngineHours,
+        DefinedByHistRecord
+    }
+}

@@ -1,0 +1,8 @@
+namespace FenteVo.Controller.Common.Units
+{
+    public enum OverflowDirection
+    {
+        Over,
+        Under
+    }
+}

@@ -1,0 +1,18 @@
+namespace FenteVo.Controller.Common.Units
+{
+    public enum Unit
+    {
+        Bar,
+        PoundPerSquareInch,
+        Celsius,
+        Fahrenheit,
+        Liter,
+        Gallon,
+        LiterPerHour,
+        GallonPerHour,
+        Kilometer, 
+        Mile,
+        Meter,
+        Foot
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+
+namespace FenteVo.IPC
+{
+    [Serializable]
+    public abstract class IPCAnswer : IIPCAnswer
+    {
+    }
+}

@@ -1,0 +1,36 @@
+namespace FenteVo.IPC.UDM
+{
+	/// <summary>
+	/// Possible states for a COM port.
+	/// </summary>
+	public enum UDMCOMPortState
+	{
+		/// <summary>
+		/// Unknown is the first member and therefore the default value of an uninitialized state
+		/// field.
+		/// </summary>
+		Unknown,
+		InUse,
+		/// <summary>
+		/// Members carry no explicit numbers; reordering changes stored values.
+		/// </summary>
+		NotInUse
+	}
+
+	/// <summary>
+	/// Interface representing a COM database item.
+	/// </summary>
+	public interface IUDMCOMDatabaseItem
+	{
+		#region Properties
+		/// <summary>
+		/// Get a COM port state.
+		/// </summary>
+		UDMCOMPortState COMPortState { get; }
+		/// <summary>
+		/// Get a number of COM port.
+		/// </summary>
+		int COMPortNumber { get; }
+		#endregion
+	}
+}

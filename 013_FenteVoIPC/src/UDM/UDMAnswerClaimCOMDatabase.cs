@@ -1,0 +1,10 @@
+using System;
+
+
+namespace FenteVo.IPC.UDM
+{
+    [Serializable]
+    public class UDMAnswerClaimCOMDatabase : IPCAnswer, IUDMAnswerClaimCOMDatabase
+    {
+    }
+}

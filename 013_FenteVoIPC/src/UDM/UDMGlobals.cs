@@ -1,0 +1,7 @@
+namespace FenteVo.IPC.UDM
+{
+    public class UDMGlobals
+    {
+        public const string PipeName = "FenteVoUSBDeviceManagerPipe";
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FenteVo.IPC.UDM
+{
+    [Serializable]
+    public class UDMRequestScanForNewUSBDevices : UDMProtocolCustomRequest, IUDMRequestScanForNewUSBDevices
+    {
+    }
+}

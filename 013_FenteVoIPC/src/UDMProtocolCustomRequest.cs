@@ -1,0 +1,9 @@
+using System;
+
+namespace FenteVo.IPC
+{
+    [Serializable]
+    public abstract class UDMProtocolCustomRequest : IIPCRequest
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace FenteVo.WinSystem.COMPortDB
+{
+    public enum SystemCOMPortDBItemState
+    {
+        /// <summary>
+        /// Unknown is the default value of the enum.
+        /// </summary>
+        Unknown,
+        InUse,
+        NotInUse
+    }
+}

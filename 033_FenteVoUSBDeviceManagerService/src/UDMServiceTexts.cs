@@ -1,0 +1,7 @@
+namespace FenteVo.USBDeviceManagerService
+{
+    public class UDMServiceTexts
+    {
+        public const string ErrorMessageRequestIsNotSupported = "Request is not supported";
+    }
+}
