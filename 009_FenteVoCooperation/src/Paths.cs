@@ -196,7 +196,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool"> Defines the product as a tool.</param>
         /// <returns> Returns the path to the product root directory.</returns>
         /// <example> [drive]:\ProgramData\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDataDir(FenteVoProduct product, bool productIsTool)
+        public static string GetProductDataDir(ProgramCode product, bool productIsTool)
         {
             // A tool gets an extra Tools level, e.g. ...\FenteVo PC Suite\Tools\GenConfig, while a
             // non-tool gets ...\FenteVo PC Suite\GenConfig. Callers must pass the same flag
@@ -219,7 +219,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool"> Defines the product as a tool.</param>
         /// <returns> Returns the path to the product root directory.</returns>
         /// <example> [drive]:\Program Files\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDir(FenteVoProduct product, bool productIsTool)
+        public static string GetProductDir(ProgramCode product, bool productIsTool)
         {
             // Same layout as GetProductDataDir, but under Program Files instead of the common
             // application data folder.
@@ -241,7 +241,7 @@ namespace FenteVo.Cooperation
         /// <remarks> This directory is used for LiteEdit 2.x.</remarks>
         /// <returns> Returns the path to the app directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\LiteEdit\App\ </example>
-        public static string GetProductAppDir(FenteVoProduct product, bool productIsTool)
+        public static string GetProductAppDir(ProgramCode product, bool productIsTool)
         {
             // Always builds from the non-tool documents folder, whatever productIsTool is. So a
             // tool's App folder is never under Tools.
@@ -256,7 +256,7 @@ namespace FenteVo.Cooperation
         /// <remarks> This directory is used for LiteEdit 2.x.</remarks>
         /// <returns> Returns the path to Displays directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\LiteEdit\App\Displays\ </example>
-        public static string GetProductDisplaysDir(FenteVoProduct product, bool productIsTool)
+        public static string GetProductDisplaysDir(ProgramCode product, bool productIsTool)
         {
             // productIsTool is forwarded, but GetProductAppDir does not use it. The Displays
             // folder is therefore always under the non-tool App folder.
@@ -270,7 +270,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool">Defines the product as a tool.</param>
         /// <returns> Returns the path to the product document directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDocumentsDir(FenteVoProduct product, bool productIsTool)
+        public static string GetProductDocumentsDir(ProgramCode product, bool productIsTool)
         {
             // Same Tools rule as the data and install folders, rooted at the common documents
             // folder.
@@ -299,97 +299,97 @@ namespace FenteVo.Cooperation
         #region Methods: Product To String
 
         /// <summary>
-        /// Maps each product to its folder and display name. A product added to FenteVoProduct
+        /// Maps each product to its folder and display name. A product added to ProgramCode
         /// without a case here falls back to NoneProduct. It then needs a matching case in
         /// GetProductFromName to round-trip.
         /// </summary>
-        public static string GetProductName(FenteVoProduct product)
+        public static string GetProductName(ProgramCode product)
         {
             switch (product)
             {
-                case FenteVoProduct.IGSNTConfig:
+                case ProgramCode.IGSNTConfig:
                     return Paths.IGSNTConfigProduct;
-                case FenteVoProduct.GenConfig:
+                case ProgramCode.GenConfig:
                     return Paths.GenConfigProduct;
-                case FenteVoProduct.InteliMonitor:
+                case ProgramCode.InteliMonitor:
                     return Paths.InteliMonitorProduct;
-                case FenteVoProduct.SuperHyperVisor:
+                case ProgramCode.SuperHyperVisor:
                     return Paths.SuperHyperVisorProduct;
-                case FenteVoProduct.ArchiveEdit:
+                case ProgramCode.ArchiveEdit:
                     return Paths.ArchiveEditProduct;
-                case FenteVoProduct.IDConfig:
+                case ProgramCode.IDConfig:
                     return Paths.IDConfigProduct;
-                case FenteVoProduct.DriveConfig:
+                case ProgramCode.DriveConfig:
                     return Paths.DriveConfigProduct;
-                case FenteVoProduct.LiteEdit:
+                case ProgramCode.LiteEdit:
                     return Paths.LiteEditProduct;
-                case FenteVoProduct.ILNTConfig:
+                case ProgramCode.ILNTConfig:
                     return Paths.ILNTConfigProduct;
-                case FenteVoProduct.IGSNTAutGenerArchive:
+                case ProgramCode.IGSNTAutGenerArchive:
                     return Paths.IGSNTAutGenerArchiveProduct;
-                case FenteVoProduct.MPConfig:
+                case ProgramCode.MPConfig:
                     return Paths.MPConfigProduct;
-                case FenteVoProduct.ImportArchive:
+                case ProgramCode.ImportArchive:
                     return Paths.ImportArchiveProduct;
-                case FenteVoProduct.DriveMonitor:
+                case ProgramCode.DriveMonitor:
                     return Paths.DriveMonitorProduct;
-                case FenteVoProduct.IV8:
+                case ProgramCode.IV8:
                     return Paths.IV8Product;
-                case FenteVoProduct.GenConfigIS3:
+                case ProgramCode.GenConfigIS3:
                     return Paths.GenConfigIS3Product;
-                case FenteVoProduct.NanoEdit:
+                case ProgramCode.NanoEdit:
                     return Paths.NanoEditProduct;
-                case FenteVoProduct.DriveEdit:
+                case ProgramCode.DriveEdit:
                     return Paths.DriveEditProduct;
-                case FenteVoProduct.MPNano:
+                case ProgramCode.MPNano:
                     return Paths.MPNanoProduct;
-                case FenteVoProduct.APM303Configurator:
+                case ProgramCode.APM303Configurator:
                     return Paths.APM303Configurator;
-                case FenteVoProduct.IS3Config:
+                case ProgramCode.IS3Config:
                     return Paths.IS3ConfigProduct;
-                case FenteVoProduct.LiteEdit3:
+                case ProgramCode.LiteEdit3:
                     return Paths.LiteEdit3Product;
-                case FenteVoProduct.IL3Config:
+                case ProgramCode.IL3Config:
                     return Paths.IL3ConfigProduct;
-                case FenteVoProduct.IvProg:
+                case ProgramCode.IvProg:
                     return Paths.IvProgProduct;
-                case FenteVoProduct.InteliDDE:
+                case ProgramCode.InteliDDE:
                     return Paths.InteliDDEProduct;
-                case FenteVoProduct.WinScope:
+                case ProgramCode.WinScope:
                     return Paths.WinScopeProduct;
-                case FenteVoProduct.EsfDebug:
+                case ProgramCode.EsfDebug:
                     return Paths.EsfDebugProduct;
-                case FenteVoProduct.USBDeviceManager:
+                case ProgramCode.USBDeviceManager:
                     return Paths.USBDeviceManagerProduct;
-                case FenteVoProduct.FenteVoPersistentStorage:
+                case ProgramCode.FenteVoPersistentStorage:
                     return Paths.FenteVoPersistentStorageProduct;
-                case FenteVoProduct.IBConfig:
+                case ProgramCode.IBConfig:
                     return Paths.IBConfigProduct;
-                case FenteVoProduct.IBNTConfig:
+                case ProgramCode.IBNTConfig:
                     return Paths.IBNTConfigProduct;
-                case FenteVoProduct.ICBEdit:
+                case ProgramCode.ICBEdit:
                     return Paths.ICBEditProduct;
-                case FenteVoProduct.IGSLog:
+                case ProgramCode.IGSLog:
                     return Paths.IGSLogProduct;
-                case FenteVoProduct.ImageManager:
+                case ProgramCode.ImageManager:
                     return Paths.ImageManagerProduct;
-                case FenteVoProduct.InteliComServer:
+                case ProgramCode.InteliComServer:
                     return Paths.InteliComServerProduct;
-                case FenteVoProduct.PLCMonitor:
+                case ProgramCode.PLCMonitor:
                     return Paths.PLCMonitorProduct;
-                case FenteVoProduct.FirmwareImport:
+                case ProgramCode.FirmwareImport:
                     return Paths.FirmwareImportProduct;
-                case FenteVoProduct.GmSetup:
+                case ProgramCode.GmSetup:
                     return Paths.GmSetupProduct;
-                case FenteVoProduct.UserManagement:
+                case ProgramCode.UserManagement:
                     return Paths.UserManagementProduct;
-                case FenteVoProduct.ScadaRuntime:
+                case ProgramCode.ScadaRuntime:
                     return ScadaRuntimeProduct;
-                case FenteVoProduct.ScadaEditor:
+                case ProgramCode.ScadaEditor:
                     return Paths.ScadaEditorProduct;
-                case FenteVoProduct.ApplicationManager:
+                case ProgramCode.ApplicationManager:
                     return Paths.ApplicationManagerProduct;
-                case FenteVoProduct.LicenceService:
+                case ProgramCode.LicenceService:
                     return Paths.LicenceServiceProduct;
 
                 default:
@@ -401,99 +401,99 @@ namespace FenteVo.Cooperation
         /// The switch is an exact, case-sensitive match, so "genconfig" or a name with surrounding
         /// spaces gives None. A null string also reaches the default branch and gives None.
         /// </summary>
-        public static FenteVoProduct GetProductFromName(string productNameText)
+        public static ProgramCode GetProductFromName(string productNameText)
         {
             switch (productNameText)
             {
                 case Paths.IGSNTConfigProduct:
-                    return FenteVoProduct.IGSNTConfig;
+                    return ProgramCode.IGSNTConfig;
                 case Paths.GenConfigProduct:
-                    return FenteVoProduct.GenConfig;
+                    return ProgramCode.GenConfig;
                 case Paths.InteliMonitorProduct:
-                    return FenteVoProduct.InteliMonitor;
+                    return ProgramCode.InteliMonitor;
                 case Paths.SuperHyperVisorProduct:
-                    return FenteVoProduct.SuperHyperVisor;
+                    return ProgramCode.SuperHyperVisor;
                 case Paths.ArchiveEditProduct:
-                    return FenteVoProduct.ArchiveEdit;
+                    return ProgramCode.ArchiveEdit;
                 case Paths.IDConfigProduct:
-                    return FenteVoProduct.IDConfig;
+                    return ProgramCode.IDConfig;
                 case Paths.DriveConfigProduct:
-                    return FenteVoProduct.DriveConfig;
+                    return ProgramCode.DriveConfig;
                 case Paths.LiteEditProduct:
-                    return FenteVoProduct.LiteEdit;
+                    return ProgramCode.LiteEdit;
                 case Paths.ILNTConfigProduct:
-                    return FenteVoProduct.ILNTConfig;
+                    return ProgramCode.ILNTConfig;
                 case Paths.IGSNTAutGenerArchiveProduct:
-                    return FenteVoProduct.IGSNTAutGenerArchive;
+                    return ProgramCode.IGSNTAutGenerArchive;
                 case Paths.MPConfigProduct:
-                    return FenteVoProduct.MPConfig;
+                    return ProgramCode.MPConfig;
                 case Paths.ImportArchiveProduct:
-                    return FenteVoProduct.ImportArchive;
+                    return ProgramCode.ImportArchive;
                 case Paths.DriveMonitorProduct:
-                    return FenteVoProduct.DriveMonitor;
+                    return ProgramCode.DriveMonitor;
                 case Paths.IV8Product:
-                    return FenteVoProduct.IV8;
+                    return ProgramCode.IV8;
                 case Paths.GenConfigIS3Product:
-                    return FenteVoProduct.GenConfigIS3;
+                    return ProgramCode.GenConfigIS3;
                 case Paths.NanoEditProduct:
-                    return FenteVoProduct.NanoEdit;
+                    return ProgramCode.NanoEdit;
                 case Paths.DriveEditProduct:
-                    return FenteVoProduct.DriveEdit;
+                    return ProgramCode.DriveEdit;
                 case Paths.MPNanoProduct:
-                    return FenteVoProduct.MPNano;
+                    return ProgramCode.MPNano;
                 case Paths.APM303Configurator:
-                    return FenteVoProduct.APM303Configurator;
+                    return ProgramCode.APM303Configurator;
                 case Paths.IS3ConfigProduct:
-                    return FenteVoProduct.IS3Config;
+                    return ProgramCode.IS3Config;
                 case Paths.LiteEdit3Product:
-                    return FenteVoProduct.LiteEdit3;
+                    return ProgramCode.LiteEdit3;
                 case Paths.IL3ConfigProduct:
-                    return FenteVoProduct.IL3Config;
+                    return ProgramCode.IL3Config;
                 case Paths.IvProgProduct:
-                    return FenteVoProduct.IvProg;
+                    return ProgramCode.IvProg;
                 case Paths.InteliDDEProduct:
-                    return FenteVoProduct.InteliDDE;
+                    return ProgramCode.InteliDDE;
                 case Paths.WinScopeProduct:
-                    return FenteVoProduct.WinScope;
+                    return ProgramCode.WinScope;
                 case Paths.EsfDebugProduct:
-                    return FenteVoProduct.EsfDebug;
+                    return ProgramCode.EsfDebug;
                 case Paths.USBDeviceManagerProduct:
-                    return FenteVoProduct.USBDeviceManager;
+                    return ProgramCode.USBDeviceManager;
                 case Paths.FenteVoPersistentStorageProduct:
-                    return FenteVoProduct.FenteVoPersistentStorage;
+                    return ProgramCode.FenteVoPersistentStorage;
                 case Paths.IBConfigProduct:
-                    return FenteVoProduct.IBConfig;
+                    return ProgramCode.IBConfig;
                 case Paths.IBNTConfigProduct:
-                    return FenteVoProduct.IBNTConfig;
+                    return ProgramCode.IBNTConfig;
                 case Paths.ICBEditProduct:
-                    return FenteVoProduct.ICBEdit;
+                    return ProgramCode.ICBEdit;
                 case Paths.IGSLogProduct:
-                    return FenteVoProduct.IGSLog;
+                    return ProgramCode.IGSLog;
                 case Paths.ImageManagerProduct:
-                    return FenteVoProduct.ImageManager;
+                    return ProgramCode.ImageManager;
                 case Paths.InteliComServerProduct:
-                    return FenteVoProduct.InteliComServer;
+                    return ProgramCode.InteliComServer;
                 case Paths.PLCMonitorProduct:
-                    return FenteVoProduct.PLCMonitor;
+                    return ProgramCode.PLCMonitor;
                 case Paths.FirmwareImportProduct:
-                    return FenteVoProduct.FirmwareImport;
+                    return ProgramCode.FirmwareImport;
                 case Paths.GmSetupProduct:
-                    return FenteVoProduct.GmSetup;
+                    return ProgramCode.GmSetup;
                 case Paths.UserManagementProduct:
-                    return FenteVoProduct.UserManagement;
+                    return ProgramCode.UserManagement;
                 case Paths.ScadaRuntimeProduct:
-                    return FenteVoProduct.ScadaRuntime;
+                    return ProgramCode.ScadaRuntime;
                 case Paths.ScadaEditorProduct:
-                    return FenteVoProduct.ScadaEditor;
+                    return ProgramCode.ScadaEditor;
                 case Paths.ApplicationManagerProduct:
-                    return FenteVoProduct.ApplicationManager;
+                    return ProgramCode.ApplicationManager;
                 case Paths.LicenceServiceProduct:
-                    return FenteVoProduct.LicenceService;
+                    return ProgramCode.LicenceService;
 
                 // None is also the result for NoneProduct text, for ConnectionManager, and for any
                 // name not listed above.
                 default:
-                    return FenteVoProduct.None;
+                    return ProgramCode.None;
             }
         }
 

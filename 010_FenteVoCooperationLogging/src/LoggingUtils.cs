@@ -16,6 +16,11 @@ namespace FenteVo.Cooperation.Logging
         public static readonly Hierarchy Hierarchy = (Hierarchy)LogManager.GetRepository();
         public static readonly Logger RootLogger = Hierarchy.Root;
 
+        /// <summary>
+        /// The name of the repository that <see cref="Hierarchy"/> is, for loggers asked for by repository.
+        /// </summary>
+        public static readonly string RepositoryName = Hierarchy.Name;
+
         #endregion
 
         #region Methods

@@ -1,0 +1,22 @@
+using System.Reflection;
+
+namespace FenteVo.Cooperation
+{
+    /// <summary>
+    /// Reads the informational attributes of an assembly.
+    /// </summary>
+    public class AssemblyInfoAttributesAccessor
+    {
+        private readonly Assembly _assembly;
+
+        public AssemblyInfoAttributesAccessor(Assembly assembly)
+        {
+            _assembly = assembly;
+        }
+
+        /// <summary>
+        /// The copyright text, or an empty string where the assembly has none.
+        /// </summary>
+        public string AssemblyCopyright => _assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright ?? string.Empty;
+    }
+}
