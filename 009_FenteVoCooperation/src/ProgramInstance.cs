@@ -26,6 +26,9 @@ namespace FenteVo.Cooperation {
                 if (createdNew) {
                     break;
                 }
+
+                // Close the handle to the taken number, so the number is free again once its owner ends.
+                ProgramMutex.Dispose();
             }
             
         }

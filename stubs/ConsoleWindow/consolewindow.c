@@ -1,0 +1,16 @@
+/* Stand-in for the two Windows console-window calls of FenteVo.Cooperation.ConsoleApplication
+ * (Kernel32 GetConsoleWindow, user32 SetWindowPos), which do not exist off Windows.
+ * Mono's dllmap in FenteVo.Cooperation.dll.config points the DLL names here.
+ * A process here has no console window: GetConsoleWindow gives no handle, and moving no window fails. */
+#include <stddef.h>
+
+void *GetConsoleWindow(void)
+{
+    return NULL;
+}
+
+void *SetWindowPos(void *hWnd, int hWndInsertAfter, int x, int y, int cx, int cy, int flags)
+{
+    (void)hWndInsertAfter; (void)x; (void)y; (void)cx; (void)cy; (void)flags;
+    return hWnd == NULL ? NULL : hWnd;
+}
