@@ -97,9 +97,9 @@ namespace FenteVo.Controller.Archives
                     CommunicationObjectSize.GetEcuAlarmListFormat(memoryArchive.DiagnosticCodes.Length);
                 // Only pre-SPN diagnostic codes fit the fixed header field; a WithSPN list goes
                 // into a data block and the header field is filled with 0xFF.
-                binaryWriter.Write((format == EcuAlarmListFormat.PreSPN) ?
+                binaryWriter.Write((format == EcuAlarmListFormat.SingleEcu) ?
                                    memoryArchive.DiagnosticCodes :
-                                   Enumerable.Repeat((byte)0xFF, CommunicationObjectSize.GetEcuAlarmListSize(EcuAlarmListFormat.PreSPN)));
+                                   Enumerable.Repeat((byte)0xFF, CommunicationObjectSize.GetEcuAlarmListSize(EcuAlarmListFormat.SingleEcu)));
                 if (memoryArchive.IdString.Length > 32)
                 {
                     throw new InvalidOperationException("ID string is too long");
@@ -118,7 +118,7 @@ namespace FenteVo.Controller.Archives
                     Logs = memoryArchive.Logs,
                 };
 
-                if (format == EcuAlarmListFormat.WithSPN)
+                if (format == EcuAlarmListFormat.MultipleEcu)
                 {
                     dataBlocks.ECUAlarmList = memoryArchive.DiagnosticCodes;
                 }
@@ -231,7 +231,7 @@ namespace FenteVo.Controller.Archives
                 uint historySize = binaryReader.ReadUInt32();
                 uint historyFieldValue = binaryReader.ReadUInt32();
                 memoryArchive.SelectedLanguageIdx = binaryReader.ReadByte();
-                memoryArchive.DiagnosticCodes = binaryReader.ReadBytes(CommunicationObjectSize.GetEcuAlarmListSize(EcuAlarmListFormat.PreSPN));
+                memoryArchive.DiagnosticCodes = binaryReader.ReadBytes(CommunicationObjectSize.GetEcuAlarmListSize(EcuAlarmListFormat.SingleEcu));
                 // A field filled entirely with 0xFF means no diagnostic codes were stored.
                 if (memoryArchive.DiagnosticCodes.All(b => b == 0xFF))
                 {

@@ -91,7 +91,7 @@ namespace FenteVo.Controller.Common
             return alarmList.Take(AlarmListSizes[GetStandardAlarmListType(alarmList)]).ToArray();
         }
 
-        public static byte[] GetStandardAlarmListOrEmpty(byte[] alarmList, AlarmListType alarmListType)
+        public static byte[] GetStandardAlarmListOrEmpty(byte[] alarmList, AlarmListType alarmListType = AlarmListType.Standard)
         {
             // A list whose standard layout differs from the requested one is replaced by an empty
             // list of the requested layout rather than converted.

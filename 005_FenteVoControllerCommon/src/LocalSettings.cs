@@ -3,6 +3,10 @@ namespace FenteVo.Controller.Common
     public enum LocalSettings
     {
         Standard,
-        USFormat
+        USFormat,
+        Local,
+        Universe,
+        TimeFormat12Hour,
+        TimeFormat24Hour
     }
 }

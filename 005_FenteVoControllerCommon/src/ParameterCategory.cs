@@ -3,6 +3,7 @@ namespace FenteVo.Controller.Common
     public enum ParameterCategory
     {
         P = 0,
-        R = 1
+        R = 1,
+        AccessLevel1 = 2
     }
 }

@@ -7,8 +7,10 @@ namespace FenteVo.Controller.Common
     {
         None = 0,
         HasMilliseconds = 1,
-        HasPreMortem = 2,
-        IsPreMortemFlagPartOfTimeStamp = 4,
-        HasRecordIndex = 8
+        PreMortem = 2,
+        PreMortemFlag = 4,
+        RecordIndex = 8,
+        RealTimeClock = 16,
+        Time = 32
     }
 }

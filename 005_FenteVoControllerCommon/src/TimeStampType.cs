@@ -5,6 +5,12 @@ namespace FenteVo.Controller.Common
         RealTimeClock = 0,
         RealTimeClockWithMilliseconds,
         EngineHours,
-        DefinedByHistRecord
+        DefinedByHistoryRecord,
+        None,
+        NotDetermined,
+        Miliseconds,
+        RunHours,
+        Unix,
+        GpsDateTimeTenths
     }
 }

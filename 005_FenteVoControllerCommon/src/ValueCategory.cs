@@ -5,6 +5,9 @@ namespace FenteVo.Controller.Common
         First = 0,
         Second = 1,
         Third = 2,
-        OneTime = 3
+        OneTime = 3,
+        OneTimeMeasurement = 4,
+        ActMeasurement = 5,
+        Statistic = 6
     }
 }

@@ -111,7 +111,7 @@ namespace FenteVo.Controller.Entities
             try
             {
                 IsExtendedAlarmList = AlarmListHelper.IsExtended(data);
-                IsUnifiedAlarmList = AlarmListHelper.GetStandardAlarmListType(data) != AlarmListType.NonUnified;
+                IsUnifiedAlarmList = AlarmListHelper.GetStandardAlarmListType(data) != AlarmListType.Standard;
 
                 using (var stream = new MemoryStream(data))
                 using (var operators = new BinaryReader(stream, true))
@@ -209,7 +209,7 @@ namespace FenteVo.Controller.Entities
             // non-unified type, and other saves use the size for this controller.
             if (!Records.Any())
                 return isDefaultArchive 
-                    ? AlarmListHelper.GetStandardEmptyAlarmList(AlarmListType.NonUnified)
+                    ? AlarmListHelper.GetStandardEmptyAlarmList(AlarmListType.Standard)
                     : AlarmListHelper.GetStandardEmptyAlarmList(alarmListSize);
 
             using (var stream = new MemoryStream())

@@ -177,7 +177,7 @@ namespace FenteVo.Controller.Entities
 			uint dw = binaryReader.ReadUInt32();
 			switch (ecuAlarmListFormat)
 			{
-			case EcuAlarmListFormat.Classic:
+			case EcuAlarmListFormat.SingleEcu:
 			{
 				byte reasonIndex = binaryReader.ReadByte();
 				byte flags = binaryReader.ReadByte();
@@ -191,7 +191,7 @@ namespace FenteVo.Controller.Entities
 				Reason = EcuAlarmReasonHelper.Load(ecuAlarmListFormat, reasonIndex, _configuration);
 				break;
 			}
-			case EcuAlarmListFormat.Multiple:
+			case EcuAlarmListFormat.MultipleEcu:
 			{
 				ushort reasonWord = binaryReader.ReadUInt16();
 				ushort source = binaryReader.ReadUInt16();
@@ -280,7 +280,7 @@ namespace FenteVo.Controller.Entities
 			binaryWriter.Write(dw);
 			switch (ecuAlarmListFormat)
 			{
-			case EcuAlarmListFormat.Classic:
+			case EcuAlarmListFormat.SingleEcu:
 			{
 				byte reasonIndex = (byte)EcuAlarmReasonHelper.Save(ecuAlarmListFormat, this);
 				binaryWriter.Write(reasonIndex);
@@ -292,7 +292,7 @@ namespace FenteVo.Controller.Entities
 				binaryWriter.Write(flags);
 				break;
 			}
-			case EcuAlarmListFormat.Multiple:
+			case EcuAlarmListFormat.MultipleEcu:
 			{
 				ushort reasonWord = EcuAlarmReasonHelper.Save(ecuAlarmListFormat, this);
 				reasonWord = BitsOperator.SetBit(reasonWord, IsUsed, 14);
@@ -637,10 +637,10 @@ namespace FenteVo.Controller.Entities
 			{
 				switch (format)
 				{
-				case EcuAlarmListFormat.Classic:
+				case EcuAlarmListFormat.SingleEcu:
 					// In the Classic format the reason is a single byte and 255 means none.
 					return Load(source, 255, configuration);
-				case EcuAlarmListFormat.Multiple:
+				case EcuAlarmListFormat.MultipleEcu:
 					return Load(BitsOperator.GetUInt16(source, 0, lengthInMultipleEcuFormat), invalidValueInMultipleEcuFormat, configuration);
 				default:
 					throw new ArgumentOutOfRangeException("format");
@@ -651,9 +651,9 @@ namespace FenteVo.Controller.Entities
 			{
 				switch (format)
 				{
-				case EcuAlarmListFormat.Classic:
+				case EcuAlarmListFormat.SingleEcu:
 					return (byte)FindIndex(record, 255);
-				case EcuAlarmListFormat.Multiple:
+				case EcuAlarmListFormat.MultipleEcu:
 				{
 					ushort index = (ushort)FindIndex(record, invalidValueInMultipleEcuFormat);
 					return BitsOperator.SetBits((ushort)0, index, 0, lengthInMultipleEcuFormat);

@@ -98,7 +98,7 @@ namespace FenteVo.Controller.Common.Units
             switch (conversionPair.DataSize)
             {
                 case 1:
-                    return BitConverter.GetBytes((sbyte)converted);
+                    return new[] { unchecked((byte)(sbyte)converted) };
                 case 2:
                     return BitConverter.GetBytes((short)converted);
                 case 4:
