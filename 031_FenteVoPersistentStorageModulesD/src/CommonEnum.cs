@@ -41,12 +41,14 @@ namespace FenteVo.PersistentStorageModules.Dto
     }
 
     /// <summary>
-    /// Numbering starts at 1, so default(CoreObjectType) with value 0 is not a valid kind. Members
+    /// Numbering of the kinds starts at 1; NoType, the value 0, is no valid kind. Members
     /// after HmiProject are numbered implicitly, so inserting a member in the middle shifts every
     /// stored value that follows it.
     /// </summary>
     public enum CoreObjectType : byte
     {
+        NoType = 0,
+
         Controller = 1,
 
         Group = 2,
@@ -103,7 +105,41 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         FwExtras,
 
-        BufferedArchive
+        BufferedArchive,
+
+        Configuration,
+
+        Customer,
+
+        Profile,
+
+        InstalledModule,
+
+        Site,
+
+        AppSwitchBoard,
+
+        Item,
+
+        ArchiveData,
+
+        DeviceGroup,
+
+        HmiWindows,
+
+        HmiResources,
+
+        DeviceResourceGroup,
+
+        PlantType,
+
+        Language,
+
+        FixedGroup,
+
+        Log,
+
+        Note
     }
 
     /// <summary>
@@ -127,7 +163,9 @@ namespace FenteVo.PersistentStorageModules.Dto
         
         Trn,
 
-        Xml
+        Xml,
+
+        BinaryFile
     }
 
     /// <summary>
@@ -137,7 +175,11 @@ namespace FenteVo.PersistentStorageModules.Dto
     {
         Esf = 0,
 
-        Esc
+        Esc,
+
+        FentevoBinary,
+
+        FentevoXml
     }
 
     /// <summary>
@@ -161,7 +203,11 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         Language,
 
-        PlcAdapter
+        PlcAdapter,
+
+        Background,
+
+        EcuDoors
     }
 
     /// <summary>
@@ -213,7 +259,9 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         Beta,
 
-        Release
+        Release,
+
+        None
     }
 
     /// <summary>

@@ -27,6 +27,15 @@ namespace FenteVo.PersistentStorageModules.Dto
         }
 
         /// <summary>
+        /// Ctor for a stored password known only by its id
+        /// </summary>
+        /// <param name="passwordId"></param>
+        public EncryptData(Guid passwordId)
+            : this(passwordId, null)
+        {
+        }
+
+        /// <summary>
         /// Ctor for encrypt data
         /// </summary>
         /// <param name="passwordId"></param>
