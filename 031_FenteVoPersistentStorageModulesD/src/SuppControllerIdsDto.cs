@@ -9,7 +9,7 @@ namespace FenteVo.PersistentStorageModules.Dto
     /// Item that lists the controllers it supports. This layer keeps its own version field.
     /// </summary>
     [Serializable]
-    public abstract class SuppControllerIdsDto : ControllerIdDto
+    public abstract class SuppControllerIdsDto : ItemDto
     {
         private readonly Version _currentVersion = new Version(1, 0);
 
@@ -47,21 +47,13 @@ namespace FenteVo.PersistentStorageModules.Dto
             SuppContrIdVersion = _currentVersion;
         }
 
-        /// <inheritdoc />
-        public override bool UpdateMe(object item)
+        protected void UpdateContrId(SuppControllerIdsDto item)
         {
-            var inDto = item as SuppControllerIdsDto;
-            if (inDto == null)
-            {
-                return false;
-            }
-            SuppControllerIds = inDto.SuppControllerIds;
-            return base.UpdateMe(inDto);
+            SuppControllerIds = item.SuppControllerIds;
         }
 
         public override void GetDtoObjectData(SerializationInfo info, StreamingContext context)
         {
-            base.GetDtoObjectData(info, context);
             info.AddValue(SuppControllerIdsDtoInfo.SuppControllerIds, SuppControllerIds);
             info.AddValue(SuppControllerIdsDtoInfo.SuppContrIdVersion, SuppContrIdVersion);
         }
