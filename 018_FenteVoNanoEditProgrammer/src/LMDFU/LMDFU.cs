@@ -26,7 +26,7 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
 
         /// <summary>
         /// Holds the loaded DLL and the delegates bound to its exports. Construction fails as a
-        /// whole if any export is missing or LMDFUInit does not return NoError.
+        /// whole if any export is missing or LMDFUInit does not return DFU_OK.
         /// </summary>
         private class LMDFUWrapper : IDisposable
         {
@@ -140,7 +140,7 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
                 // Init runs only after every export is bound, so a partly bound wrapper is never
                 // initialized.
                 LMDFUErr wResult = LMDFUInit();
-                if (wResult != LMDFUErr.NoError)
+                if (wResult != LMDFUErr.DFU_OK)
                 {
                     throw new LMDFUResultFceException(LMDFUFunctions.Init, wResult);
                 }

@@ -164,7 +164,7 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
                 // Extended info is cleared before opening, so stale data from an earlier open does
                 // not stay after a failure.
                 FDeviceExtendedInfo.Init();
-                if (LMDFU.DeviceOpen(FDeviceIndex, ref FDeviceBasicInfo, out FDeviceHandle) == LMDFUErr.NoError)
+                if (LMDFU.DeviceOpen(FDeviceIndex, ref FDeviceBasicInfo, out FDeviceHandle) == LMDFUErr.DFU_OK)
                 {
                     FDeviceExtendedInfo.Load(this);
                     return true;
@@ -211,7 +211,7 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
                 // The buffer capacity (100 by default) is the maximum length the native call may
                 // write.
                 ushort wLen = (ushort)FStringBuilder.Capacity;
-                if (LMDFU.DeviceASCIIStringGet(FDeviceHandle, aStringIndex, FStringBuilder, ref wLen) == LMDFUErr.NoError)
+                if (LMDFU.DeviceASCIIStringGet(FDeviceHandle, aStringIndex, FStringBuilder, ref wLen) == LMDFUErr.DFU_OK)
                 {
                     return FStringBuilder.ToString();
                 }
