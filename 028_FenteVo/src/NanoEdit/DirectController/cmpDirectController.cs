@@ -4,7 +4,6 @@ namespace FenteVo.NanoEdit.DirectController
 	using System.Runtime.InteropServices;
 	using System.Runtime.InteropServices.ComTypes;
 	using FenteVo.zalleVik;
-	using IBBridge;
 	
 	public class cmpDirectController : IDisposable
 	{
