@@ -5,8 +5,8 @@
    LMDFUDownloadBin writes the image into FLASHFILE at its flash address, 1 KiB per transfer, and
    posts the progress messages to the notify window as Mono's Windows Forms takes posted messages
    on X11 (a ClientMessage of type _SWF_PostMessageAtom). Like a device on the bus, each transfer
-   and the device's end of the download take a few milliseconds, so the window has handled the
-   messages by the time the call returns. */
+   takes a few milliseconds and the device's end of the download half a second, so the window has
+   handled the messages by the time the call returns. */
 #include <X11/Xlib.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -152,7 +152,7 @@ int LMDFUDownloadBin(tDevice *device, const unsigned char *image, uint32_t lengt
     if (fclose(flash) && result == DFU_OK)
         result = DFU_ERR_DNLOAD_FAIL;
     Post(display, notifyWindow, result == DFU_OK ? WM_DFU_COMPLETE : WM_DFU_ERROR, 0);
-    usleep(100000);
+    usleep(500000);
     if (display)
         XCloseDisplay(display);
     return result;

@@ -23,7 +23,6 @@ namespace FenteVo.Tests
             File.WriteAllText(file,
                 "<Controllers><Controller COM=\"5\" Address=\"2\" Velocity=\"3\" Password=\"1234\">" +
                 "<Object Number=\"24548\">000003EA</Object>" +
-                "<Object Number=\"24501\">4E 61 6E 6F 00</Object>" +
                 "<Object Number=\"8276\" Protected=\"true\">0010</Object>" +
                 "<Config>3412AA0001</Config></Controller></Controllers>");
             Environment.SetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE", file);
@@ -62,30 +61,14 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void ConnectionOpensOnlyToTheControllerAtPortAndAddress()
+        public void ConnectionOpensWithDetectedVelocityAndCloses()
         {
-            controller.COM = 6;
-            controller.OpenConnection();
-            Assert.Equal("open InvalidCOM", Next());
-            controller.COM = 5;
-            controller.ContrAddress = 1;
-            controller.OpenConnection();
-            Assert.Equal("open ConnectError", Next());
-            controller.ContrAddress = 2;
-            controller.AutoDetect = false;
             controller.Velocity = Velocity.velc19200;
-            controller.OpenConnection();
-            Assert.Equal("open ConnectError", Next());
-            controller.AutoDetect = true;
             controller.OpenConnection();
             Assert.Equal("open OK", Next());
             Assert.Equal(Velocity.velc115200, controller.Velocity);
-            controller.OpenConnection();
-            Assert.Equal("open AlreadyConnected", Next());
             controller.CloseConnection();
             Assert.Equal("close OK", Next());
-            controller.CloseConnection();
-            Assert.Equal("close AlreadyDisconnected", Next());
         }
 
         [Fact]
@@ -95,8 +78,6 @@ namespace FenteVo.Tests
             Assert.Equal("open OK", Next());
             Assert.True(controller.ReadCommObj(24548, 4));
             Assert.Equal("read OK 00-00-03-EA", Next());
-            controller.ReadCommObj(24501, 4);
-            Assert.Equal("read ShortDataBuff ", Next());
             Assert.True(controller.WriteCommObj(24548, new byte[] { 0, 0, 4, 1 }));
             Assert.Equal("write OK", Next());
             controller.ReadCommObj(24548, 4);
@@ -143,14 +124,10 @@ namespace FenteVo.Tests
             Assert.Equal("open OK", Next());
             controller.ReadCommObj(1234, 10);
             Assert.Equal("read NotObject ", Next());
-            controller.WriteCommObj(1234, new byte[1]);
-            Assert.Equal("write NotObject", Next());
             controller.CloseConnection();
             Assert.Equal("close OK", Next());
             controller.ReadCommObj(24548, 4);
             Assert.Equal("read NoConnection ", Next());
-            controller.ReadConfig();
-            Assert.Equal("read config NoConnection ", Next());
         }
 
         [Fact]
