@@ -25,6 +25,17 @@ namespace FenteVo.Cooperation {
         }
 
         /// <summary>
+        /// The ASCII bytes of the string in a field of exactly <paramref name="length"/> bytes,
+        /// cut or padded with nulls.
+        /// </summary>
+        public static byte[] ToByteArray(this string s, int length) {
+            byte[] field = new byte[length];
+            byte[] bytes = Encoding.ASCII.GetBytes(s);
+            Array.Copy(bytes, field, Math.Min(bytes.Length, length));
+            return field;
+        }
+
+        /// <summary>
         /// Extension for string.Contains method with StringComparison.
         /// </summary>
         /// <param name="source">Source string.</param>

@@ -121,7 +121,7 @@ namespace FenteVo.Cooperation {
         /// <returns}>
         /// Attribute value or <paramref name="defaultValue"/> value when its not available.
         /// </returns>
-        public static Nullable<byte> AsByte(this XAttribute xmlAttribute, Nullable<byte> defaultValue) {
+        public static Nullable<byte> AsByte(this XAttribute xmlAttribute, Nullable<byte> defaultValue = null) {
             if (xmlAttribute == null) {
                 return defaultValue;
             }
