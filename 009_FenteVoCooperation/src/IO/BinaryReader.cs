@@ -45,7 +45,7 @@ namespace FenteVo.Cooperation.IO
 
         public byte[] ReadBytes(uint count)
         {
-            return ReadBytes(checked((int)count));
+            return base.ReadBytes(checked((int)count));
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace FenteVo.Cooperation.IO
         /// </summary>
         public byte[] ReadBytes(int count, bool reverse)
         {
-            byte[] bytes = ReadBytes(count);
+            byte[] bytes = base.ReadBytes(count);
             if (reverse)
                 Array.Reverse(bytes);
             return bytes;
@@ -64,7 +64,7 @@ namespace FenteVo.Cooperation.IO
         /// </summary>
         public string ReadString(int count, Encoding encoding)
         {
-            byte[] bytes = ReadBytes(count);
+            byte[] bytes = base.ReadBytes(count);
             if (bytes.Length < count)
                 throw new EndOfStreamException();
             return encoding.GetString(bytes);

@@ -26,14 +26,9 @@ namespace FenteVo.Cooperation.IO
             set => BaseStream.Position = value;
         }
 
-        public void SavePosition()
-        {
-            _positions.Push(Position);
-        }
-
         public void SaveAndSetPosition(long position)
         {
-            SavePosition();
+            _positions.Push(Position);
             Position = position;
         }
 
@@ -44,7 +39,7 @@ namespace FenteVo.Cooperation.IO
 
         public void Write(IEnumerable<byte> bytes)
         {
-            Write(bytes.ToArray());
+            base.Write(bytes.ToArray());
         }
 
         /// <summary>
@@ -52,7 +47,7 @@ namespace FenteVo.Cooperation.IO
         /// </summary>
         public void Write(string value, Encoding encoding)
         {
-            Write(encoding.GetBytes(value));
+            base.Write(encoding.GetBytes(value));
         }
 
         /// <summary>
@@ -64,7 +59,7 @@ namespace FenteVo.Cooperation.IO
             byte[] field = new byte[length];
             byte[] bytes = encoding.GetBytes(value ?? string.Empty);
             System.Array.Copy(bytes, field, System.Math.Min(bytes.Length, length));
-            Write(field);
+            base.Write(field);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace FenteVo.Cooperation.IO
             CryptoStream cryptoBuffer;
 
             if (encrypt) {
-                cryptoBuffer = new CryptoStream(stream, cryptor.CreateEncryptor(DesKey, DesIV), CryptoStreamMode.Write);
+                cryptoBuffer = new CryptoStream(stream, cryptor.CreateEncryptor(DesKey, DesIV), CryptoStreamMode.Write, true);
                 cryptoBuffer.Write(streamBytes, 0, streamBytes.Length);
             } else {
                 cryptoBuffer = new CryptoStream(new MemoryStream(streamBytes), cryptor.CreateDecryptor(DesKey, DesIV), CryptoStreamMode.Read);
