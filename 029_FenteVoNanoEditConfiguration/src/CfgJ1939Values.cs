@@ -3,7 +3,6 @@ using System;
 using System.Xml;
 using System.IO;
 
-using FenteVo.NanoEdit.CfgFile;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -1,6 +1,5 @@
 using System;
 
-using FenteVo.NanoEdit.CfgFile;
 
 namespace FenteVo.NanoEdit.Configuration
 {
@@ -41,6 +40,10 @@ namespace FenteVo.NanoEdit.Configuration
             OilPressAna,
             CoolantTemp,
             CoolantTempAna,
+            /// <summary>
+            /// No logical input assigned.
+            /// </summary>
+            None = NotUsed,
         }
 		CfgLogicalInputs parent;
 

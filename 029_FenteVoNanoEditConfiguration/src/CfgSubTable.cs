@@ -1,7 +1,6 @@
 using System.Xml;
 using System.IO;
 
-using FenteVo.NanoEdit.CfgFile;
 
 namespace FenteVo.NanoEdit.Configuration
 {

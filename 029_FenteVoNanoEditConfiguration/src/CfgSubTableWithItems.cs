@@ -2,7 +2,6 @@ using FenteVo.NanoEdit.Configuration;
 using System;
 using System.IO;
 using System.Xml;
-using FenteVo.NanoEdit.DirectController.UI;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -1,6 +1,5 @@
 using FenteVo.Cooperation;
 using FenteVo.NanoEdit.Configuration;
-using FenteVo.NanoEdit.DirectController.UI;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Xml;
 using FenteVo.ExternalUserTexts;
-using FenteVo.NanoEdit.ECUTable;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -128,7 +128,16 @@ namespace FenteVo.NanoEdit.Configuration
             /// <summary>
             /// Group ECU icon.
             /// </summary>
-            GRP_ECU = 85
+            GRP_ECU = 85,
+            /// <summary>
+            /// Names of the back-panel pictograms under which the views ask for these icons.
+            /// </summary>
+            CurveNone = CURVE_NONE,
+            CurveUser = CURVE_USER,
+            InputN = IN_NC,
+            InputP = IN_NO,
+            OutputN = OUT_NEG,
+            OutputP = OUT_NORM,
         } ;
 
         /// <summary>

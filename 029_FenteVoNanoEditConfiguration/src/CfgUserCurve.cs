@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using FenteVo.NanoEdit.Configuration;
-using FenteVo.NanoEdit.DirectController.UI;
 
 namespace FenteVo.NanoEdit.Configuration
 {

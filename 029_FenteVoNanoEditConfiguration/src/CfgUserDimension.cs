@@ -1,5 +1,4 @@
 using FenteVo.NanoEdit.Configuration;
-using FenteVo.NanoEdit.DirectController.UI;
 using System.IO;
 
 namespace FenteVo.NanoEdit.Configuration

@@ -1,5 +1,4 @@
 using FenteVo.NanoEdit.Configuration;
-using FenteVo.NanoEdit.DirectController.UI;
 
 namespace FenteVo.NanoEdit.Configuration
 {

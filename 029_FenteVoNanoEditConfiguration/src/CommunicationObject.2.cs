@@ -2,7 +2,7 @@ using System;
 
 namespace FenteVo.NanoEdit.Configuration
 {
-    public class CommunicationObject
+    public partial class CommunicationObject
     {
         /// <summary>
         /// Offset of the config label

@@ -1,6 +1,5 @@
 using System;
 using FenteVo.ExternalUserTexts;
-using FenteVo.NanoEdit.ECUTable;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -296,8 +296,8 @@ namespace FenteVo.NanoEdit.Configuration
 
             public void ClearErrors()
             {
-                ErrorCode = ErrorCodes.ecpOK;
-                ResultCode = ResultCodes.rcOK;
+                ErrorCode = ErrorCodes.OK;
+                ResultCode = ResultCodes.OK;
             }
 
             public void Clear()
@@ -314,7 +314,7 @@ namespace FenteVo.NanoEdit.Configuration
             /// </summary>
             public bool CanRepeat()
             {
-                return (ErrorCode == ErrorCodes.ecpComObjectNotAccessible || (int)ErrorCode == 184) &&
+                return (ErrorCode == ErrorCodes.Access || (int)ErrorCode == 184) &&
                     (RepeatDelay <= MaxRepeatDelay);
             }
 
@@ -381,7 +381,7 @@ namespace FenteVo.NanoEdit.Configuration
             // Blocks until ReadCommObjResult sets the event. The event is auto-reset, so each wait
             // pairs with exactly one callback.
             autoEvent.WaitOne();
-            if (operationInfo.ErrorCode != ErrorCodes.ecpOK)
+            if (operationInfo.ErrorCode != ErrorCodes.OK)
             {
                 if (operationInfo.CanRepeat())
                 {
@@ -420,12 +420,12 @@ namespace FenteVo.NanoEdit.Configuration
             }
             directController.WriteCommObj(number, data);
             autoEvent.WaitOne();
-            if (operationInfo.ErrorCode != ErrorCodes.ecpOK)
+            if (operationInfo.ErrorCode != ErrorCodes.OK)
             {
                 // An object the controller does not know is recorded and skipped rather than
                 // failing the whole write, so an archive from another firmware can still be
                 // written.
-                if (operationInfo.ErrorCode == ErrorCodes.ecpCommObjectNotFound)
+                if (operationInfo.ErrorCode == ErrorCodes.NotObject)
                 {
                     AddUnknownObjectToList(number);
                 }
@@ -514,7 +514,7 @@ namespace FenteVo.NanoEdit.Configuration
         private void ReadCommObjResult(cmpDirectController Sender, byte[] Data, int Result)
         {
             operationInfo.ErrorCode = (ErrorCodes)Result;
-            if (operationInfo.ErrorCode == ErrorCodes.ecpOK)
+            if (operationInfo.ErrorCode == ErrorCodes.OK)
             {
                 // The callback buffer is copied, so later reads cannot change data that the caller
                 // still holds.
@@ -563,7 +563,7 @@ namespace FenteVo.NanoEdit.Configuration
 
             autoEvent.WaitOne();
 
-            if (operationInfo.ResultCode != ResultCodes.rcOK)
+            if (operationInfo.ResultCode != ResultCodes.OK)
             {
                 if (exceptionsInCodes)
                 {
@@ -585,8 +585,8 @@ namespace FenteVo.NanoEdit.Configuration
             autoEvent.WaitOne();
 
             // A close that reports the connection as already opened is not treated as a failure.
-            if (operationInfo.ResultCode != ResultCodes.rcOK &&
-                operationInfo.ResultCode != ResultCodes.rcConnectionAlreadyOpened)
+            if (operationInfo.ResultCode != ResultCodes.OK &&
+                operationInfo.ResultCode != ResultCodes.AlreadyConnected)
             {
                 if (exceptionsInCodes)
                 {

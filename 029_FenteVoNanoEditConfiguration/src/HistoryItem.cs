@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Drawing;
-using FenteVo.EngineControlUnit;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -7,6 +7,7 @@
 //     <Controller COM="5" Address="0" Velocity="3" Password="1234">
 //       <Object Number="24548">000003EA</Object>            data in hex
 //       <Object Number="24546" Protected="true">00000000</Object>   written only with the password
+//       <Object Number="65534" Table="true">…</Object>      written in chunks: offset (bit 15 = last), data
 //       <Config>…</Config> <Firmware>…</Firmware>
 //     </Controller>
 //   </Controllers>
@@ -161,12 +162,25 @@ namespace FenteVo.zalleVik
                     }
                     else
                     {
-                        item.InnerText = ToHex(data);
+                        item.InnerText = ToHex(item.GetAttribute("Table") == "true" ? Chunk(FromHex(item.InnerText), data) : data);
                         document.Save(Environment.GetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE"));
                     }
                 }
                 foreach (var sink in targets) sink.OnWriteCommObjResult(this, (int)error);
             });
+        }
+
+        /// <summary>
+        /// A table object is written in chunks: a 2-byte offset (bit 15 marks the last chunk),
+        /// then the bytes to put there.
+        /// </summary>
+        private static byte[] Chunk(byte[] table, byte[] chunk)
+        {
+            int offset = BitConverter.ToUInt16(chunk, 0) & 0x7FFF;
+            byte[] result = new byte[Math.Max(table.Length, offset + chunk.Length - 2)];
+            table.CopyTo(result, 0);
+            Array.Copy(chunk, 2, result, offset, chunk.Length - 2);
+            return result;
         }
 
         private ErrorCodes Find(ushort number, out XmlElement item)
