@@ -7,6 +7,7 @@ namespace FenteVo.Communication.Core
         NotAccepted,
         UnknownCommand,
         CommunicationError,
-        VerificationError
+        VerificationError,
+        NotAvailable
     }
 }

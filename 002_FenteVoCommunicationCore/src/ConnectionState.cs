@@ -12,6 +12,16 @@ namespace FenteVo.Communication.Core
         RestartingController,
         DetectingBaudRate,
         DetectingControllerAddress,
-        Terminating
+        Terminating,
+        Closed,
+        Connected,
+        Done,
+        Initialization,
+        LocalDetection,
+        LostConnection,
+        NoConnection,
+        Online,
+        Programming,
+        ReceivingData
     }
 }

@@ -157,7 +157,7 @@ namespace FenteVo.Communication.Core
         {
             try
             {
-                var response = new MessageManager(this, null, (byte) 1, null, context).Communicate();
+                var response = new MessageManager(this, 0, (byte) 1, null, context).Communicate();
                 var version = (ushort) ((BitConverter.ToUInt16(response, 0)) & 0x7FFF);
                 var methodBits = BitConverter.ToUInt16(response, 0) & 0x8000;
                 var cipheringMethod = methodBits > 0 ? CipheringMethod.Aes : CipheringMethod.Blowfish;

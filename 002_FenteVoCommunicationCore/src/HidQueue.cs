@@ -3,6 +3,7 @@ using System.Linq;
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
 using log4net;
+using WinApiWrapper = FenteVo.Cooperation.WinApiWrapper;
 
 namespace FenteVo.Communication.Core
 {

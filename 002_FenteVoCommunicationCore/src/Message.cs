@@ -152,6 +152,13 @@ namespace FenteVo.Communication.Core
             Acknowledgment = 3,
             Error = 4,
             Repeat = 5,
+            /// <summary>
+            /// The names a request is built under: a write sends its data (SendTo), a read starts
+            /// with SendMe and asks for each further block with Next.
+            /// </summary>
+            Normal = SendTo,
+            Start = SendMe,
+            GetFromBlock = Next,
         }
 
         public enum Type

@@ -4,6 +4,9 @@ namespace FenteVo.Communication.Core
     {
         Standard,
         Programming,
-        AutoDetect
+        AutoDetect,
+        // The names the connection reads its timeouts under.
+        SendReceive = Standard,
+        AutoDetection = AutoDetect
     }
 }

@@ -35,7 +35,7 @@ namespace FenteVo.Communication.Core
         private static byte[] CreateDiscoveryMessage()
         {
             EthernetMessage message = new EthernetMessage(
-                messageParameters: new Message.Parameters()
+                parameters: new Message.Parameters()
                 {
                     MessageType = Message.Type.ClientToServer,
                     MessageOperation = Message.Operation.SendMe,

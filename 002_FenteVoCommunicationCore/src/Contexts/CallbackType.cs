@@ -43,6 +43,26 @@ namespace FenteVo.Communication.Core.Contexts
         Initialized,
         ConnectionMustBeClosed,
         HistoryLoadingCompleted,
-        BreakersChanged
+        BreakersChanged,
+        AccessInformationChanged,
+        BreakersRefreshed,
+        ConnectionAccessRevoked,
+        ConnectionShouldWaitForController,
+        ControllerModeChangeLocked,
+        ControllerModeChangeUnlocked,
+        DiagnosticCodeListChanged,
+        ForcedParametersRefreshed,
+        HornStarted,
+        HornStopped,
+        IndicationState,
+        IndicationStateFinished,
+        IsInInitStateChanged,
+        LEDsRefreshed,
+        PeripheryListChanged,
+        StatisticRefreshed,
+        TerminalCommandingLocked,
+        TerminalCommandingUnlocked,
+        TerminalSealed,
+        TerminalUnsealed
     }
 }

@@ -1,9 +1,6 @@
 using System.IO;
 using FenteVo.Cooperation.IO;
 using FenteVo.Controller.Common;
-using FenteVo.Cooperation.Communication;
-using FenteVo.Cooperation.Extension;
-using FenteVo.Cooperation.Networking;
 using FenteVo.Cooperation;
 
 namespace FenteVo.Communication.Core.Programming

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using FenteVo.Cooperation;
-using FenteVo.Cooperation.Communication;
-using FenteVo.Cooperation.Innerception;
 using FenteVo.Controller.Common;
-using FenteVo.Cooperation.Networking;
 using FenteVo.Communication.Core.Terminals;
 using FenteVo.Communication.Core.Contexts;
 

@@ -1,4 +1,4 @@
-namespace FenteVo.Communication.Core
+namespace FenteVo.GlobalShared
 {
     /// <summary>
     /// Controller errors
@@ -410,5 +410,43 @@ namespace FenteVo.Communication.Core
         /// ProgrammingBadCfg
         /// </summary>
         ProgrammingBadCfg = 0x08000094,
+
+        // The names below are the ones the callers use. Three are other names of codes above;
+        // the rest take free codes below the last one.
+        ReadingOfUnknownObject = NonExistingCommunicationObject,
+        IgmuRequestTimeout = TimeoutIgmu,
+        LackOfMemory = ShortMemory,
+        AccessCodeIsNotValid = 0x08000093,
+        AccessDeniedWithoutPassword = 0x08000092,
+        AccessRightsNotDefined = 0x08000091,
+        ArchiveNotFoundCommObjectNotExisting = 0x08000090,
+        BadDataFormat = 0x0800008F,
+        CanNotRecognizeFile = 0x0800008E,
+        CommObjNotAvailable = 0x0800008D,
+        CompileError = 0x0800008C,
+        ControllerIsRunning = 0x0800008B,
+        CrcError = 0x0800008A,
+        IncompatibleModuleVersions = 0x08000089,
+        IncorrectPlatformId = 0x08000088,
+        IncorrectVersion = 0x08000087,
+        InvalidMessageObject = 0x08000086,
+        InvalidNumericParameterValue = 0x08000085,
+        MissingDataElement = 0x08000084,
+        NotConfigured = 0x08000083,
+        NotEncrypted = 0x08000082,
+        NotExist = 0x08000081,
+        ObjectNotAccessible = 0x08000080,
+        OutOfRange = 0x0800007F,
+        PasswordIsNotSufficient = 0x0800007E,
+        PlatformIdNotCorrect = 0x0800007D,
+        ProgrammingFailed = 0x0800007C,
+        ProtectedByPassword = 0x0800007B,
+        ResponseValueNotPrepared = 0x0800007A,
+        SfxElementNotSelected = 0x08000079,
+        SourceCodeChanged = 0x08000078,
+        Timeout = 0x08000077,
+        UnknownCommunicationAddress = 0x08000076,
+        VersionNotCorrect = 0x08000075,
+        WritePasswordIsInsufficient = 0x08000074,
     }
 }
