@@ -7,6 +7,14 @@ namespace FenteVo.Library.EngineControlUnit
 {
     public class EcuList : CustomEcuFile
     {
+        /// <summary>
+        /// The kinds of <see cref="EcuListItem.ItemType"/>, under the list's name.
+        /// </summary>
+        public static class EcuListItemType
+        {
+            public const EcuListItem.ItemType Esf = EcuListItem.ItemType.Esf;
+        }
+
         public EcuList(string fileName)
         {
             Items = new EcuListItems();
@@ -27,7 +35,7 @@ namespace FenteVo.Library.EngineControlUnit
         /// </summary>
         /// <param name="code">engine code in this esl (is unique within esl)</param>
         /// <returns>null if code not found</returns>
-        public EcuListItem Item(byte code)
+        public EcuListItem Item(int code)
         {
             foreach (EcuListItem eli in Items)
             {

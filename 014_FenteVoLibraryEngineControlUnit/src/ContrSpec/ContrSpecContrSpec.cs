@@ -61,7 +61,7 @@ namespace FenteVo.Library.EngineControlUnit.ContrSpec
 
         #region Methods
 
-        public ContrSpecController FindController(FenteVo.Controller.Common.ControllerType? controllerType, int cfgFormat, int branch, Cooperation.ApplicationVersion swVersion)
+        public ContrSpecController FindController(FenteVo.GlobalShared.ControllerType? controllerType, int cfgFormat, int branch, Cooperation.ApplicationVersion swVersion)
         {
             return Controllers.FindController(controllerType, cfgFormat, branch, swVersion);
         }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using FenteVo.Cooperation;
-using FenteVo.Controller.Common;
+using FenteVo.GlobalShared;
 
 namespace FenteVo.Library.EngineControlUnit.ContrSpec
 {
