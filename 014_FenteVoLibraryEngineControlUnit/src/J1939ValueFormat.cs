@@ -13,7 +13,7 @@ namespace FenteVo.Library.EngineControlUnit
     }
 
     public J1939ValueFormats Formats { get; private set; }
-    public byte Kind { get; internal set; }
+    public FormatKind Kind { get; internal set; }
 
     public string Dimension { get; internal set; }
     public byte DecimalPlaces { get; internal set; }
@@ -42,13 +42,15 @@ namespace FenteVo.Library.EngineControlUnit
       @int = 0,
       uns = 1,
       str = 2,
-      @const = 3
+      @const = 3,
+      Constant = @const
     }
     public enum UnitTypeEnum
     {
       unknown = 0,
       met = 1,
-      us = 2
+      us = 2,
+      Cfg3Unit = 3
     }
 
 
@@ -57,9 +59,9 @@ namespace FenteVo.Library.EngineControlUnit
       // Unlike the other attributes, "kind" is required; a missing one throws here.
       var kindStr = node.Attributes["kind"].Value;
       if(Enum.IsDefined(typeof(FormatKind), kindStr))
-        Kind = (byte)Enum.Parse(typeof(FormatKind), kindStr);
+        Kind = (FormatKind)Enum.Parse(typeof(FormatKind), kindStr);
       else
-        Kind = InputFormat.ToByte(kindStr);
+        Kind = (FormatKind)InputFormat.ToByte(kindStr);
 
       var dimAttr = node.Attributes["dim"];
       var decAttr = node.Attributes["dec"];

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using FenteVo.Files.EngineControlUnit;
+using FenteVo.Library.EngineControlUnit;
 using FenteVo.PersistentStorage.ImportExport.Entities;
 using FenteVo.PersistentStorage.ImportExport.Properties;
 using FenteVo.PersistentStorage.Logging;

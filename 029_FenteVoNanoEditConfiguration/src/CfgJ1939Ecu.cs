@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Xml;
-using FenteVo.Files.EngineControlUnit;
+using FenteVo.Library.EngineControlUnit;
 
 namespace FenteVo.NanoEdit.Configuration
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Drawing;
-using FenteVo.EngineControlUnit;
+using FenteVo.Library.EngineControlUnit;
 
 namespace FenteVo.NanoEdit.Configuration
 {

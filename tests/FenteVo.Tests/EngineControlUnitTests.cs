@@ -67,6 +67,7 @@ namespace FenteVo.Tests
             Assert.Equal(0.125m, rpm.Formats.GetFirstFormat(J1939ValueFormat.UnitTypeEnum.met).Factor);
             Assert.Equal("rpm", rpm.Formats.GetFirstFormat(J1939ValueFormat.UnitTypeEnum.us).Dimension);
             Assert.Equal(J1939Value.ValueType.BinaryOutput, ecu.Values[1].Type);
+            Assert.Equal(J1939ValueFormat.FormatKind.Constant, ecu.Values[1].Formats[0].Kind);
             Assert.Equal(0xF004, ecu.Frames[0].ParameterGroupNumber);
             Assert.Equal(J1939Frame.FrameKind.Tx, ecu.Frames[1].Kind);
             Assert.True(ecu.Frames[1].Request);
