@@ -157,6 +157,7 @@ namespace FenteVo.Communication.Core
         {
             try
             {
+                // The module answers its version to a read of object 0 (a null object has no number to frame).
                 var response = new MessageManager(this, 0, (byte) 1, null, context).Communicate();
                 var version = (ushort) ((BitConverter.ToUInt16(response, 0)) & 0x7FFF);
                 var methodBits = BitConverter.ToUInt16(response, 0) & 0x8000;

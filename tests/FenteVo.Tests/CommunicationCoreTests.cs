@@ -457,11 +457,9 @@ namespace FenteVo.Tests
                         }
                     }
                 }
-                catch (SocketException)
+                catch (Exception)
                 {
-                }
-                catch (ObjectDisposedException)
-                {
+                    // The listener stopped.
                 }
             }
 
