@@ -3,6 +3,7 @@ namespace FenteVo.Controller.Configuration
     using Common;
     using Cooperation;
     using Cooperation.IO;
+    using GlobalShared;
     using DataTypes;
     using System;
     using System.Collections.Generic;
@@ -193,7 +194,7 @@ namespace FenteVo.Controller.Configuration
             bool show_Time_Stamp = BitsOperator.GetBit(x3, 7);
             int subtable = binaryReader.ReadUInt16();
             int custom_Pic = binaryReader.ReadUInt16();
-            this.SetParameterCommonAttributes(binaryReader, parameter, maximum, x2, state_mask, all_Padlocks, parIndex, text_index, custom_editor, (int?)subtable, show_Time_Stamp, custom_Pic, false, 0, false, false, factory, false, state_padLock);
+            this.SetParameterCommonAttributes(binaryReader, parameter, maximum, x2, state_mask, all_Padlocks, parIndex, text_index, custom_editor, subtable, show_Time_Stamp, custom_Pic, false, 0, false, false, factory, false, state_padLock);
         }
     }
 }

@@ -3,6 +3,7 @@ namespace FenteVo.Controller.Configuration
     using Common;
     using Cooperation;
     using Cooperation.IO;
+    using GlobalShared;
     using DataTypes;
     using System.Linq;
 

@@ -1,6 +1,5 @@
 using FenteVo.Controller.Common;
 using FenteVo.Controller.DataTypes;
-using FenteVo.Enumerations;
 using FenteVo.GlobalShared;
 using System;
 using System.Collections.Generic;

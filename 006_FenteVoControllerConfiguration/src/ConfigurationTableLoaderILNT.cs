@@ -1,6 +1,7 @@
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
 using FenteVo.Cooperation.IO;
+using FenteVo.GlobalShared;
 using System.Collections.Generic;
 
 namespace FenteVo.Controller.Configuration
@@ -364,7 +365,7 @@ namespace FenteVo.Controller.Configuration
 
             // Bit 15 chooses which table the index points into: parameters when set, values when
             // clear.
-            FindCommunicationObjectByIndexDelegate findMethod = isParameter ? ConfigurationTableDelegates.FindParameterByIndexDelegate : ConfigurationTableDelegates.FindValueByIndexDelegate;
+            GetRealComObjectDelegate findMethod = isParameter ? ConfigurationTableDelegates.FindParameterByIndexDelegate : ConfigurationTableDelegates.FindValueByIndexDelegate;
 
             item.SetComObject(findMethod, (int)comObjIndex);
 

@@ -1,6 +1,7 @@
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
 using FenteVo.Cooperation.IO;
+using FenteVo.GlobalShared;
 
 namespace FenteVo.Controller.Configuration
 {

@@ -13,6 +13,11 @@ namespace FenteVo.Controller.Configuration
 		/// <summary>
 		/// Loading CCL files shared for both Master and Slave (monitoring)
 		/// </summary>
-        MonitoringOnly
+        MonitoringOnly,
+
+		/// <summary>
+		/// Loading a CCL file kept in a file, with the names only the file holds
+		/// </summary>
+        ConfigurationInFile
     }
 }
