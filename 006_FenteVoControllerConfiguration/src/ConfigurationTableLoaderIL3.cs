@@ -958,6 +958,12 @@ namespace FenteVo.Controller.Configuration
                     case NamesCategory.Bb_bgBitNames:
                         offset = namesOffset + 101;
                         break;
+                    case NamesCategory.IGStdM01_30:
+                        offset = namesOffset + 105;
+                        break;
+                    case NamesCategory.IGStdM01_31:
+                        offset = namesOffset + 109;
+                        break;
                 }
             }
             else
@@ -1053,6 +1059,12 @@ namespace FenteVo.Controller.Configuration
                         break;
                     case NamesCategory.Bb_bgBitNames:
                         offset = namesOffset + 103;
+                        break;
+                    case NamesCategory.IGStdM01_30:
+                        offset = namesOffset + 107;
+                        break;
+                    case NamesCategory.IGStdM01_31:
+                        offset = namesOffset + 111;
                         break;
                 }
             }
