@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Xml;
+using FenteVo.NanoEdit.Configuration;
 using FenteVo.NanoEdit.DirectController;
 using Xunit;
 
@@ -24,6 +25,8 @@ namespace FenteVo.Tests
                 "<Controllers><Controller COM=\"5\" Address=\"2\" Velocity=\"3\" Password=\"1234\">" +
                 "<Object Number=\"24548\">000003EA</Object>" +
                 "<Object Number=\"8276\" Protected=\"true\">0010</Object>" +
+                "<Object Number=\"24501\">494E2D4E5400FF</Object><Object Number=\"24546\">01</Object>" +
+                "<Object Number=\"24438\">" + new string('0', 68) + "2A" + new string('0', 66) + "</Object>" +
                 "<Config>3412AA0001</Config></Controller></Controllers>");
             Environment.SetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE", file);
             controller.OnOpenConnection += (s, r) => results.Add("open " + (ResultCodes)r);
@@ -128,6 +131,21 @@ namespace FenteVo.Tests
             Assert.Equal("close OK", Next());
             controller.ReadCommObj(24548, 4);
             Assert.Equal("read NoConnection ", Next());
+        }
+
+        [Fact]
+        public void ManipulatorReadsIdentitySwitchesToDfuModeAndReportsUnknownObjects()
+        {
+            var manipulator = new DirectArchiveManipulator(5, 3);
+            manipulator.Connect();
+            Assert.Equal(1002u, manipulator.SerialNumber());
+            Assert.Equal("IN-NT", manipulator.IdString());
+            Assert.Equal(0x2A, manipulator.ControllerHWType());
+            manipulator.SwitchToDfuMode();
+            Assert.Equal("00000000", Stored("Object[@Number='24546']"));
+            var error = Assert.Throws<DirectArchiveManipulator.ReadCommObjException>(() => manipulator.Read(1234, 2));
+            Assert.Equal(ErrorCodes.NotObject, error.ErrorCode);
+            manipulator.Disconnect();
         }
 
         [Fact]
