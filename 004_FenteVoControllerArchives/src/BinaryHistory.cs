@@ -66,7 +66,7 @@ namespace FenteVo.Controller.Archives
             {
                 // The flag must be written into the same word as the count, matching the layout
                 // that Load splits apart.
-                ushort byteWithFlag = ((byte)0).SetBit(IsClientRequest, 15);
+                ushort byteWithFlag = ((ushort)0).SetBit(IsClientRequest, 15);
                 binaryWriter.Write(byteWithFlag.SetBits((ushort)Columns.Count, 0, 10));
                 for (int i = 0; i < Columns.Count; i++)
                 {

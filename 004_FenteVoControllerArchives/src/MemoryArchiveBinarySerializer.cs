@@ -137,8 +137,8 @@ namespace FenteVo.Controller.Archives
                     dataBlocks.ProgramIdentification = memoryArchive.ProgramIdentification;
                 }
 
-                binaryWriter.Write(Convert.ToByte(AlarmListHelper.GetStandardAlarmListType(memoryArchive.AlarmList) == AlarmListType.Extended));
-                binaryWriter.Write(AlarmListHelper.GetStandardAlarmListOrEmpty(memoryArchive.AlarmList, AlarmListType.Extended));
+                binaryWriter.Write(Convert.ToByte(AlarmListHelper.GetStandardAlarmListType(memoryArchive.AlarmList) == AlarmListType.StandardUnified));
+                binaryWriter.Write(AlarmListHelper.GetStandardAlarmListOrEmpty(memoryArchive.AlarmList, AlarmListType.StandardUnified));
                 binaryWriter.Write(GetIdentificationChip());
                 byte[] connectedModules = memoryArchive.ConnectedModules ?? new byte[0];
                 if (connectedModules.Length > ushort.MaxValue)

@@ -1,5 +1,4 @@
 using System;
-using FenteVo.Cooperation.ExtensionMethods;
 using FenteVo.Cooperation.IO;
 
 namespace FenteVo.Controller.Entities

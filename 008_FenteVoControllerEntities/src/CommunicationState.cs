@@ -1,7 +1,6 @@
 namespace FenteVo.Controller.Entities
 {
     using FenteVo.Cooperation;
-    using FenteVo.Cooperation.ExtensionMethods;
     using FenteVo.Cooperation.IO;
 
     public class CommunicationState

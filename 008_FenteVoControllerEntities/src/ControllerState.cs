@@ -3,7 +3,6 @@ namespace FenteVo.Controller.Entities
     using System.Collections;
     using System.Linq;
     using FenteVo.Cooperation;
-    using FenteVo.Cooperation.ExtensionMethods;
     using FenteVo.Cooperation.IO;
 
     public class ControllerState

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using FenteVo.Controller.Configuration;
 using FenteVo.Cooperation;
-using FenteVo.Cooperation.ExtensionMethods;
 using FenteVo.Cooperation.IO;
 using FenteVo.GlobalShared;
 using BinaryReader = FenteVo.Cooperation.IO.BinaryReader;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenteVo.Cooperation.ExtensionMethods;
 
 namespace FenteVo.Controller.Entities
 {

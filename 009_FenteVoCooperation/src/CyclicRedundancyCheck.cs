@@ -37,11 +37,14 @@ namespace FenteVo.Cooperation
         }
 
         /// <summary>
-        /// Reads the stream from its current position to its end.
+        /// Over the stream from its current position to its end; the position stays where it was.
         /// </summary>
         public static ushort Crc16(Stream stream)
         {
-            return Crc16(stream, stream.Length - stream.Position);
+            var position = stream.Position;
+            var crc = Crc16(stream, stream.Length - position);
+            stream.Position = position;
+            return crc;
         }
 
         /// <summary>
