@@ -2,25 +2,29 @@ namespace FenteVo.GlobalShared
 {
     /// <summary>
     /// Controller types, as the controllers and the configuration tables identify themselves by one byte.
-    /// The order matters: the classic line lies below <see cref="Inteli"/>, and <see cref="Inteli6"/>
-    /// and every type above it use 32-bit CRC tables. The first fourteen keep their historical codes.
+    /// The order matters: the classic line (Inteli1, Inteli2_CL, Inteli3_CL) lies below <see cref="Inteli"/>,
+    /// and <see cref="Inteli6"/> and every type above it use 32-bit CRC tables.
     /// </summary>
     public enum ControllerType : byte
     {
-        IG = 1,
-        IS = 2,
-        IL = 3,
-        ID = 4,
-        IGSNT = 5,
-        ILNT = 6,
-        ICNT = 7,
-        IDMobile = 8,
-        MainsPro = 9,
-        InteliPro = 10,
-        InteliNano = 11,
-        ID32 = 12,
-        IS32 = 13,
-        IL3 = 14,
+        Inteli1 = 1,
+        Inteli2_CL,
+        Inteli3_CL,
+        Inteli,
+        IG,
+        IS,
+        IL,
+        ID,
+        IGSNT,
+        ILNT,
+        ICNT,
+        IDMobile,
+        MainsPro,
+        InteliPro,
+        InteliNano,
+        ID32,
+        IS32,
+        IL3,
         APM403,
         BasicParallelController,
         VISA,
@@ -95,10 +99,6 @@ namespace FenteVo.GlobalShared
         InteliVisiorTouch,
         BaseBoxNt,
         I3Phast,
-        Inteli = 128,
-        Inteli1,
-        Inteli2_CL,
-        Inteli3_CL,
         Inteli4,
         Inteli6,
         Inteli7,

@@ -24,12 +24,12 @@ namespace FenteVo.Tests
             "<item master='speed' kind='LogicalOutput'><itemframe frame='tsc1' value='stop'/></item></items>" +
             "<diagcodes><diagcode spn='190' name='Engine speed'/></diagcodes></esf>";
 
-        private const string ContrSpec =
-            "<CONTRSPECS><CONTRSPEC id='base'><CONTROLLER contrtype='5'>" +
+        private static readonly string ContrSpec =
+            "<CONTRSPECS><CONTRSPEC id='base'><CONTROLLER contrtype='" + (byte)ControllerType.IGSNT + "'>" +
             "<CONDITION format='2' formatto='3'><BRANCH br='1' swver='1.2' swverto='1.4'/></CONDITION>" +
             "<EXCLUSION><BRANCH br='1' swver='1.3' swverto='1.3'/></EXCLUSION></CONTROLLER></CONTRSPEC>" +
             "<CONTRSPEC id='more' extends='base'><CONTROLLER contrtype='all'><CONDITION format='4'><BRANCH br='all'/></CONDITION></CONTROLLER></CONTRSPEC>" +
-            "<CONTRSPEC id='old'><CONTROLLER contrtype='3'><CONDITION><BRANCH/></CONDITION></CONTROLLER></CONTRSPEC>" +
+            "<CONTRSPEC id='old'><CONTROLLER contrtype='" + (byte)ControllerType.IL + "'><CONDITION><BRANCH/></CONDITION></CONTROLLER></CONTRSPEC>" +
             "<CONTRSPEC id='new'><CONTROLLER contrtype='all'><CONDITION><BRANCH/></CONDITION></CONTROLLER></CONTRSPEC></CONTRSPECS>";
 
         private static string TempDir()
