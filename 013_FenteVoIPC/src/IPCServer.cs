@@ -82,7 +82,10 @@ namespace FenteVo.IPC
                 // Allow Everyone read and write access to the pipe.
                 ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite | PipeAccessRights.CreateNewInstance, AccessControlType.Allow));
 
-                NamedPipeServerStream pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE, ps);
+                // Pipe access rules exist only on Windows; elsewhere the pipe is made without them.
+                NamedPipeServerStream pipe = Environment.OSVersion.Platform == PlatformID.Win32NT
+                    ? new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE, ps)
+                    : new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE);
                 psi = new PipeServerInfo(pipe);
                 pipeServerList.Add(psi);
 

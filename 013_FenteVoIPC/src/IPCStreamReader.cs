@@ -75,6 +75,9 @@ namespace FenteVo.IPC
                 {
                     // Received number of bytes
                     int numReceivedBytesInThisPackage = ipcStreamState.IPCStream.EndRead(ar);
+                    // No bytes: the other end has closed the stream, and no more data will come.
+                    if (numReceivedBytesInThisPackage == 0)
+                        throw new EndOfStreamException();
                     int numAllReadBytes = numReceivedBytesInThisPackage + ipcStreamState.NumAllReadBytes;
 
                     // Write bytes content into memory stream

@@ -14,7 +14,14 @@ namespace FenteVo.IPC.UDM
 		/// <summary>
 		/// Members carry no explicit numbers; reordering changes stored values.
 		/// </summary>
-		NotInUse
+		NotInUse,
+		/// <summary>
+		/// The names the service and the program use: Claimed and Free are the database's InUse
+		/// and NotInUse; ClaimedByAnother is a port claimed for another device.
+		/// </summary>
+		Claimed = InUse,
+		Free = NotInUse,
+		ClaimedByAnother
 	}
 
 	/// <summary>

@@ -7,6 +7,11 @@ namespace FenteVo.WinSystem.COMPortDB
         /// </summary>
         Unknown,
         InUse,
-        NotInUse
+        NotInUse,
+        /// <summary>
+        /// The names the service uses for InUse and NotInUse.
+        /// </summary>
+        Claimed = InUse,
+        Free = NotInUse
     }
 }

@@ -1,0 +1,9 @@
+namespace FenteVo.IPC.UDM
+{
+	/// <summary>
+	/// Answer to a request to scan for new USB devices.
+	/// </summary>
+	public interface IUDMAnswerScanForNewUSBDevices : IIPCAnswer
+	{
+	}
+}
