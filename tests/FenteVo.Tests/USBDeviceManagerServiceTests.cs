@@ -66,6 +66,8 @@ namespace FenteVo.Tests
         {
             if (disposing && !stopped)
                 Stop(TimeSpan.FromSeconds(10));
+            if (disposing)
+                Directory.Delete(Path.GetDirectoryName(DevicesFile), true);
             base.Dispose(disposing);
         }
 
@@ -221,13 +223,15 @@ namespace FenteVo.Tests
         [Fact]
         public void ServiceStopsCleanlyAndNoLongerAnswers()
         {
-            RunningUDMService service = RunningUDMService.WithConflict(1, 3);
-            Assert.Single(RunningUDMService.Send(new UDMRequestUSBDeviceList()));
-            service.Stop(TimeSpan.FromSeconds(10));
+            using (RunningUDMService service = RunningUDMService.WithConflict(1, 3))
+            {
+                Assert.Single(RunningUDMService.Send(new UDMRequestUSBDeviceList()));
+                service.Stop(TimeSpan.FromSeconds(10));
 
-            List<IPCErrorArgs> errors;
-            Assert.Empty(RunningUDMService.Send(out errors, new UDMRequestUSBDeviceList()));
-            Assert.NotEmpty(errors);
+                List<IPCErrorArgs> errors;
+                Assert.Empty(RunningUDMService.Send(out errors, new UDMRequestUSBDeviceList()));
+                Assert.NotEmpty(errors);
+            }
         }
     }
 }

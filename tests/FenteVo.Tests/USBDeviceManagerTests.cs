@@ -92,6 +92,7 @@ namespace FenteVo.Tests
         {
             int exitCode = -1;
             Thread main = new Thread(() => exitCode = (int)typeof(NoGUIManager).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            main.IsBackground = true;
             main.Start();
             Assert.True(main.Join(60000), "Program.Main did not return");
             return exitCode;
@@ -110,6 +111,7 @@ namespace FenteVo.Tests
                     form.Shown += (sender, args) => shown.Set();
                     Application.Run(form);
                 });
+                ui.IsBackground = true;
                 ui.Start();
                 Assert.True(shown.WaitOne(30000));
 
@@ -171,14 +173,26 @@ namespace FenteVo.Tests
         [Fact]
         public void NoGuiWithConflictAsksToRepairAndYesOpensMainWindow()
         {
-            using (RunningUDMService.WithConflict(1, 3))
+            int packagesDone = 0;
+            EventHandler onStopped = (sender, args) => Interlocked.Increment(ref packagesDone);
+            Manager.Stopped += onStopped;
+            try
             {
-                Task<bool> prompt = CloseWindow("FenteVo USB device error", DialogResult.Yes);
-                Task<bool> mainWindow = prompt.ContinueWith(answered => answered.Result && CloseWindow("USB Device Manager", DialogResult.Cancel).Result);
+                using (RunningUDMService.WithConflict(1, 3))
+                {
+                    Task<bool> prompt = CloseWindow("FenteVo USB device error", DialogResult.Yes);
+                    Task<bool> mainWindow = prompt.ContinueWith(answered => answered.Result && CloseWindow("USB Device Manager", DialogResult.Cancel).Result);
 
-                Assert.Equal(0, RunProgram("-nogui"));
-                Assert.True(prompt.Result);
-                Assert.True(mainWindow.Result);
+                    Assert.Equal(0, RunProgram("-nogui"));
+                    Assert.True(prompt.Result);
+                    Assert.True(mainWindow.Result);
+                    // The check's device list, then the main window's own.
+                    WaitUntil(() => packagesDone == 2);
+                }
+            }
+            finally
+            {
+                Manager.Stopped -= onStopped;
             }
         }
 
