@@ -18,7 +18,8 @@ namespace FenteVo.Tests
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "nanodfu-" + Guid.NewGuid().ToString("N"));
         private readonly NanoProgrammer programmer = new NanoProgrammer();
-        private static readonly Control window = WindowThread();
+        // The programmer runs on the shared window thread with its message loop, as in the program.
+        private static readonly Control window = WindowThread.Window;
         private readonly ManualResetEventSlim completed = new ManualResetEventSlim();
         private RunWorkerCompletedEventArgs result;
         private int lastPercent = -1;
@@ -34,20 +35,6 @@ namespace FenteVo.Tests
             programmer.FlashAddress = 0x1800;
             programmer.DownloadProgressChanged += (s, e) => lastPercent = e.ProgressPercentage;
             programmer.DownloadComplete += (s, e) => { result = e; completed.Set(); };
-        }
-
-        /// <summary>
-        /// The programmer runs on a window thread with its message loop, as in the program. Mono's
-        /// Windows Forms posts every completion to the thread of the process's first control, so
-        /// that control is made there and the thread serves all tests.
-        /// </summary>
-        private static Control WindowThread()
-        {
-            Control control = null;
-            var ready = new ManualResetEventSlim();
-            new Thread(() => { control = new Control(); control.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true }.Start();
-            ready.Wait();
-            return control;
         }
 
         public void Dispose()
