@@ -18,6 +18,11 @@ namespace FenteVo.Communication.ConnectionManager
 		/// <summary>
 		/// Archive with logs should be downloaded if terminal support this. Otherwise simple archive without logs should be downloaded
 		/// </summary>
-		ArchiveWithLogs
+		ArchiveWithLogs,
+
+		/// <summary>
+		/// Archive with only the values that visibility evaluation and the firmware version need, and no clone data
+		/// </summary>
+		NativeArchive
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 using FenteVo.Communication.ConnectionManager.Archive;
 using FenteVo.Communication.Core;
@@ -6,6 +7,7 @@ using FenteVo.Communication.Core.Contexts;
 using FenteVo.Communication.Core.Programming;
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
+using FenteVo.GlobalShared;
 
 namespace FenteVo.Communication.ConnectionManager
 {
@@ -54,7 +56,14 @@ namespace FenteVo.Communication.ConnectionManager
 
         public byte[] ReadObjectIfExists(CommunicationObject communicationObject, byte? controllerAddress, IContext context)
         {
-            return _connection.ReadObjectIfExists(communicationObject, controllerAddress, context);
+            try
+            {
+                return _connection.ReadObject(communicationObject, controllerAddress, context);
+            }
+            catch (ConnectionException e) when (e.ControllerError.HasValue && ControllerErrorGroup.ObjectNotFound.Contains(e.ControllerError.Value))
+            {
+                return null;
+            }
         }
 
         public bool DoesObjectExist(CommunicationObject communicationObject, byte? controllerAddress, IContext context)

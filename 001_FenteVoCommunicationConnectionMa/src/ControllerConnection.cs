@@ -199,7 +199,7 @@ namespace FenteVo.Communication.ConnectionManager
             var stream = new MemoryStream();
             var serializer = new MemoryArchiveBinarySerializer();
             var version = Assembly.GetExecutingAssembly().GetName().Version;
-            serializer.Serialize(stream, GetMemoryArchive(archiveContentType), new ProgramIdentification(ProgramCode.CommunicationService, (ApplicationVersion)version));
+            serializer.Serialize(stream, GetMemoryArchive(archiveContentType), new ProgramIdentification(ProgramCode.CommunicationService, new ApplicationVersion(version.Major, version.Minor, version.Build, version.Revision)));
             return stream;
         }
 
@@ -942,7 +942,7 @@ namespace FenteVo.Communication.ConnectionManager
                 CommunicationObjectCategory.ValueStatesCategoryIII,
             };
 
-            IEnumerable<IComObject> communicationObjects;
+            IEnumerable<IComObjectDescription> communicationObjects;
             switch (category)
             {
                 case CommunicationObjectCategory.ValuesAndParameters:
@@ -954,24 +954,24 @@ namespace FenteVo.Communication.ConnectionManager
                     break;
                 case CommunicationObjectCategory.ValuesCategoryI:
                 case CommunicationObjectCategory.ValueStatesCategoryI:
-                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.IControllerInformation);
+                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.First);
                     break;
                 case CommunicationObjectCategory.ValuesCategoryII:
                 case CommunicationObjectCategory.ValueStatesCategoryII:
-                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.IIExtendedMeasuring);
+                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.Second);
                     break;
                 case CommunicationObjectCategory.ValuesCategoryIII:
                 case CommunicationObjectCategory.ValueStatesCategoryIII:
-                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.IIISecondaryMeasuring);
+                    communicationObjects = Configuration.ValuesDescription.GetValuesByCategory(ValueCategory.Third);
                     break;
                 case CommunicationObjectCategory.Parameters:
                     communicationObjects = Configuration.ParametersDescription;
                     break;
                 case CommunicationObjectCategory.ParametersP:
-                    communicationObjects = Configuration.ParametersDescription.GetParametersByCategory(ParameterCategory.PSetpoints);
+                    communicationObjects = Configuration.ParametersDescription.GetParametersByCategory(ParameterCategory.P);
                     break;
                 case CommunicationObjectCategory.ParametersR:
-                    communicationObjects = Configuration.ParametersDescription.GetParametersByCategory(ParameterCategory.RSetpoints);
+                    communicationObjects = Configuration.ParametersDescription.GetParametersByCategory(ParameterCategory.R);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(category), category, null);
@@ -1385,7 +1385,7 @@ namespace FenteVo.Communication.ConnectionManager
             {
                 // The history column count goes in the upper 16 bits, for example 5 columns gives
                 // 0x00050000.
-                WriteObject(CommunicationObject.HistoryWindow, BitConverter.GetBytes((uint)history.HistoryDescription.Count * 0x10000));
+                WriteObject(CommunicationObject.HistoryWindow, BitConverter.GetBytes((uint)history.HistoryDescription.Count() * 0x10000));
             }
         }
 
@@ -1521,7 +1521,7 @@ namespace FenteVo.Communication.ConnectionManager
             var result = Configuration.ValuesDescription.Cast<IComObjectDescription>().Concat(Configuration.ParametersDescription);
             if (skipObjectsWithoutAccessRights)
             {
-                result = result.Where(d => UserAccessManager.GetAccessRights(d) != CommunicationObject.AccessType.AccessDisabled);
+                result = result.Where(d => UserAccessManager.GetAccessRights(d) != CommunicationObject.AccessType.None);
             }
 
             return result.ToDictionary(d => d, UserAccessManager.GetAccessRights);

@@ -168,7 +168,7 @@ namespace FenteVo.Communication.ConnectionManager
             return false;
         }
 
-        public bool SetObject(CommunicationObject communicationObject, byte[] value, bool canAddNew)
+        public bool SetObject(CommunicationObject communicationObject, byte[] value, bool canAddNew = true)
         {
             return SetValue(communicationObject, value, Objects, canAddNew);
         }

@@ -1,4 +1,3 @@
-using FenteVo.Communication.Core.Providers;
 using System.Runtime.Serialization;
 using FenteVo.Cooperation.IO.USB;
 using FenteVo.GlobalShared;
@@ -94,7 +93,7 @@ namespace FenteVo.Communication.ConnectionManager
                         ControllerType = GlobalShared.ControllerType.S20;
                         break;
                     case 279:
-                        ControllerType = GlobalShared.ControllerType.Il;
+                        ControllerType = GlobalShared.ControllerType.IL;
                         break;
                     case 282:
                         ControllerType = GlobalShared.ControllerType.Ege;

@@ -217,8 +217,8 @@ namespace FenteVo.Communication.ConnectionManager
                 case ControllerType.InteliLiteGen8:
                 case ControllerType.InteliLiteMains7:
                 case ControllerType.MicroControllerUnit:
-                case ControllerType.InteliCompactNT:
-                case ControllerType.InteliGenNT:
+                case ControllerType.InteliCompactNt:
+                case ControllerType.InteliGenNt:
                 case ControllerType.InteliAMFNT:
                 case ControllerType.InteliMCBNT:
                     return false;
@@ -920,7 +920,7 @@ namespace FenteVo.Communication.ConnectionManager
         {
             RefreshValuesOrParameters(
                 CommunicationObject.ValueStatesAndDataCategoryI,
-                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.Category1),
+                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.First),
                 false,
                 _connection.Settings.GetValue(s => s.IsValuesBuffered));
         }
@@ -929,7 +929,7 @@ namespace FenteVo.Communication.ConnectionManager
         {
             RefreshValuesOrParameters(
                 CommunicationObject.ValueStatesAndDataCategoryII,
-                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.Category2),
+                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.Second),
                 false,
                 _connection.Settings.GetValue(s => s.IsValuesBuffered));
         }
@@ -938,7 +938,7 @@ namespace FenteVo.Communication.ConnectionManager
         {
             RefreshValuesOrParameters(
                 CommunicationObject.ValueStatesAndDataCategoryIII,
-                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.Category3),
+                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.Third),
                 false,
                 _connection.Settings.GetValue(s => s.IsValuesBuffered));
         }
@@ -947,7 +947,7 @@ namespace FenteVo.Communication.ConnectionManager
         {
             RefreshValuesOrParameters(
                 CommunicationObject.ValueDataCategoryOT,
-                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.OT),
+                d => d.ValuesDescription.GetValuesByCategory(ValueCategory.OneTime),
                 false,
                 _connection.Settings.GetValue(s => s.IsValuesOTBuffered));
         }
@@ -977,7 +977,7 @@ namespace FenteVo.Communication.ConnectionManager
         /// visibility, StatusDW, LEDs, statistics and init state where the changed objects touch
         /// them.
         /// </summary>
-        public void OnCommunicationObjectsChanged(CommunicationObject[] communicationObjects)
+        public void OnCommunicationObjectsChanged(params CommunicationObject[] communicationObjects)
         {
             if (!_connection.IsConfigurationLoaded)
                 return;
@@ -1083,7 +1083,7 @@ namespace FenteVo.Communication.ConnectionManager
             lock (Lock)
             {
                 foreach (var refresh in _refreshes)
-                    refresh.Timer = new Timer(Refresh, refresh, refresh.Interval, DoNotRepeat);
+                    refresh.Timer = new System.Threading.Timer(Refresh, refresh, refresh.Interval, DoNotRepeat);
             }
         }
 
@@ -1135,7 +1135,7 @@ namespace FenteVo.Communication.ConnectionManager
 
         private class RefreshData
         {
-            public Timer Timer { get; set; }
+            public System.Threading.Timer Timer { get; set; }
             public TimeSpan Interval { get; set; }
             public Action Action { get; set; }
         }

@@ -300,7 +300,7 @@ namespace FenteVo.Communication.DataContracts
 			convertedComObject.Dimension = new ControllerDimension { Name = ConvertName(comObjectDescription.Dimension) };
 			// A string list is built only for UNSIGNED8 objects. For other data types StringList
 			// is left unset.
-			if ( comObjectDescription.DataTypeIdentifier == FenteVo.GlobalShared.DataTypeIdentifier.UNSIGNED8)
+			if ( comObjectDescription.DataTypeIdentifier == FenteVo.GlobalShared.DataTypeIdentifier.Unsigned8)
 				convertedComObject.StringList = ConvertStrList(comObjectDescription);
 
 			// The object is cached before its limits and format switch are converted, because a

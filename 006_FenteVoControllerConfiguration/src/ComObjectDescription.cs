@@ -16,7 +16,18 @@ namespace FenteVo.Controller.Configuration
     /// <summary>
     /// A value or setpoint of the configuration; its name is the description's name.
     /// </summary>
-    public interface IComObjectDescription : IName
+    /// <summary>
+    /// The low and high limits of a value or setpoint.
+    /// </summary>
+    public interface IComObjectLimits
+    {
+        IComObjectLimit LowLimit { get; }
+        IComObjectLimit HighLimit { get; }
+        bool IsExpandedLimits { get; }
+        bool HasLimits { get; }
+    }
+
+    public interface IComObjectDescription : IName, IComObjectLimits
     {
         int Number { get; }
         CommunicationObjectType ObjectType { get; }
@@ -27,9 +38,6 @@ namespace FenteVo.Controller.Configuration
         int DecimalPlaces { get; }
         IName NameDescription { get; }
         IName Dimension { get; }
-        IComObjectLimit LowLimit { get; }
-        IComObjectLimit HighLimit { get; }
-        bool IsExpandedLimits { get; }
         IList<IName> StringListItems { get; }
         ConversionGroupType ConversionGroup { get; }
         int? ConversionSwitchIndex { get; }
@@ -84,6 +92,7 @@ namespace FenteVo.Controller.Configuration
         public IComObjectLimit LowLimit { get; private set; }
         public IComObjectLimit HighLimit { get; private set; }
         public bool IsExpandedLimits { get; set; }
+        public bool HasLimits => LowLimit != null && HighLimit != null;
         public IList<IName> StringListItems => _stringListItems;
         public ConversionGroupType ConversionGroup { get; private set; } = ConversionGroupType.None;
         public int? ConversionSwitchIndex { get; private set; }
@@ -170,6 +179,7 @@ namespace FenteVo.Controller.Configuration
         public IComObjectLimit LowLimit => ComObject.LowLimit;
         public IComObjectLimit HighLimit => ComObject.HighLimit;
         public bool IsExpandedLimits => ComObject.IsExpandedLimits;
+        public bool HasLimits => ComObject.HasLimits;
         public IList<IName> StringListItems => ComObject.StringListItems;
         public ConversionGroupType ConversionGroup => ComObject.ConversionGroup;
         public int? ConversionSwitchIndex => ComObject.ConversionSwitchIndex;
@@ -206,10 +216,17 @@ namespace FenteVo.Controller.Configuration
         IComObjectDescription Source { get; }
     }
 
-    public interface IParameterDescription : IComObjectDescription, ISubstitutableParameterDescription, ISubstitutionOfParameterDescription, IForceValueTargetDescription
+    /// <summary>
+    /// A setpoint or command that needs an access level (or, by user name, an access group) to be written.
+    /// </summary>
+    public interface IAccessRequired
+    {
+        int AccessLevel { get; }
+    }
+
+    public interface IParameterDescription : IComObjectDescription, ISubstitutableParameterDescription, ISubstitutionOfParameterDescription, IForceValueTargetDescription, IAccessRequired
     {
         ParameterCategory Category { get; }
-        int AccessLevel { get; }
         int SelectedLatch { get; }
         bool IsRestored { get; }
         bool IsSynchronized { get; }
@@ -217,7 +234,7 @@ namespace FenteVo.Controller.Configuration
         byte[] DefaultValue { get; }
     }
 
-    public interface IParameterDescriptionCollection : IComObjectDescriptionCollection<IParameterDescription>
+    public interface IParameterDescriptionCollection : IComObjectDescriptionCollection<IParameterDescription>, IDataLength
     {
         bool SupportsAdvancedParameters { get; }
         bool SupportsDefaultParameters { get; }

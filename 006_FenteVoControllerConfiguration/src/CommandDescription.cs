@@ -3,10 +3,9 @@ using System.Linq;
 
 namespace FenteVo.Controller.Configuration
 {
-    public interface ICommandDescription : IName
+    public interface ICommandDescription : IName, IAccessRequired
     {
         int Number { get; }
-        int AccessLevel { get; }
         int SelectedLatch { get; }
         bool IsVisible { get; }
 

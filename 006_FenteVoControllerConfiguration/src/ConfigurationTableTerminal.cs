@@ -167,7 +167,8 @@ namespace FenteVo.Controller.Configuration
         Level0,
         PasswordLevels,
         AccessGroups,
-        ManualFixedAccess
+        ManualFixedAccess,
+        AccessCode
     }
 
     public enum ConfigurationTablePart

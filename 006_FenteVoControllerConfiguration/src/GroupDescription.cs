@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,13 +13,13 @@ namespace FenteVo.Controller.Configuration
     public interface ISubGroupDescription : IName, IEnumerable<IGroupItemDescription>
     {
         int SubGroupContentsIdentification { get; }
-        int SubGroupIdentification { get; }
+        Guid SubGroupIdentification { get; }
     }
 
     public interface IGroupDescription : IName, IEnumerable<IGroupItemDescription>
     {
         int ContentsIdentification { get; }
-        int GroupIdentification { get; }
+        Guid GroupIdentification { get; }
         bool IsSealedGroup { get; }
         bool IsInvisibleExternal { get; }
         IEnumerable<ISubGroupDescription> SubGroups { get; }
@@ -67,7 +68,7 @@ namespace FenteVo.Controller.Configuration
         public ConfigurationTableTerminal Parent { get; }
         public IName NameDescription { get; set; }
         public int SubGroupContentsIdentification { get; set; }
-        public int SubGroupIdentification { get; set; }
+        public Guid SubGroupIdentification { get; set; }
         public string Name => NameDescription?.Name;
         public IList<string> NameCollection => NameDescription?.NameCollection;
 
@@ -87,7 +88,7 @@ namespace FenteVo.Controller.Configuration
         public bool IsInvisibleExternal { get; set; }
         public bool IsInvisibleInternal { get; set; }
         public int ContentsIdentification { get; set; }
-        public int GroupIdentification { get; set; }
+        public Guid GroupIdentification { get; set; }
         public IName NameDescription { get; set; }
         public bool IsSealedGroup { get; set; }
         public bool IsFastAccess { get; set; }
@@ -115,7 +116,7 @@ namespace FenteVo.Controller.Configuration
 
         public void AddSubGroup(SubGroupDescription subGroup)
         {
-            subGroup.SubGroupIdentification = _subGroups.Count;
+            subGroup.SubGroupIdentification = Guid.NewGuid();
             _subGroups.Add(subGroup);
         }
 
@@ -133,7 +134,7 @@ namespace FenteVo.Controller.Configuration
         /// </summary>
         public new void Add(GroupDescription group)
         {
-            group.GroupIdentification = Count;
+            group.GroupIdentification = new Guid(Count, 0, 0, new byte[8]);
             base.Add(group);
         }
 

@@ -6,11 +6,16 @@ namespace FenteVo.Controller.Configuration
 	/// Collection of value descriptions that can be filtered by category and report each category's
 	/// refresh period.
 	/// </summary>
-	public interface IValueDescriptionCollection: IComObjectDescriptionCollection<IValueDescription>
+	public interface IValueDescriptionCollection: IComObjectDescriptionCollection<IValueDescription>, IDataLength
 	{
+		/// <summary>
+		/// Length of the states of all values of the collection.
+		/// </summary>
+		int StateLength { get; }
+
 		IValueDescriptionCollection GetValuesByCategory(ValueCategory category);
 
-		IValueDescriptionCollection GetValuesByCategories(ValueCategory[] categories);
+		IValueDescriptionCollection GetValuesByCategories(params ValueCategory[] categories);
 
 		int GetPeriodByCategory(ValueCategory category);
 	}

@@ -11,6 +11,11 @@ namespace FenteVo.Controller.Configuration
         int? StateIndex { get; }
         int? StateIndexInCategory { get; }
         bool HasState { get; }
+
+        /// <summary>
+        /// One state byte for a value that has a state, none otherwise.
+        /// </summary>
+        int StateLength { get; }
         IList<IName> BitNames { get; }
         IList<IName> BitPrefixNames { get; }
 
@@ -36,6 +41,7 @@ namespace FenteVo.Controller.Configuration
         public int? StateIndex { get; set; }
         public int? StateIndexInCategory { get; set; }
         public bool HasState => StateIndex != null;
+        public int StateLength => HasState ? 1 : 0;
         public IList<IName> BitNames => _bitNames;
         public IList<IName> BitPrefixNames => _bitPrefixNames;
         public bool IsExplicitBitNameList { get; private set; }
@@ -70,6 +76,7 @@ namespace FenteVo.Controller.Configuration
         }
 
         public int DataLength => this.Sum(item => item.DataLength);
+        public int StateLength => this.Sum(item => item.StateLength);
 
         /// <summary>
         /// Refresh periods of the first three value categories, in category order.
@@ -107,12 +114,13 @@ namespace FenteVo.Controller.Configuration
         }
 
         public int DataLength => _baseList.DataLength;
+        public int StateLength => _baseList.StateLength;
 
         public IValueDescription FindComObject(int number) => _baseList.FindComObject(number);
 
         public IValueDescriptionCollection GetValuesByCategory(ValueCategory category) => GetValuesByCategories(new[] { category });
 
-        public IValueDescriptionCollection GetValuesByCategories(ValueCategory[] categories) =>
+        public IValueDescriptionCollection GetValuesByCategories(params ValueCategory[] categories) =>
             new ValueDescriptionCollectionReadOnly(_baseList.GetValuesByCategories(categories));
 
         public int GetPeriodByCategory(ValueCategory category) => _baseList.GetPeriodByCategory(category);

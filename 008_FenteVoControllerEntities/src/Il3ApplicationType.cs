@@ -14,6 +14,9 @@ namespace FenteVo.Controller.Entities
         /// <summary>
         /// Jednotka je konfigurována v režimu AMF 25.
         /// </summary>
-        AMF25 = 6
+        AMF25 = 6,
+        IL3AGUhighReleasePrepared,
+        IL3AGUlowReleasePreparedNonspecific,
+        Il3HighReleasePrepared
     }
 }

@@ -9,5 +9,6 @@ namespace FenteVo.Controller.Entities
         Left = 1,
         Right = 2,
         MiddleOnly = 3,
+        Both = 4,
     }
 }

@@ -135,7 +135,7 @@ namespace FenteVo.Communication.ConnectionManager.Archive
             {
                 // On overflow the object's low or high limit is returned instead of the converted
                 // value, clamping it.
-                return GetLimitData(e.Direction == OverflowDirection.Low ? comObjectDescription.LowLimit : comObjectDescription.HighLimit, comObjectDescription);
+                return GetLimitData(e.Direction == OverflowDirection.Under ? comObjectDescription.LowLimit : comObjectDescription.HighLimit, comObjectDescription);
             }
         }
 

@@ -122,7 +122,7 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 			{
 				// The result is always the fixed ASCII string length, zero-padded after the text.
 				// An ID string longer than that length makes GetBytes throw.
-				var resultValue = new byte[DataTypeDescription.DataTypeLength(DataTypeIdentifier.DAT_ASCII_STRING)];
+				var resultValue = new byte[DataTypeDescription.DataTypeLength(DataTypeIdentifier.LongString)];
 				Encoding.ASCII.GetBytes(_archive.IdString, 0, _archive.IdString.Length, resultValue, 0);
 				return resultValue;
 			}
@@ -142,17 +142,17 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 
 			if (communicationObject == CommunicationObject.ValueStatesCategoryI)
 			{
-				return GetValueStates(Configuration, ValueCategory.ValuesAndParametersCategoryI);
+				return GetValueStates(Configuration, ValueCategory.First);
 			}
 
 			if (communicationObject == CommunicationObject.ValueStatesCategoryII)
 			{
-				return GetValueStates(Configuration, ValueCategory.ValuesAndParametersCategoryII);
+				return GetValueStates(Configuration, ValueCategory.Second);
 			}
 
 			if (communicationObject == CommunicationObject.ValueStatesCategoryIII)
 			{
-				return GetValueStates(Configuration, ValueCategory.ValuesAndParametersCategoryIII);
+				return GetValueStates(Configuration, ValueCategory.Third);
 			}
 
 			if (communicationObject == CommunicationObject.ValueStatesAndDataAll)
@@ -162,22 +162,22 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 
 			if (communicationObject == CommunicationObject.ValueStatesAndDataCategoryI)
 			{
-				return GetValueDataAndStates(Configuration, ValueCategory.ValuesAndParametersCategoryI);
+				return GetValueDataAndStates(Configuration, ValueCategory.First);
 			}
 
 			if (communicationObject == CommunicationObject.ValueStatesAndDataCategoryII)
 			{
-				return GetValueDataAndStates(Configuration, ValueCategory.ValuesAndParametersCategoryII);
+				return GetValueDataAndStates(Configuration, ValueCategory.Second);
 			}
 
 			if (communicationObject == CommunicationObject.ValueStatesAndDataCategoryIII)
 			{
-				return GetValueDataAndStates(Configuration, ValueCategory.ValuesAndParametersCategoryIII);
+				return GetValueDataAndStates(Configuration, ValueCategory.Third);
 			}
 
 			if (communicationObject == CommunicationObject.ValueDataCategoryOT)
 			{
-				return GetValueDataAndStates(Configuration, ValueCategory.ValuesAndParametersCategoryOT);
+				return GetValueDataAndStates(Configuration, ValueCategory.OneTime);
 			}
 
 			if (communicationObject == CommunicationObject.ParametersAll)
@@ -320,7 +320,7 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 			{
 				var valueDescriptions = category != null
 					? configuration.ValuesDescription.GetValuesByCategory(category.Value)
-					: configuration.ValuesDescription.GetValuesByCategories(ValueCategory.ValuesAndParametersCategoryI, ValueCategory.ValuesAndParametersCategoryII, ValueCategory.ValuesAndParametersCategoryIII);
+					: configuration.ValuesDescription.GetValuesByCategories(ValueCategory.First, ValueCategory.Second, ValueCategory.Third);
 
 				byte[] resultValue = new byte[valueDescriptions.StateLength];
 
@@ -334,8 +334,8 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 							if (valueData.StateStorage.Length != 0)
 							{
 								int? index = category != null
-										? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersState)
-										: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersStateAll);
+										? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndexInCategory)
+										: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndex);
 
 								var lenght = valueData.StateStorage.Length;
 								for (int i = 0; i < lenght; i++)
@@ -369,7 +369,7 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 
 			var valueDescriptions = category != null
 					? configuration.ValuesDescription.GetValuesByCategory(category.Value)
-					: configuration.ValuesDescription.GetValuesByCategories(ValueCategory.ValuesAndParametersCategoryI, ValueCategory.ValuesAndParametersCategoryII, ValueCategory.ValuesAndParametersCategoryIII);
+					: configuration.ValuesDescription.GetValuesByCategories(ValueCategory.First, ValueCategory.Second, ValueCategory.Third);
 
 			byte[] resultValue = new byte[valueDescriptions.DataLength + valueDescriptions.StateLength];
 			foreach (IValueDescription valueDescription in valueDescriptions)
@@ -385,8 +385,8 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 						if (valueData.Storage.Length == valueDescription.DataLength)
 						{
 							int? index = category != null
-									? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersData)
-									: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersDataAll);
+									? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.DataIndexInCategory)
+									: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.DataIndex);
 							if (index != null)
 							{
 								Buffer.BlockCopy(_archive.GetDataWithConvertedUnit(valueData), 0, resultValue, index.Value, valueDescription.DataLength);
@@ -394,15 +394,15 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 						}
 					}
 					// The OT category carries data only, so its state blocks are never written.
-					if (category != ValueCategory.ValuesAndParametersCategoryOT)
+					if (category != ValueCategory.OneTime)
 					{
 						if (valueData.StateStorage != null)
 						{
 							if (valueData.StateStorage.Length == valueDescription.StateLength)
 							{
 								var index = category != null
-									? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersState)
-									: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersStateAll);
+									? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndexInCategory)
+									: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndex);
 
 								if (index != null)
 								{
@@ -446,8 +446,8 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 						if (parameterData.Storage.Length == parameterDescription.DataLength)
 						{
 							var index = category != null
-								? parameterDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersData)
-								: parameterDescription.GetDataIndex(CommunicationObjectDataIndexType.ValuesAndParametersDataAll);
+								? parameterDescription.GetDataIndex(CommunicationObjectDataIndexType.DataIndexInCategory)
+								: parameterDescription.GetDataIndex(CommunicationObjectDataIndexType.DataIndex);
 
 
 							if (index != null)

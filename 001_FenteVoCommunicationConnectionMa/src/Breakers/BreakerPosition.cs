@@ -19,5 +19,10 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
 		/// Breaker is in unknown state
 		/// </summary>
 		Unknown,
+
+		/// <summary>
+		/// Breaker position is invalid
+		/// </summary>
+		Invalid,
 	}
 }

@@ -24,5 +24,15 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
 		/// Init
 		/// </summary>
 		Init,
+
+		/// <summary>
+		/// Breaker is opening
+		/// </summary>
+		Opening,
+
+		/// <summary>
+		/// Breaker has slipped
+		/// </summary>
+		Slipped,
 	}
 }

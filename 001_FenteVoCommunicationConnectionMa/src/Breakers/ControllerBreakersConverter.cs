@@ -55,8 +55,8 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
             {
                 yield return new ControllerBreaker(BreakerMeaning.MCB)
                 {
-                    Position = statusDW.IsMcbClosed ? BreakerPosition.Closed : BreakerPosition.Opened,
-                    State = statusDW.IsMcbSynchronizing ? BreakerState.Synchronizing : BreakerState.Regular
+                    Position = statusDW.IsMcbClosed ? BreakerPosition.Closed : BreakerPosition.Open,
+                    State = statusDW.IsMcbSynchronizing ? BreakerState.Synchronization : BreakerState.Operation
                 };
             }
 
@@ -64,8 +64,8 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
             {
                 yield return new ControllerBreaker(BreakerMeaning.GCB)
                 {
-                    Position = statusDW.IsGcbClosed ? BreakerPosition.Closed : BreakerPosition.Opened,
-                    State = statusDW.IsGcbSynchronizing ? BreakerState.Synchronizing : BreakerState.Regular
+                    Position = statusDW.IsGcbClosed ? BreakerPosition.Closed : BreakerPosition.Open,
+                    State = statusDW.IsGcbSynchronizing ? BreakerState.Synchronization : BreakerState.Operation
                 };
             }
         }
@@ -74,8 +74,8 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
         {
             var controllerBreakers = new List<ControllerBreaker>();
 
-            controllerBreakers.AddIfNotNull(ReadBreakerFromLeds(controllerLeds, LEDMeaning.McbOrBiOut, BreakerMeaning.MCB));
-            controllerBreakers.AddIfNotNull(ReadBreakerFromLeds(controllerLeds, LEDMeaning.GcbOrB2Out, BreakerMeaning.GCB));
+            controllerBreakers.AddIfNotNull(ReadBreakerFromLeds(controllerLeds, LEDMeaning.MCB, BreakerMeaning.MCB));
+            controllerBreakers.AddIfNotNull(ReadBreakerFromLeds(controllerLeds, LEDMeaning.GCB, BreakerMeaning.GCB));
 
             return controllerBreakers;
         }
@@ -127,13 +127,13 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
         {
             breaker.Position = (breakerLed.State == ControllerLEDState.On)
                 ? BreakerPosition.Closed
-                : BreakerPosition.Opened;
+                : BreakerPosition.Open;
 
             breaker.State = (breakerLed.Direction == LEDDirection.Both)
                 ? BreakerState.Opening
                 : (breakerLed.State == ControllerLEDState.Blink)
-                    ? BreakerState.Synchronizing
-                    : BreakerState.Regular;
+                    ? BreakerState.Synchronization
+                    : BreakerState.Operation;
         }
 
         /// <summary>
@@ -148,10 +148,10 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
                 case ControllerLEDState.Off:
                     breaker.Position = greenLed.State == ControllerLEDState.On
                         ? BreakerPosition.Closed
-                        : BreakerPosition.Opened;
+                        : BreakerPosition.Open;
                     breaker.State = greenLed.State == ControllerLEDState.Blink
-                        ? BreakerState.Synchronizing
-                        : BreakerState.Regular;
+                        ? BreakerState.Synchronization
+                        : BreakerState.Operation;
                     break;
                 case ControllerLEDState.On:
                     // With red on, the two controller families read green differently: with bit 7
@@ -167,7 +167,7 @@ namespace FenteVo.Communication.ConnectionManager.Breakers
                     {
                         breaker.Position = greenLed.State == ControllerLEDState.On
                             ? BreakerPosition.Closed
-                            : BreakerPosition.Opened;
+                            : BreakerPosition.Open;
                     }
 
                     breaker.State = BreakerState.Unsafe;

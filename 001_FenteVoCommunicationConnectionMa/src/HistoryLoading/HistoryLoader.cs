@@ -87,7 +87,7 @@ namespace FenteVo.Communication.ConnectionManager.HistoryLoading
                     // records are kept.
                     if (_loadedHistory.IsRecordIndexSupported
                         && _historyFromPersistentStorage.GetOverlapSize(
-                            controllerRecordsFromOldest.Reverse()) > 0)
+                            Enumerable.Reverse(controllerRecordsFromOldest)) > 0)
                     {
                         // Stored records go in first so the device records are appended after them
                         // as the newer part.

@@ -11,7 +11,7 @@ namespace FenteVo.Communication.ConnectionManager.LEDs
         /// LEDs whose state is null or marked as not existing are skipped. A single LED with both
         /// intervals zero throws and aborts the whole list.
         /// </summary>
-        public static List<ControllerLED> Convert(LEDs leds)
+        public static List<ControllerLED> Convert(Controller.Entities.LEDs leds)
         {
             return leds.LEDCollection.LEDList.Where(led => led.State != null && led.State.Exists).Select(ConvertLED).ToList();
         }

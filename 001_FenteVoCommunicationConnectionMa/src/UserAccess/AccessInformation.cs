@@ -63,13 +63,13 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                 {
                     throw new ArgumentOutOfRangeException(nameof(controllerType));
                 }
-                case ControllerType.InteliGenNT:
+                case ControllerType.InteliGenNt:
                 case ControllerType.InteliGenNTC:
                 case ControllerType.InteliGcu3Ntc:
                 case ControllerType.InteliC70Ntc:
                 case ControllerType.InteliATS:
                 case ControllerType.InteliAts3:
-                case ControllerType.InteliMainsNtc:
+                case ControllerType.InteliMainsNTC:
                 case ControllerType.InteliSlc:
                     // These controller types encode levels as cumulative bits: 0, 1, 3 and 7 map
                     // to the anonymous user and levels 1 to 3.

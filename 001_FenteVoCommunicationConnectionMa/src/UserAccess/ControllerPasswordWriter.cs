@@ -1,7 +1,6 @@
 using FenteVo.Communication.Core;
 using FenteVo.Communication.Core.Contexts;
 using FenteVo.Cooperation;
-using FenteVo.Cooperation.Extensions;
 using FenteVo.Cooperation.Logging;
 using FenteVo.Controller.Common;
 using FenteVo.GlobalShared;

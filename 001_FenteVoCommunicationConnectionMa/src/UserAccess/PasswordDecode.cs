@@ -1,8 +1,8 @@
+using System.Linq;
 using FenteVo.Communication.Core;
 using FenteVo.Controller.Common;
 using FenteVo.Controller.DataTypes;
 using FenteVo.Cooperation;
-using FenteVo.Cooperation.Extensions;
 using FenteVo.GlobalShared;
 
 namespace FenteVo.Communication.ConnectionManager.UserAccess
@@ -30,6 +30,11 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
             result.ReadValue(bytes);
 
             return result;
+        }
+
+        public static bool IsSupported(IComObjectProvider connection)
+        {
+            return RelatedComObjects.Any(connection.DoesObjectExist);
         }
 
         public static readonly CommunicationObject[] RelatedComObjects =

@@ -33,7 +33,7 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
         /// </summary>
         public AccessType GetAccessRights(IComObjectDescription comObjectDescription)
         {
-            var rights = AccessType.ReadAllowed;
+            var rights = AccessType.Read;
             if (comObjectDescription is IParameterDescription description)
             {
                 // With no access read from the controller, only level 0 parameters are writable.
@@ -41,10 +41,10 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                 {
                     switch (_accessMode.Value)
                     {
-                        case AccessMode.UserName:
+                        case AccessMode.AccessGroups:
                             rights = AddWriteRightToAccessRights(HasUserAccessToGroup(description), rights);
                             break;
-                        case AccessMode.PasswordLevel:
+                        case AccessMode.PasswordLevels:
                             // PasswordLevel and AccessCode modes compare the same way: a
                             // description whose level is at or below the entered level is
                             // writable, so level 2 allows 0, 1 and 2.
@@ -75,9 +75,9 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
             {
                 switch (_accessMode.Value)
                 {
-                    case AccessMode.UserName:
+                    case AccessMode.AccessGroups:
                         return HasUserAccessToGroup(commandDescription);
-                    case AccessMode.PasswordLevel:
+                    case AccessMode.PasswordLevels:
                         if (commandDescription.AccessLevel <= (int?)GetAccessInformation().PasswordLevel)
                         {
                             return true;
@@ -110,7 +110,7 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
         {
             if (accessCondition)
             {
-                accessRights = accessRights | AccessType.WriteAllowed;
+                accessRights = accessRights | AccessType.Write;
             }
             return accessRights;
         }
@@ -141,11 +141,11 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
         {
             if (GetAccessInformation().UserIdentifier.HasValue)
             {
-                return AccessMode.UserName;
+                return AccessMode.AccessGroups;
             }
             else if (_controllerConnection.DoesObjectExist(PasswordLevel1Change))
             {
-                return AccessMode.PasswordLevel;
+                return AccessMode.PasswordLevels;
             }
             else
             {
@@ -509,12 +509,12 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                 case AccessMode.AccessCode:
                     ChangePassword(PasswordLevel.PasswordLevel3, null, "0", context);
                     break;
-                case AccessMode.PasswordLevel:
+                case AccessMode.PasswordLevels:
                     ChangePassword(PasswordLevel.PasswordLevel1, null, "0", context);
                     ChangePassword(PasswordLevel.PasswordLevel2, null, "0", context);
                     ChangePassword(PasswordLevel.PasswordLevel3, null, "0", context);
                     break;
-                case AccessMode.UserName:
+                case AccessMode.AccessGroups:
                     ResetAllUserPasswords();
                     ChangePassword(null, null, "0", context);
                     break;

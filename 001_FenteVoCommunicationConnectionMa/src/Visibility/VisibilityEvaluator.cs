@@ -1,7 +1,6 @@
 using FenteVo.Cooperation.Collections;
 using FenteVo.Controller.Common;
 using FenteVo.Controller.Configuration;
-using FenteVo.Controller.Configuration.Visibility;
 using FenteVo.Controller.DataTypes;
 using FenteVo.Controller.Entities;
 using System.Collections.Generic;
