@@ -10,5 +10,8 @@ namespace FenteVo.Communication.DataContracts
     {
         Value = 0x01,
         Setpoint = 0x02,
+        Command = 0x04,
+        Statistic = 0x08,
+        None = 0,
     }
 } 

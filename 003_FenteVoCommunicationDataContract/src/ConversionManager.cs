@@ -8,6 +8,8 @@ using FenteVo.Communication.Core.Terminals;
 using FenteVo.Controller.Archives;
 using FenteVo.Controller.Common;
 using FenteVo.Controller.Configuration;
+using FenteVo.Controller.Configuration.EcuUnit;
+using FenteVo.Controller.Configuration.ExtensionModule;
 using FenteVo.Controller.DataTypes;
 using FenteVo.Controller.Entities;
 using FenteVo.Cooperation;
@@ -59,7 +61,7 @@ namespace FenteVo.Communication.DataContracts
 					ProtectionLevel = alarmListRecord.ProtectionLevel,
 					FaultCode = alarmListRecord.FaultCode,
 					Occurred = alarmListRecord.Occurred,
-					ColorMode = alarmListRecord.ColorMode,
+					ColorMode = (ControllerAlarmRecordColorMode)alarmListRecord.ColorMode,
 					Source = alarmListRecord.Source,
 					EcuUnitIndex = alarmListRecord.ECUUnitIndex,
 					EcuUnitName = ConvertName(alarmListRecord.ECUUnitName)
@@ -313,9 +315,9 @@ namespace FenteVo.Communication.DataContracts
 			convertedComObject.HighLimit = ConvertComObjectLimit(comObjectDescription.HighLimit, comObjectDescription.IsExpandedLimits);
 
 			convertedComObject.DecimalPlaces = comObjectDescription.DecimalPlaces;
-			convertedComObject.DataType = comObjectDescription.DataTypeIdentifier;
+			convertedComObject.DataType = (ControllerDataType)comObjectDescription.DataTypeIdentifier;
 			convertedComObject.DataLength = comObjectDescription.DataLength;
-			convertedComObject.ConversionGroup = comObjectDescription.ConversionGroup;
+			convertedComObject.ConversionGroup = (ControllerConversionGroupType)comObjectDescription.ConversionGroup;
 			convertedComObject.ConversionSwitchInternalValue = comObjectDescription.ConversionSwitchInternalValue;
 			convertedComObject.ConversionFormatSwitchDescription = ConvertFormatSwitchDescription(comObjectDescription.FormatSwitchDescription);
 
@@ -636,7 +638,7 @@ namespace FenteVo.Communication.DataContracts
 				historyCollection.Columns.Add(new ControllerHistoryColumnDescription
 					                            {
 						                            ComObject = ConvertComObjectDescription(historyItem.ComObject),
-						                            Name = ConvertName(historyItem)
+						                            Name = ConvertName(historyItem.NameDescription)
 					                            });
 			}
 
@@ -649,7 +651,7 @@ namespace FenteVo.Communication.DataContracts
 						                            Prefix = ConvertName(record.Prefix),
 						                            Reason = ConvertName(record.Reason),
 						                            Data = record.Data,
-						                            ColorMode = record.ColorMode
+						                            ColorMode = (ControllerHistoryRecordColorMode)record.ColorMode
 					                            });
 			}
 
@@ -828,7 +830,7 @@ namespace FenteVo.Communication.DataContracts
 				convertedLanguages.Add(new ControllerLanguage
 						                       {
 							                       CharacterSet = language.CodePage,
-							                       DateFormat = language.DateTimeFormat,
+							                       DateFormat = (ControllerDateFormat)language.DateTimeFormat,
 							                       LocaleId = language.Identification,
 							                       Name = language.Name
 						                       });
@@ -921,7 +923,7 @@ namespace FenteVo.Communication.DataContracts
 				var possibleValues = EnumUtils.GetValues<ControllerConversionGroupType>();
 				foreach (var conversionGroup in possibleValues)
 				{
-					switchSets[conversionGroup] = switchSettings.GetConversionGroupCurrentValue(conversionGroup);
+					switchSets[conversionGroup] = switchSettings.GetConversionGroupCurrentValue((ConversionGroupType)conversionGroup);
 				}
 				return new ControllerConversionSwitchSettings
 					       {
@@ -977,7 +979,7 @@ namespace FenteVo.Communication.DataContracts
 										Address = discoveredUnit.Address,
 										Name = discoveredUnit.Name,
 										SerialNumber = discoveredUnit.SerialNumber,
-										Type = ConvertControllerType(discoveredUnit.Type)
+										Type = ConvertControllerType((ControllerType)discoveredUnit.Type)
 									})),
 						FirmwareVersion = ConvertApplicationVersion(discoveredDevice.FirmwareVersion),
 						FormatVersion = new ControllerApplicationVersion
@@ -990,7 +992,7 @@ namespace FenteVo.Communication.DataContracts
 						IPAddress = discoveredDevice.IPAddress,
 						IsControllersListComplete = discoveredDevice.IsUnitsListComplete,
 						MACAddress = discoveredDevice.MACAddress.ToString(),
-						SelectedAccessType = discoveredDevice.SelectedAccessType,
+						SelectedAccessType = (ControllerAccessType)discoveredDevice.SelectedAccessType,
 						SerialNumber = discoveredDevice.SerialNumber,
 						Type = ConvertDeviceType(discoveredDevice.Type)
 					}).ToList();
@@ -1002,7 +1004,7 @@ namespace FenteVo.Communication.DataContracts
 		/// </summary>
 		private static ControllerBridgeType ConvertDeviceType(DiscoveryDevice.DeviceType deviceType)
 		{
-			ControllerBridgeType convertedDeviceType = deviceType;
+			ControllerBridgeType convertedDeviceType = (ControllerBridgeType)deviceType;
 			if (!Enum.IsDefined(typeof(ControllerBridgeType), convertedDeviceType))
 			{
 				convertedDeviceType = ControllerBridgeType.UnknownDevice;

@@ -1,4 +1,3 @@
-using FenteVo.Communication.Core.Common;
 
 namespace FenteVo.Communication.DataContracts
 {

@@ -10,6 +10,12 @@ namespace FenteVo.Controller.Configuration.EcuUnit
         /// Version of the ECU description file the unit was configured from.
         /// </summary>
         ApplicationVersion EsfVersion { get; }
+
+        /// <summary>
+        /// Bus addresses of the unit and of the controller toward it; null when the table gives none.
+        /// </summary>
+        int? SourceAddress { get; }
+        int? TargetAddress { get; }
     }
 
     /// <summary>
@@ -47,6 +53,8 @@ namespace FenteVo.Controller.Configuration.EcuUnit
 
         public IName NameDescription { get; }
         public ApplicationVersion EsfVersion { get; }
+        public int? SourceAddress { get; set; }
+        public int? TargetAddress { get; set; }
         public ushort FileId { get; }
         public EcuListDetails EcuListDetails { get; }
         public bool IgnoreLamps { get; }

@@ -19,6 +19,8 @@ namespace FenteVo.Controller.Entities
         State = 10,
         ReadyAuto = 11,
         ReadyManual = 12,
-        Warning = 13
+        Warning = 13,
+        Remote = 14,
+        RemoteRequest = 15
     }
 }
