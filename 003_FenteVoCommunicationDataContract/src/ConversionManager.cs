@@ -89,6 +89,22 @@ namespace FenteVo.Communication.DataContracts
 		}
 
 		/// <summary>
+		/// The contract numbers its data types otherwise than the tables do: by name, the signed types as Integer.
+		/// </summary>
+		private static ControllerDataType ConvertDataType(DataTypeIdentifier identifier)
+		{
+			switch (identifier)
+			{
+				case DataTypeIdentifier.Signed8: return ControllerDataType.Integer8;
+				case DataTypeIdentifier.Signed16: return ControllerDataType.Integer16;
+				case DataTypeIdentifier.Signed32: return ControllerDataType.Integer32;
+				case DataTypeIdentifier.IpAddress: return ControllerDataType.IpAddres;
+				case DataTypeIdentifier.TelephoneNumber: return ControllerDataType.PhoneNumber;
+				default: return (ControllerDataType)Enum.Parse(typeof(ControllerDataType), identifier.ToString());
+			}
+		}
+
+		/// <summary>
 		/// Records and diagnostic codes whose IsUsed flag is false are left out. The global
 		/// counters are copied unchanged from the source list, so they can differ from the number
 		/// of records returned.
@@ -315,7 +331,7 @@ namespace FenteVo.Communication.DataContracts
 			convertedComObject.HighLimit = ConvertComObjectLimit(comObjectDescription.HighLimit, comObjectDescription.IsExpandedLimits);
 
 			convertedComObject.DecimalPlaces = comObjectDescription.DecimalPlaces;
-			convertedComObject.DataType = (ControllerDataType)comObjectDescription.DataTypeIdentifier;
+			convertedComObject.DataType = ConvertDataType(comObjectDescription.DataTypeIdentifier);
 			convertedComObject.DataLength = comObjectDescription.DataLength;
 			convertedComObject.ConversionGroup = (ControllerConversionGroupType)comObjectDescription.ConversionGroup;
 			convertedComObject.ConversionSwitchInternalValue = comObjectDescription.ConversionSwitchInternalValue;

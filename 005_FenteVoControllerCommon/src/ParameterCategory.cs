@@ -3,7 +3,6 @@ namespace FenteVo.Controller.Common
     public enum ParameterCategory
     {
         P = 0,
-        R = 1,
-        AccessLevel1 = 2
+        R = 1
     }
 }

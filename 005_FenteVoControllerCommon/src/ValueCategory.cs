@@ -5,9 +5,6 @@ namespace FenteVo.Controller.Common
         First = 0,
         Second = 1,
         Third = 2,
-        OneTime = 3,
-        OneTimeMeasurement = 4,
-        ActMeasurement = 5,
-        Statistic = 6
+        OneTime = 3
     }
 }

@@ -45,6 +45,11 @@ namespace FenteVo.Controller.Configuration
         IComObjectFormatSwitchDescription FormatSwitchDescription { get; }
 
         /// <summary>
+        /// True when the value is an index into its list of names.
+        /// </summary>
+        bool DataTypeIsNameIndex { get; }
+
+        /// <summary>
         /// The description itself; through a proxy, the description it stands for.
         /// </summary>
         IComObjectDescription ComObject { get; }
@@ -98,6 +103,7 @@ namespace FenteVo.Controller.Configuration
         public int? ConversionSwitchIndex { get; private set; }
         public int? ConversionSwitchInternalValue { get; private set; }
         public IComObjectFormatSwitchDescription FormatSwitchDescription { get; private set; }
+        public bool DataTypeIsNameIndex => DataTypeIdentifier == DataTypeIdentifier.StringList;
         public IComObjectDescription ComObject => this;
 
         public string Name => NameDescription?.Name;
@@ -185,6 +191,7 @@ namespace FenteVo.Controller.Configuration
         public int? ConversionSwitchIndex => ComObject.ConversionSwitchIndex;
         public int? ConversionSwitchInternalValue => ComObject.ConversionSwitchInternalValue;
         public IComObjectFormatSwitchDescription FormatSwitchDescription => ComObject.FormatSwitchDescription;
+        public bool DataTypeIsNameIndex => ComObject.DataTypeIsNameIndex;
         public string Name => ComObject.Name;
         public IList<string> NameCollection => ComObject.NameCollection;
     }

@@ -192,19 +192,19 @@ namespace FenteVo.Controller.Configuration
                 int subOffset, subStateOffset;
                 // DataIndex is global across the concatenated data arrays, so each category
                 // subtracts the lengths of the arrays stored before it. Example: lengths {10, 20,
-                // 30} put a Statistic value with DataIndex 65 at 65 - 60 = 5. Statistic values
+                // 30} put a OneTime value with DataIndex 65 at 65 - 60 = 5. OneTime values
                 // have no state array, so their state offset stays 0.
                 switch (value.Category)
                 {
-                    case ValueCategory.OneTimeMeasurement:
+                    case ValueCategory.Second:
                         subOffset = lenValuesCat[0];
                         subStateOffset = lenValueStatesCat[0];
                         break;
-                    case ValueCategory.ActMeasurement:
+                    case ValueCategory.Third:
                         subOffset = lenValuesCat[0] + lenValuesCat[1];
                         subStateOffset = lenValueStatesCat[0] + lenValueStatesCat[1];
                         break;
-                    case ValueCategory.Statistic:
+                    case ValueCategory.OneTime:
                         subOffset = lenValuesCat[0] + lenValuesCat[1] + lenValuesCat[2];
                         subStateOffset = 0;
                         break;
@@ -300,10 +300,10 @@ namespace FenteVo.Controller.Configuration
                 int subOffset;
                 switch (parameter.Category)
                 {
-                    // Only AccessLevel1 data follows another category's array, so its index is
+                    // Only R data follows another category's array, so its index is
                     // shifted by the length of the first array. Example: a first length of 40 puts
                     // DataIndex 45 at 5.
-                    case ParameterCategory.AccessLevel1:
+                    case ParameterCategory.R:
                         subOffset = lenParametersCat[0];
                         break;
                     default:

@@ -23,11 +23,6 @@ namespace FenteVo.Controller.Configuration
         /// True when the bit names come from the table, false when they were made from the value name.
         /// </summary>
         bool IsExplicitBitNameList { get; }
-
-        /// <summary>
-        /// True when the value is an index into its list of names.
-        /// </summary>
-        bool DataTypeIsNameIndex { get; }
     }
 
     public class ValueDescription : ComObjectDescription, IValueDescription
@@ -45,7 +40,6 @@ namespace FenteVo.Controller.Configuration
         public IList<IName> BitNames => _bitNames;
         public IList<IName> BitPrefixNames => _bitPrefixNames;
         public bool IsExplicitBitNameList { get; private set; }
-        public bool DataTypeIsNameIndex => DataTypeIdentifier == DataTypeIdentifier.StringList;
 
         public void SetBitNames(NameDescriptionCollection bitNames, bool isExplicitBitNameList)
         {

@@ -98,8 +98,12 @@ namespace FenteVo.Controller.Entities
             switch (Configuration.ConfigurationVersion.ControllerType)
             {
                 case ControllerType.InteliVision8:
+                case ControllerType.IM:
                     return Configuration.ConfigurationVersion.ConfigFormatTerminal >=3 ? 12 : 9;
+                case ControllerType.IGSNT:
+                    return Configuration.ConfigurationVersion.ConfigFormatTerminal >= 7 ? 12 : 9;
                 case ControllerType.InteliVision5:
+                case ControllerType.InteliMobile:
                     return 9;
                 case ControllerType.InteliVision12:
                     return Configuration.ConfigurationVersion.ConfigFormatTerminal >=7 ? 12 : 9;
@@ -107,7 +111,19 @@ namespace FenteVo.Controller.Entities
                 case ControllerType.InteliVisiorTouch:
                 case ControllerType.ReliostarMiniGenset:
                 case ControllerType.Cerboamf10:
+                case ControllerType.IM_BTB:
+                case ControllerType.ILNT:
+                case ControllerType.ILNT_GC:
+                case ControllerType.ILNT_BK_GC:
                     return 8;
+                case ControllerType.IL3_AMF:
+                case ControllerType.IL3_MRS:
+                case ControllerType.IL3_MCB:
+                case ControllerType.IL3_GC:
+                case ControllerType.IL3_BK_GC:
+                case ControllerType.IL3_SYNC:
+                case ControllerType.IL3_BTB:
+                case ControllerType.IL3_BB:
                 case ControllerType.IgMini:    
                 case ControllerType.IgEe:
                 case ControllerType.NtStandard:

@@ -424,28 +424,28 @@ namespace FenteVo.Parser
             switch (number)
             {
                 case (ushort)ConfigurationTable.Groups:
-                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.Group);
+                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.OneTime);
                     // Category data uses in-category indexes, and the state bytes are read from
                     // the same buffer.
                     return ValuesWithData(collection, data, dataIndex, inCategory: true, parseStates: true).ToArray();
 
                 case (ushort)ConfigurationTable.DisplayedValues:
-                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.DisplayedValues);
+                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.First);
                     return ValuesWithData(collection, data, dataIndex, inCategory: true, parseStates: true).ToArray();
 
                 case (ushort)ConfigurationTable.DisplayedAlarms:
-                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.DisplayedAlarms);
+                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.Second);
                     return ValuesWithData(collection, data, dataIndex, inCategory: true, parseStates: true).ToArray();
 
                 case (ushort)ConfigurationTable.DisplayedControlValues:
-                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.DisplayedControlValues);
+                    collection = ValuesDescription.GetValuesByCategory(ValueCategory.Third);
                     return ValuesWithData(collection, data, dataIndex, inCategory: true, parseStates: true).ToArray();
 
                 case (ushort)ConfigurationTable.ValuesData:
-                    // ValuesData carries the three displayed categories together in one buffer.
-                    // Offsets are still taken as in-category indexes.
-                    collection = ValuesDescription.GetValuesByCategories(ValueCategory.DisplayedValues, ValueCategory.DisplayedAlarms, ValueCategory.DisplayedControlValues);
-                    return ValuesWithData(collection, data, dataIndex, inCategory: true, parseStates: true).ToArray();
+                    // ValuesData carries the three displayed categories together in one buffer,
+                    // so offsets are the indexes over all of them.
+                    collection = ValuesDescription.GetValuesByCategories(ValueCategory.First, ValueCategory.Second, ValueCategory.Third);
+                    return ValuesWithData(collection, data, dataIndex, inCategory: false, parseStates: true).ToArray();
 
                 default:
                     throw new ArgumentException("Invalid communication objects for this operation.");
@@ -520,13 +520,13 @@ namespace FenteVo.Parser
             switch (number)
             {
                 case (ushort)ConfigurationTable.ParametersR:
-                    collection = ParametersDescription.GetParametersByCategory(ParameterCategory.Configuration);
+                    collection = ParametersDescription.GetParametersByCategory(ParameterCategory.R);
                     // R and P data contain only their own category, so offsets are in-category
                     // indexes. T data holds all parameters and uses absolute indexes.
                     return ParametersWithData(collection, data, dataIndex, true).ToArray();
 
                 case (ushort)ConfigurationTable.ParametersP:
-                    collection = ParametersDescription.GetParametersByCategory(ParameterCategory.Setpoint);
+                    collection = ParametersDescription.GetParametersByCategory(ParameterCategory.P);
                     return ParametersWithData(collection, data, dataIndex, true).ToArray();
 
                 case (ushort)ConfigurationTable.ParametersT:

@@ -45,7 +45,7 @@ namespace FenteVo.Tests
         /// <summary>
         /// An ID (IDDCU layout) table: one language, two values, one setpoint, a group, a history column, a command.
         /// </summary>
-        internal static byte[] IdTable()
+        internal static byte[] IdTable(Action<TableBuilder> change = null)
         {
             var t = new TableBuilder(400, ControllerType.ID, 0);
             t.U8(7, 1).U8(14, 3).U8(15, 2).U8(16, 7).U8(17, 9);                    // languages; version 3.2, branch 7, application 9
@@ -65,6 +65,7 @@ namespace FenteVo.Tests
             t.U16(92, 100).Text(100, "English").U32(114, 0x0409).U8(118, 1).U8(119, 0x80).U32(126, 300);
             t.U16(300, 1).U16(302, 70).Text(370, "Voltage").U16(362, 90);
             t.U8(390, 0x15).U16(391, 8202).Text(393, "Start");
+            change?.Invoke(t);
             return t.Finish();
         }
 
