@@ -12,7 +12,9 @@ namespace FenteVo.ControllerStandIn
     using System.IO;
     using System.Linq;
     using System.Text;
+    using FenteVo.Communication.ConnectionManager.Archive;
     using FenteVo.Communication.Core;
+    using FenteVo.Communication.Core.Contexts;
     using FenteVo.Controller.Archives;
     using FenteVo.Controller.Common;
     using FenteVo.Controller.Configuration;
@@ -26,7 +28,7 @@ namespace FenteVo.ControllerStandIn
     {
         private readonly object _lock = new object();
         private readonly string _archivePath;
-        private readonly MemoryArchive _archive;
+        private readonly ConnectionArchive _archive;
         private readonly IList<string> _passwords;
         private readonly SortedDictionary<uint, byte[]> _programData = new SortedDictionary<uint, byte[]>();
         private byte[] _programBegin;
@@ -39,7 +41,11 @@ namespace FenteVo.ControllerStandIn
         public Controller(string archivePath, IList<string> passwords)
         {
             _archivePath = archivePath;
-            _archive = new MemoryArchiveBinarySerializer().Load(archivePath);
+            using (var file = File.OpenRead(archivePath))
+            {
+                _archive = new ConnectionArchive(file);
+            }
+
             _passwords = passwords;
         }
 
@@ -145,7 +151,8 @@ namespace FenteVo.ControllerStandIn
                        ?? _archive.UncommonObjectsData.Find(o => o.CommunicationObject == communicationObject);
             if (data == null)
             {
-                throw new ConnectionException(ControllerError.NonExistingCommunicationObject, communicationObject);
+                // The objects that an archive connection derives from the archive and its configuration.
+                return _archive.ReadObject(communicationObject, null, new EmptyContext());
             }
 
             return data.Storage;
