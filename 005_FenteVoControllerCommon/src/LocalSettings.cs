@@ -4,9 +4,10 @@ namespace FenteVo.Controller.Common
     {
         Standard,
         USFormat,
-        Local,
-        Universe,
-        TimeFormat12Hour,
-        TimeFormat24Hour
+        // The configuration loaders name these formats so: the same two formats under a second name.
+        Universe = Standard,
+        Local = USFormat,
+        TimeFormat24Hour = Standard,
+        TimeFormat12Hour = USFormat
     }
 }

@@ -7,10 +7,11 @@ namespace FenteVo.Controller.Common
         EngineHours,
         DefinedByHistoryRecord,
         None,
-        NotDetermined,
-        Miliseconds,
-        RunHours,
         Unix,
-        GpsDateTimeTenths
+        GpsDateTimeTenths,
+        // The configuration loaders name these types so: the same time stamps under a second name.
+        RunHours = EngineHours,
+        NotDetermined = None,
+        Miliseconds = RealTimeClockWithMilliseconds
     }
 }

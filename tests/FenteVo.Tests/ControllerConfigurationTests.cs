@@ -69,6 +69,29 @@ namespace FenteVo.Tests
             return t.Finish();
         }
 
+        /// <summary>
+        /// An IGS-NT layout table: one language whose external names (14 bytes each) are the given names.
+        /// </summary>
+        internal static byte[] IgsntTable(ControllerType type, params string[] names)
+        {
+            var t = new TableBuilder(400, type, 0);
+            t.U8(7, 1).U16(90, 100).Text(100, "English").U8(118, 1).U8(119, 0x80).U32(128, 240);
+            t.U16(240, names.Length).U16(242, 60);
+            for (var i = 0; i < names.Length; i++) t.Text(300 + 14 * i, names[i]);
+            return t.Finish();
+        }
+
+        /// <summary>
+        /// An IL-NT layout table: one language whose in/out names (14 bytes each) are the given names.
+        /// </summary>
+        internal static byte[] IlntTable(params string[] names)
+        {
+            var t = new TableBuilder(400, ControllerType.ILNT, 0);
+            t.U8(7, 1).U16(80, 200).Text(200, "English").U8(218, 1).U8(219, 0x80).U32(220, 300).U16(74, names.Length);
+            for (var i = 0; i < names.Length; i++) t.Text(300 + 14 * i, names[i]);
+            return t.Finish();
+        }
+
         private static ConfigurationTableManager Load(byte[] table)
         {
             var manager = new ConfigurationTableManager();
@@ -131,7 +154,8 @@ namespace FenteVo.Tests
 
             var command = terminal.CommandsDescription.FindCommand(5);
             Assert.Equal(1, command.AccessLevel);
-            Assert.Null(command.IsStatistic);
+            Assert.Equal("Start", command.Name);
+            Assert.True(command.IsStatistic);
         }
 
         [Fact]

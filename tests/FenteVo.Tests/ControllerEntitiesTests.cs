@@ -50,6 +50,46 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void HistoryIsDecodedThroughALoadedTable()
+        {
+            // IL-NT layout: reason word, then six time-stamp bytes of the type the table gives (run hours here).
+            var manager = new ConfigurationTableManager();
+            manager.LoadFromStream(new MemoryStream(ControllerConfigurationTests.IlntTable("Low oil", "Overspeed")));
+            var data = BitConverter.GetBytes((ushort)1).Concat(BitConverter.GetBytes(1234u | (5u << 24))).Concat(new byte[2]).ToArray();
+
+            var history = new History(manager.Configuration);
+            history.Load(data);
+
+            var record = history.Records.Single();
+            Assert.Equal("Overspeed", record.Reason.Name);
+            Assert.Equal(new TimeSpan(1234, 5, 0), record.TimeStamp.EngineHours);
+            Assert.Null(record.TimeStamp.RealTimeClock);
+            Assert.False(history.IsRecordIndexSupported);
+        }
+
+        [Fact]
+        public void IdentificationKeepsTheEepromsWhoseCrcIsRight()
+        {
+            var eeprom = new byte[32];
+            new byte[] { 1, 2, 3, 4, 0x12, 0x34, 0x56, 0x78, 5, 0 }.CopyTo(eeprom, 0);
+            System.Text.Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
+            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
+            var damaged = (byte[])eeprom.Clone();
+            damaged[10] ^= 1;
+            var data = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(damaged).ToArray();
+
+            var identification = (LegacyIdentification)Identification.CreateIdentification(ControllerType.ID);
+            identification.Load(data);
+
+            Assert.Equal("IC-NT", identification.HardwareName);
+            Assert.Equal(0x12345678u, identification.DongleEeprom.SerialNumber);
+            Assert.Equal(5, identification.DongleEeprom.HardwareVersion.Version);
+            Assert.Equal(7, identification.DongleFeatures.Branch);
+            Assert.Null(identification.IdChipEeprom);
+            Assert.Equal(data.Take(36), identification.Save().Take(36));
+        }
+
+        [Fact]
         public void LedsAndBreakerStatesComeFromStatusBits()
         {
             // IGS layout: bit n of the word blinks LED n, bit n + 16 lights it.

@@ -52,6 +52,40 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void AlarmListIsParsedThroughTheTableNames()
+        {
+            // IGS-NT layout: a used dword (bit 31, occurred 3 times), then kind 7 (own alarm), reason 1, active.
+            var manager = new ControllerManager(ControllerConfigurationTests.IgsntTable(ControllerType.InteliGenNtc, "Low oil", "Overspeed"));
+            var data = Enumerable.Repeat((byte)0xFF, 32).ToArray();
+            BitConverter.GetBytes((1u << 31) | (3u << 24)).CopyTo(data, 0);
+            BitConverter.GetBytes((ushort)(7 | (1 << 3) | (1 << 14))).CopyTo(data, 4);
+
+            var alarm = manager.ParseAlarmList(data, null).Records.Single();
+
+            Assert.Equal("Overspeed", alarm.Reason.Name);
+            Assert.Equal((byte)3, alarm.Occurred);
+            Assert.True(alarm.IsActive);
+            Assert.False(alarm.IsConfirmed);
+        }
+
+        [Fact]
+        public void HistoryIsParsedThroughTheTableNames()
+        {
+            // IGS-NT layout: reason word, seven clock bytes (BCD), then the 57 bytes of the text record area.
+            var manager = new ControllerManager(ControllerConfigurationTests.IgsntTable(ControllerType.IGSNT, "Low oil", "Overspeed"));
+            var data = new byte[66];
+            BitConverter.GetBytes((ushort)1).CopyTo(data, 0);
+            new byte[] { 0x12, 0x34, 0x56, 0x13, 0x12, 0x26 }.CopyTo(data, 2);
+
+            var record = manager.ParseHistory(data).Records.Single();
+
+            Assert.Equal("Overspeed", record.Reason.Name);
+            Assert.Null(record.Prefix);
+            Assert.Equal(new DateTime(2026, 12, 13, 12, 34, 56), record.TimeStamp.RealTimeClock);
+            Assert.False(record.IsInvalid);
+        }
+
+        [Fact]
         public void ControllerTypeComesFromTheFirmwareIdentification()
         {
             Assert.Equal(ControllerType.IL3, ControllerManager.GetControllerType(new byte[4], null, new[] { (byte)ControllerType.IL3 }));
