@@ -49,6 +49,7 @@ namespace FenteVo.Tests
 
             Assert.Contains("name=\"ArrayOfControllerComObject\"", ControllerManager.GetXsd(ParserXmlType.Values));
             Assert.Contains("<Number>8203</Number>", manager.GetXml(ParserXmlType.Values));
+            Assert.Contains("<DateFormat>DayMonthYear</DateFormat>", manager.GetXml(ParserXmlType.Languages));
         }
 
         [Fact]
