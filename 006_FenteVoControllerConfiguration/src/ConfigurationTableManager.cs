@@ -50,11 +50,7 @@ namespace FenteVo.Controller.Configuration
             switch (version.ControllerType)
             {
                 case ControllerType.IGSNT:
-                case ControllerType.InteliGenNt:
-                case ControllerType.InteliGenNtc:
-                case ControllerType.InteliGensNt:
                 case ControllerType.InteliSys:
-                case ControllerType.InteliMainsNt:
                     if (format < 7) return new ConfigurationTableLoaderIGSNT(delegates, mode);
                     if (format == 7) return new ConfigurationTableLoaderIgsntFormat7(delegates, mode);
                     break;
@@ -86,9 +82,6 @@ namespace FenteVo.Controller.Configuration
                     if (format == 5) return new ConfigurationTableLoaderIL3Format5(delegates, mode);
                     break;
                 case ControllerType.ID:
-                case ControllerType.InteliDrive:
-                case ControllerType.InteliDcu:
-                case ControllerType.InteliPlugDcu:
                     if (format < 2) return new ConfigurationTableLoaderIDDCU(delegates, mode);
                     if (format == 2) return new ConfigurationTableLoaderIDDCUFormat2(delegates, mode);
                     if (format == 3) return new ConfigurationTableLoaderIDDCUFormat3(delegates, mode);
