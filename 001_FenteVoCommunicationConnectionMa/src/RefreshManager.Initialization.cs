@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using FenteVo.Communication.ConnectionManager.Visibility;
 using FenteVo.Communication.Core;
 using FenteVo.Controller.Common;
 using FenteVo.Controller.Configuration;
@@ -20,9 +21,10 @@ namespace FenteVo.Communication.ConnectionManager
             _buffer.Clear(reuseBufferedConfiguration);
 
             RefreshCommunicationState(true);
+            // The access check on a refreshed description needs the branded product.
+            RefreshBrandedProduct();
             RefreshControllerDescription();
             RefreshFirmwareVersion();
-            RefreshBrandedProduct();
             InitializeSerialNumber();
             RefreshIdentificationString();
 
@@ -50,11 +52,13 @@ namespace FenteVo.Communication.ConnectionManager
                 _buffer.Configuration = null;
                 _lastConfigurationCrc = crc;
                 _lastConfigurationLength = length;
+                var visibilityEvaluator = new VisibilityEvaluator { Connection = _connection };
                 try
                 {
-                    var manager = new ConfigurationTableManager();
+                    var manager = new ConfigurationTableManager(visibilityEvaluator.EvaluationFunction);
                     manager.LoadFromStream(new MemoryStream(configurationData));
                     _buffer.Configuration = manager.Configuration;
+                    visibilityEvaluator.Configuration = manager.Configuration;
                 }
                 catch (Exception e)
                 {
@@ -87,9 +91,8 @@ namespace FenteVo.Communication.ConnectionManager
                     RefreshBreakers();
                 }
 
-                // No visibility evaluator is in the build (see README): nothing is read for it.
-                _parametersInvolvedInVisibilityEvaluation = new HashSet<CommunicationObject>();
-                ValuesInvolvedInVisibilityEvaluation = new HashSet<CommunicationObject>();
+                _parametersInvolvedInVisibilityEvaluation = visibilityEvaluator.GetParametersInvolvedInVisibilityEvaluation();
+                ValuesInvolvedInVisibilityEvaluation = visibilityEvaluator.GetValuesInvolvedInVisibilityEvaluation();
                 _lastGroupsVisibilityInfo = null;
                 RefreshVisibility();
             }

@@ -842,7 +842,17 @@ namespace FenteVo.Communication.ConnectionManager
                 configuration = _buffer.Configuration;
             }
 
-            var groupsVisibilityInfo = new GroupsVisibilityInfo(configuration.GroupsDescription);
+            GroupsVisibilityInfo groupsVisibilityInfo;
+            try
+            {
+                groupsVisibilityInfo = new GroupsVisibilityInfo(configuration.GroupsDescription);
+            }
+            catch (VisibilityCantBeCalculatedException)
+            {
+                // A condition reads an object not read yet: the visibility stays as it is.
+                return;
+            }
+
             if (!groupsVisibilityInfo.Equals(_lastGroupsVisibilityInfo))
             {
                 var oldGroupsVisibilityInfo = _lastGroupsVisibilityInfo;

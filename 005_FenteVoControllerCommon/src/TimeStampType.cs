@@ -9,8 +9,11 @@ namespace FenteVo.Controller.Common
         None,
         NotDetermined,
         Miliseconds,
-        RunHours,
-        Unix,
-        GpsDateTimeTenths
+        Unix = Miliseconds + 2,
+        GpsDateTimeTenths,
+        /// <summary>
+        /// The configuration tables' name of <see cref="EngineHours"/>.
+        /// </summary>
+        RunHours = EngineHours
     }
 }

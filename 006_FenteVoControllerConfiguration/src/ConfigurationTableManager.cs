@@ -11,10 +11,13 @@ namespace FenteVo.Controller.Configuration
     {
         private readonly ConfigurationTableDelegates _delegates;
 
-        public ConfigurationTableManager()
+        /// <param name="visibilityEvaluation">Evaluates the logical states of visibility conditions over the
+        /// controller's setpoints and values; without it a condition takes the results the table holds.</param>
+        public ConfigurationTableManager(VisibilityEvaluationDelegate visibilityEvaluation = null)
         {
             _delegates = new ConfigurationTableDelegates
             {
+                VisibilityEvaluationDelegate = visibilityEvaluation,
                 FindParameterByIndexDelegate = index => GetAt(Configuration?.ParametersDescription, index),
                 FindValueByIndexDelegate = index => GetAt(Configuration?.ValuesDescription, index),
                 FindValueByComObjNumberDelegate = number => Configuration?.ValuesDescription?.FindComObject(number),

@@ -37,8 +37,18 @@ namespace FenteVo.Controller.Configuration
     {
         private ComObjectDescriptionProxy _comObject;
 
+        private bool _isHidden;
+
         public int Mask { get; set; }
-        public bool IsHidden { get; set; }
+
+        /// <summary>
+        /// Hidden by the table, or while its visibility condition holds.
+        /// </summary>
+        public bool IsHidden
+        {
+            get => _isHidden || HideCondition?.Condition?.Evaluate() == true;
+            set => _isHidden = value;
+        }
 
         /// <summary>
         /// The visibility condition that hides the item (IL-3); null when there is none.
@@ -109,7 +119,8 @@ namespace FenteVo.Controller.Configuration
             _hiddenByCondition[objectType] = condition;
         }
 
-        public bool IsHiddenByType(CommunicationObjectType objectType) => _hiddenByType.TryGetValue(objectType, out var isHidden) && isHidden;
+        public bool IsHiddenByType(CommunicationObjectType objectType) =>
+            (_hiddenByType.TryGetValue(objectType, out var isHidden) && isHidden) || GetHiddenCondition(objectType)?.Condition?.Evaluate() == true;
 
         public ConditionDescriptionProxy GetHiddenCondition(CommunicationObjectType objectType) =>
             _hiddenByCondition.TryGetValue(objectType, out var condition) ? condition : null;

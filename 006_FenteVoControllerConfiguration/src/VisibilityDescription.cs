@@ -53,11 +53,31 @@ namespace FenteVo.Controller.Configuration
 
         public int FirstIndex { get; }
         public int SecondIndex { get; }
-        public VisibilityInputOperation InputOperation { get; private set; }
+
+        /// <summary>
+        /// The tested setpoint or value (index in its description list), or the module type.
+        /// </summary>
+        public ushort ItemIndex => (ushort)FirstIndex;
+
+        /// <summary>
+        /// The constant, the second setpoint or value (index), or the module address.
+        /// </summary>
+        public ushort Operand => (ushort)SecondIndex;
+
+        public VisibilityInputOperation InputOperationType { get; private set; }
+
+        /// <summary>
+        /// True for the operations that the configuration alone decides, whose result the table holds
+        /// (<see cref="ConditionInputDescription.OriginalResultValue"/>).
+        /// </summary>
+        public bool Precalculatable =>
+            InputOperationType == VisibilityInputOperation.AlwaysFalse
+            || (InputOperationType >= VisibilityInputOperation.CfgParamEqualTo && InputOperationType <= VisibilityInputOperation.CfgParamLessThan)
+            || (InputOperationType >= VisibilityInputOperation.LbiIsConfigured && InputOperationType != VisibilityInputOperation.ModuleIsConnected);
 
         public void SetInputOperationType(ConfigurationTableTerminal configuration, VisibilityInputOperation inputOperation)
         {
-            InputOperation = inputOperation;
+            InputOperationType = inputOperation;
         }
 
         /// <summary>
@@ -77,6 +97,11 @@ namespace FenteVo.Controller.Configuration
     {
         public LogicalStateDescription LogicalState { get; set; }
         public bool OriginalResultValue { get; set; }
+
+        /// <summary>
+        /// The state's evaluation, or the result the table holds when it is not evaluated.
+        /// </summary>
+        public bool Result => LogicalState?.Evaluate() ?? OriginalResultValue;
     }
 
     public class ConditionInputDescriptionCollection : DescriptionCollection<ConditionInputDescription>
@@ -101,6 +126,17 @@ namespace FenteVo.Controller.Configuration
         public int MaskLengthInBytes => (ConditionInputs.Count + 7) / 8;
 
         public bool Precalculatable { get; set; }
+
+        /// <summary>
+        /// True when the inputs match an item: each input that its mask selects has the result its edge bit gives.
+        /// </summary>
+        public bool Evaluate()
+        {
+            var results = ConditionInputs.Select(input => input.Result).ToList();
+            return Masks.Where((mask, item) => Enumerable.Range(0, results.Count)
+                .Where(input => (mask[input / 8] & (1 << (input % 8))) != 0)
+                .All(input => results[input] == ((Edges[item][input / 8] & (1 << (input % 8))) != 0))).Any();
+        }
     }
 
     public class ConditionDescriptionCollection : DescriptionCollection<ConditionDescription>

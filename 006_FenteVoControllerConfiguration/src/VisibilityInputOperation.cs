@@ -2,7 +2,7 @@ namespace FenteVo.Controller.Configuration
 {
 	/// <summary>
 	/// Values are fixed codes from zero to 0x21 with no gaps; Undefined is zero, so an unset
-	/// operation reads as Undefined.
+	/// operation reads as Undefined. The names after AnalogProtUsed are second names of codes.
 	/// </summary>
 	public enum VisibilityInputOperation
 	{
@@ -43,6 +43,30 @@ namespace FenteVo.Controller.Configuration
 		ModuleIsConnected = 0x1e,
 		FunctionIsHidden = 0x1f,
 		PhysAinUsed = 0x20,
-		AnalogProtUsed = 0x21
+		AnalogProtUsed = 0x21,
+
+		// The names the program's visibility evaluation uses for the codes above.
+		ParameterIsEqual = ParamEqualConstant,
+		ParameterIsGreater = ParamGreaterConstant,
+		ParameterIsLower = ParamLessConstant,
+		BitmaskOfParameterIsSet = ParamAnd,
+		BitOfParameterIsSet = ParamIsBitSet,
+		WildcardParameterIsLinked = ParamIsStringSet,
+		ParameterIsEqualToParameter = ParamEqualsParam,
+		ParameterIsGreaterThanParameter = ParamGreaterParam,
+		ParameterIsLowerThanParameter = ParamLessParam,
+		ParameterIsEqualToValue = ParamEqualsValue,
+		ParameterIsGreaterThanValue = ParamGreaterValue,
+		ParameterIsLowerThanValue = ParamLessValue,
+		ValueIsEqual = ValueEqualTo,
+		ValueIsGreater = ValueGreaterThan,
+		ValueIsLower = ValueLessThan,
+		BitmaskOfValueIsSet = ValueAnd,
+		BitOfValueIsSet = ValueIsBitSet,
+		ValueIsNotEmpty = ValueIsStringSet,
+		ValueIsEqualToValue = ValueEqualValue,
+		ValueIsGreaterThanValue = ValueGreaterValue,
+		ValueIsLowerThanValue = ValueLessValue,
+		SelectedModuleType = ModuleIsConnected
 	}
 }

@@ -142,6 +142,9 @@ namespace FenteVo.Controller.Entities
                     return true;
                 case TimeStampType.None:
                 case TimeStampType.EngineHours:
+                case TimeStampType.Miliseconds:
+                case TimeStampType.GpsDateTimeTenths:
+                case TimeStampType.NotDetermined:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException("timeStampType");

@@ -1,5 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using FenteVo.Communication.ConnectionManager;
 using FenteVo.Communication.ConnectionManager.Database;
+using FenteVo.Communication.Core;
+using FenteVo.Communication.Core.Contexts;
+using FenteVo.Controller.Archives;
+using FenteVo.Controller.Common;
+using FenteVo.Cooperation;
 using FenteVo.GlobalShared;
 using Xunit;
 
@@ -7,6 +16,78 @@ namespace FenteVo.Tests
 {
     public class ConnectionManagerTests
     {
+        internal class RecordingCallbacks : ProxyCallbacks
+        {
+            public readonly List<ConnectionState> States = new List<ConnectionState>();
+            public RecordingCallbacks() : base(null) { }
+            public override void OnConnectionStateChanged(Guid connectionId, ConnectionState state, string methodName = null, CommunicationObject communicationObject = null, ConnectionException exception = null)
+            {
+                lock (States) States.Add(state);
+            }
+        }
+
+        internal class TestContext : BaseContext
+        {
+            public TestContext(ICallbacks callbacks) { Callbacks = callbacks; }
+        }
+
+        /// <summary>
+        /// An archive of the ID controller of <see cref="ControllerConfigurationTests.IdTable"/>: voltage 8202 = 2300
+        /// (230.0), 8203 = 7 with state 1, setpoint 8276 = 55, one history record, the alarm list.
+        /// </summary>
+        /// <summary>
+        /// <see cref="ControllerConfigurationTests.IdTable"/> with its setpoint at the start of the setpoint data.
+        /// </summary>
+        internal static byte[] IdTable()
+        {
+            var table = new ControllerConfigurationTests.TableBuilder(400, ControllerType.ID, 0);
+            ControllerConfigurationTests.IdTable().CopyTo(table.Bytes, 0);
+            return table.U16(232, 0x8000).Finish();
+        }
+
+        internal static byte[] IdArchive(Action<MemoryArchive> change = null)
+        {
+            var archive = new MemoryArchive
+            {
+                Controller = ControllerType.ID,
+                ConfigurationTable = IdTable(),
+                IdString = "Genset 1",
+                SerialNumber = 4711,
+            };
+            archive.ValuesData.Add(new ValueData((CommunicationObject)8202, BitConverter.GetBytes((ushort)2300), new byte[0]));
+            archive.ValuesData.Add(new ValueData((CommunicationObject)8203, new byte[] { 7 }, new byte[] { 1 }));
+            archive.SetpointsData.Add(new SetpointData((CommunicationObject)8276, BitConverter.GetBytes((short)55)));
+            archive.AlarmList = AlarmListHelper.GetStandardEmptyAlarmList(AlarmListType.Standard);
+            archive.History.Columns.Add(new BinaryHistoryColumn(8202));
+            change?.Invoke(archive);
+            var stream = new MemoryStream();
+            new MemoryArchiveBinarySerializer().Serialize(stream, archive, new ProgramIdentification(ProgramCode.InteliMonitor, new ApplicationVersion(1, 0, 0)));
+            return stream.ToArray();
+        }
+
+        private static ControllerConnection Open(ConnectionManager manager, string application, byte[] archive, out Guid clientId, RecordingCallbacks callbacks = null)
+        {
+            var context = new TestContext(callbacks ?? new RecordingCallbacks());
+            clientId = manager.RegisterNewClient(context, application);
+            return manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(archive), "archive", context, null));
+        }
+
+        [Fact]
+        public void ArchiveGivesValuesSetpointsHistoryAndAlarms()
+        {
+            var callbacks = new RecordingCallbacks();
+            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _, callbacks);
+
+            Assert.Equal(ControllerType.ID, connection.ControllerDescription.ControllerType);
+            Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject((CommunicationObject)8202));
+            Assert.Equal(new byte[] { 1 }, connection.ReadState((CommunicationObject)8203));
+            Assert.Equal(BitConverter.GetBytes((short)55), connection.ReadObject((CommunicationObject)8276));
+            Assert.Equal("Genset 1", connection.GetIdentificationString());
+            Assert.Empty(connection.GetAlarmList().Records);
+            Assert.NotNull(connection.GetHistory());
+            Assert.NotEmpty(callbacks.States);
+        }
+
         [Fact]
         public void DatabaseDescribesTheControllersAndTheirLegitimateClients()
         {
