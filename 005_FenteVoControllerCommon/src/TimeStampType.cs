@@ -7,11 +7,13 @@ namespace FenteVo.Controller.Common
         EngineHours,
         DefinedByHistoryRecord,
         None,
-        Unix,
+        NotDetermined,
+        Miliseconds,
+        Unix = Miliseconds + 2,
         GpsDateTimeTenths,
-        // The configuration loaders name these types so: the same time stamps under a second name.
-        RunHours = EngineHours,
-        NotDetermined = None,
-        Miliseconds = RealTimeClockWithMilliseconds
+        /// <summary>
+        /// The configuration tables' name of <see cref="EngineHours"/>.
+        /// </summary>
+        RunHours = EngineHours
     }
 }
