@@ -1,6 +1,7 @@
 using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorage.Server.Properties;
+using FenteVo.Library.EngineControlUnit;
 using System;
 using System.Collections.Generic;
 using System.IO;

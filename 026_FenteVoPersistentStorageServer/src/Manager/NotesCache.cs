@@ -222,54 +222,54 @@ namespace FenteVo.PersistentStorage.Server.Manager
             int matchCount;
 
             #region add date of create
-            if(IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.SearchedInCreateDate))
+            if(IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.DateCreate))
             {
                 // Dates are turned into text with the invariant culture, so the searched text must
                 // follow that format whatever the server culture is.
                 if(IsMatchString(searchedText, note.CreateDateTime.ToString(CultureInfo.InvariantCulture), out matchCount))
                 {
                     ret = true;
-                    result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.SearchedInCreateDate, matchCount);
+                    result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.DateCreate, matchCount);
                     resultsInNote.Add(result);
                 }
             }
             #endregion
 
             #region add date of modify
-            if(IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.SearchedInModifyDate))
+            if(IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.DateModifield))
             {
                 if(IsMatchString(searchedText, note.ModifiedDateTime.ToString(CultureInfo.InvariantCulture), out matchCount))
                 {
                     ret = true;
-                    result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.SearchedInModifyDate, matchCount);
+                    result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.DateModifield, matchCount);
                     resultsInNote.Add(result);
                 }
             }
             #endregion
 
             #region add name
-            if (IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.SearchedInName) && IsMatchString(searchedText, note.Name, out matchCount))
+            if (IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.Name) && IsMatchString(searchedText, note.Name, out matchCount))
             {
                 ret = true;
-                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.SearchedInName, matchCount);
+                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.Name, matchCount);
                 resultsInNote.Add(result);
             }
             #endregion
 
             #region add description
-            if (IsFlagSearchedGoals(searchGoals,NotesSearchedGoals.SearchedInDescription) && IsMatchString(searchedText, note.Description, out matchCount))
+            if (IsFlagSearchedGoals(searchGoals,NotesSearchedGoals.Description) && IsMatchString(searchedText, note.Description, out matchCount))
             {
                 ret = true;
-                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.SearchedInDescription, matchCount);
+                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.Description, matchCount);
                 resultsInNote.Add(result);
             }
             #endregion
 
             #region add user
-            if (IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.SearchedInUser) && IsMatchString(searchedText, note.User, out matchCount))
+            if (IsFlagSearchedGoals(searchGoals, NotesSearchedGoals.User) && IsMatchString(searchedText, note.User, out matchCount))
             {
                 ret = true;
-                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.SearchedInUser, matchCount);
+                result = new NotesSearchResult(itemId, coreObjectType, note.Id, NotesSearchedGoals.User, matchCount);
                 resultsInNote.Add(result);
             }
             #endregion

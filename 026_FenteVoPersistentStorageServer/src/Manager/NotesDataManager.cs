@@ -38,7 +38,7 @@ namespace FenteVo.PersistentStorage.Server.Manager
             {
                 if(!_storage.RegisterPSModule("notesManager", ManagerExtension, _moduleId))
                 {
-                    _storage.LogObjectMessage(this, Properties.Resources.CanNotRegisterDataNotesManagerError, LogLevel.Critical);
+                    _storage.LogObjectMessage(this, Properties.Resources.CanNotRegisterDataNotesManagerError, LogLevel.Error);
                     throw new Exception(Properties.Resources.CanNotRegisterDataNotesManagerError);
                 }
             }

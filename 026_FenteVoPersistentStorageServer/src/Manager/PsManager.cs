@@ -7,14 +7,10 @@ using FenteVo.PersistentStorage.Server.Classes;
 using FenteVo.PersistentStorage.Server.PasswordManager;
 using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer;
 using FenteVo.PersistentStorage.Server.SettingsManager;
-using FenteVo.PersistentStorage.Server.Tools;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorageModules.Dto.Factory;
 using FenteVo.PersistentStorage.Server.Properties;
-using FenteVo.PersistentStorageModules.Dto.Dictionary;
-using FenteVo.PersistentStorageModules.Dto.FW;
-using FenteVo.PersistentStorageModules.Dto.Hmi;
-using FenteVo.PersistentStorageModules.Dto.WcfConst;
+using static FenteVo.PersistentStorageModules.Dto.WcfConst;
 using log4net;
 
 namespace FenteVo.PersistentStorage.Server.Manager
@@ -124,16 +120,16 @@ namespace FenteVo.PersistentStorage.Server.Manager
             AddFactory<ImageDto>(CoreObjectType.Image);
             AddFactory<GeneralFileDto>(CoreObjectType.GeneralFile);
             AddFactory<CloneDto>(CoreObjectType.Clone);
-            AddFactory<CurvesDto>(CoreObjectType.Curves);
+            AddFactory<CurvesDto>(CoreObjectType.Curve);
             // Connection and PasswordProfile hold encrypted data and go through the password
             // factory.
             AddFactoryPsw<ConnectionDto>(CoreObjectType.Connection);
             AddFactory<ConfFileDto>(CoreObjectType.ConfFile);
-            AddFactory<HelpDto>(CoreObjectType.HelpFile);
+            AddFactory<HelpDto>(CoreObjectType.Help);
             AddFactory<QuickConnectionDto>(CoreObjectType.QuickConnection);
-            AddFactoryPsw<PasswordDto>(CoreObjectType.PasswordProfile);
-            AddFactory<TranslationUiDto>(CoreObjectType.Translation);
-            AddFactory<FontDto>(CoreObjectType.FontData);
+            AddFactoryPsw<PasswordDto>(CoreObjectType.Password);
+            AddFactory<TranslationUiDto>(CoreObjectType.TranslationUi);
+            AddFactory<FontDto>(CoreObjectType.Font);
             AddFactory<EcuListDto>(CoreObjectType.EcuList);
             AddFactory<FwModuleDto>(CoreObjectType.FwModule);
             AddFactory<FwExtrasDto>(CoreObjectType.FwExtras);
@@ -152,13 +148,13 @@ namespace FenteVo.PersistentStorage.Server.Manager
 
             switch (factoryType)
             {
-                case FactoryType.FieldData:
+                case FactoryType.FactoryWithFieldData:
                     fact = new FactoryWithFieldData<T>(_persistentStorage, PSCoreModules.GetId(type), type);
                     break;
-                case FactoryType.Std:
+                case FactoryType.FactoryStd:
                     fact = new FactoryStd<T>(_persistentStorage, PSCoreModules.GetId(type), type);
                     break;
-                case FactoryType.LargeFieldData:
+                case FactoryType.FactoryWithLargeFieldData:
                     fact = new FactoryLargeFieldData<T>(_persistentStorage, PSCoreModules.GetId(type), type);
                     break;
             }
@@ -175,7 +171,7 @@ namespace FenteVo.PersistentStorage.Server.Manager
         }
 
         /// <summary>
-        /// Only types mapped to FactoryType.Psw are accepted. Their factory gets the password
+        /// Only types mapped to FactoryType.FactoryPsw are accepted. Their factory gets the password
         /// manager, so that must exist before this runs.
         /// </summary>
         private void AddFactoryPsw<T>(CoreObjectType type) where T : ItemDto, IEncryptData
@@ -183,7 +179,7 @@ namespace FenteVo.PersistentStorage.Server.Manager
             IFactory fact = null;
             FactoryType factoryType = FactoryHelperClass.GetFactoryTypeByCoreObjectType(type);
 
-            if (factoryType == FactoryType.Psw)
+            if (factoryType == FactoryType.FactoryPsw)
             {
                 fact = new FactoryPsw<T>(_persistentStorage, PSCoreModules.GetId(type), type, PasswordManager);
             }
@@ -297,7 +293,9 @@ namespace FenteVo.PersistentStorage.Server.Manager
 
         public List<object> Select(CoreObjectType type, object preItem)
         {
-            return _factories[type].Select(preItem);
+            // A kind that this storage keeps no module for (Language, FixedGroup) has no items.
+            IFactory factory;
+            return _factories.TryGetValue(type, out factory) ? factory.Select(preItem) : new List<object>();
         }
 
         public bool GetFieldDataByGuid(CoreObjectType type, out byte[] fieldData, Guid itemId)
@@ -574,12 +572,12 @@ namespace FenteVo.PersistentStorage.Server.Manager
         public StartStateOfPs GetStartStateOfPs()
         {
             bool isCorrupted;
-            StartStateOfPs state = StartStateOfPs.Ok;
+            StartStateOfPs state = StartStateOfPs.AllIsOk;
             // Ok is reported when the registry flag cannot be read; only a readable true flag
             // gives Corrupted.
             if (IoLayerHelper.GetFromRegistryCorruptedLoad(PersistentStorage, out isCorrupted) && isCorrupted)
             {
-                state = StartStateOfPs.Corrupted;
+                state = StartStateOfPs.CorruptedDataOneTimeInfo;
             }
             return state;
         }
@@ -806,6 +804,15 @@ namespace FenteVo.PersistentStorage.Server.Manager
             return true;
         }
 
+        /// <summary>
+        /// A new item of the same type that takes the source's values through UpdateMe.
+        /// </summary>
+        private static bool CopyObjectByUpdate(ItemDto source, out ItemDto copy)
+        {
+            copy = source == null ? null : (ItemDto)Activator.CreateInstance(source.GetType());
+            return copy != null && copy.UpdateMe(source);
+        }
+
         private bool PrepareItemBasedOnAnother(CoreObjectType type, Guid itemId, Guid copiedItemId, out ItemDto item, 
             out byte[] fieldData, out Dictionary<CoreObjectType, List<Guid>> childs)
         {
@@ -828,7 +835,7 @@ namespace FenteVo.PersistentStorage.Server.Manager
 
             // Only FieldData factories have separate field data to carry over; other factories
             // copy without it.
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.FieldData)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.FactoryWithFieldData)
             {
                 if (!GetFieldDataByGuid(type, out fieldData, itemId))
                 {

@@ -179,7 +179,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             if (this.Status != PSConstants.PSStatusType.NotConnected)
             {
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
-                this.LogMessage(Properties.Resources.rsPSConnectError, LogLevel.Critical);
+                this.LogMessage(Properties.Resources.rsPSConnectError, LogLevel.Error);
                 return;
             }
 
@@ -205,7 +205,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             if (this.Status != PSConstants.PSStatusType.NotInicialized)
             {
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
-                this.LogMessage(Properties.Resources.rsPSInicializeError, LogLevel.Critical);
+                this.LogMessage(Properties.Resources.rsPSInicializeError, LogLevel.Error);
                 return;
             }
 
@@ -246,7 +246,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError();
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseRegister, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseRegister, strError), LogLevel.Error);
                 return false;
             }
 
@@ -261,7 +261,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // spelling is refused here.
             if (extension.Equals("temp"))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSReserveModuleExtension, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSReserveModuleExtension, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -270,7 +270,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // well-formed extension.
             if (this.IsModuleRegistred(moduleId))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSModuleIsRegistred, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSModuleIsRegistred, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -280,7 +280,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             var foundModule = this.Modules.Find(ByModuleParams(Path.Combine(this.PSPath, uri), extension));
             if (foundModule != null)
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSModuleParamsAreRegistred, uri, extension), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSModuleParamsAreRegistred, uri, extension), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -307,7 +307,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
         {
             if (string.IsNullOrEmpty(this.PSPath))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSPathError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSPathError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -317,7 +317,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // answer is what this class takes as proof that the module was set up.
             if (!m.IsItemRegistred(Guid.Empty))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSModuleCreateError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSModuleCreateError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -350,7 +350,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseUnregister, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseUnregister, strError), LogLevel.Error);
                 return;
             }
 
@@ -371,7 +371,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             }
             else
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSModuleUnRegisterError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSModuleUnRegisterError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
             }
         }
@@ -386,7 +386,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError();
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsModuleRegistered, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsModuleRegistered, strError), LogLevel.Error);
                 return false;
             }
 
@@ -406,7 +406,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetItemStream, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetItemStream, strError), LogLevel.Error);
                 return null;
             }
 
@@ -424,7 +424,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             Stream s = this.Modules.Find(ByModuleID(moduleId)).GetItemStream(itemId, true);
             if (s == null)
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
             }
 
@@ -442,7 +442,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseCreateItemStream, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseCreateItemStream, strError), LogLevel.Error);
                 return null;
             }
 
@@ -450,7 +450,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // already exist in the module.
             if ((itemId != Guid.Empty) && this.IsItemRegistred(moduleId, itemId))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemIsRegistred, itemId, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemIsRegistred, itemId, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return null;
             }
@@ -460,7 +460,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // as failed even when a stream was returned.
             if ((s == null) || (itemId == Guid.Empty))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamCreateError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamCreateError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return null;
             }
@@ -489,7 +489,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId, false);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseCloseItemStream, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseCloseItemStream, strError), LogLevel.Error);
                 return;
             }
 
@@ -506,7 +506,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             if (!this.Modules.Find(ByModuleID(moduleId)).CloseItemStream(itemId))
             {
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamCloseError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemStreamCloseError, moduleId), LogLevel.Error);
             }
         }
 
@@ -523,7 +523,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId, false);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsItemFree, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsItemFree, strError), LogLevel.Error);
                 return false;
             }
 
@@ -543,7 +543,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsItemRegistered, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseIsItemRegistered, strError), LogLevel.Error);
                 return false;
             }
 
@@ -564,13 +564,13 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId, !forceUnregister);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseRemoveItem, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseRemoveItem, strError), LogLevel.Error);
                 return false;
             }
 
             if (!this.Modules.Find(ByModuleID(moduleId)).RemoveItem(itemId, forceUnregister))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemRemoveError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemRemoveError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -596,7 +596,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetItemBytes, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetItemBytes, strError), LogLevel.Error);
                 return null;
             }
 
@@ -614,7 +614,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             byte[] b = this.Modules.Find(ByModuleID(moduleId)).GetItemBytes(itemId);
             if (b == null)
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesGetError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesGetError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
             }
 
@@ -633,7 +633,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseSaveItemBytes, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseSaveItemBytes, strError), LogLevel.Error);
                 return false;
             }
 
@@ -649,14 +649,14 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // an explicit id must be unused.
             if ((itemId != Guid.Empty) && this.IsItemRegistred(moduleId, itemId))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemIsRegistred, itemId, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemIsRegistred, itemId, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
 
             if (!this.Modules.Find(ByModuleID(moduleId)).SaveItemBytes(ref itemId, buffer) || (itemId == Guid.Empty))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesSaveError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesSaveError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -683,7 +683,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseUpdateItemBytes, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseUpdateItemBytes, strError), LogLevel.Error);
                 return false;
             }
 
@@ -697,7 +697,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // does not change, so the configuration is not updated.
             if (!this.Modules.Find(ByModuleID(moduleId)).UpdateItemBytes(itemId, buffer))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesUpdateError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemBytesUpdateError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return false;
             }
@@ -766,14 +766,14 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId, itemId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetUri, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetUri, strError), LogLevel.Error);
                 return null;
             }
 
             string uri = this.Modules.Find(ByModuleID(moduleId)).GetUri(itemId, false);
             if (string.IsNullOrEmpty(uri))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSItemUriError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSItemUriError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return null;
             }
@@ -791,7 +791,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             string strError = this.CheckBaseParamsError(moduleId);
             if (!string.IsNullOrEmpty(strError))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetModuleItems, strError), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSBaseGetModuleItems, strError), LogLevel.Error);
                 return null;
             }
 
@@ -800,7 +800,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
             // empty array. Callers see PersistentStorageError in both cases.
             if ((items == null) || (items.Length == 0))
             {
-                this.LogMessage(string.Format(Properties.Resources.rsPSGetItemsError, moduleId), LogLevel.Critical);
+                this.LogMessage(string.Format(Properties.Resources.rsPSGetItemsError, moduleId), LogLevel.Error);
                 this.LastOperationStatus = PSConstants.PSOperationStatus.PersistentStorageError;
                 return null;
             }

@@ -79,6 +79,6 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
 
         Guid[] GetModuleItems(Guid moduleId);
 
-        void LogObjectMessage(object sender, string text, Logging.LogLevel level = Logging.LogLevel.Normal);
+        void LogObjectMessage(object sender, string text, PersistentStorage.Logging.LogLevel level = PersistentStorage.Logging.LogLevel.Info);
     }
 }

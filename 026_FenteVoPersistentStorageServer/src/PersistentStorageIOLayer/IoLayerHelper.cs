@@ -2,7 +2,7 @@ using System;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Microsoft.Win32;
-using FenteVo.PersistentStorage.Server.ServerWcfLib.PsInitialization;
+using static FenteVo.PersistentStorage.Server.ServerWcfLib.PsInitialization;
 using FenteVo.PersistentStorage.Server.Properties;
 using FenteVo.PersistentStorage.Logging;
 
@@ -131,6 +131,8 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
                         if (storage != null) storage.LogObjectMessage(null, string.Format(Resources.rsPMErrorCreateRegistryKey, regKeyPath), LogLevel.Error);
                         return null;
                     }
+                    // Mono's registry keeps no access lists (SetAccessControl is not supported there).
+                    if (Environment.OSVersion.Platform != PlatformID.Win32NT) return subkey;
                     var currentRow = WindowsIdentity.GetCurrent();
                     // The domain SIDs are built only when the current account has a domain SID;
                     // otherwise those rules are skipped.

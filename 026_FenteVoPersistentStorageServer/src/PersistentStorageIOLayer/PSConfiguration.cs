@@ -133,7 +133,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
                     }
                 }
             }
-            else _parent.LogMessage(string.Format(Properties.Resources.rsPSConfigLoadModuleEmpty, moduleId), LogLevel.Hint);
+            else _parent.LogMessage(string.Format(Properties.Resources.rsPSConfigLoadModuleEmpty, moduleId), LogLevel.Debug);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
         {
             if (_parent.PSPath == null)
             {
-                _parent.LogMessage(String.Format(Properties.Resources.rsPSConfigMissingPath, fullPath), LogLevel.Hint);
+                _parent.LogMessage(String.Format(Properties.Resources.rsPSConfigMissingPath, fullPath), LogLevel.Debug);
                 return fullPath;
             }
             // Strips the storage root and its separator. With PSPath "C:\ps" and fullPath

@@ -5,7 +5,6 @@ using FenteVo.PersistentStorage.Logging;
 using LogLevel = FenteVo.PersistentStorage.Logging.LogLevel;
 using FenteVo.PersistentStorage.Server.Manager;
 using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer;
-using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer.Attributes;
 using FenteVo.PersistentStorage.Server.Properties;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorageModules.Dto.Logging;

@@ -42,7 +42,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
             {
                 // Only the main endpoint gets the configured reader quotas and message size limit;
                 // the callback binding keeps the binding defaults.
-                var serviceBinding = new NetNamedPipeBinding
+                var serviceBinding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReaderQuotas = { MaxArrayLength = PsInitialization.PsParametrization.ClientMaxArrayLength, MaxBytesPerRead = PsInitialization.PsParametrization.ClientMaxBytesPerRead },
                     MaxReceivedMessageSize = PsInitialization.PsParametrization.ClientMaxReceivedMessageSize
@@ -50,7 +50,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
                 _serviceHost.AddServiceEndpoint(typeof(IWcfService), serviceBinding, PsInitialization.PsParametrization.WcfPipeName);
 
 
-                var serviceBindingCallback = new NetNamedPipeBinding();
+                var serviceBindingCallback = new NetTcpBinding(SecurityMode.None);
 
                 _serviceHostCallback.AddServiceEndpoint(typeof(IWcfServiceCallback), serviceBindingCallback, PsInitialization.PsParametrization.WcfPipeCallbackName);
 

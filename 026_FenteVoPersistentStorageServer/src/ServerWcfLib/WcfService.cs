@@ -93,7 +93,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 		/// <returns></returns>
 		public bool StartingStateOfPs(out int startStateOfPs)
 		{
-			startStateOfPs = (int) WcfConst.StartStateOfPs.Unused;
+			startStateOfPs = (int) WcfConst.StartStateOfPs.AllIsOk;
 
 			if (PsInitialization.GlobalManager == null)
 				return false;
@@ -101,9 +101,9 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 			var result = true;
 			lock (ThisLock)
 			{
-				if (PsInitialization.GlobalManager.GetStartStateOfPs() == WcfConst.StartStateOfPs.CorruptOcf)
+				if (PsInitialization.GlobalManager.GetStartStateOfPs() == WcfConst.StartStateOfPs.CorruptedDataOneTimeInfo)
 				{
-					startStateOfPs = (int)WcfConst.StartStateOfPs.CorruptOcf;
+					startStateOfPs = (int)WcfConst.StartStateOfPs.CorruptedDataOneTimeInfo;
 					result = PsInitialization.GlobalManager.RemoveCorruptedState();
 				}
 			}
@@ -145,7 +145,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 			{
 				result = PsInitialization.GlobalManager.Add(type, deserializedData, parents, fieldData);
 			}
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemCreated, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataAdd, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
 		
 			return result;
 		}
@@ -187,7 +187,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 			{
 				result = PsInitialization.GlobalManager.Update(type, deserializedData, fieldData, ignoreLinks);
 			}
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemUpdated, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataUpd, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
 		
 
 			return result;
@@ -211,7 +211,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 			{
 				result = PsInitialization.GlobalManager.Del(type, itemId);
 			}
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemDeleted, OperationContext.Current.Channel, result, type, itemId);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataDel, OperationContext.Current.Channel, result, type, itemId);
 			
 			return result;
 		}
@@ -388,12 +388,12 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 							newCopiedItems.Add(item.Type, new List<Guid> { item.ItemId });
 						}
 					}
-					WcfServiceCallback.SendBulkCallback(WcfConst.CallbackTypes.ItemCreated, OperationContext.Current.Channel, result, newCopiedItems);
+					WcfServiceCallback.SendBulkCallback(WcfConst.CallbackTypes.DataAdd, OperationContext.Current.Channel, result, newCopiedItems);
 					
 				}
 				else
 				{
-					WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemCreated, OperationContext.Current.Channel, result, createdItems[0].Type, createdItems[0].ItemId);
+					WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataAdd, OperationContext.Current.Channel, result, createdItems[0].Type, createdItems[0].ItemId);
 				}
 			}
 
@@ -453,8 +453,8 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 				result = PsInitialization.GlobalManager.SaveFieldDataAsFile(type, deserializedData, parents, filePath, ignoreLinks);
 			}
 
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemCreated, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ItemUpdated, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataAdd, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.DataUpd, OperationContext.Current.Channel, result, type, ((ItemDto)deserializedData).Id);
 			return result;
 		}
 
@@ -478,7 +478,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 				result = PsInitialization.GlobalManager.AddParents(itemType, itemId, parents);
 			}
 			
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ParentCreated, OperationContext.Current.Channel, result, itemType, itemId, parents);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.LinksAdd, OperationContext.Current.Channel, result, itemType, itemId, parents);
 			
 			return result;
 		}
@@ -502,7 +502,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 				result = PsInitialization.GlobalManager.AddChilds(itemType, itemId, childs);
 			}
 			
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ParentCreated, OperationContext.Current.Channel, result, itemType, itemId, childs);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.LinksAdd, OperationContext.Current.Channel, result, itemType, itemId, childs);
 			
 			return result;
 		}
@@ -526,7 +526,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 				result = PsInitialization.GlobalManager.DelParents(itemType, itemId, parents);
 			}
 			
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ParentDeleted, OperationContext.Current.Channel, result, itemType, itemId, parents);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.LinksDel, OperationContext.Current.Channel, result, itemType, itemId, parents);
 			
 			return result;
 		}
@@ -551,7 +551,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 				result = PsInitialization.GlobalManager.DelChilds(itemType, itemId, childs);
 			}
 			
-			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.ParentDeleted, OperationContext.Current.Channel, result, itemType, itemId, childs);
+			WcfServiceCallback.SendCallback(WcfConst.CallbackTypes.LinksDel, OperationContext.Current.Channel, result, itemType, itemId, childs);
 		
 			return result;
 		}
@@ -775,7 +775,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.AddNote(deserializedData, type, notedItemId);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteCreated, OperationContext.Current.Channel, result, type, notedItemId);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteAdd, OperationContext.Current.Channel, result, type, notedItemId);
 	        return result;
 	    }
 
@@ -792,7 +792,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.DeleteNote(noteId);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDeleted, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDel, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId);
 	        return result;
 	    }
 
@@ -809,7 +809,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.DeleteNotes(type, notedItemId);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.ItemNotesDeleted, OperationContext.Current.Channel, result, type, notedItemId);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NotesAllDel, OperationContext.Current.Channel, result, type, notedItemId);
 	        return result;
 	    }
 
@@ -826,7 +826,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.UpdateNote(note);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteUpdated, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), note.Id);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteUpdate, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), note.Id);
 	        return result;
 	    }
 
@@ -843,7 +843,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.UpdateData(noteId, additionalData, data);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataUpdated, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId, additionalData.Data);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataUpdate, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId, additionalData.Data);
 	        return result;
 	    }
 
@@ -860,7 +860,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.DeleteDataFromNote(noteId, dataGuid);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataDeleted, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId, dataGuid);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataDel, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId, dataGuid);
 	        return result;
 	    }
 
@@ -892,7 +892,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 	            result = PsInitialization.GlobalManager.NotesManager.AddDataToNote(noteId, deserializedData, data);
 	        }
 
-            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataCreated, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId);
+            WcfServiceCallback.SendNoteCallback(WcfConst.CallbackNoteTypes.NoteDataAdd, OperationContext.Current.Channel, result, default(CoreObjectType), default(Guid), noteId);
 	        return result;
 	    }
 

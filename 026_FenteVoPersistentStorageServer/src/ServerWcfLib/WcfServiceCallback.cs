@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PsData = FenteVo.PersistentStorageData;
-using PsDb = FenteVo.PersistentStorage.Server.ServerDbLib;
 using System.ServiceModel;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorage.Logging;
-using FenteVo.PersistentStorageData;
 
 namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 {
@@ -198,15 +195,15 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
                                 // not removed.
                                 switch (callbackType)
                                 {
-                                    case WcfConst.CallbackNoteTypes.AddNoteItem:
-                                    case WcfConst.CallbackNoteTypes.RemoveNoteItem:
+                                    case WcfConst.CallbackNoteTypes.NoteAdd:
+                                    case WcfConst.CallbackNoteTypes.NotesAllDel:
                                         p.Value.Callback.OnGeneralNoteItemCallback(callbackType, type, itemId);
                                         break;
-                                    case WcfConst.CallbackNoteTypes.AddNote:
-                                    case WcfConst.CallbackNoteTypes.RemoveNote:
-                                    case WcfConst.CallbackNoteTypes.HideNote:
-                                    case WcfConst.CallbackNoteTypes.UnHideNote:
-                                    case WcfConst.CallbackNoteTypes.ModifyNote:
+                                    case WcfConst.CallbackNoteTypes.NoteDel:
+                                    case WcfConst.CallbackNoteTypes.NoteUpdate:
+                                    case WcfConst.CallbackNoteTypes.NoteDataAdd:
+                                    case WcfConst.CallbackNoteTypes.NoteDataDel:
+                                    case WcfConst.CallbackNoteTypes.NoteDataUpdate:
                                         p.Value.Callback.OnGeneralNoteCallback(callbackType, noteId, dataId);
                                         break;
                                 }

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer;
-using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer.Attributes;
 
 namespace FenteVo.PersistentStorage.Server.SettingsManager
 {
