@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.ServiceModel;
+using System.Threading;
+using FenteVo.Cooperation.Logging;
+using FenteVo.PersistentStorage.Server.ServerWcfLib;
+using FenteVo.PersistentStorageModules.Dto;
+using FenteVo.PersistentStorageModules.Dto.PsParametrization;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Layout;
+using Xunit;
+
+namespace FenteVo.Tests
+{
+    /// <summary>
+    /// The PS server of the tests: started once in this process on a free loopback port, over a
+    /// data folder of its own.
+    /// </summary>
+    internal static class PsTestServer
+    {
+        private static readonly Lazy<string> Started = new Lazy<string>(Start);
+
+        public static string Address => Started.Value;
+
+        public static readonly BinaryFormatter Formatter = new BinaryFormatter(null,
+            new StreamingContext(StreamingContextStates.All, new ContextInfo { WcfSerialization = true, DtoVersion = new Version(1, 0) }));
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string Start()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "ps-tests-" + Guid.NewGuid().ToString("N"));
+            var appender = new FileAppender { File = Path.Combine(dir, "logs", "ps.log"), Layout = new SimpleLayout() };
+            appender.ActivateOptions();
+            BasicConfigurator.Configure(appender);
+            Environment.SetEnvironmentVariable(PsParametrizationFactory.AddressVariable, "net.tcp://localhost:" + FreePort() + "/FenteVoTests/");
+            Assert.True(PsInitialization.Initialization(Path.Combine(dir, "data"), CustomizationMode.UnitTests));
+            Assert.True(ServerWorker.RunServer());
+            return dir;
+        }
+
+        public static IWcfService Connect()
+        {
+            var address = Address;
+            var parametrization = PsInitialization.PsParametrization;
+            var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            return new ChannelFactory<IWcfService>(binding, parametrization.WcfPipeAddress).CreateChannel();
+        }
+
+        public static byte[] Serialize(object item)
+        {
+            using (var stream = new MemoryStream())
+            {
+                Formatter.Serialize(stream, item);
+                return stream.ToArray();
+            }
+        }
+
+        public static T Deserialize<T>(byte[] data)
+        {
+            using (var stream = new MemoryStream(data)) return (T)Formatter.Deserialize(stream);
+        }
+    }
+
+    public class PersistentStorageServerTests
+    {
+        private readonly IWcfService _service = PsTestServer.Connect();
+
+        private static SerializableDictionary<CoreObjectType, List<Guid>> Links(CoreObjectType type, Guid id)
+        {
+            return new SerializableDictionary<CoreObjectType, List<Guid>> { { type, new List<Guid> { id } } };
+        }
+
+        [Fact]
+        public void ServerAnswersPingVersionAndStartState()
+        {
+            int state;
+            Assert.True(_service.Ping());
+            Assert.Equal(typeof(PsInitialization).Assembly.GetName().Version, _service.GetPsVersion());
+            Assert.True(_service.StartingStateOfPs(out state));
+            Assert.Equal((int)WcfConst.StartStateOfPs.AllIsOk, state);
+        }
+
+        [Fact]
+        public void ItemsAreAddedUpdatedCopiedLinkedAndDeleted()
+        {
+            // A controller's parents are controllers (ControllerDto.GetMaxParentType).
+            var group = new ControllerDto(Guid.NewGuid()) { Name = "plant" };
+            var other = new ControllerDto(Guid.NewGuid()) { Name = "other" };
+            var controller = new ControllerDto(Guid.NewGuid()) { Name = "gen 1" };
+            Assert.True(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(group)));
+            Assert.True(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(other)));
+            Assert.True(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(controller), Links(CoreObjectType.Controller, group.Id)));
+            Assert.False(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(controller)));
+
+            controller.Name = "gen 2";
+            Assert.True(_service.Update(CoreObjectType.Controller, PsTestServer.Serialize(controller)));
+            var single = PsTestServer.Deserialize<ControllerDto>(_service.GetSingle(CoreObjectType.Controller, controller.Id));
+            Assert.Equal("gen 2", single.Name);
+            Assert.Contains(group.Id, single.Parents[CoreObjectType.Controller]);
+            Assert.Contains(PsTestServer.Deserialize<List<object>>(_service.SelectAll(CoreObjectType.Controller)).Cast<ControllerDto>(), c => c.Id == controller.Id);
+
+            Assert.True(_service.MoveLink(CoreObjectType.Controller, controller.Id, CoreObjectType.Controller, group.Id, CoreObjectType.Controller, other.Id));
+            Assert.Contains(controller.Id, PsTestServer.Deserialize<ControllerDto>(_service.GetSingle(CoreObjectType.Controller, other.Id)).Childs[CoreObjectType.Controller]);
+            Assert.True(_service.AddChilds(CoreObjectType.Controller, group.Id, Links(CoreObjectType.Controller, controller.Id)));
+            Assert.True(_service.DelParents(CoreObjectType.Controller, controller.Id, Links(CoreObjectType.Controller, other.Id)));
+            Assert.True(_service.AddParents(CoreObjectType.Controller, controller.Id, Links(CoreObjectType.Controller, other.Id)));
+            Assert.True(_service.DelChilds(CoreObjectType.Controller, group.Id, Links(CoreObjectType.Controller, controller.Id)));
+            Assert.Equal(new[] { other.Id }, PsTestServer.Deserialize<ControllerDto>(_service.GetSingle(CoreObjectType.Controller, controller.Id)).Parents[CoreObjectType.Controller]);
+
+            Guid copyId;
+            Assert.True(_service.Copy(CoreObjectType.Controller, controller.Id, out copyId, Links(CoreObjectType.Controller, group.Id)));
+            Assert.NotEqual(controller.Id, copyId);
+            Assert.Equal("gen 2", PsTestServer.Deserialize<ControllerDto>(_service.GetSingle(CoreObjectType.Controller, copyId)).Name);
+
+            bool exists;
+            Assert.True(_service.Del(CoreObjectType.Controller, controller.Id));
+            Assert.True(_service.Exists(CoreObjectType.Controller, controller.Id, out exists));
+            Assert.False(exists);
+            Assert.True(_service.Exists(CoreObjectType.Controller, copyId, out exists));
+            Assert.True(exists);
+        }
+
+        [Fact]
+        public void FieldDataIsKeptAsBytesAndAsFiles()
+        {
+            var archive = new ArchiveDto(Guid.NewGuid()) { Name = "archive" };
+            Assert.True(_service.Add(CoreObjectType.Archive, PsTestServer.Serialize(archive), null, new byte[] { 1, 2, 3 }));
+            byte[] data;
+            Assert.True(_service.GetFieldDataByGuid(CoreObjectType.Archive, out data, archive.Id));
+            Assert.Equal(new byte[] { 1, 2, 3 }, data);
+
+            string path;
+            Assert.True(_service.GetFieldDataAsFile(CoreObjectType.Archive, archive.Id, out path));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(path));
+
+            var fromFile = new ArchiveDto(Guid.NewGuid()) { Name = "from file" };
+            File.WriteAllBytes(path, new byte[] { 9, 8 });
+            Assert.True(_service.SaveFieldDataAsFile(CoreObjectType.Archive, PsTestServer.Serialize(fromFile), null, path));
+            Assert.True(_service.GetFieldDataByGuid(CoreObjectType.Archive, out data, fromFile.Id));
+            Assert.Equal(new byte[] { 9, 8 }, data);
+        }
+
+        [Fact]
+        public void SettingsAreKeptPerProduct()
+        {
+            var product = Guid.NewGuid();
+            Assert.True(_service.SaveSettings(PsTestServer.Serialize("dark"), "Theme", false, product));
+            Assert.True(_service.SaveSettings(PsTestServer.Serialize(new byte[] { 4, 5 }), "Blob", false, product));
+            string text;
+            byte[] bytes;
+            bool exists;
+            List<string> ids;
+            Assert.True(_service.GetStringSettings(out text, "Theme", product));
+            Assert.Equal("dark", text);
+            Assert.True(_service.GetByteArraySettings(out bytes, "Blob", product));
+            Assert.Equal(new byte[] { 4, 5 }, bytes);
+            Assert.True(_service.ExistsSettings(out exists, "Theme", product));
+            Assert.True(exists);
+            Assert.True(_service.ExistsSettings(out exists, "Theme", Guid.NewGuid()));
+            Assert.False(exists);
+            Assert.True(_service.GetSettingsItemIds(out ids, product));
+            Assert.Equal(new[] { "Blob", "Theme" }, ids.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void NotesAreAddedSearchedUpdatedAndDeleted()
+        {
+            var group = new GroupDto(Guid.NewGuid()) { Name = "noted" };
+            Assert.True(_service.Add(CoreObjectType.Group, PsTestServer.Serialize(group)));
+            var note = new Note { Id = Guid.NewGuid(), Name = "service visit", Description = "oil changed", User = "tech" };
+            Assert.True(_service.AddNote(PsTestServer.Serialize(note), CoreObjectType.Group, group.Id));
+
+            var data = new AdditionalData { Data = Guid.NewGuid(), Name = "photo", DefaultExtension = "jpg" };
+            Assert.True(_service.AddDataToNote(note.Id, PsTestServer.Serialize(data), new byte[] { 7 }));
+            byte[] raw;
+            Assert.True(_service.GetNotesRawData(data.Data, out raw));
+            Assert.Equal(new byte[] { 7 }, raw);
+            Assert.True(_service.DeleteDataFromNote(note.Id, data.Data));
+
+            note.Description = "filter changed";
+            Assert.True(_service.UpdateNote(note));
+            List<NotesSearchResult> found;
+            Assert.True(_service.NotesSearchText("filter", new List<CoreObjectType> { CoreObjectType.Group }, NotesSearchedGoals.Description, null, out found));
+            Assert.NotEmpty(found);
+
+            byte[] notes;
+            Assert.True(_service.GetNotes(out notes, CoreObjectType.Group, group.Id));
+            Assert.Equal("filter changed", PsTestServer.Deserialize<List<Note>>(notes).Single().Description);
+            Assert.True(_service.DeleteNote(note.Id));
+            Assert.False(_service.GetNotes(out notes, CoreObjectType.Group, group.Id) && PsTestServer.Deserialize<List<Note>>(notes).Count > 0);
+        }
+
+        [Fact]
+        public void PasswordsOfConnectionsAndProfilesAreKeptInTheVault()
+        {
+            var connection = new ConnectionDto(Guid.NewGuid()) { AccessCode = new Password("0000"), UserPassword = new Password("secret") };
+            Assert.True(_service.Add(CoreObjectType.Connection, PsTestServer.Serialize(connection)));
+            var stored = PsTestServer.Deserialize<ConnectionDto>(_service.GetSingle(CoreObjectType.Connection, connection.Id));
+            Assert.Equal("secret", stored.UserPassword.ToString());
+            Assert.Equal("0000", stored.AccessCode.ToString());
+
+            stored.UserPassword = new Password("changed");
+            Assert.True(_service.Update(CoreObjectType.Connection, PsTestServer.Serialize(stored)));
+            Assert.Equal("changed", PsTestServer.Deserialize<ConnectionDto>(_service.GetSingle(CoreObjectType.Connection, connection.Id)).UserPassword.ToString());
+
+            var profile = new PasswordDto(Guid.NewGuid()) { Pass = new Password("profile"), PasswordIdent = "admin" };
+            Assert.True(_service.Add(CoreObjectType.Password, PsTestServer.Serialize(profile)));
+            Assert.Equal("profile", PsTestServer.Deserialize<PasswordDto>(_service.GetSingle(CoreObjectType.Password, profile.Id)).Pass.ToString());
+
+            var manager = PsInitialization.GlobalManager.PasswordManager;
+            var unknown = Guid.NewGuid();
+            Assert.False(manager.ChangePsw(unknown, new Password("x")));
+            Assert.Null(manager.GetPassword(unknown));
+        }
+
+        [Fact]
+        public void LoggingLevelIsReadAndSetAndTheLogFolderReported()
+        {
+            _service.SetLoggingLevel(LoggingLevel.Debug);
+            Assert.Equal(LoggingLevel.Debug, _service.GetLoggingLevel());
+            _service.SetLoggingLevel(LoggingLevel.Info);
+            Assert.Equal(LoggingLevel.Info, _service.GetLoggingLevel());
+            Assert.Equal(Path.Combine(PsTestServer.Address, "logs"), _service.GetLoggingDirectory());
+        }
+    }
+}
