@@ -14,6 +14,8 @@ using Xunit;
 
 namespace FenteVo.Tests
 {
+    using Entities = FenteVo.Controller.Entities;
+
     public class ConnectionManagerTests
     {
         internal class RecordingCallbacks : ProxyCallbacks
@@ -72,6 +74,24 @@ namespace FenteVo.Tests
             return manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(archive), "archive", context, null));
         }
 
+        /// <summary>
+        /// The history is loaded in the background after the connection opens.
+        /// </summary>
+        internal static Entities.History WaitForHistory(ControllerConnection connection)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return connection.GetHistory();
+                }
+                catch (ConnectionException) when (attempt < 50)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+        }
+
         [Fact]
         public void ArchiveGivesValuesSetpointsHistoryAndAlarms()
         {
@@ -84,8 +104,60 @@ namespace FenteVo.Tests
             Assert.Equal(BitConverter.GetBytes((short)55), connection.ReadObject((CommunicationObject)8276));
             Assert.Equal("Genset 1", connection.GetIdentificationString());
             Assert.Empty(connection.GetAlarmList().Records);
-            Assert.NotNull(connection.GetHistory());
+            Assert.Same(connection.Configuration, WaitForHistory(connection).Configuration);
             Assert.NotEmpty(callbacks.States);
+        }
+
+        [Fact]
+        public void SetpointWrittenToAnArchiveIsInItsBinaryArchive()
+        {
+            var manager = new ConnectionManager();
+            var connection = Open(manager, "Monitor", IdArchive(), out _);
+
+            connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
+            Assert.Equal(BitConverter.GetBytes((short)60), connection.ReadObject((CommunicationObject)8276));
+            // A value is no setpoint: the archive refuses it.
+            Assert.Throws<ConnectionException>(() => connection.WriteObject((CommunicationObject)8202, new byte[2]));
+
+            var stream = connection.GetBinaryArchive(ArchiveContentType.ArchiveWithoutLogs);
+            stream.Position = 0;
+            var saved = new MemoryArchiveBinarySerializer().Deserialize(stream);
+            Assert.Equal(ControllerType.ID, saved.Controller);
+            Assert.Equal(BitConverter.GetBytes((short)60), saved.SetpointsData.Find((CommunicationObject)8276).Storage);
+            Assert.Equal(BitConverter.GetBytes((ushort)2300), saved.ValuesData.Find((CommunicationObject)8202).Storage);
+            Assert.Equal(4711u, saved.SerialNumber);
+        }
+
+        [Fact]
+        public void RestrictedControllerIsOpenedOnlyByItsLegitimateClient()
+        {
+            var manager = new ConnectionManager();
+            var nanoArchive = IdArchive(archive => archive.Controller = ControllerType.InteliNano);
+
+            var refused = Assert.Throws<OpenConnectionException>(() => Open(manager, "Monitor", nanoArchive, out _));
+            Assert.Equal(Guid.Empty, refused.ExistingConnectionIdentifier);
+            Assert.Equal(ControllerType.InteliNano, Open(manager, "NanoEdit", nanoArchive, out _).ControllerDescription.ControllerType);
+        }
+
+        [Fact]
+        public void ConnectionsCloseWhenNobodyKeepsThemOpen()
+        {
+            var manager = new ConnectionManager(TimeSpan.FromMilliseconds(300));
+            var kept = Open(manager, "Monitor", IdArchive(), out var clientId);
+            var context = new TestContext(new RecordingCallbacks());
+            var left = manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(IdArchive()), "other archive", context, null));
+
+            for (var i = 0; i < 10; i++)
+            {
+                manager.KeepOpen(kept.Identifier);
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.Same(kept, manager.GetConnection(kept.Identifier));
+            Assert.Throws<ConnectionException>(() => manager.GetConnection(left.Identifier));
+
+            manager.CloseConnection(kept.Identifier, clientId);
+            Assert.Throws<ConnectionException>(() => manager.GetConnection(kept.Identifier));
         }
 
         [Fact]
