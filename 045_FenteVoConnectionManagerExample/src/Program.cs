@@ -57,8 +57,10 @@ namespace FenteVo.ConnectionManagerExample
                 Console.WriteLine($"  {(alarm.IsActive ? "active" : "inactive")}{(alarm.IsConfirmed ? "" : ", not confirmed")}: {alarm.Reason?.Name}");
             }
             var history = WaitForHistory(connection);
-            Console.WriteLine($"History: {history.Records.Count} records, columns {string.Join(", ", history.HistoryDescription.Select(column => column.ComObject.Number))}");
-            foreach (var record in history.Records)
+            Console.WriteLine(history == null
+                ? "History: not loaded"
+                : $"History: {history.Records.Count} records, columns {string.Join(", ", history.HistoryDescription.Select(column => column.ComObject.Number))}");
+            foreach (var record in history?.Records ?? Enumerable.Empty<Controller.Entities.HistoryRecord>())
             {
                 Console.WriteLine($"  {record.TimeStamp?.RealTimeClock?.ToString() ?? record.TimeStamp?.EngineHours?.ToString()} {record.Reason?.Name}");
             }
@@ -75,21 +77,22 @@ namespace FenteVo.ConnectionManagerExample
         }
 
         /// <summary>
-        /// The connection loads the history in the background once it is open.
+        /// The connection loads the history in the background once it is open; null when it has none after 10 s.
         /// </summary>
         private static Controller.Entities.History WaitForHistory(ControllerConnection connection)
         {
-            for (var attempt = 0; ; attempt++)
+            for (var attempt = 0; attempt < 100; attempt++)
             {
                 try
                 {
                     return connection.GetHistory();
                 }
-                catch (Communication.Core.ConnectionException) when (attempt < 100)
+                catch (Communication.Core.ConnectionException)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
             }
+            return null;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace FenteVo.Tests
         /// <summary>
         /// An ID (IDDCU layout) table: one language, two values, one setpoint, a group, a history column, a command.
         /// </summary>
-        internal static byte[] IdTable()
+        internal static byte[] IdTable(Action<TableBuilder> change = null)
         {
             var t = new TableBuilder(400, ControllerType.ID, 0);
             t.U8(7, 1).U8(14, 3).U8(15, 2).U8(16, 7).U8(17, 9);                    // languages; version 3.2, branch 7, application 9
@@ -65,6 +65,30 @@ namespace FenteVo.Tests
             t.U16(92, 100).Text(100, "English").U32(114, 0x0409).U8(118, 1).U8(119, 0x80).U32(126, 300);
             t.U16(300, 1).U16(302, 70).Text(370, "Voltage").U16(362, 90);
             t.U8(390, 0x15).U16(391, 8202).Text(393, "Start");
+            change?.Invoke(t);
+            return t.Finish();
+        }
+
+        /// <summary>
+        /// An IGS-NT layout table: one language whose external names (14 bytes each) are the given names.
+        /// </summary>
+        internal static byte[] IgsntTable(ControllerType type, params string[] names)
+        {
+            var t = new TableBuilder(400, type, 0);
+            t.U8(7, 1).U16(90, 100).Text(100, "English").U8(118, 1).U8(119, 0x80).U32(128, 240);
+            t.U16(240, names.Length).U16(242, 60);
+            for (var i = 0; i < names.Length; i++) t.Text(300 + 14 * i, names[i]);
+            return t.Finish();
+        }
+
+        /// <summary>
+        /// An IL-NT layout table: one language whose in/out names (14 bytes each) are the given names.
+        /// </summary>
+        internal static byte[] IlntTable(params string[] names)
+        {
+            var t = new TableBuilder(400, ControllerType.ILNT, 0);
+            t.U8(7, 1).U16(80, 200).Text(200, "English").U8(218, 1).U8(219, 0x80).U32(220, 300).U16(74, names.Length);
+            for (var i = 0; i < names.Length; i++) t.Text(300 + 14 * i, names[i]);
             return t.Finish();
         }
 
@@ -130,7 +154,8 @@ namespace FenteVo.Tests
 
             var command = terminal.CommandsDescription.FindCommand(5);
             Assert.Equal(1, command.AccessLevel);
-            Assert.Null(command.IsStatistic);
+            Assert.Equal("Start", command.Name);
+            Assert.True(command.IsStatistic);
         }
 
         [Fact]
