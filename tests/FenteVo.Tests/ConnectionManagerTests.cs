@@ -9,6 +9,7 @@ using FenteVo.Communication.Core.Contexts;
 using FenteVo.Controller.Archives;
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
+using FenteVo.Controller.DataTypes;
 using FenteVo.GlobalShared;
 using Xunit;
 
@@ -158,6 +159,45 @@ namespace FenteVo.Tests
 
             manager.CloseConnection(kept.Identifier, clientId);
             Assert.Throws<ConnectionException>(() => manager.GetConnection(kept.Identifier));
+        }
+
+        /// <summary>
+        /// An IL-3 table: setpoint 8276 (Unsigned16, 0..1000) in one group, hidden by visibility condition 0,
+        /// which holds while logical state 0, "setpoint 0 equals 55", is true.
+        /// </summary>
+        internal static byte[] Il3TableWithVisibility()
+        {
+            var t = new ControllerConfigurationTests.TableBuilder(900, ControllerType.IL3, 3);
+            t.U16(98, 1).U16(104, 2).U32(110, 760).U32(114, 770).U32(118, 790);                 // setpoints: P 1, length 2
+            t.U16(760, 8276).U32(770, 15u << 18).U8(775, (byte)DataTypeIdentifier.Unsigned16).U16(782, 1000);
+            t.U16(134, 1).U32(136, 800);                                                          // one group: no value/setpoint condition
+            t.U16(802, (1 << 9) | 0x1FF).U16(804, 0x1FF).U16(806, 820).U16(808, 830);
+            t.U16(820, 1).U16(822, 0);                                                            // item: setpoint 0, hidden by condition 0
+            t.U32(421, 840).U16(425, 1);                                                          // one visibility table
+            t.U32(840, 720).U16(844, 1).U32(852, 750).U16(856, 1).U32(864, 730).U16(868, 1).U32(870, 740).U16(874, 2).U32(876, 880);
+            t.U8(720, (int)Controller.Configuration.VisibilityInputOperation.ParamEqualConstant).U16(721, 0).U16(723, 55);
+            t.U16(730, 0).U8(740, 1).U8(741, 1).U16(750, 1 | (1 << 8));                          // input: state 0; item: input 0 set
+            return t.Finish();
+        }
+
+        [Fact]
+        public void VisibilityConditionHidesTheSetpoint()
+        {
+            var manager = new ConnectionManager();
+            byte[] Il3Archive(short setpoint) => IdArchive(archive =>
+            {
+                archive.Controller = ControllerType.IL3;
+                archive.ConfigurationTable = Il3TableWithVisibility();
+                archive.SetpointsData.Clear();
+                archive.SetpointsData.Add(new SetpointData((CommunicationObject)8276, BitConverter.GetBytes(setpoint)));
+            });
+
+            var hiding = Open(manager, "Monitor", Il3Archive(55), out _);
+            Assert.Equal(new[] { (CommunicationObject)8276 }, hiding.GetHiddenParameters());
+            Assert.Empty(Open(new ConnectionManager(), "Monitor", Il3Archive(54), out _).GetHiddenParameters());
+
+            hiding.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)54));
+            Assert.Empty(hiding.GetHiddenParameters());
         }
 
         [Fact]
