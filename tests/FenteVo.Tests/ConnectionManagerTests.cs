@@ -96,8 +96,7 @@ namespace FenteVo.Tests
         [Fact]
         public void ArchiveGivesValuesSetpointsHistoryAndAlarms()
         {
-            var callbacks = new RecordingCallbacks();
-            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _, callbacks);
+            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _);
 
             Assert.Equal(ControllerType.ID, connection.ControllerDescription.ControllerType);
             Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject((CommunicationObject)8202));
@@ -106,7 +105,21 @@ namespace FenteVo.Tests
             Assert.Equal("Genset 1", connection.GetIdentificationString());
             Assert.Empty(connection.GetAlarmList().Records);
             Assert.Same(connection.Configuration, WaitForHistory(connection).Configuration);
-            Assert.NotEmpty(callbacks.States);
+        }
+
+        [Fact]
+        public void ClientsSharingAConnectionGetItsCallbacks()
+        {
+            var manager = new ConnectionManager();
+            var first = new RecordingCallbacks();
+            var second = new RecordingCallbacks();
+            var connection = Open(manager, "Monitor", IdArchive(), out _, first);
+            Assert.Same(connection, Open(manager, "Scada", IdArchive(), out _, second));
+            lock (first.States) first.States.Clear();
+
+            connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
+            lock (first.States) Assert.NotEmpty(first.States);
+            lock (second.States) Assert.NotEmpty(second.States);
         }
 
         [Fact]
