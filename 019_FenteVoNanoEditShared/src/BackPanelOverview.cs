@@ -144,7 +144,7 @@ namespace FenteVo.NanoEdit.Shared
 				CfgSupportedIcons.Icons iconId;
 				// Curve inputs show a curve icon instead of a polarity icon. A user curve takes
 				// precedence over a fixed one.
-				if (input.Kind == CfgInput.InputKind.Curve)
+				if (input.Kind == CfgInput.InputKind.Analog)
 				{
 					if (input.UserCurve != null)
 						iconId = CfgSupportedIcons.Icons.CurveUser;

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.IO;
 using FenteVo;
-using FenteVo.NanoEdit.ProtocolMasterSupport;
 using FenteVo.ExternalUserTexts;
 using FenteVo.NanoEdit;
 using FenteVo.Cooperation;
@@ -22,7 +21,6 @@ using FenteVo.NanoEdit.Shared.NanoCurveEdit;
 using FenteVo.Library.EngineControlUnit;
 using FenteVo.NanoEdit.UsbDevices;
 using FenteVo.Controller.Common;
-using FenteVo.Controller.ProtocolMasterSupport;
 
 namespace FenteVo.NanoEdit.Shared
 {

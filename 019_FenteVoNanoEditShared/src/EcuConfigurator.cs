@@ -6,6 +6,7 @@ using FenteVo.Library.EngineControlUnit;
 using FenteVo.Files.EngineControlUnit.ContrSpec;
 using System.Windows.Forms;
 using FenteVo.Controller.Common;
+using FenteVo.GlobalShared;
 using FenteVo.Cooperation;
 using FenteVo.NanoEdit.Configuration;
 
@@ -214,12 +215,12 @@ namespace FenteVo.NanoEdit.Shared
                 // A constant value sent in a Tx frame stores the constant itself in Range. Every
                 // other value stores the factor times 100, cast to ushort, so a factor of 0.5
                 // gives 50. Fractions are truncated and a factor above 655.35 wraps around.
-                if (val.Kind == CfgJ1939Value.ValueKind.Constant && item.Frame.Kind == J1939Frame.FrameKind.Tx)
+                if (val.Kind == CfgJ1939Value.ValueKind.@const && item.Frame.Kind == J1939Frame.FrameKind.Tx)
                     val.Range = item.Value.Constant;
                 else
                     val.Range = (ushort)(100 * format.Factor);
 
-                val.ValueType = item.Value.Type;
+                val.ValueType = (CfgJ1939Value.ValueDataType)item.Value.Type;
                 if (format.Kind == J1939ValueFormat.FormatKind.Constant)
                 {
                     switch (item.Frame.Kind)

@@ -1,8 +1,4 @@
 using System.Windows.Forms;
-using FenteVo.NanoEdit.Controls.Configuration.ConfigurationTree;
-using FenteVo.NanoEdit.Controls.Configuration.ConfigurationTree.Settings;
-using FenteVo.NanoEdit.Controls.Configuration.UserCurves;
-using FenteVo.NanoEdit.Controls.Configuration.UserCurves.ConfigurationTree;
 using FenteVo.NanoEdit.Programmer;
 using FenteVo.NanoEdit.UsbDevices;
 

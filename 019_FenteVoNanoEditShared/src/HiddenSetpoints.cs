@@ -33,31 +33,31 @@ namespace FenteVo.NanoEdit.Shared
                 byte[] rawData = manipulator.Read( 8206, 4 );
                 // Read and write use the same type and last argument for each object, so values
                 // round-trip.
-                RunningHoursNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.UnsignedLong, 1 );
+                RunningHoursNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns32, 1 );
                 if ( PowerConsumptionNumericUpDown.Visible )
                 {
                     rawData = manipulator.Read( 8205, 4 );
-                    PowerConsumptionNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Real, 1 );
+                    PowerConsumptionNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
                 if ( NumberOfStartsNumericUpDown.Visible )
                 {
                     rawData = manipulator.Read( 8207, 2 );
-                    NumberOfStartsNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Unsigned, 0 );
+                    NumberOfStartsNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns16, 0 );
                 }
                 if ( APMSerialNumberNumericUpDown.Visible )
                 {
                     rawData = manipulator.Read( 24219, 4 );
-                    APMSerialNumberNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.UnsignedLong, 0 );
+                    APMSerialNumberNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns32, 0 );
                 }
                 if ( RealPowerCounterNumericUpDown.Visible )
                 {
                     rawData = manipulator.Read( 8205, 4 );
-                    RealPowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Real, 1 );
+                    RealPowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
                 if ( ReactivePowerCounterNumericUpDown.Visible )
                 {
                     rawData = manipulator.Read( 8539, 4 );
-                    ReactivePowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Real, 1 );
+                    ReactivePowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
             }
             finally
@@ -137,31 +137,31 @@ namespace FenteVo.NanoEdit.Shared
             {
                 manipulator.Connect();
                 manipulator.BeginConfiguration();
-                byte[] rawData = DataParser.ToRawData( RunningHoursNumericUpDown.Value, DataType.UnsignedLong, 1 );
+                byte[] rawData = DataParser.ToRawData( RunningHoursNumericUpDown.Value, DataType.Uns32, 1 );
                 manipulator.Write( 8206, rawData );
                 if ( PowerConsumptionNumericUpDown.Visible )
                 {
-                    rawData = DataParser.ToRawData( PowerConsumptionNumericUpDown.Value, DataType.Real, 1 );
+                    rawData = DataParser.ToRawData( PowerConsumptionNumericUpDown.Value, DataType.Int32, 1 );
                     manipulator.Write( 8205, rawData );
                 }
                 if ( NumberOfStartsNumericUpDown.Visible )
                 {
-                    rawData = DataParser.ToRawData( NumberOfStartsNumericUpDown.Value, DataType.Unsigned, 0 );
+                    rawData = DataParser.ToRawData( NumberOfStartsNumericUpDown.Value, DataType.Uns16, 0 );
                     manipulator.Write( 8207, rawData );
                 }
                 if ( APMSerialNumberNumericUpDown.Visible )
                 {
-                    rawData = DataParser.ToRawData( APMSerialNumberNumericUpDown.Value, DataType.UnsignedLong, 0 );
+                    rawData = DataParser.ToRawData( APMSerialNumberNumericUpDown.Value, DataType.Uns32, 0 );
                     manipulator.Write( 24219, rawData );
                 }
                 if ( RealPowerCounterNumericUpDown.Visible )
                 {
-                    rawData = DataParser.ToRawData( RealPowerCounterNumericUpDown.Value, DataType.Real, 1 );
+                    rawData = DataParser.ToRawData( RealPowerCounterNumericUpDown.Value, DataType.Int32, 1 );
                     manipulator.Write( 8205, rawData );
                 }
                 if ( ReactivePowerCounterNumericUpDown.Visible )
                 {
-                    rawData = DataParser.ToRawData( ReactivePowerCounterNumericUpDown.Value, DataType.Real, 1 );
+                    rawData = DataParser.ToRawData( ReactivePowerCounterNumericUpDown.Value, DataType.Int32, 1 );
                     manipulator.Write( 8539, rawData );
                 }
                 manipulator.EndConfiguration();

@@ -1234,7 +1234,7 @@ namespace FenteVo.NanoEdit.Shared
         private bool CheckIntroText(InteliNanoArchive archive)
         {
             CfgIntroText introTable =
-                archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.Text).FirstOrDefault(
+                archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.ReadWrite).FirstOrDefault(
                     x => x.TabCode == TableCode.IntroText) as CfgIntroText;
 
             bool valid = true;
@@ -1267,7 +1267,7 @@ namespace FenteVo.NanoEdit.Shared
             {
                 MessageBox.Show(UserTexts.GetText("neeInvalidChar"), UserTexts.GetText("neeDialogCaption"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 CfgIntroText introTable =
-                    archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.Text).FirstOrDefault(
+                    archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.ReadWrite).FirstOrDefault(
                         x => x.TabCode == TableCode.IntroText) as CfgIntroText;
 
                 if (introTable != null)
@@ -1323,7 +1323,7 @@ namespace FenteVo.NanoEdit.Shared
             if (removeIntroText)
             {
                 CfgIntroText introTable =
-                    archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.Text).FirstOrDefault(
+                    archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.ReadWrite).FirstOrDefault(
                         x => x.TabCode == TableCode.IntroText) as CfgIntroText;
 
                 if (introTable != null)

@@ -187,7 +187,7 @@ namespace FenteVo.NanoEdit.Shared
 				}
 
 				// Do not add limits for enumerations
-				if (parameter.Type != DataType.enumerateType)
+				if (parameter.Type != DataType.StrList)
 				{
 					tooltip += "\r\n";
 					
@@ -341,16 +341,22 @@ namespace FenteVo.NanoEdit.Shared
 			{
 				switch (parameter.Type)
 				{
-					case DataType.floatType:
-					case DataType.signedType:
-					case DataType.unsignedType:
-					case DataType.stringAsAsciiType:
-					case DataType.stringAsUnicodeType:
-					case DataType.logicalType:
+					case DataType.Flo:
+					case DataType.Int8:
+					case DataType.Int16:
+					case DataType.Int32:
+					case DataType.Uns8:
+					case DataType.Uns16:
+					case DataType.Uns32:
+					case DataType.ShortStr:
+					case DataType.LongStr:
+					case DataType.Bin8:
+					case DataType.Bin16:
+					case DataType.Bin32:
 						InitNumericUpDown(parameter);
 						numericUpDown.Visible = true;
 						break;
-					case DataType.enumerateType:
+					case DataType.StrList:
 						InitComboBox(parameter);
 						comboBoxBorderPanel.Visible = true;
 						break;

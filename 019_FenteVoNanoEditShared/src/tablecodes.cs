@@ -28,7 +28,7 @@ namespace FenteVo.NanoEdit.Shared
             }
 
             // Every child is added, one entry each, so comments or unknown codes keep their place
-            // in the list as TableCode.Invalid.
+            // in the list as TableCode.Unknown.
             XmlNode node = tablesNode.FirstChild;
             while (node != null)
             {
@@ -41,7 +41,7 @@ namespace FenteVo.NanoEdit.Shared
                 }
                 catch                
                 {
-                    tableCode = TableCode.Invalid;
+                    tableCode = TableCode.Unknown;
                 }
                 this.Add(tableCode);
                 node = node.NextSibling;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using FenteVo.NanoEdit.Configuration;
 using FenteVo.ExternalUserTexts;
-using FenteVo.NanoEdit.Shared.TreeViewElements;
 using System.IO;
 using FenteVo.Library.EngineControlUnit;
 
@@ -174,7 +173,7 @@ namespace FenteVo.NanoEdit.Shared.NanoCurveEdit
 
                 // The panel is hidden when the table is unsupported or the curve has no user
                 // dimension. The early return still clears the flag in finally.
-                dimensionPanel.Visible = userCurve.Cfg.SubTables.Supported(TableCode.CfgUserDimension) && (ud != null);
+                dimensionPanel.Visible = userCurve.Cfg.SubTables.Supported(TableCode.UserDimensions) && (ud != null);
                 if (!dimensionPanel.Visible)
                 {
                     return;
