@@ -14,7 +14,11 @@ namespace FenteVo.NanoEdit.Shared.Properties
 
         public static Settings Default { get { return defaultInstance; } }
 
-        [UserScopedSetting, DefaultSettingValue("True")]
+        /// <summary>
+        /// The settings start as this version's defaults, with nothing to carry over. (Mono's
+        /// Upgrade empties the string settings not yet read.)
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("False")]
         public bool UpgradeRequired { get { return (bool)this["UpgradeRequired"]; } set { this["UpgradeRequired"] = value; } }
 
         [UserScopedSetting, DefaultSettingValue("960, 800")]
