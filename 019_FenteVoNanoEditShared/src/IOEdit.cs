@@ -159,8 +159,8 @@ namespace FenteVo.NanoEdit.Shared
         private void Changed()
         {
             Cfg.Change();
+            _backPanel.DisplayBackPanel(_selectedIO);
             _backPanel.SelectedIO = _selectedIO;
-            _backPanel.UpdateSelectedTerminal();
             InitFields();
         }
 

@@ -175,7 +175,8 @@ namespace FenteVo.NanoEdit.Configuration
             MrsLite,
             Mrs3Ph = 15,
             Null = 126,
-            Test = 127
+            Test = 127,
+            Sprinter = 128
         }
     }
 }

@@ -53,6 +53,8 @@ namespace FenteVo.NanoEdit.Configuration
 			BinaryOutputPrestart,
 			AnalogFreqSelect,
 			Unconfigured = 255,
+			CcxEti1 = 8,
+			Constant = 9,
 		}
 
 		public CfgJ1939Value(CfgJ1939Values parent)

@@ -18,7 +18,7 @@ namespace FenteVo.Tests
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "nanodfu-" + Guid.NewGuid().ToString("N"));
         private readonly NanoProgrammer programmer = new NanoProgrammer();
-        private static readonly Control window = WindowThread();
+        internal static readonly Control window = WindowThread();
         private readonly ManualResetEventSlim completed = new ManualResetEventSlim();
         private RunWorkerCompletedEventArgs result;
         private int lastPercent = -1;

@@ -129,18 +129,23 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
 
         /// <summary>
         /// Order matters: wait for the listener, download, then stop the listener's message loop.
-        /// If DoDownload throws, ExitThread is skipped and the listener thread keeps running.
+        /// The listener's loop is stopped also when the download throws.
         /// </summary>
         protected override void OnDoWork(DoWorkEventArgs e)
         {
             // Pockani na start dilcono listeneru
             FWaitListenerContextThread.WaitOne();
 
-            // Vlastní Wurk
-            DoDownload();
-
-            // Listener thread exit
-            FListenerContextThread.LMDFUListenerContext.ExitThread();
+            try
+            {
+                // Vlastní Wurk
+                DoDownload();
+            }
+            finally
+            {
+                // Listener thread exit
+                FListenerContextThread.LMDFUListenerContext.ExitThread();
+            }
         }
         #endregion // ----- // -----------------------------------------------------------------
 

@@ -9,7 +9,7 @@ namespace FenteVo.NanoEdit.Programmer.Nano
         static NanoProperties()
         {
             FileName = null;
-            VendorID = 0x1CD9;
+            VendorID = 0x1CC9;
             ProductID = 0x0016;
             IgnoreSerialNumber = false;
             SerialNumber = null;

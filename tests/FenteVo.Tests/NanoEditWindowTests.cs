@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using FenteVo.Cooperation;
+using FenteVo.NanoEdit.Shared;
+using Xunit;
+
+namespace FenteVo.Tests
+{
+    /// <summary>
+    /// The NanoEdit window (019) as 044's Main creates it, over a copy of the shipped data folder,
+    /// driven through its menus, toolbar, keys and drops on the shared window thread of
+    /// NanoEditProgrammerTests. Message boxes and file dialogs are answered from a queue: a button
+    /// text, or a file name for a file dialog (null cancels it).
+    /// </summary>
+    public class NanoEditWindowTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "nanowin-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> messages = new List<string>();
+        private readonly Queue<string> answers = new Queue<string>();
+        private readonly HashSet<Form> answered = new HashSet<Form>();
+        private readonly string example = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.ain");
+        private readonly string suite = Paths.FenteVoPcSuite;
+        private MainForm form;
+
+        public NanoEditWindowTests()
+        {
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenteVo PC Suite");
+            foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(dir, "FenteVo PC Suite", file.Substring(data.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Paths.FenteVoPcSuite = Path.Combine(dir, "FenteVo PC Suite");
+            NanoEditPaths.Product = ProgramCode.NanoEdit;
+            Directory.CreateDirectory(NanoEditPaths.GetDefaultArchivesDir());
+            Directory.CreateDirectory(NanoEditPaths.GetCurvesDir());
+        }
+
+        public void Dispose()
+        {
+            if (form != null)
+                Ui(() =>
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                        dialog.Close();
+                    Application.Idle -= form.UpdateUi;
+                    form.Dispose();
+                });
+            Paths.FenteVoPcSuite = suite;
+            Directory.Delete(dir, true);
+        }
+
+        private string Documents(params string[] path)
+        {
+            return Path.Combine(new[] { NanoEditPaths.GetProductDocumentsDir() }.Concat(path).ToArray());
+        }
+
+        private void Start(params string[] args)
+        {
+            Ui(() => { form = FenteVo.NanoEdit.Program.CreateMainForm(args); form.Show(); });
+        }
+
+        /// <summary>
+        /// Runs the action on the window thread, answering the dialogs that it opens.
+        /// </summary>
+        private void Ui(Action action)
+        {
+            IAsyncResult run = NanoEditProgrammerTests.window.BeginInvoke(new Action(() =>
+            {
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) => AnswerDialogs();
+                timer.Start();
+                try
+                {
+                    action();
+                    Application.DoEvents();
+                    form?.UpdateUi(null, EventArgs.Empty);
+                }
+                finally
+                {
+                    timer.Dispose();
+                }
+            }));
+            Assert.True(run.AsyncWaitHandle.WaitOne(60000), "Hangs after: " + string.Join(" | ", messages));
+            NanoEditProgrammerTests.window.EndInvoke(run);
+        }
+
+        private void AnswerDialogs()
+        {
+            answered.RemoveWhere(f => !f.Visible);
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && answered.Add(f)).ToArray())
+            {
+                string answer = answers.Count > 0 ? answers.Dequeue() : "OK";
+                var text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string;
+                messages.Add(text ?? dialog.Text);
+                ComboBox fileName = dialog.Controls.OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                Button button = dialog.Controls.OfType<Button>().FirstOrDefault(b => answer == null ? b.Text == "Cancel" : fileName != null ? b.Text == "Open" || b.Text == "Save" : b.Text == answer);
+                if (fileName != null && answer != null)
+                    fileName.Text = answer;
+                // Clicked from the message loop, so that a dialog which this one opens is answered too.
+                if (button != null)
+                    dialog.BeginInvoke(new Action(button.PerformClick));
+                else
+                    dialog.BeginInvoke(new Action(dialog.Close));
+            }
+        }
+
+        private void Answer(params string[] texts)
+        {
+            foreach (string text in texts)
+                answers.Enqueue(text);
+        }
+
+        private ToolStripItem Item(string name)
+        {
+            IEnumerable<ToolStripItem> items = Find<ToolStrip>(form).SelectMany(s => s.Items.Cast<ToolStripItem>());
+            for (var all = items.ToList(); all.Count > 0; all = all.OfType<ToolStripDropDownItem>().SelectMany(i => i.DropDownItems.Cast<ToolStripItem>()).ToList())
+            {
+                ToolStripItem item = all.FirstOrDefault(i => i.Name == name);
+                if (item != null)
+                    return item;
+            }
+            throw new ArgumentException(name);
+        }
+
+        private void Click(string name)
+        {
+            Ui(() => { form.UpdateUi(null, EventArgs.Empty); Item(name).PerformClick(); });
+        }
+
+        private static IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is T)
+                    yield return (T)control;
+                foreach (T child in Find<T>(control))
+                    yield return child;
+            }
+        }
+
+        /// <summary>
+        /// Shift+Alt with each key, as the window sees them through KeyPreview.
+        /// </summary>
+        private void Keys(params Keys[] keys)
+        {
+            MethodInfo onKeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+            Ui(() =>
+            {
+                foreach (Keys key in keys)
+                    onKeyDown.Invoke(form, new object[] { new KeyEventArgs(key | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Alt) });
+            });
+        }
+
+        private void Drop(string file)
+        {
+            MethodInfo onDragDrop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
+            var data = new DataObject(DataFormats.FileDrop, new[] { file });
+            Ui(() => onDragDrop.Invoke(form, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) }));
+        }
+
+        private void Select(string node)
+        {
+            TreeView tree = Find<TreeView>(form).Single();
+            for (var all = tree.Nodes.Cast<TreeNode>().ToList(); all.Count > 0; all = all.SelectMany(n => n.Nodes.Cast<TreeNode>()).ToList())
+            {
+                if (all.Any(n => n.Text == node))
+                {
+                    Ui(() => tree.SelectedNode = all.First(n => n.Text == node));
+                    return;
+                }
+            }
+            throw new ArgumentException(node);
+        }
+
+        private T View<T>() where T : Control
+        {
+            return Find<T>(form).SingleOrDefault();
+        }
+
+        [Fact]
+        public void WindowOpensWithStartSelectorAndWithTheArchiveOfTheCommandLine()
+        {
+            Start();
+            Assert.True(View<StartSelector>().Visible);
+            Assert.Null(form.Archive);
+            Ui(form.Dispose);
+
+            Start(example);
+            Assert.Equal(12, form.Archive.Cfg.Header.ApplicationVersion);
+            Assert.Contains(Find<TreeView>(form).Single().Nodes.Cast<TreeNode>(), n => n.Text == "Setpoints");
+            Assert.Empty(messages);
+        }
+        [Fact]
+        public void ArchiveFirmwareAndPackageAreOpenedFromToolbarAndByDragAndDrop()
+        {
+            Start();
+            Answer(example);
+            Click("openToolStripButton");
+            Assert.Equal("Open", messages.Single());
+            Assert.Equal(2, form.Archive.History.Count);
+
+            string firmware = Documents("App", "IN-NT-1.2.nfw");
+            Drop(firmware);
+            Assert.Equal(firmware, View<FirmwareUpdate>().SelectedFirmware.FileName);
+
+            string package = Path.Combine(dir, "package.nca");
+            Directory.CreateDirectory(Path.Combine(dir, "App"));
+            File.Copy(firmware, Path.Combine(dir, "App", "IN-NT-1.3.nfw"));
+            Process.Start("tar", "-cf \"" + package + "\" -C \"" + dir + "\" App/IN-NT-1.3.nfw").WaitForExit();
+            Drop(package);
+            Assert.Equal("Package package.nca has been imported.", messages.Last());
+            Assert.True(File.Exists(Documents("App", "IN-NT-1.3.nfw")));
+        }
+
+        [Fact]
+        public void ArchiveIsSavedEncryptedAndOverwritingInTheDefaultFolderIsAsked()
+        {
+            string archive = Path.Combine(NanoEditPaths.GetDefaultArchivesDir(), "Saved.ain");
+            File.Copy(example, archive);
+            Start(archive);
+            form.Archive.Change();
+
+            Answer("No");
+            Click("saveToolStripMenuItem");
+            Assert.Equal("This overwrites an archive in the default folder. Go on?", messages.Single());
+            Assert.Equal(File.ReadAllText(example), File.ReadAllText(archive));
+
+            Answer("Yes");
+            Click("saveToolStripMenuItem");
+            Assert.Equal(2, messages.Count);
+            Assert.Contains("<Encrypted", File.ReadAllText(archive));
+            Assert.False(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void ArchiveIsSavedPlainWhenTheExtraSettingSaysSo()
+        {
+            string settings = Path.Combine(Paths.GetProductDataDir(ProgramCode.NanoEdit, false), "NE-ExtraSettings.xml");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("<savedecrypted>false", "<savedecrypted>true"));
+            Start(example);
+            string copy = Path.Combine(dir, "Plain.ain");
+            Answer(copy);
+            Click("saveAsToolStripMenuItem");
+            Assert.Contains("<History>", File.ReadAllText(copy));
+        }
+
+        [Fact]
+        public void ArchiveIsSavedIntoACustomFirmwareFileButNotIntoAShippedOne()
+        {
+            string shipped = Documents("App", "IN-NT-1.2.nfw");
+            string shippedText = File.ReadAllText(shipped);
+            Start(example);
+            Click("firmwareUpdateToolStripButton");
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(shipped));
+
+            string custom = Documents("App", "Custom.nfw");
+            Answer(custom);
+            Click("saveAsToolStripMenuItem");
+            var saved = new InteliNanoFirmware();
+            Assert.True(saved.LoadFromXml(custom, true));
+            Assert.Equal("netCustomFirmwares", saved.Group);
+            Assert.Equal(2, saved.GetArchive().History.Count);
+
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(shipped));
+            Answer(shipped, "OK");
+            Click("saveAsToolStripMenuItem");
+            Assert.Equal("A shipped firmware file can't be overwritten.", messages.Last());
+            Assert.Equal(shippedText, File.ReadAllText(shipped));
+        }
+
+        [Fact]
+        public void HistoryIsClearedByShiftAltCThenH()
+        {
+            Start(example);
+            Answer("Yes");
+            Keys(System.Windows.Forms.Keys.C, System.Windows.Forms.Keys.H);
+            Assert.Equal("Clear the alarm history of the archive?", messages.Single());
+            Assert.Empty(form.Archive.History);
+        }
+        [Fact]
+        public void SetpointIsEditedWithinItsLimits()
+        {
+            Start(example);
+            Select("Basic settings");
+            NumericUpDown temperature = Find<NumericUpDown>(View<SetpointsGroup>()).Single(n => n.Visible && n.Maximum == 120);
+            Assert.False(form.Archive.Changed);
+            Ui(() => temperature.Value = 100);
+            Assert.Equal(100, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
+            Assert.True(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void UserCurvePointsAreAddedRemovedExportedAndImported()
+        {
+            Start(example);
+            Select("User curve 1");
+            var curve = View<FenteVo.NanoEdit.Shared.NanoCurveEdit.NanoCurveEdit>();
+            Func<string, ToolStripItem> button = name => Find<ToolStrip>(curve).SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == name);
+            int points = form.Archive.Cfg.SubTables.Curves.Items[0].Points.Count;
+            Ui(() => button("curveEditToolStripAddPoint").PerformClick());
+            Assert.Equal(points + 1, form.Archive.Cfg.SubTables.Curves.Items[0].Points.Count);
+            Assert.True(form.Archive.Changed);
+
+            string file = Path.Combine(dir, "curve.xml");
+            Answer(file);
+            Ui(() => button("curveEditToolStripExportPoints").PerformClick());
+            Ui(() => button("curveEditToolStripRemovePoint").PerformClick());
+            Assert.Equal(points, form.Archive.Cfg.SubTables.Curves.Items[0].Points.Count);
+            Answer(file);
+            Ui(() => button("curveEditToolStripImportPoints").PerformClick());
+            Assert.Equal(points + 1, form.Archive.Cfg.SubTables.Curves.Items[0].Points.Count);
+        }
+
+        [Fact]
+        public void InputFunctionIsChosenOnTheBackPanel()
+        {
+            Start(example);
+            Select("BI1");
+            ComboBox function = Find<ComboBox>(View<IOEdit>()).First(c => c.Items.Count > 1);
+            object other = function.Items.Cast<object>().First(f => f != function.SelectedItem);
+            Ui(() => function.SelectedItem = other);
+            Assert.Same(other, form.Archive.Cfg.SubTables.Inputs.Items[0].LogicalInput);
+            Assert.True(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void IntroTextLineIsEdited()
+        {
+            Start(example);
+            Select("Intro text");
+            Ui(() => Find<TextBox>(View<FenteVo.NanoEdit.Shared.IntroTextEdit.IntroTextEdit>()).First().Text = "GENSET 1");
+            Assert.Equal("GENSET 1", form.Archive.Cfg.SubTables.IntroText.Lines[0].Text.Trim());
+            Assert.True(form.Archive.Changed);
+        }
+    }
+}
