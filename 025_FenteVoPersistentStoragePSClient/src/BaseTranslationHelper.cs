@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FenteVo.Cooperation;
 using FenteVo.PersistentStorageModules.Dto;
 
 namespace FenteVo.PersistentStorage.PSClient
@@ -7,7 +8,7 @@ namespace FenteVo.PersistentStorage.PSClient
     public class BaseTranslationHelper : BaseHelperClass
     {
         private const string SelectedLangItemId = "SelectedLanguage";
-        protected override CoreObjectType DataType => CoreObjectType.cot_TBaseConversionTableUi;
+        protected override CoreObjectType DataType => CoreObjectType.TranslationUi;
 
         #region Translations
 

@@ -42,19 +42,19 @@ namespace FenteVo.PersistentStorage.PSClient
         {
             switch (callbackType)
             {
-                case WcfConst.CallbackTypes.cbt_Add:
+                case WcfConst.CallbackTypes.DataAdd:
                     DataAdded?.Invoke(type, itemId);
                     break;
-                case WcfConst.CallbackTypes.cbt_Del:
+                case WcfConst.CallbackTypes.DataDel:
                     DataDeleted?.Invoke(type, itemId);
                     break;
-                case WcfConst.CallbackTypes.cbt_Update:
+                case WcfConst.CallbackTypes.DataUpd:
                     DataUpdated?.Invoke(type, itemId);
                     break;
-                case WcfConst.CallbackTypes.cbt_AddLinks:
+                case WcfConst.CallbackTypes.LinksAdd:
                     LinksAdded?.Invoke(type, itemId, links);
                     break;
-                case WcfConst.CallbackTypes.cbt_DelLinks:
+                case WcfConst.CallbackTypes.LinksDel:
                     LinksDeleted?.Invoke(type, itemId, links);
                     break;
             }
@@ -63,7 +63,7 @@ namespace FenteVo.PersistentStorage.PSClient
         public void OnGeneralBulkCallback(WcfConst.CallbackTypes callbackType,
             SerializableDictionary<CoreObjectType, List<Guid>> items)
         {
-            if (callbackType == WcfConst.CallbackTypes.cbt_Add)
+            if (callbackType == WcfConst.CallbackTypes.DataAdd)
             {
                 DataBulkAdded?.Invoke(items);
             }
@@ -84,7 +84,7 @@ namespace FenteVo.PersistentStorage.PSClient
         public void OnGeneralNoteCallback(WcfConst.CallbackNoteTypes callbackNoteType, Guid noteId = default,
             Guid dataId = default)
         {
-            GeneralNoteCallbackDistributor(callbackNoteType, CoreObjectType.cot_TNote, default, noteId, dataId);
+            GeneralNoteCallbackDistributor(callbackNoteType, CoreObjectType.Note, default, noteId, dataId);
         }
 
         public void OnGeneralNoteItemCallback(WcfConst.CallbackNoteTypes callbackNoteType, CoreObjectType type, Guid itemId)
@@ -93,30 +93,30 @@ namespace FenteVo.PersistentStorage.PSClient
         }
 
         public void GeneralNoteCallbackDistributor(WcfConst.CallbackNoteTypes callbackNoteType,
-            CoreObjectType type = CoreObjectType.cot_TNote, Guid itemId = default, Guid noteId = default,
+            CoreObjectType type = CoreObjectType.Note, Guid itemId = default, Guid noteId = default,
             Guid dataId = default)
         {
             switch (callbackNoteType)
             {
-                case WcfConst.CallbackNoteTypes.cbnt_Add:
+                case WcfConst.CallbackNoteTypes.NoteAdd:
                     NoteAdded?.Invoke(type, itemId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbnt_Del:
+                case WcfConst.CallbackNoteTypes.NoteDel:
                     NoteDeleted?.Invoke(noteId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbnt_AllDel:
+                case WcfConst.CallbackNoteTypes.NotesAllDel:
                     AllNotesDeleted?.Invoke(type, itemId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbnt_Update:
+                case WcfConst.CallbackNoteTypes.NoteUpdate:
                     NoteUpdated?.Invoke(noteId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbdt_AddNoteData:
+                case WcfConst.CallbackNoteTypes.NoteDataAdd:
                     NotesDataAdded?.Invoke(noteId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbdt_DelNoteData:
+                case WcfConst.CallbackNoteTypes.NoteDataDel:
                     NotesDataDeleted?.Invoke(noteId, dataId);
                     break;
-                case WcfConst.CallbackNoteTypes.cbdt_UpdateNoteData:
+                case WcfConst.CallbackNoteTypes.NoteDataUpdate:
                     NotesDataUpdated?.Invoke(noteId, dataId);
                     break;
             }

@@ -81,7 +81,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // not checked.
             Func<ArchiveDto, bool> isValidArchive = t =>
                 LiteEditClient.SupportedControllers.Any(x => x == t.ControllerType)
-                 && (t.BuildType == BuildTypes.Final || t.BuildType == BuildTypes.Beta);
+                 && (t.BuildType == BuildTypes.Release || t.BuildType == BuildTypes.Beta);
 
             return GetItems(isValidArchive, GetPsClientFromLiteEditClient(leClient));
         }

@@ -39,7 +39,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // AddItem and UpdateItem below stamp both values, so connections saved through this
             // helper show up here.
             Func<ConnectionDto, bool> isValidArchive = t =>
-                t.AppTypeCreated == LiteEditClient.AppType && t.ConnType == ConnTypes.Server;
+                t.AppTypeCreated == LiteEditClient.AppType && t.ConnType == ConnTypes.Standard;
 
             return GetItems(isValidArchive, GetPsClientFromLiteEditClient(leClient));
         }
@@ -193,7 +193,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         public bool AddItem(object item, LiteEditClient leClient)
         {
             ((ConnectionDto)item).AppTypeCreated = LiteEditClient.AppType;
-            ((ConnectionDto)item).ConnType = ConnTypes.Server;
+            ((ConnectionDto)item).ConnType = ConnTypes.Standard;
             return base.AddItem(item, GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -204,7 +204,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         public bool UpdateItem(object item, LiteEditClient leClient)
         {
             ((ConnectionDto)item).AppTypeCreated = LiteEditClient.AppType;
-            ((ConnectionDto)item).ConnType = ConnTypes.Server;
+            ((ConnectionDto)item).ConnType = ConnTypes.Standard;
             return base.UpdateItem(item, GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -216,7 +216,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             {
                 Name = name,
                 ControllerAddress = (uint)controllerAddress,
-                ConnType = ConnTypes.Server
+                ConnType = ConnTypes.Standard
             };
             // The password is wrapped only when given; null leaves it unset.
             if (userPassword != null)

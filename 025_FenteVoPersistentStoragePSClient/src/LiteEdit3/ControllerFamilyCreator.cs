@@ -326,7 +326,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                 return false;
             }
 
-            return psClient.GetFieldDataByGuid(CoreObjectType.Images, out data, item.Id);
+            return psClient.GetFieldDataByGuid(CoreObjectType.Image, out data, item.Id);
         }
 
 
@@ -338,7 +338,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             }
             Func<ImageDto, bool> filter = t => t.IsDefault && t.ImageType == ImageUseTypes.LiteEdit &&
                 t.Name == name;
-            var imgs = psClient.Select(CoreObjectType.Images, filter);
+            var imgs = psClient.Select(CoreObjectType.Image, filter);
             if (imgs == null || imgs.Count == 0)
             {
                 return null;
@@ -371,7 +371,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             {
                 return false;
             }
-            if (psClient.GetFieldDataByGuid(CoreObjectType.ConfFiles, out var data, item.Id) && data != null)
+            if (psClient.GetFieldDataByGuid(CoreObjectType.ConfFile, out var data, item.Id) && data != null)
             {
                 using (Stream s = new MemoryStream(data))
                 {
@@ -390,7 +390,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             }
             Func<ConfFileDto, bool> filter = t => t.IsDefault && t.GroupConfFiles == "ConfigFiles" &&
                 t.KeyName == "LEControllerFamilies";
-            var psItems = psClient.Select(CoreObjectType.ConfFiles, filter);
+            var psItems = psClient.Select(CoreObjectType.ConfFile, filter);
             if (psItems == null || psItems.Count == 0)
             {
                 return null;

@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
     public class CtrlWinTemplateHelper: BaseLiteEditHelperClass
     {
 
-        protected override CoreObjectType DataType => CoreObjectType.ControlWindows;
+        protected override CoreObjectType DataType => CoreObjectType.ControlWindow;
 
         private static readonly CtrlWinTemplateHelper Instance = new CtrlWinTemplateHelper();
 

@@ -10,7 +10,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
     public class CurveHelper: BaseLiteEditHelperClass
     {
 
-        protected override CoreObjectType DataType => CoreObjectType.Curves;
+        protected override CoreObjectType DataType => CoreObjectType.Curve;
 
         private static readonly CurveHelper Instance = new CurveHelper();
 

@@ -16,7 +16,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         private EcuFileHelper()
         { }
 
-        protected override CoreObjectType DataType => CoreObjectType.Ecu;
+        protected override CoreObjectType DataType => CoreObjectType.EcuFile;
 
         public static EcuFileHelper GetInstance()
         {

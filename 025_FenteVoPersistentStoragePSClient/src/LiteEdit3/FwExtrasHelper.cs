@@ -9,7 +9,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
     /// </summary>
     public class FwExtrasHelper : BaseLiteEditHelperClass
     {
-        protected override CoreObjectType DataType => CoreObjectType.FwExtrasPackage;
+        protected override CoreObjectType DataType => CoreObjectType.FwExtras;
         private static readonly FwExtrasHelper Instance = new FwExtrasHelper();
 
         private FwExtrasHelper()
@@ -27,7 +27,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // of its type.
             bool Predicate(FwExtrasDto x) => true;
 
-            return GetItems(Predicate,
+            return GetItems<FwExtrasDto>(Predicate,
                             GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -35,7 +35,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(FwExtrasDto x) => (x.ExtraType == typeOfExtraContent);
 
-            return GetItems(Predicate,
+            return GetItems<FwExtrasDto>(Predicate,
                             GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -44,7 +44,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(FwExtrasDto x) => ((x.ExtraType == typeOfExtraContent) && (x.KeyName == keyName));
 
-            return GetOneItem(Predicate,
+            return GetOneItem<FwExtrasDto>(Predicate,
                               out fieldData,
                               GetPsClientFromLiteEditClient(leClient));
         }
@@ -55,7 +55,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(FwExtrasDto x) => (x.Id == id);
 
-            return GetOneItem(Predicate,
+            return GetOneItem<FwExtrasDto>(Predicate,
                               out fieldData,
                               GetPsClientFromLiteEditClient(leClient));
         }

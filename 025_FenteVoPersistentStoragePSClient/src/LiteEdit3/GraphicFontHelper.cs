@@ -28,7 +28,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // version; otherwise System.Version == compares by value, so 1.2 does not match 1.2.0.
             bool Match(GraphicFontDto t) => (t.SuppDisplays != null) && t.SuppDisplays.Contains(display) &&
                                             ((formatVersion == null) || (t.FormatVersion == formatVersion));
-            return GetItems(Match,
+            return GetItems<GraphicFontDto>(Match,
                             GetPsClientFromLiteEditClient(leClient));
         }
 

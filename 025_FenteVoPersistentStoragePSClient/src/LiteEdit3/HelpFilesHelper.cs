@@ -48,7 +48,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                 return false;
             }
 
-            List<HelpDto> candidates = GetItems(Match,
+            List<HelpDto> candidates = GetItems<HelpDto>(Match,
                                                 GetPsClientFromLiteEditClient(leClient));
 
             if ((candidates == null) || (candidates.Count == 0))

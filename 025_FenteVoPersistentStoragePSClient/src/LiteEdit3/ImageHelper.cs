@@ -30,7 +30,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(ImageDto x) => true;
 
-            return GetItems(Predicate,
+            return GetItems<ImageDto>(Predicate,
                             GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -39,7 +39,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(ImageDto x) => (x.ImageType == imageType);
 
-            return GetItems(Predicate,
+            return GetItems<ImageDto>(Predicate,
                             GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -47,7 +47,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(ImageDto x) => (x.ImageType == ImageUseTypes.Ecu);
 
-            return GetItems(Predicate,
+            return GetItems<ImageDto>(Predicate,
                             GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -74,7 +74,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                                           && x.Parents.ContainsKey(CoreObjectType.EcuFile)
                                           && x.Parents[CoreObjectType.EcuFile].Contains(ecuId);
 
-            return GetOneItem(Predicate,
+            return GetOneItem<ImageDto>(Predicate,
                               out fieldData,
                               GetPsClientFromLiteEditClient(leClient));
         }
@@ -85,7 +85,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // This overload fetches only the dto, not the image bytes.
             bool Predicate(ImageDto x) => x.FdFileName == imageFileName;
 
-            return GetOneItem(Predicate,
+            return GetOneItem<ImageDto>(Predicate,
                               GetPsClientFromLiteEditClient(leClient));
         }
 
@@ -94,7 +94,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             bool Predicate(ImageDto x) => x.FdFileName == imageFileName;
 
-            return GetOneItem(Predicate,
+            return GetOneItem<ImageDto>(Predicate,
                               out fieldData,
                               GetPsClientFromLiteEditClient(leClient));
         }
@@ -104,12 +104,12 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         {
             // Flag images are matched by file name without directory or extension. For example,
             // "1033.png" matches languageLcid 1033.
-            bool Predicate(ImageDto x) => ((x.ImageType == ImageUseTypes.Flag) &&
+            bool Predicate(ImageDto x) => ((x.ImageType == ImageUseTypes.Language) &&
                                            (System.IO.Path.GetFileNameWithoutExtension(x.FdFileName) == languageLcid.ToString()));
 
             byte[] data;
             // The matched dto is discarded and only its data is returned.
-            GetOneItem(Predicate,
+            GetOneItem<ImageDto>(Predicate,
                        out data,
                        GetPsClientFromLiteEditClient(leClient));
             return data;

@@ -32,7 +32,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                 // A manual matches if any of its supported controllers has a type in
                 // LiteEditClient.SupportedControllers, or if its application type equals the
                 // client's. Manuals of type Unknown are always dropped.
-                if ((t.SuppControllerIds?.Find(ci => LiteEditClient.SupportedControllers.Any(x => x == ci.ControllerType)) != null || t.ApplicationType == LiteEditClient.AppType) && t.ManualType != ManualTypes.Unknown)
+                if ((t.SuppControllerIds?.Find(ci => LiteEditClient.SupportedControllers.Any(x => x == ci.ControllerType)) != null || t.ApplicationType == LiteEditClient.AppType) && t.ManualType != ManualTypes.Other)
                 {
                     // With no LCID, manuals in every language pass. Otherwise only an exact LCID
                     // match passes.
@@ -77,7 +77,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
 
         public ManualDto GetAppGuide(out string filePath, int? languageLcid = null, LiteEditClient leClient = null)
         {
-            var appGuides = GetManualsByType(ManualTypes.ApplicationGuide, languageLcid, leClient);
+            var appGuides = GetManualsByType(ManualTypes.AppGuide, languageLcid, leClient);
             // Language fallback: if nothing matches the requested LCID, retry once with 1033
             // (English). If 1033 was the one asked for, retry with null, which means any language.
             // The recursion ends because a null LCID never recurses.
@@ -126,7 +126,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                 // controllerType, applicationType and applicationBranch all together.
                 if ((t.SuppControllerIds != null)
                     && t.SuppControllerIds.Find(ci => ci.ControllerType == controllerType && ci.ApplicationType == applicationType && ci.ApplicationBranch == applicationBranch) != null
-                    && t.ManualType == ManualTypes.ReferenceGuide)
+                    && t.ManualType == ManualTypes.RefGuide)
 
                 {
                     if (languageLcid != null)

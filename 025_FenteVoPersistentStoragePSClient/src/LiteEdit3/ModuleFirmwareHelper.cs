@@ -13,7 +13,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         //Using singleton here because nothing is in constructor...
         private static readonly ModuleFirmwareHelper Instance = new ModuleFirmwareHelper();
 
-        protected override CoreObjectType DataType { get { return CoreObjectType.FirmwareModule; } }
+        protected override CoreObjectType DataType { get { return CoreObjectType.FwModule; } }
 
         private ModuleFirmwareHelper()
         {

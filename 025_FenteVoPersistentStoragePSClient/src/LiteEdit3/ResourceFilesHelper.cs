@@ -22,7 +22,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         /// </summary>
         private const string DefaultKey = "Default";
 
-        protected override CoreObjectType DataType { get { return CoreObjectType.ResourceFile; } }
+        protected override CoreObjectType DataType { get { return CoreObjectType.ConfFile; } }
 
         private ResourceFilesHelper()
         {

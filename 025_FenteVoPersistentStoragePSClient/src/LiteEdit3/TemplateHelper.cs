@@ -115,10 +115,10 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // All accepts any value; otherwise Equal, Lower and Higher each accept one comparison
             // outcome. For example, Equal|Lower accepts a stored version 1.0 against a requested
             // 2.0, because compareTo is negative.
-            if (validationType.HasFlag(ValueValidationType.All) ||
-               (validationType.HasFlag(ValueValidationType.Equal) && compareTo == 0) ||
-               (validationType.HasFlag(ValueValidationType.Lower) && compareTo < 0) ||
-               (validationType.HasFlag(ValueValidationType.Higher)) && compareTo > 0)
+            if (validationType.HasFlag(ValueValidationType.AllValues) ||
+               (validationType.HasFlag(ValueValidationType.EqualValue) && compareTo == 0) ||
+               (validationType.HasFlag(ValueValidationType.LowerThanValue) && compareTo < 0) ||
+               (validationType.HasFlag(ValueValidationType.HigherThanValue)) && compareTo > 0)
                 return true;
             return false;
 

@@ -23,7 +23,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         /// </summary>
         private readonly BaseTranslationHelper _baseTranslationHelper;
         /// <inheritdoc />
-        protected override CoreObjectType DataType => CoreObjectType.LiteEditTranslation;
+        protected override CoreObjectType DataType => CoreObjectType.TranslationUi;
 
         #endregion //Variables
 
