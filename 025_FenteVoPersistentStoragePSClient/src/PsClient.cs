@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
@@ -140,7 +141,7 @@ namespace FenteVo.PersistentStorage.PSClient
 
         private static bool IsServerLost(Exception ex)
         {
-            return (ex is CommunicationException && !(ex is FaultException)) || ex is TimeoutException;
+            return (ex is CommunicationException && !(ex is FaultException)) || ex is TimeoutException || ex is SocketException;
         }
 
         private void Abort()

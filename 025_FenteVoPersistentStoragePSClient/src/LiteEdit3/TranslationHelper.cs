@@ -45,6 +45,15 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         }
 
         /// <summary>
+        /// The inner translation helper, which does the work, gets the same client.
+        /// </summary>
+        public override void RegisterPsClient(PsClient client, WcfEventClient eventClient = null)
+        {
+            base.RegisterPsClient(client, eventClient);
+            _baseTranslationHelper.RegisterPsClient(client, eventClient);
+        }
+
+        /// <summary>
         /// Gets all translations.
         /// </summary>
         /// <returns></returns>
