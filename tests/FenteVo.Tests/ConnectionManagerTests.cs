@@ -228,6 +228,13 @@ namespace FenteVo.Tests
             Assert.True(DatabaseFacade.IsLegitimateConnection("NanoEdit", ControllerType.InteliNano));
             Assert.False(DatabaseFacade.IsLegitimateConnection("Monitor", ControllerType.InteliNano));
             Assert.False(DatabaseFacade.IsRestricted(ControllerType.ID));
+
+            // The named command arguments apply to every controller; the ID table describes no engine or breaker command.
+            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _);
+            var start = DatabaseFacade.GetCommands(connection, false).Single(command => command.Name == "Start");
+            Assert.Equal(CommandNumber.Engine, start.Number);
+            Assert.Equal(Controller.Common.CommandArgument.Start, start.Argument);
+            Assert.Empty(DatabaseFacade.GetCommands(connection, true));
         }
     }
 }
