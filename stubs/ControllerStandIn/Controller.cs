@@ -36,6 +36,7 @@ namespace FenteVo.ControllerStandIn
         private uint _commandArgument;
         private ushort _access;
         private ushort _readIndex;
+        private int _setpointWrites;
 
         /// <param name="passwords">The passwords of levels 1, 2, 3…</param>
         public Controller(string archivePath, IList<string> passwords)
@@ -69,7 +70,7 @@ namespace FenteVo.ControllerStandIn
                     switch (request.MessageOperation)
                     {
                         case Message.Operation.SendMe:
-                            session.PendingRead = session.Read(request.CommunicationObject) ?? Read(request.CommunicationObject);
+                            session.PendingRead = session.Read(request.CommunicationObject) ?? Read(request.CommunicationObject, session);
                             session.ReadBlock = 0;
                             if (session.PendingRead.Length <= session.BlockLength)
                             {
@@ -118,8 +119,17 @@ namespace FenteVo.ControllerStandIn
             return reply;
         }
 
-        private byte[] Read(C communicationObject)
+        private byte[] Read(C communicationObject, Session session)
         {
+            if (communicationObject == C.CommunicationState)
+            {
+                // A setpoint written since this connection last asked is a changed P parameter.
+                var state = CommunicationState.Load(BitConverter.ToUInt32(_archive.ReadObject(communicationObject, null, new EmptyContext()), 0));
+                state.IsPParameterChanged = session.SetpointWritesSeen != _setpointWrites;
+                session.SetpointWritesSeen = _setpointWrites;
+                return BitConverter.GetBytes(state.Save());
+            }
+
             if (communicationObject == C.CommandArgument) return BitConverter.GetBytes(_commandArgument);
             if (communicationObject == C.PasswordForWrite) return BitConverter.GetBytes(_access);
             if (communicationObject == C.ProgramResult) return BitConverter.GetBytes((ushort)_programResult);
@@ -206,10 +216,18 @@ namespace FenteVo.ControllerStandIn
                 var setpoint = _archive.SetpointsData.Find(communicationObject);
                 if (setpoint == null)
                 {
-                    throw new ConnectionException(_archive.ValuesData.Find(communicationObject) != null ? ControllerError.NotAllowedAccess : ControllerError.NonExistingCommunicationObject, communicationObject);
+                    if (_archive.ValuesData.Find(communicationObject) != null)
+                    {
+                        throw new ConnectionException(ControllerError.NotAllowedAccess, communicationObject);
+                    }
+
+                    // The objects that an archive connection derives from the archive (history window, …).
+                    _archive.WriteObject(communicationObject, null, data, new EmptyContext());
+                    return;
                 }
 
                 setpoint.Storage = WithoutPassword(data, setpoint.Storage.Length);
+                _setpointWrites++;
                 Save();
             }
         }

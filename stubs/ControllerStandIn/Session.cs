@@ -36,6 +36,7 @@ namespace FenteVo.ControllerStandIn
         public int ReadBlock { get; set; }
         public List<byte> BlockWrite { get; } = new List<byte>();
         public byte[] Nonce { get; protected set; } = new byte[0];
+        public int SetpointWritesSeen { get; set; }
 
         /// <summary>
         /// The objects that the connection itself answers, or null for the controller's.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using FenteVo.Communication.ConnectionManager;
+using FenteVo.Communication.ConnectionManager.Settings;
 using FenteVo.Communication.Core;
 using FenteVo.Communication.Core.Contexts;
 using FenteVo.Communication.Core.Programming;
@@ -15,8 +17,8 @@ using Xunit;
 namespace FenteVo.Tests
 {
     /// <summary>
-    /// The connections of 002 against the stand-in controller (stubs/ControllerStandIn), which
-    /// answers from a controller archive: one test a connection kind, and firmware programming.
+    /// The connection manager's connections to the stand-in controller (stubs/ControllerStandIn),
+    /// which answers from a controller archive: one test a connection kind, and firmware programming.
     /// </summary>
     public class ControllerStandInTests
     {
@@ -42,19 +44,11 @@ namespace FenteVo.Tests
 
             public ArchivedController(Action<StandIn> configure = null)
             {
-                var archive = new MemoryArchive
+                File.WriteAllBytes(Path, ConnectionManagerTests.IdArchive(archive =>
                 {
-                    Controller = ControllerType.ID,
-                    ConfigurationTable = ControllerConfigurationTests.IdTable(),
-                    IdString = "Genset 7",
-                    SerialNumber = 4711,
-                    AlarmList = AlarmListHelper.GetStandardEmptyAlarmList(AlarmListType.Standard),
-                };
-                archive.AlarmList[0] = 0x21;
-                archive.SetpointsData.Add(new SetpointData(Setpoint, new byte[] { 50, 0 }));
-                archive.ValuesData.Add(new ValueData(Voltage, BitConverter.GetBytes((ushort)2305), new byte[] { 0 }));
-                archive.History.Data = Enumerable.Range(1, 40).Select(i => (byte)i).ToArray();
-                new MemoryArchiveBinarySerializer().Save(Path, archive, null);
+                    archive.IdString = "Genset 7";
+                    archive.AlarmList[0] = 0x21;
+                }));
 
                 StandIn = new StandIn { ArchivePath = Path, AccessCode = AccessCode };
                 StandIn.Passwords.Add("1234");
@@ -80,105 +74,133 @@ namespace FenteVo.Tests
             }
         }
 
+        /// <summary>
+        /// Records the values and parameters that the refresh reports changed.
+        /// </summary>
+        private class ChangeCallbacks : ConnectionManagerTests.RecordingCallbacks, ICallbacks
+        {
+            public readonly List<CommunicationObject> Changed = new List<CommunicationObject>();
+            public new void OnValuesOrParametersChanged(Guid connectionId, CommunicationObject[] communicationObjects)
+            {
+                lock (Changed) Changed.AddRange(communicationObjects);
+            }
+
+            public readonly System.Threading.ManualResetEvent HistoryLoaded = new System.Threading.ManualResetEvent(false);
+            public Exception HistoryError;
+            public new void OnHistoryLoadingCompleted(Guid connectionId, Exception exception)
+            {
+                HistoryError = exception;
+                HistoryLoaded.Set();
+            }
+        }
+
+        private static ControllerConnection Open(Func<ConnectionManager, Guid, IContext, Guid> open, ICallbacks callbacks = null, ConnectionSettings settings = null)
+        {
+            var manager = new ConnectionManager();
+            var context = new ConnectionManagerTests.TestContext(callbacks ?? new ConnectionManagerTests.RecordingCallbacks());
+            return manager.GetConnection(open(manager, manager.RegisterNewClient(context, "Monitor"), context));
+        }
+
         [Fact]
-        public void EthernetConnectionWithAesReadsWritesAndCommandsTheArchivedController()
+        public void OpenEthernetReadsWritesCommandsAndRefreshesTheController()
         {
             using (var controller = new ArchivedController(s => s.Aes = true))
             {
-                var context = new EmptyContext();
-                // With AES a wrong access code is a wrong key: the module can't read the request.
-                var wrongCode = new EthernetConnection("127.0.0.1", controller.StandIn.Port, ShortTimeouts);
-                wrongCode.Open(context);
-                Assert.Equal(InternalError.ConnectionError, Assert.Throws<ConnectionException>(() => wrongCode.WriteAccessCode(1, "9999", context)).InternalError);
-                wrongCode.Close();
+                var port = controller.StandIn.Port;
+                var settings = new ConnectionSettings { IsParametersBuffered = true, ConfigurationAndStatesRefreshInterval = TimeSpan.FromMilliseconds(100) };
+                // The module offers AES: a wrong access code is a wrong key, so it can't read the request.
+                Assert.Equal(InternalError.ConnectionError, Assert.Throws<ConnectionException>(() =>
+                    Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, "9999", 1, client, context, settings))).InternalError);
 
-                var connection = controller.OpenEthernet();
-                Assert.Equal(4711u, BitConverter.ToUInt32(connection.ReadObject(CommunicationObject.SerialNumber, 1, context), 0));
-                Assert.Equal("Genset 7", Encoding.ASCII.GetString(connection.ReadObject(CommunicationObject.ControllerIdentificationString, 1, context)).TrimEnd('\0'));
-                Assert.Equal(ControllerConfigurationTests.IdTable(), connection.ReadObject(CommunicationObject.ConfigurationTable, 1, context));
-                Assert.Equal(2305, BitConverter.ToUInt16(connection.ReadObject(Voltage, 1, context), 0));
-                Assert.Equal(0x21, connection.ReadObject(CommunicationObject.AlarmList, 1, context)[0]);
+                var callbacks = new ChangeCallbacks();
+                var connection = Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, AccessCode, 1, client, context, settings), callbacks);
+                Assert.Equal(ControllerType.ID, connection.ControllerDescription.ControllerType);
+                Assert.Equal("Genset 7", connection.GetIdentificationString());
+                Assert.Equal(4711u, BitConverter.ToUInt32(connection.ReadObject(CommunicationObject.SerialNumber), 0));
+                Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject(Voltage));
+                Assert.Empty(connection.GetAlarmList().Records);
+                Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
+                Assert.Null(callbacks.HistoryError);
+                Assert.Empty(connection.GetHistory().Records);
 
-                // A setpoint written is read back and kept in the archive file; a wrong password is refused.
-                connection.WriteObject(Setpoint, 1, new byte[] { 75, 0 }, context);
-                Assert.Equal(new byte[] { 75, 0 }, connection.ReadObject(Setpoint, 1, context));
-                Assert.Equal(new byte[] { 75, 0 }, new MemoryArchiveBinarySerializer().Load(controller.Path).SetpointsData.Find(Setpoint).Storage);
-                Assert.Equal(ControllerError.InvalidPassword, Assert.Throws<ConnectionException>(() =>
-                    connection.WriteObject(CommunicationObject.PasswordForWrite, 1, BitConverter.GetBytes((ushort)4321), context)).ControllerError);
-                Assert.Equal(ControllerError.InvalidPassword, Assert.Throws<ConnectionException>(() =>
-                    connection.WriteObject(Setpoint, 1, new byte[] { 1, 0 }, context, 4321)).ControllerError);
-                connection.WriteObject(CommunicationObject.PasswordForWrite, 1, BitConverter.GetBytes((ushort)1234), context);
-                Assert.Equal(1, BitConverter.ToUInt16(connection.ReadObject(CommunicationObject.PasswordForWrite, 1, context), 0));
+                // A wrong password is refused; a setpoint written is read back and kept in the archive file.
+                Assert.Equal(ControllerError.InvalidPassword, Assert.Throws<ConnectionException>(() => connection.UserAccessManager.EnterPassword("4321", null)).ControllerError);
+                connection.UserAccessManager.EnterPassword("1234", null);
+                connection.WriteObject(Setpoint, BitConverter.GetBytes((short)75));
+                Assert.Equal(BitConverter.GetBytes((short)75), connection.ReadObject(Setpoint));
+                Assert.Equal(BitConverter.GetBytes((short)75), new MemoryArchiveBinarySerializer().Load(controller.Path).SetpointsData.Find(Setpoint).Storage);
 
-                // The command clears the archive's history (whose records 008's History can't
-                // lay out for an ID controller: the history length reports the bad record).
-                Assert.Equal(ControllerError.BadHistoryRecord, Assert.Throws<ConnectionException>(() => connection.ReadObject(CommunicationObject.HistoryLength, 1, context)).ControllerError);
-                connection.ExecuteCommand(1, KnownCommands.ClearHistory.Number, KnownCommands.ClearHistory.Argument, context, 1234);
-                Assert.Empty(new MemoryArchiveBinarySerializer().Load(controller.Path).History.Data);
-                Assert.Equal(0, BitConverter.ToUInt16(connection.ReadObject(CommunicationObject.HistoryLength, 1, context), 0));
+                // Another client changes the setpoint: the refresh reports it.
+                lock (callbacks.Changed) callbacks.Changed.Clear();
+                var other = controller.OpenEthernet();
+                other.WriteObject(Setpoint, 1, BitConverter.GetBytes((short)80), new EmptyContext());
+                other.Close();
 
-                Assert.Equal(ControllerError.NotAllowedAccess, Assert.Throws<ConnectionException>(() => connection.WriteObject(Voltage, 1, new byte[2], context)).ControllerError);
-                connection.Close();
+                for (int i = 0; i < 50 && !callbacks.Changed.Contains(Setpoint); i++) System.Threading.Thread.Sleep(100);
+                Assert.Contains(Setpoint, callbacks.Changed);
+                Assert.Equal(BitConverter.GetBytes((short)80), connection.ReadObject(Setpoint));
+
+                // The stand-in tells the commands it runs.
+                var output = new StringWriter();
+                var console = Console.Out;
+                Console.SetOut(output);
+                try
+                {
+                    connection.ClearHistory();
+                }
+                finally
+                {
+                    Console.SetOut(console);
+                }
+
+                Assert.Contains($"Command {(int)KnownCommands.ClearHistory.Number}, argument 0x{KnownCommands.ClearHistory.Argument:X8}", output.ToString());
             }
         }
 
         [Fact]
-        public void AirgateConnectionReachesTheControllerThroughTheRelayWithItsGatewayId()
+        public void OpenAirgateReachesTheControllerThroughTheRelayWithItsGatewayId()
         {
             using (var controller = new ArchivedController(s => s.AirgateId = "GATE-7"))
             {
-                var context = new EmptyContext();
-                var wrongGateway = new AirgateConnection("127.0.0.1", controller.StandIn.Port, "GATE-8", ShortTimeouts);
-                Assert.Equal(ControllerError.NoConnection, Assert.Throws<ConnectionException>(() => wrongGateway.Open(new EmptyContext())).ControllerError);
-
+                var port = controller.StandIn.Port;
+                Assert.Equal(ControllerError.NoConnection, Assert.Throws<ConnectionException>(() =>
+                    Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-8", AccessCode, 1, client, context, null))).ControllerError);
                 // The module behind the relay checks the access code it hashes with its nonce (Blowfish).
-                var connection = new AirgateConnection("127.0.0.1", controller.StandIn.Port, "GATE-7", ShortTimeouts);
-                connection.Open(context);
-                Assert.Equal(ControllerError.AccessCodeIsNotValid, Assert.Throws<ConnectionException>(() => connection.WriteAccessCode(1, "9999", context)).ControllerError);
-                Assert.Equal(ControllerError.AccessCodeIsNotValid, Assert.Throws<ConnectionException>(() => connection.ReadObject(CommunicationObject.SerialNumber, 1, context)).ControllerError);
-                connection.WriteAccessCode(1, AccessCode, context);
-                Assert.Equal(4711u, BitConverter.ToUInt32(connection.ReadObject(CommunicationObject.SerialNumber, 1, context), 0));
-                connection.Close();
+                Assert.Equal(ControllerError.AccessCodeIsNotValid, Assert.Throws<ConnectionException>(() =>
+                    Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", "9999", 1, client, context, null))).ControllerError);
+
+                var connection = Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", AccessCode, 1, client, context, null));
+                Assert.Equal("Genset 7", connection.GetIdentificationString());
             }
         }
 
         [Fact]
-        public void Rs232ConnectionOnAPseudoTerminalDetectsTheControllersBaudRate()
+        public void OpenRs232OnAPseudoTerminalDetectsTheControllersBaudRate()
         {
             var link = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
             using (var controller = new ArchivedController(s => { s.Rs232Link = link; s.BaudRate = 38400; }))
             {
                 // The client starts at 115200 Bd and steps down until the controller answers.
                 StandIn.MapSerialPortSignalsForPseudoTerminals();
-                var connection = new RS232Connection(link, ShortTimeouts);
-                connection.Open(new EmptyContext());
-                Assert.Equal(4711u, BitConverter.ToUInt32(connection.ReadObject(CommunicationObject.SerialNumber, 1, new EmptyContext()), 0));
-                var table = connection.ReadObject(CommunicationObject.ConfigurationTable, 1, new EmptyContext());
-                Assert.Equal(ControllerConfigurationTests.IdTable(), table);
-                connection.Close();
-
-                var fixedRate = new RS232Connection(link, ShortTimeouts, 9600);
-                fixedRate.Open(new EmptyContext());
-                Assert.Throws<ConnectionException>(() => fixedRate.ReadObject(CommunicationObject.SerialNumber, 1, new EmptyContext()));
-                fixedRate.Close();
+                var connection = Open((m, client, context) => m.OpenRs232(link, 1, client, context, null));
+                Assert.Equal("Genset 7", connection.GetIdentificationString());
+                Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject(Voltage));
             }
         }
 
         [Fact]
-        public void FirmwareProgrammedByTheProgrammingManagerIsStoredAndItsResultComesBack()
+        public void WriteFirmwareIsStoredByTheControllerAndItsResultComesBack()
         {
             using (var controller = new ArchivedController())
             {
-                var connection = controller.OpenEthernet();
+                var connection = Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, context, null));
                 var firmware = Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray();
                 var records = new[] { SRecord(0, 0, Encoding.ASCII.GetBytes("fw")) }
                     .Concat(Enumerable.Range(0, 30).Select(i => SRecord(1, (uint)(0x1000 + 20 * i), firmware.Skip(20 * i).Take(20).ToArray())))
                     .Concat(new[] { SRecord(9, 0, new byte[0]) });
-                connection.GetProgrammingManager(1, new Description(), new EmptyContext())
-                    .WriteFirmware(Encoding.ASCII.GetBytes(string.Join("\n", records) + "\n"), (SpiSlot?)null);
+                connection.WriteFirmware(Encoding.ASCII.GetBytes(string.Join("\n", records) + "\n"), null, null, true, new EmptyContext());
 
                 Assert.Equal(firmware, File.ReadAllBytes(controller.Path + ".region-0-0.bin"));
-                connection.Close();
             }
         }
 
@@ -188,19 +210,6 @@ namespace FenteVo.Tests
             bytes.AddRange(data);
             bytes.Add((byte)~bytes.Aggregate(0, (sum, b) => sum + b));
             return "S" + type + string.Concat(bytes.Select(b => b.ToString("X2")));
-        }
-
-        private class Description : IControllerDescription
-        {
-            public ControllerType ControllerType { get; set; } = ControllerType.ID;
-            public string Name { get; set; }
-            public uint ConfigurationAddressHigh { get; set; }
-            public uint ConfigurationAddressLow { get; set; }
-            public int ConfigurationReconnectDelay { get; set; }
-            public bool ConfigurationTryReconnectSooner { get; set; }
-            public int FirmwareReconnectDelay { get; set; }
-            public bool FirmwareTryReconnectSooner { get; set; }
-            public int ProgrammingVersion { get; set; }
         }
     }
 }

@@ -79,7 +79,7 @@ namespace FenteVo.Communication.ConnectionManager.Settings
         private TimeoutSettings GetMergedTimeouts(
             Func<IConnectionSettings, IDictionary<TimeoutMode, TimeSpan>> timeoutsProvider)
         {
-            return new TimeoutSettings(EnumUtils.GetValues<TimeoutMode>().ToDictionary(mode => mode,
+            return new TimeoutSettings(EnumUtils.GetValues<TimeoutMode>().Distinct().ToDictionary(mode => mode,
                 mode => GetValue(settings => GetValueOrNull(mode, settings))));
 
             TimeSpan? GetValueOrNull(TimeoutMode mode, IConnectionSettings settings)
