@@ -9,11 +9,14 @@ using FenteVo.Communication.Core.Contexts;
 using FenteVo.Controller.Archives;
 using FenteVo.Controller.Common;
 using FenteVo.Cooperation;
+using FenteVo.Controller.DataTypes;
 using FenteVo.GlobalShared;
 using Xunit;
 
 namespace FenteVo.Tests
 {
+    using Entities = FenteVo.Controller.Entities;
+
     public class ConnectionManagerTests
     {
         internal class RecordingCallbacks : ProxyCallbacks
@@ -72,11 +75,28 @@ namespace FenteVo.Tests
             return manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(archive), "archive", context, null));
         }
 
+        /// <summary>
+        /// The history is loaded in the background after the connection opens.
+        /// </summary>
+        internal static Entities.History WaitForHistory(ControllerConnection connection)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return connection.GetHistory();
+                }
+                catch (ConnectionException) when (attempt < 50)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+        }
+
         [Fact]
         public void ArchiveGivesValuesSetpointsHistoryAndAlarms()
         {
-            var callbacks = new RecordingCallbacks();
-            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _, callbacks);
+            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _);
 
             Assert.Equal(ControllerType.ID, connection.ControllerDescription.ControllerType);
             Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject((CommunicationObject)8202));
@@ -84,8 +104,113 @@ namespace FenteVo.Tests
             Assert.Equal(BitConverter.GetBytes((short)55), connection.ReadObject((CommunicationObject)8276));
             Assert.Equal("Genset 1", connection.GetIdentificationString());
             Assert.Empty(connection.GetAlarmList().Records);
-            Assert.NotNull(connection.GetHistory());
-            Assert.NotEmpty(callbacks.States);
+            Assert.Same(connection.Configuration, WaitForHistory(connection).Configuration);
+        }
+
+        [Fact]
+        public void ClientsSharingAConnectionGetItsCallbacks()
+        {
+            var manager = new ConnectionManager();
+            var first = new RecordingCallbacks();
+            var second = new RecordingCallbacks();
+            var connection = Open(manager, "Monitor", IdArchive(), out _, first);
+            Assert.Same(connection, Open(manager, "Scada", IdArchive(), out _, second));
+            lock (first.States) first.States.Clear();
+
+            connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
+            lock (first.States) Assert.NotEmpty(first.States);
+            lock (second.States) Assert.NotEmpty(second.States);
+        }
+
+        [Fact]
+        public void SetpointWrittenToAnArchiveIsInItsBinaryArchive()
+        {
+            var manager = new ConnectionManager();
+            var connection = Open(manager, "Monitor", IdArchive(), out _);
+
+            connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
+            Assert.Equal(BitConverter.GetBytes((short)60), connection.ReadObject((CommunicationObject)8276));
+            // A value is no setpoint: the archive refuses it.
+            Assert.Throws<ConnectionException>(() => connection.WriteObject((CommunicationObject)8202, new byte[2]));
+
+            var stream = connection.GetBinaryArchive(ArchiveContentType.ArchiveWithoutLogs);
+            stream.Position = 0;
+            var saved = new MemoryArchiveBinarySerializer().Deserialize(stream);
+            Assert.Equal(ControllerType.ID, saved.Controller);
+            Assert.Equal(BitConverter.GetBytes((short)60), saved.SetpointsData.Find((CommunicationObject)8276).Storage);
+            Assert.Equal(BitConverter.GetBytes((ushort)2300), saved.ValuesData.Find((CommunicationObject)8202).Storage);
+            Assert.Equal(4711u, saved.SerialNumber);
+        }
+
+        [Fact]
+        public void RestrictedControllerIsOpenedOnlyByItsLegitimateClient()
+        {
+            var manager = new ConnectionManager();
+            var nanoArchive = IdArchive(archive => archive.Controller = ControllerType.InteliNano);
+
+            var refused = Assert.Throws<OpenConnectionException>(() => Open(manager, "Monitor", nanoArchive, out _));
+            Assert.Equal(Guid.Empty, refused.ExistingConnectionIdentifier);
+            Assert.Equal(ControllerType.InteliNano, Open(manager, "NanoEdit", nanoArchive, out _).ControllerDescription.ControllerType);
+        }
+
+        [Fact]
+        public void ConnectionsCloseWhenNobodyKeepsThemOpen()
+        {
+            var manager = new ConnectionManager(TimeSpan.FromMilliseconds(300));
+            var kept = Open(manager, "Monitor", IdArchive(), out var clientId);
+            var context = new TestContext(new RecordingCallbacks());
+            var left = manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(IdArchive()), "other archive", context, null));
+
+            for (var i = 0; i < 10; i++)
+            {
+                manager.KeepOpen(kept.Identifier);
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.Same(kept, manager.GetConnection(kept.Identifier));
+            Assert.Throws<ConnectionException>(() => manager.GetConnection(left.Identifier));
+
+            manager.CloseConnection(kept.Identifier, clientId);
+            Assert.Throws<ConnectionException>(() => manager.GetConnection(kept.Identifier));
+        }
+
+        /// <summary>
+        /// An IL-3 table: setpoint 8276 (Unsigned16, 0..1000) in one group, hidden by visibility condition 0,
+        /// which holds while logical state 0, "setpoint 0 equals 55", is true.
+        /// </summary>
+        internal static byte[] Il3TableWithVisibility()
+        {
+            var t = new ControllerConfigurationTests.TableBuilder(900, ControllerType.IL3, 3);
+            t.U16(98, 1).U16(104, 2).U32(110, 760).U32(114, 770).U32(118, 790);                 // setpoints: P 1, length 2
+            t.U16(760, 8276).U32(770, 15u << 18).U8(775, (byte)DataTypeIdentifier.Unsigned16).U16(782, 1000);
+            t.U16(134, 1).U32(136, 800);                                                          // one group: no value/setpoint condition
+            t.U16(802, (1 << 9) | 0x1FF).U16(804, 0x1FF).U16(806, 820).U16(808, 830);
+            t.U16(820, 1).U16(822, 0);                                                            // item: setpoint 0, hidden by condition 0
+            t.U32(421, 840).U16(425, 1);                                                          // one visibility table
+            t.U32(840, 720).U16(844, 1).U32(852, 750).U16(856, 1).U32(864, 730).U16(868, 1).U32(870, 740).U16(874, 2).U32(876, 880);
+            t.U8(720, (int)Controller.Configuration.VisibilityInputOperation.ParamEqualConstant).U16(721, 0).U16(723, 55);
+            t.U16(730, 0).U8(740, 1).U8(741, 1).U16(750, 1 | (1 << 8));                          // input: state 0; item: input 0 set
+            return t.Finish();
+        }
+
+        [Fact]
+        public void VisibilityConditionHidesTheSetpoint()
+        {
+            var manager = new ConnectionManager();
+            byte[] Il3Archive(short setpoint) => IdArchive(archive =>
+            {
+                archive.Controller = ControllerType.IL3;
+                archive.ConfigurationTable = Il3TableWithVisibility();
+                archive.SetpointsData.Clear();
+                archive.SetpointsData.Add(new SetpointData((CommunicationObject)8276, BitConverter.GetBytes(setpoint)));
+            });
+
+            var hiding = Open(manager, "Monitor", Il3Archive(55), out _);
+            Assert.Equal(new[] { (CommunicationObject)8276 }, hiding.GetHiddenParameters());
+            Assert.Empty(Open(new ConnectionManager(), "Monitor", Il3Archive(54), out _).GetHiddenParameters());
+
+            hiding.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)54));
+            Assert.Empty(hiding.GetHiddenParameters());
         }
 
         [Fact]
