@@ -64,8 +64,24 @@ namespace FenteVo.Tests
                 return connection;
             }
 
+            private readonly List<Action> _closes = new List<Action>();
+
+            /// <summary>
+            /// A connection through its own ConnectionManager, closed when the controller is disposed.
+            /// </summary>
+            public ControllerConnection Open(Func<ConnectionManager, Guid, IContext, Guid> open, ICallbacks callbacks = null)
+            {
+                var manager = new ConnectionManager();
+                var context = new ConnectionManagerTests.TestContext(callbacks ?? new ConnectionManagerTests.RecordingCallbacks());
+                var clientId = manager.RegisterNewClient(context, "Monitor");
+                var connectionId = open(manager, clientId, context);
+                _closes.Add(() => manager.CloseConnection(connectionId, clientId));
+                return manager.GetConnection(connectionId);
+            }
+
             public void Dispose()
             {
+                _closes.ForEach(close => close());
                 StandIn.Dispose();
                 foreach (var file in Directory.GetFiles(System.IO.Path.GetDirectoryName(Path), System.IO.Path.GetFileName(Path) + "*"))
                 {
@@ -94,13 +110,6 @@ namespace FenteVo.Tests
             }
         }
 
-        private static ControllerConnection Open(Func<ConnectionManager, Guid, IContext, Guid> open, ICallbacks callbacks = null, ConnectionSettings settings = null)
-        {
-            var manager = new ConnectionManager();
-            var context = new ConnectionManagerTests.TestContext(callbacks ?? new ConnectionManagerTests.RecordingCallbacks());
-            return manager.GetConnection(open(manager, manager.RegisterNewClient(context, "Monitor"), context));
-        }
-
         [Fact]
         public void OpenEthernetReadsWritesCommandsAndRefreshesTheController()
         {
@@ -110,10 +119,10 @@ namespace FenteVo.Tests
                 var settings = new ConnectionSettings { IsParametersBuffered = true, ConfigurationAndStatesRefreshInterval = TimeSpan.FromMilliseconds(100) };
                 // The module offers AES: a wrong access code is a wrong key, so it can't read the request.
                 Assert.Equal(InternalError.ConnectionError, Assert.Throws<ConnectionException>(() =>
-                    Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, "9999", 1, client, context, settings))).InternalError);
+                    controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, "9999", 1, client, context, settings))).InternalError);
 
                 var callbacks = new ChangeCallbacks();
-                var connection = Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, AccessCode, 1, client, context, settings), callbacks);
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", port, AccessCode, 1, client, context, settings), callbacks);
                 Assert.Equal(ControllerType.ID, connection.ControllerDescription.ControllerType);
                 Assert.Equal("Genset 7", connection.GetIdentificationString());
                 Assert.Equal(4711u, BitConverter.ToUInt32(connection.ReadObject(CommunicationObject.SerialNumber), 0));
@@ -164,12 +173,12 @@ namespace FenteVo.Tests
             {
                 var port = controller.StandIn.Port;
                 Assert.Equal(ControllerError.NoConnection, Assert.Throws<ConnectionException>(() =>
-                    Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-8", AccessCode, 1, client, context, null))).ControllerError);
+                    controller.Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-8", AccessCode, 1, client, context, null))).ControllerError);
                 // The module behind the relay checks the access code it hashes with its nonce (Blowfish).
                 Assert.Equal(ControllerError.AccessCodeIsNotValid, Assert.Throws<ConnectionException>(() =>
-                    Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", "9999", 1, client, context, null))).ControllerError);
+                    controller.Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", "9999", 1, client, context, null))).ControllerError);
 
-                var connection = Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", AccessCode, 1, client, context, null));
+                var connection = controller.Open((m, client, context) => m.OpenAirgate("127.0.0.1", port, "GATE-7", AccessCode, 1, client, context, null));
                 Assert.Equal("Genset 7", connection.GetIdentificationString());
             }
         }
@@ -182,7 +191,7 @@ namespace FenteVo.Tests
             {
                 // The client starts at 115200 Bd and steps down until the controller answers.
                 StandIn.MapSerialPortSignalsForPseudoTerminals();
-                var connection = Open((m, client, context) => m.OpenRs232(link, 1, client, context, null));
+                var connection = controller.Open((m, client, context) => m.OpenRs232(link, 1, client, context, null));
                 Assert.Equal("Genset 7", connection.GetIdentificationString());
                 Assert.Equal(BitConverter.GetBytes((ushort)2300), connection.ReadObject(Voltage));
             }
@@ -193,7 +202,7 @@ namespace FenteVo.Tests
         {
             using (var controller = new ArchivedController())
             {
-                var connection = Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, context, null));
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, context, null));
                 var firmware = Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray();
                 var records = new[] { SRecord(0, 0, Encoding.ASCII.GetBytes("fw")) }
                     .Concat(Enumerable.Range(0, 30).Select(i => SRecord(1, (uint)(0x1000 + 20 * i), firmware.Skip(20 * i).Take(20).ToArray())))
