@@ -23,7 +23,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         /// </summary>
         private readonly BaseTranslationHelper _baseTranslationHelper;
         /// <inheritdoc />
-        protected override CoreObjectType DataType => CoreObjectType.LiteEditTranslation;
+        protected override CoreObjectType DataType => CoreObjectType.TranslationUi;
 
         #endregion //Variables
 
@@ -42,6 +42,15 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
         public static TranslationHelper GetInstance()
         {
             return Instance;
+        }
+
+        /// <summary>
+        /// The inner translation helper, which does the work, gets the same client.
+        /// </summary>
+        public override void RegisterPsClient(PsClient client, WcfEventClient eventClient = null)
+        {
+            base.RegisterPsClient(client, eventClient);
+            _baseTranslationHelper.RegisterPsClient(client, eventClient);
         }
 
         /// <summary>
