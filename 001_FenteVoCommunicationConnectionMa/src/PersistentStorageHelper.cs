@@ -59,7 +59,7 @@ namespace FenteVo.Communication.ConnectionManager
                         (expectedConfigurationCrc == bufferedArchive.ConfigurationCrc) &&
                         (expectedConfigurationLength == bufferedArchive.ConfigurationLength))
                     {
-                        psClient.GetFieldDataByGuid(CoreObjectType.DbLoadedApplicationArchiver, out var archiveData, bufferedArchive.Id);
+                        psClient.GetFieldDataByGuid(CoreObjectType.BufferedArchive, out var archiveData, bufferedArchive.Id);
                         return new MemoryArchiveBinarySerializer().Deserialize(new MemoryStream(archiveData));
                     }
                 }
@@ -133,11 +133,11 @@ namespace FenteVo.Communication.ConnectionManager
 
                     if (insert)
                     {
-                        psClient.Add(CoreObjectType.DbLoadedApplicationArchiver, bufferedArchive, null, archiveData);
+                        psClient.Add(CoreObjectType.BufferedArchive, bufferedArchive, null, archiveData);
                     }
                     else
                     {
-                        psClient.Update(CoreObjectType.DbLoadedApplicationArchiver, bufferedArchive, archiveData);
+                        psClient.Update(CoreObjectType.BufferedArchive, bufferedArchive, archiveData);
                     }
                 }
             }
@@ -157,7 +157,7 @@ namespace FenteVo.Communication.ConnectionManager
             Func<BufferedArchiveDto, bool> predicate = a =>
                 (a.ControllerType == (int)controllerType) && (a.SerialNumber == (uint)serialNumber);
 
-            return ((List<object>)psClient.Select(CoreObjectType.DbLoadedApplicationArchiver, predicate))
+            return ((List<object>)psClient.Select(CoreObjectType.BufferedArchive, predicate))
                 .OfType<BufferedArchiveDto>()
                 .FirstOrDefault();
         }

@@ -92,6 +92,12 @@ namespace FenteVo.Cooperation
         /// <summary>
         /// The inverse of the <see cref="ApplicationVersion(uint)"/> constructor.
         /// </summary>
+        /// <summary>
+        /// The version in the framework's form, as the persistent storage's records keep it.
+        /// </summary>
+        public static implicit operator Version(ApplicationVersion version) =>
+            version == null ? null : new Version(version.Major, version.Minor, version.Patch, version.Build);
+
         public uint ToUint()
         {
             return (uint)(Major * 100 + Minor) << 16 | (uint)(Patch * 1000 + Build);
