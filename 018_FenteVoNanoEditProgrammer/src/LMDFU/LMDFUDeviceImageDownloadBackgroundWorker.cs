@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace FenteVo.NanoEdit.Programmer.LMDFU
 {
@@ -143,8 +144,15 @@ namespace FenteVo.NanoEdit.Programmer.LMDFU
             }
             finally
             {
-                // Listener thread exit
-                FListenerContextThread.LMDFUListenerContext.ExitThread();
+                // Listener thread exit, on the listener's own thread and with the listener as the
+                // context's main form: Mono's Windows Forms posts the quit of a context without a
+                // main form to another thread's queue, and the listener's loop would run on.
+                LMDFUListenerContext iContext = FListenerContextThread.LMDFUListenerContext;
+                iContext.LMDFUListener.BeginInvoke(new MethodInvoker(() =>
+                {
+                    iContext.MainForm = iContext.LMDFUListener;
+                    iContext.ExitThread();
+                }));
             }
         }
         #endregion // ----- // -----------------------------------------------------------------
