@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using FenteVo.GlobalShared;
 
 namespace FenteVo.Controller.Common
@@ -18,11 +20,21 @@ namespace FenteVo.Controller.Common
         public const string ArchiveExtensionApm403 = "apma";
         public const string ArchiveExtensionSpcBased = "aig3";
 
-        public static string GetArchiveExtension(byte controllerType)
+        public static string GetArchiveExtension(this byte controllerType)
         {
             return System.Enum.IsDefined(typeof(ControllerType), controllerType) 
                 ? GetArchiveExtension((ControllerType) controllerType) 
                 : string.Empty;
+        }
+
+        /// <summary>
+        /// The controller types whose archives carry this extension (without the dot), or null for none.
+        /// </summary>
+        public static List<ControllerType> GetControllerTypeByExtension(string extension)
+        {
+            var types = System.Enum.GetValues(typeof(ControllerType)).Cast<ControllerType>()
+                .Where(type => !string.IsNullOrEmpty(extension) && GetArchiveExtension(type) == extension).Distinct().ToList();
+            return types.Count > 0 ? types : null;
         }
 
         public static string GetArchiveExtension(ControllerType controllerType)

@@ -48,11 +48,11 @@ namespace FenteVo.PersistentStorage.ImportExport
             }
 
             // If are there still some unassigned controllers, try to assign them to controller group (from server if possible)
-            if (parents.ContainsKey(CoreObjectType.ControllerGroup) && parents[CoreObjectType.ControllerGroup].Count > 0 && unassignedControllers.Count > 0)
+            if (parents.ContainsKey(CoreObjectType.Group) && parents[CoreObjectType.Group].Count > 0 && unassignedControllers.Count > 0)
             {
                 // Only the first parent group id is used, and only the unassigned controllers are
                 // pulled into the rebuilt tree.
-                var newControllerGroup = GetControllerGroup(parents[CoreObjectType.ControllerGroup].First(), unassignedControllers, psClient);
+                var newControllerGroup = GetControllerGroup(parents[CoreObjectType.Group].First(), unassignedControllers, psClient);
 
                 if (newControllerGroup != null)
                 {
@@ -126,7 +126,7 @@ namespace FenteVo.PersistentStorage.ImportExport
         /// </summary>
         private static ControllerGroup GetControllerGroup(Guid groupId, List<Guid> assignedList, PsClient psClient, Dictionary<Guid, Guid> fakeIds = null)
         {
-            var group = psClient.GetSingle(CoreObjectType.ControllerGroup, groupId) as GroupDto;
+            var group = psClient.GetSingle(CoreObjectType.Group, groupId) as GroupDto;
             if (group == null)
             {
                 return null;
@@ -154,9 +154,9 @@ namespace FenteVo.PersistentStorage.ImportExport
                     }
                 }
             }
-            if (@group.Childs.ContainsKey(CoreObjectType.ControllerGroup))
+            if (@group.Childs.ContainsKey(CoreObjectType.Group))
             {
-                foreach (Guid childId in @group.Childs[CoreObjectType.ControllerGroup])
+                foreach (Guid childId in @group.Childs[CoreObjectType.Group])
                 {
                     // fakeIds is not passed on, so ids are remapped at the top level only.
                     var group1 = GetControllerGroup(childId, assignedList, psClient);

@@ -371,7 +371,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             return lastExportItemIndex + 1;
         }
 
-        public void Save(bool saveAccessCodes = false, bool saveSensitiveInfo = false, bool withFieldData = true, bool saveOnlyXml = false)
+        public bool Save(bool saveAccessCodes = false, bool saveSensitiveInfo = false, bool withFieldData = true, bool saveOnlyXml = false)
         {
             // Parent ids that point to items no longer prepared, for example after
             // RemoveFromPreparedByType, are dropped so the XML only links exported items.
@@ -414,6 +414,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 Directory.Delete(Path.GetDirectoryName(_tempExportDir), true);
             }
             exceptionsBuffer.ThrowIfNotEmpty();
+            return true;
         }
 
         private void SaveXmlDocument(string pathToDir)
@@ -808,7 +809,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 {CoreObjectType.QuickConnection, typeof (ExportQuickConnectionDto)},
                 {CoreObjectType.Style, typeof (ExportStyleDto)},
                 {CoreObjectType.Template, typeof (ExportTemplateDto)},
-                {CoreObjectType.HmiCloneStandard, typeof (ExportCloneDto)},
+                {CoreObjectType.Clone, typeof (ExportCloneDto)},
                 {CoreObjectType.TranslationUi, typeof (ExportTranslationUiDto)},
                 {CoreObjectType.EcuList, typeof (ExportEcuList)},
                 {CoreObjectType.FwModule, typeof (ExportFwModule)},

@@ -168,15 +168,15 @@ namespace FenteVo.PersistentStorage.ImportExport
                     };
                     // The stored path is relative to the package root: the folder's relative path
                     // plus the file name only, so subdirectory levels are dropped.
-                    _importDto[CoreObjectType.Curves].ProcessesForFieldData(curvesDto, Path.Combine(relativePath, file));
+                    _importDto[CoreObjectType.Curve].ProcessesForFieldData(curvesDto, Path.Combine(relativePath, file));
                     if (fileTargetPath != null)
                     {
-                        _importDto[CoreObjectType.Curves].ProcessesForFdFileSystemPath(curvesDto, Path.Combine(fileTargetPath, file));
+                        _importDto[CoreObjectType.Curve].ProcessesForFdFileSystemPath(curvesDto, Path.Combine(fileTargetPath, file));
                     }
 
                     // Guid.Empty means the store rejected the curve. The first failure stops the
                     // rest of the folder, and curves already stored stay imported.
-                    if (_importDto[CoreObjectType.Curves].ImportThis(curvesDto, ImportUtils.GetFieldData(point, true), null, false, _overwriteOnlyByNewer) == Guid.Empty)
+                    if (_importDto[CoreObjectType.Curve].ImportThis(curvesDto, ImportUtils.GetFieldData(point, true), null, false, _overwriteOnlyByNewer) == Guid.Empty)
                     {
                         return false;
                     }

@@ -54,7 +54,7 @@ namespace FenteVo.PersistentStorage.ImportExport {
 							}
 						}
 					} catch (Exception ex) {
-						ImportUtils.LogMessage(LogLevel.Critical, string.Format(Resources.ImportEcuFilesError, ex.Message));
+						ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportEcuFilesError, ex.Message));
 						return false;
 					}
 				}
@@ -254,8 +254,8 @@ namespace FenteVo.PersistentStorage.ImportExport {
 			// encrypted, and anything else means plain.
 			if (!string.IsNullOrEmpty((extension = Path.GetExtension(ecuFile.FullFileName)))) {
 				ecuFits.EcuFileFormat = extension.Equals(".esc", StringComparison.OrdinalIgnoreCase)
-					? EcuFileFormat.Encrypted
-					: EcuFileFormat.Plain;
+					? EcuFileFormat.Esc
+					: EcuFileFormat.Esf;
 			}
 			ecuFits.EcuType = (int)ecuFile.Code;
 			ecuFits.DtoFdDataVersion = ecuFile.Version;
@@ -273,7 +273,7 @@ namespace FenteVo.PersistentStorage.ImportExport {
 		/// </summary>
 		private Guid ImportEcuFile(EcuFile ecuFile) {
 			var ecuFits = new EcuFileDto() { EcuName = ecuFile.Name };
-			ecuFits.EcuFileFormat = ecuFile.LoadFromEncrypted ? EcuFileFormat.Encrypted : EcuFileFormat.Plain;
+			ecuFits.EcuFileFormat = ecuFile.LoadFromEncrypted ? EcuFileFormat.Esc : EcuFileFormat.Esf;
 			ecuFits.EcuType = (int)ecuFile.Code;
 			ecuFits.DtoFdDataVersion = ecuFile.Version;
 			ecuFits.Protocol = (int)ecuFile.Protocol;

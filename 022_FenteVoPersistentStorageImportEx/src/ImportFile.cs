@@ -6,7 +6,6 @@ namespace FenteVo.PersistentStorage.ImportExport
     using System.Linq;
     using System.Xml;
     using Controller.Common;
-    using FileFormats;
     using GlobalShared;
     using PersistentStorage.Logging;
     using PersistentStorage.PSClient;
@@ -562,7 +561,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                     }
                     catch (Exception ex)
                     {
-                        ImportUtils.LogMessage(LogLevel.Warn, string.Format(Properties.Resources.ImportSettingsError, ex.Message));
+                        ImportUtils.LogMessage(LogLevel.Warning, string.Format(Properties.Resources.ImportSettingsError, ex.Message));
                         exceptionsBuffer.Add(new ImportXmlFileProcessingPSException(ex, xmlFile));
                         // The first failing settings node stops the rest of the SettingsManager
                         // element.
@@ -648,7 +647,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                                             // later entities with that id cannot be referenced.
                                             if (_linksInfo.ContainsKey(id))
                                             {
-                                                ImportUtils.LogMessage(LogLevel.Warn, string.Format(Properties.Resources.ImportInnerIdDuplicate, id, xmlFile));
+                                                ImportUtils.LogMessage(LogLevel.Warning, string.Format(Properties.Resources.ImportInnerIdDuplicate, id, xmlFile));
                                             }
                                             else
                                             {
@@ -670,7 +669,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                             {
                                 // Unknown types, and types with no registered importer, are
                                 // skipped with a warning and do not fail the file.
-                                ImportUtils.LogMessage(LogLevel.Warn, string.Format(Properties.Resources.ImportTypeUnknown, node.Attributes["name"].Value, xmlFile));
+                                ImportUtils.LogMessage(LogLevel.Warning, string.Format(Properties.Resources.ImportTypeUnknown, node.Attributes["name"].Value, xmlFile));
                             }
                         }
                     }
@@ -678,7 +677,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                     {
                         // Any exception stops the rest of this Entities element, and its link map
                         // is then not added to LinksInfoList.
-                        ImportUtils.LogMessage(LogLevel.Warn, string.Format(Properties.Resources.ImportEntitiesError, ex.Message));
+                        ImportUtils.LogMessage(LogLevel.Warning, string.Format(Properties.Resources.ImportEntitiesError, ex.Message));
                         exceptionsBuffer.Add(new ImportXmlFileProcessingPSException(ex, xmlFile));
                         return false;
                     }
@@ -752,7 +751,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             {
                 if (!_linksInfo.ContainsKey(id))
                 {
-                    ImportUtils.LogMessage(LogLevel.Warn, Properties.Resources.ImportTransformIdError);
+                    ImportUtils.LogMessage(LogLevel.Warning, Properties.Resources.ImportTransformIdError);
                     // One unresolved id discards the whole result and returns null, so the
                     // importer gets no links at all.
                     return null;

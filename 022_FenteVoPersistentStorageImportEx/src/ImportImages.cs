@@ -40,7 +40,7 @@ namespace FenteVo.PersistentStorage.ImportExport {
 							result = ImportImagesInOneFolder(xmlSubNode);
 						}
 						catch (Exception ex) {
-							ImportUtils.LogMessage(LogLevel.Critical, string.Format(Resources.ImportImagesError, ex.Message));
+							ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportImagesError, ex.Message));
 							return false;
 						}
 					}
@@ -74,12 +74,12 @@ namespace FenteVo.PersistentStorage.ImportExport {
                             fileExtension = attributeValue;
                         }
 						else {
-							ImportUtils.LogMessage(LogLevel.Warn, Resources.ImportImageBadParameterError);
+							ImportUtils.LogMessage(LogLevel.Warning, Resources.ImportImageBadParameterError);
 						}
 					}
 				}
 				if (pathToImageDirectory == null || !imageType.HasValue || !Directory.Exists(pathToImageDirectory)) {
-					ImportUtils.LogMessage(LogLevel.Critical, Resources.ImportImageMissingParameterError);
+					ImportUtils.LogMessage(LogLevel.Error, Resources.ImportImageMissingParameterError);
 					return false;
 				}
 

@@ -28,10 +28,10 @@ namespace FenteVo.PersistentStorage.ImportExport
         /// </summary>
         private static SuppControllerId DefaultSuppContrId => new SuppControllerId(0, 0, 0, null)
         {
-            ApplicationBranchValidation = ValueValidationType.All,
-            ApplicationTypeValidation = ValueValidationType.All,
-            ControllerTypeValidation = ValueValidationType.All,
-            ApplicationVersionValidation = ValueValidationType.All
+            ApplicationBranchValidation = ValueValidationType.AllValues,
+            ApplicationTypeValidation = ValueValidationType.AllValues,
+            ControllerTypeValidation = ValueValidationType.AllValues,
+            ApplicationVersionValidation = ValueValidationType.AllValues
         };
 
         internal ImportTemplates(Dictionary<CoreObjectType, ImportItemDto> importDto, PsClient psClient, bool overwriteOnlyByNewer = false, bool isLoadFromPsi = false)
@@ -64,7 +64,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                     }
                     catch (Exception e)
                     {
-                        ImportUtils.LogMessage(LogLevel.Fatal, string.Format(Resources.ImportTemplatesError, e.Message));
+                        ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportTemplatesError, e.Message));
                         return false;
                     }
                 }
@@ -92,7 +92,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                             templatePath = Path.Combine(ImportFile.TempImportDir, loadedValue);
                             if (!IsInsideImportDir(templatePath))
                             {
-                                ImportUtils.LogMessage(LogLevel.Fatal, string.Format(Resources.EntityPathNotValid, loadedValue));
+                                ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.EntityPathNotValid, loadedValue));
                                 return false;
                             }
                         }
@@ -107,7 +107,7 @@ namespace FenteVo.PersistentStorage.ImportExport
 
                 if (templatePath == null)
                 {
-                    ImportUtils.LogMessage(LogLevel.Fatal, Resources.ImportTemplateMissingParameterError);
+                    ImportUtils.LogMessage(LogLevel.Error, Resources.ImportTemplateMissingParameterError);
                     return false;
                 }
 
@@ -133,7 +133,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 var modulesNode = doc.GetElementsByTagName("MODULES").Item(0);
                 if (modulesNode == null || !XmlFileConsts.AttributeIsOk(modulesNode.Attributes["version"]) || !XmlFileConsts.AttributeIsOk(modulesNode.Attributes["isDefault"]))
                 {
-                    ImportUtils.LogMessage(LogLevel.Fatal, Resources.ImportTemplateModulesMissing);
+                    ImportUtils.LogMessage(LogLevel.Error, Resources.ImportTemplateModulesMissing);
                     return false;
                 }
 
@@ -166,14 +166,14 @@ namespace FenteVo.PersistentStorage.ImportExport
                     }
                     catch (Exception e)
                     {
-                        ImportUtils.LogMessage(LogLevel.Fatal, string.Format(Resources.ImportTemplateModuleError, templateOrderId, e.Message));
+                        ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportTemplateModuleError, templateOrderId, e.Message));
                         return false;
                     }
                 }
             }
             catch (Exception e)
             {
-                ImportUtils.LogMessage(LogLevel.Fatal, string.Format(Resources.ImportTemplateModulesError, e.Message));
+                ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportTemplateModulesError, e.Message));
                 return false;
             }
 
@@ -218,7 +218,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 var absolutePath = Path.Combine(directoryPath, filePath);
                 if (!IsInsideImportDir(absolutePath))
                 {
-                    ImportUtils.LogMessage(LogLevel.Fatal, string.Format(Resources.EntityPathNotValid, filePath));
+                    ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.EntityPathNotValid, filePath));
                     return false;
                 }
 
@@ -277,7 +277,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 ValueValidationType validationType;
                 // "All" gives validation All with type 0; any other text means Equal, and text
                 // that does not parse as a byte becomes 0.
-                SetAttributes(textValue, () => TryParseByte(textValue), ValueValidationType.Equal, out controllerType, out validationType);
+                SetAttributes(textValue, () => TryParseByte(textValue), ValueValidationType.EqualValue, out controllerType, out validationType);
 
                 foreach (XmlNode childNode in controllerNode.ChildNodes)
                 {
@@ -382,22 +382,22 @@ namespace FenteVo.PersistentStorage.ImportExport
             Func<string, T> parseValue)
         {
             value = default(T);
-            validationType = ValueValidationType.All;
+            validationType = ValueValidationType.AllValues;
 
             if (XmlFileConsts.AttributeIsOk(attributes[equal]))
             {
                 var textValue = attributes[equal].Value;
-                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.Equal, out value, out validationType);
+                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.EqualValue, out value, out validationType);
             }
             else if (XmlFileConsts.AttributeIsOk(attributes[lower]))
             {
                 var textValue = attributes[lower].Value;
-                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.Lower, out value, out validationType);
+                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.LowerThanValue, out value, out validationType);
             }
             else if (XmlFileConsts.AttributeIsOk(attributes[higher]))
             {
                 var textValue = attributes[higher].Value;
-                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.Higher, out value, out validationType);
+                SetAttributes(textValue, () => parseValue(textValue), ValueValidationType.HigherThanValue, out value, out validationType);
             }
         }
 
@@ -453,7 +453,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             value = defaultValue;
             if ("All".Equals(textValue, StringComparison.InvariantCultureIgnoreCase))
             {
-                validationType = ValueValidationType.All;
+                validationType = ValueValidationType.AllValues;
                 return;
             }
 

@@ -27,7 +27,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             var path = PreparePath(expansionPath, fullPath);
             if (path == null || !Validation.CheckFilePath(path))
             {
-                LogMessage(LogLevel.Fatal, string.Format(Resources.EntityPathNotValid, expansionPath));
+                LogMessage(LogLevel.Error, string.Format(Resources.EntityPathNotValid, expansionPath));
                 return null;
             }
 
@@ -40,7 +40,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             // the temporary import directory.
             if (!fullPath && Path.IsPathRooted(originalPath))
             {
-                LogMessage(LogLevel.Fatal, string.Format(Resources.EntityPathRelative, originalPath));
+                LogMessage(LogLevel.Error, string.Format(Resources.EntityPathRelative, originalPath));
                 return null;
             }
             else if (!fullPath)
@@ -48,7 +48,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 var combined = Path.Combine(ImportFile.TempImportDir, originalPath);
                 if (!IsInsideImportDir(combined))
                 {
-                    LogMessage(LogLevel.Fatal, string.Format(Resources.EntityPathNotValid, originalPath));
+                    LogMessage(LogLevel.Error, string.Format(Resources.EntityPathNotValid, originalPath));
                     return null;
                 }
 
@@ -89,7 +89,7 @@ namespace FenteVo.PersistentStorage.ImportExport
         {
             if (string.IsNullOrEmpty(sourcePath) || string.IsNullOrEmpty(targetPath) || !Path.IsPathRooted(sourcePath) || !Path.IsPathRooted(targetPath))
             {
-                LogMessage(LogLevel.Fatal, string.Format(Resources.ErrorCopyOperationWrongInput, sourcePath, targetPath), true);
+                LogMessage(LogLevel.Error, string.Format(Resources.ErrorCopyOperationWrongInput, sourcePath, targetPath), true);
                 return false;
             }
 
@@ -120,12 +120,12 @@ namespace FenteVo.PersistentStorage.ImportExport
                 }
                 else
                 {
-                    LogMessage(LogLevel.Fatal, string.Format(Resources.ErrorCopyOperationWrongSourcePath, sourcePath));
+                    LogMessage(LogLevel.Error, string.Format(Resources.ErrorCopyOperationWrongSourcePath, sourcePath));
                 }
             }
             catch (Exception e)
             {
-                LogMessage(LogLevel.Fatal, string.Format(Resources.ErrorCopyOperationException, e.Message));
+                LogMessage(LogLevel.Error, string.Format(Resources.ErrorCopyOperationException, e.Message));
             }
 
             return false;

@@ -173,12 +173,12 @@ namespace FenteVo.PersistentStorage.ImportExport
         }
 
         /// <summary>
-        /// Case-insensitive parse that never throws; on failure type is left as CoreObjectType.None
+        /// Case-insensitive parse that never throws; on failure type is left as CoreObjectType.NoType
         /// and false is returned.
         /// </summary>
         internal static bool GetCoreType(string coreTypeInText, out CoreObjectType type)
         {
-            type = CoreObjectType.None;
+            type = CoreObjectType.NoType;
             CoreObjectType result;
 
             // Enum.TryParse also accepts numeric strings, so "3" succeeds even if no member has

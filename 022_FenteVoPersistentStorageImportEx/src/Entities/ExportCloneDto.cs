@@ -13,7 +13,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.CloneDto;
+            return CoreObjectType.Clone;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.ConfFileDto;
+            return CoreObjectType.ConfFile;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

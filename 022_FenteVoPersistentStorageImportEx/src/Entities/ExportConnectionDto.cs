@@ -1,5 +1,6 @@
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
+using DtoObjectsInfo = FenteVo.PersistentStorageModules.Dto.DtoObjectsInfo;
 using System.Xml;
 
 namespace FenteVo.PersistentStorage.ImportExport.Entities
@@ -18,7 +19,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.ConnectionDto;
+            return CoreObjectType.Connection;
         }
 
         /// <summary>

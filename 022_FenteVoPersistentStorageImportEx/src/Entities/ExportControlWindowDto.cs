@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.ControlWindowDto;
+            return CoreObjectType.ControlWindow;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -20,7 +20,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.ControllerDto;
+            return CoreObjectType.Controller;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.CurveDto;
+            return CoreObjectType.Curve;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.DictionaryDto;
+            return CoreObjectType.Dictionary;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.EcuFileDto;
+            return CoreObjectType.EcuFile;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -16,7 +16,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.FirmwareDto;
+            return CoreObjectType.Firmware;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -12,7 +12,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.GraphicFontDto;
+            return CoreObjectType.GraphicFont;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

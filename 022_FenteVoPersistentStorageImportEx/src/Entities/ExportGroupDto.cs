@@ -15,7 +15,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.GroupDto;
+            return CoreObjectType.Group;
         }
 
         protected override void PrepareParametersAndInners()

@@ -21,7 +21,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         public override CoreObjectType GetItemType()
         {
-            return CoreObjectType.HelpDto;
+            return CoreObjectType.Help;
         }
 
         internal override XmlNode GetEntityNode(bool addSensitiveInfo = false)

@@ -159,7 +159,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             }
 
             // Special-data items have their field data fetched as a file, not as bytes.
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) == FactoryType.SpecialData)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) == FactoryType.FactoryWithLargeFieldData)
             {
                 return null;
             }                       
@@ -181,7 +181,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
                 return null;
             }
 
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) != FactoryType.SpecialData)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) != FactoryType.FactoryWithLargeFieldData)
             {
                 return null;
             }

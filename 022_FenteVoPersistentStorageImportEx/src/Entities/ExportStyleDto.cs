@@ -1,11 +1,7 @@
 using System;
 using System.Text;
 using System.Xml;
-using FenteVo.Controller.Common.Utilities.MultiInstantiation;
-using FenteVo.Files.EngineControlUnit.Enums;
-using FenteVo.Files.EngineControlUnit.Structs;
 using FenteVo.Files.EngineControlUnit;
-using FenteVo.Language;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorageModules.Dto.Factory;

@@ -61,12 +61,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 			{
 				// Children that are not Parameter nodes, or whose Value attribute fails the check,
 				// are skipped, so a module can end up with only some fields set.
-				if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) ||
-					!XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+				if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) ||
+					!XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
 					continue;
 
-				string name = node.Attributes[XmlFileConsts.Name].Value;
-				string value = node.Attributes[XmlFileConsts.Value].Value;
+				string name = node.Attributes[XmlFileConsts.AttName].Value;
+				string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
 				// Parameter names match case-insensitively; unknown names are ignored without a
 				// log entry.
@@ -113,7 +113,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 			else if (name.Equals("BuildType", StringComparison.InvariantCultureIgnoreCase))
 			{
 				// BuildType is parsed as an enum value, unlike the plain conversions around it.
-				Validation.SetEnum(x => item.BuildType = x, value);
+				Validation.SetEnum<BuildTypes>(x => item.BuildType = x, value);
 			}
 			else if (name.Equals("SerialNumber", StringComparison.InvariantCultureIgnoreCase))
 			{

@@ -59,10 +59,10 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 			{
 				// Nodes that are not Parameter nodes, or whose Value attribute fails the check,
 				// are skipped, so a display can end up with only some fields set.
-				if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) || !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+				if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) || !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
 					continue;
-				string name = node.Attributes[XmlFileConsts.Name].Value;
-				string value = node.Attributes[XmlFileConsts.Value].Value;
+				string name = node.Attributes[XmlFileConsts.AttName].Value;
+				string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
 				if (name.Equals("Address", StringComparison.InvariantCultureIgnoreCase))
 				{

@@ -2,6 +2,7 @@ using FenteVo.PersistentStorage.ImportExport.Properties;
 using FenteVo.PersistentStorage.Logging;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
+using DtoObjectsInfo = FenteVo.PersistentStorageModules.Dto.DtoObjectsInfo;
 using System;
 using System.Xml;
 
@@ -62,12 +63,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             foreach (XmlNode node in inputNode.ChildNodes)
             {
-                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) ||
-                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) ||
+                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
                     continue;
 
-                string name = node.Attributes[XmlFileConsts.Name].Value;
-                string value = node.Attributes[XmlFileConsts.Value].Value;
+                string name = node.Attributes[XmlFileConsts.AttName].Value;
+                string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
                 if (name.Equals("ComPort", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -90,12 +91,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             foreach (XmlNode node in inputNode.ChildNodes)
             {
-                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) ||
-                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) ||
+                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
                     continue;
 
-                string name = node.Attributes[XmlFileConsts.Name].Value;
-                string value = node.Attributes[XmlFileConsts.Value].Value;
+                string name = node.Attributes[XmlFileConsts.AttName].Value;
+                string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
                 if (name.Equals("SerialNumber", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -118,12 +119,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             foreach (XmlNode node in inputNode.ChildNodes)
             {
-                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) ||
-                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) ||
+                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
                     continue;
 
-                string name = node.Attributes[XmlFileConsts.Name].Value;
-                string value = node.Attributes[XmlFileConsts.Value].Value;
+                string name = node.Attributes[XmlFileConsts.AttName].Value;
+                string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
                 if (name.Equals("IpAddress", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -156,12 +157,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             foreach (XmlNode node in inputNode.ChildNodes)
             {
-                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.Parameter) ||
-                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.Value]))
+                if (!XmlFileConsts.CheckNodeAndName(node, XmlFileConsts.TagParameter) ||
+                    !XmlFileConsts.AttributeIsOk(node.Attributes[XmlFileConsts.AttValue]))
                     continue;
 
-                string name = node.Attributes[XmlFileConsts.Name].Value;
-                string value = node.Attributes[XmlFileConsts.Value].Value;
+                string name = node.Attributes[XmlFileConsts.AttName].Value;
+                string value = node.Attributes[XmlFileConsts.AttValue].Value;
 
                 if (name.Equals("AirgateId", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -205,7 +206,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             else if (name.Equals("Selection", StringComparison.InvariantCultureIgnoreCase))
             {
                 // Selection and ConnType are parsed as enum values, not plain conversions.
-                Validation.SetEnum(x => item.Selection = x, value);
+                Validation.SetEnum<ConnectionTypes>(x => item.Selection = x, value);
             }
             else if (name.Equals("AccessCode", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -225,7 +226,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             }
             else if (name.Equals("ConnType", StringComparison.InvariantCultureIgnoreCase))
             {
-                Validation.SetEnum(x => item.ConnType = x, value);
+                Validation.SetEnum<ConnTypes>(x => item.ConnType = x, value);
             }
             else if (name.Equals("IsEditedByUser", StringComparison.InvariantCultureIgnoreCase))
             {

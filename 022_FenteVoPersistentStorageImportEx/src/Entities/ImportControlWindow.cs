@@ -1,4 +1,3 @@
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
 using System;

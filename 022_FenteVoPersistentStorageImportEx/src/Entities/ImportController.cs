@@ -2,7 +2,6 @@ using System;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
 using System.Xml.XPath;
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 
 namespace FenteVo.PersistentStorage.ImportExport.Entities
 {

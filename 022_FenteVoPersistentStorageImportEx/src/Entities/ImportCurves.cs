@@ -23,7 +23,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
         internal override CoreObjectType GetItemType()
         {
-            return CoreObjectType.Curves;
+            return CoreObjectType.Curve;
         }
 
         protected override void ResetItemValues()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 using System.Xml.XPath;
 
 namespace FenteVo.PersistentStorage.ImportExport.Entities

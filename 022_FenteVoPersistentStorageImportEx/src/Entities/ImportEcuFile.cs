@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 using FenteVo.PersistentStorage.Logging;
 using System.Xml.XPath;
 
@@ -51,9 +50,9 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             var ecu = (EcuFileDto)item;
             Func<ImageDto, bool> predicate = image =>
                String.Equals(ecu.EcuFileNameWoutExtension, image.Name, StringComparison.OrdinalIgnoreCase)
-                && (image.ImageType == ImageUseTypes.General
+                && (image.ImageType == ImageUseTypes.Other
                     || image.ImageType == ImageUseTypes.Background
-                    || image.ImageType == ImageUseTypes.MiniPicture);
+                    || image.ImageType == ImageUseTypes.Preview);
 
             //Find all images with right name already stored in PS.
             var selectedImages = Client.Select(CoreObjectType.Image, predicate);
@@ -68,9 +67,9 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             foreach (ImageDto image in selectedImages.Cast<ImageDto>())
             { 
                 imageIds[CoreObjectType.Image].Add(image.Id);
-                if (image.ImageType == ImageUseTypes.General)
+                if (image.ImageType == ImageUseTypes.Other)
                 {
-                    image.ImageType = ImageUseTypes.MiniPicture;
+                    image.ImageType = ImageUseTypes.Preview;
 
                     if (!Client.Update(CoreObjectType.Image, image, null, false))
                     {

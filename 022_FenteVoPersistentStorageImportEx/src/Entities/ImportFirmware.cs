@@ -4,7 +4,6 @@ using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
 using System.Xml;
 using System.Xml.XPath;
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 
 namespace FenteVo.PersistentStorage.ImportExport.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorageModules.Dto;
-using FenteVo.PersistentStorage.ImportExport.TransformationRules;
 using System.Xml.XPath;
 
 namespace FenteVo.PersistentStorage.ImportExport.Entities

@@ -67,8 +67,8 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
                         return t.IsDefault == importedItem.IsDefault && t.ImageType == importedItem.ImageType &&
                                (t.FdFileName == importedItem.FdFileName ||
                                 (((importedItem.ImageType == ImageUseTypes.EcuDoors)
-                                  || (importedItem.ImageType == ImageUseTypes.EcuWiring)
-                                  || (importedItem.ImageType == ImageUseTypes.EcuIcon))
+                                  || (importedItem.ImageType == ImageUseTypes.Wiring)
+                                  || (importedItem.ImageType == ImageUseTypes.Ecu))
                                  && (Path.GetFileNameWithoutExtension(t.FdFileName).Equals(Path.GetFileNameWithoutExtension(importedItem.FdFileName),StringComparison.InvariantCultureIgnoreCase))));
                     }
                 );
@@ -97,7 +97,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             _ecuMatchList = Client.Select(CoreObjectType.EcuFile, ecuPredicate);
             if ((_ecuMatchList != null)&&(_ecuMatchList.Count>0))
             {
-                image.ImageType = string.Equals(image.Description, SuffixForEcuWiring, StringComparison.OrdinalIgnoreCase) ? ImageUseTypes.EcuWiring : ImageUseTypes.EcuDoors;
+                image.ImageType = string.Equals(image.Description, SuffixForEcuWiring, StringComparison.OrdinalIgnoreCase) ? ImageUseTypes.Wiring : ImageUseTypes.EcuDoors;
             }
             return true;
         }
@@ -107,7 +107,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             ImageDto image = (ImageDto)item;
             // Only doors and wiring images with at least one matched engine unit file get parents;
             // any other image passes without linking.
-            if (((image.ImageType != ImageUseTypes.EcuDoors) && (image.ImageType != ImageUseTypes.EcuWiring)) ||
+            if (((image.ImageType != ImageUseTypes.EcuDoors) && (image.ImageType != ImageUseTypes.Wiring)) ||
                 (_ecuMatchList == null) || (_ecuMatchList.Count == 0))
                 return true;
             SerializableDictionary<CoreObjectType, List<Guid>> parents =

@@ -106,7 +106,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         /// <param name="item">Dto to be saved</param>
         /// <param name="fielddata">If fielddata stored within item is already prepared, set here... if it is null, null fielddata is sent to server</param>
         /// <param name="filePathWithFieldData">File path with field data</param>
-        protected internal Guid ImportThis(ItemDto item, byte[] fielddata = null, string filePathWithFieldData = null, bool afterDelete = false, bool overwriteOnlyNewer = true)
+        protected internal Guid ImportThis(ItemDto item, byte[] fielddata = null, string filePathWithFieldData = null, bool afterDelete = false, bool overwriteOnlyByNewer = true)
         {
             // A failed pre-import check stops the save, and Guid.Empty tells the caller that
             // nothing was written.
@@ -119,7 +119,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             // An existing item that is not newer is left untouched, but its id is still returned
             // so callers can link to it.
-            if (existed != null && overwriteOnlyNewer && !ItemIsNewer(item, existed))
+            if (existed != null && overwriteOnlyByNewer && !ItemIsNewer(item, existed))
             {
                 return existed.Id;
             }
@@ -225,7 +225,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
                     {
                         // Single-xml-file stores take a file path, while the other stores take the
                         // bytes read from the file.
-                        if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) == FactoryType.SingleXmlFile)
+                        if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(GetItemType()) == FactoryType.FactoryWithLargeFieldData)
                         {
                             filePathForFieldData = ProcessFieldDataAsFile(item, node.Attributes["value"].Value);
                         }
@@ -551,7 +551,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         private bool ImportItem(CoreObjectType type, object item, byte[] fielddata = null, string filePathWithFieldData = null, bool afterDelete = false)
         {
             bool result;
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.SingleXmlFile)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.FactoryWithLargeFieldData)
             {
                 // The false flag marks this as an insert. Parent ids are passed only on insert,
                 // never on update.
@@ -567,7 +567,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         private bool UpdateItem(CoreObjectType type, object item, byte[] fielddata = null, string filePathWithFieldData = null)
         {
             bool result;
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.SingleXmlFile)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(type) == FactoryType.FactoryWithLargeFieldData)
             {
                 result = Client.SaveFieldDataAsFile(type, item, null, filePathWithFieldData, true);
             }
