@@ -74,7 +74,7 @@ namespace FenteVo.LicenceService.PsCommunication
         {
             fieldData = null;
 
-            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(itemType) != FactoryType.BaseItemType)
+            if (FactoryHelperClass.GetFactoryTypeByCoreObjectType(itemType) != FactoryType.FactoryWithFieldData)
                 return true;
 
             if (!ItemExists(itemType, itemId) || !_psClient.GetFieldDataByGuid(CoreObjectType.BufferedArchive, out fieldData, itemId))

@@ -24,7 +24,7 @@ namespace FenteVo.LicenceService.WebLayer
                     return false;
 
                 string statusReason;
-                bool HasFieldData = (FactoryHelperClass.GetFactoryTypeByCoreObjectType(itemType ) == FactoryType.BaseItemType);
+                bool HasFieldData = (FactoryHelperClass.GetFactoryTypeByCoreObjectType(itemType ) == FactoryType.FactoryWithFieldData);
                 bool allGood = WebCommData.SendData(out statusReason, metaData, HasFieldData, fieldData, itemType);
 
                 if (statusReason == WebCommConst.StatusSessionExpired)

@@ -1,3 +1,6 @@
+using System;
+using System.Configuration;
+
 namespace FenteVo.LicenceService.WebLayer
 {
     /// <summary>
@@ -9,11 +12,15 @@ namespace FenteVo.LicenceService.WebLayer
         /// <summary>
         /// URI for sending meta data
         /// </summary>
-        public const string MetaDataUri = "http://datacoll.example/datacoll/metadata/";
+        public static readonly string MetaDataUri = OnServer("http://datacoll.example/datacoll/metadata/");
         /// <summary>
         /// URI for sending field data
         /// </summary>
-        public const string FieldDataUri = "http://datacoll.example/datacoll/file/";
+        public static readonly string FieldDataUri = OnServer("http://datacoll.example/datacoll/file/");
+        /// <summary>
+        /// Setting (appSettings) with the web server's address (scheme, host and port) in place of the fixed one
+        /// </summary>
+        public const string ServerSetting = "DataCollectionServer";
         /// <summary>
         /// Name of method for sending
         /// </summary>
@@ -102,5 +109,14 @@ namespace FenteVo.LicenceService.WebLayer
         /// </summary>
         public const string GeneralFileName = "file";
         #endregion Constants
+
+        /// <summary>
+        /// The given URI on the server that the setting names, if any
+        /// </summary>
+        private static string OnServer(string uri)
+        {
+            string server = ConfigurationManager.AppSettings[ServerSetting];
+            return String.IsNullOrEmpty(server) ? uri : new Uri(new Uri(server), new Uri(uri).AbsolutePath).ToString();
+        }
     }
 }
