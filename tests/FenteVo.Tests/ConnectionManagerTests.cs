@@ -19,13 +19,18 @@ namespace FenteVo.Tests
 
     public class ConnectionManagerTests
     {
-        internal class RecordingCallbacks : ProxyCallbacks
+        internal class RecordingCallbacks : ProxyCallbacks, ICallbacks
         {
             public readonly List<ConnectionState> States = new List<ConnectionState>();
+            public readonly List<CommunicationObject> ChangedObjects = new List<CommunicationObject>();
             public RecordingCallbacks() : base(null) { }
             public override void OnConnectionStateChanged(Guid connectionId, ConnectionState state, string methodName = null, CommunicationObject communicationObject = null, ConnectionException exception = null)
             {
                 lock (States) States.Add(state);
+            }
+            public new void OnValuesOrParametersChanged(Guid connectionId, CommunicationObject[] communicationObjects)
+            {
+                lock (ChangedObjects) ChangedObjects.AddRange(communicationObjects);
             }
         }
 
@@ -115,11 +120,9 @@ namespace FenteVo.Tests
             var second = new RecordingCallbacks();
             var connection = Open(manager, "Monitor", IdArchive(), out _, first);
             Assert.Same(connection, Open(manager, "Scada", IdArchive(), out _, second));
-            lock (first.States) first.States.Clear();
-
             connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
-            lock (first.States) Assert.NotEmpty(first.States);
-            lock (second.States) Assert.NotEmpty(second.States);
+            lock (first.ChangedObjects) Assert.Contains((CommunicationObject)8276, first.ChangedObjects);
+            lock (second.ChangedObjects) Assert.Contains((CommunicationObject)8276, second.ChangedObjects);
         }
 
         [Fact]
@@ -156,12 +159,12 @@ namespace FenteVo.Tests
         [Fact]
         public void ConnectionsCloseWhenNobodyKeepsThemOpen()
         {
-            var manager = new ConnectionManager(TimeSpan.FromMilliseconds(300));
+            var manager = new ConnectionManager(TimeSpan.FromSeconds(1));
             var kept = Open(manager, "Monitor", IdArchive(), out var clientId);
             var context = new TestContext(new RecordingCallbacks());
             var left = manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(IdArchive()), "other archive", context, null));
 
-            for (var i = 0; i < 10; i++)
+            for (var i = 0; i < 25; i++)
             {
                 manager.KeepOpen(kept.Identifier);
                 System.Threading.Thread.Sleep(100);
