@@ -15,7 +15,7 @@ namespace FenteVo.Tests
     /// </summary>
     public class NanoEditConfigurationTests : IDisposable
     {
-        private const uint Com = 7;
+        internal const uint Com = 7;
         private readonly string dir = Path.Combine(Path.GetTempPath(), "nanocfg-" + Guid.NewGuid().ToString("N"));
 
         public NanoEditConfigurationTests()
@@ -36,16 +36,16 @@ namespace FenteVo.Tests
         /// bar/psi), values 8192 (Int16 °C, state 0) and 8193, parameters 24252 (units format),
         /// 8300 (Int16 °C) and 8301 (Uns16 bar, 1 decimal), a value and a parameter group, a show
         /// mask (bit 0 when units format = 1), sub-table headers of the intro text and user curves
-        /// (read-write, their own objects) and of one logical input (in the image).
+        /// (read-write, their own objects), of one logical input and of no supported icons (in the image).
         /// </summary>
         private static byte[] Image(byte branch)
         {
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream);
             w.Write((ushort)0x1234); w.Write((ushort)0); w.Write((byte)0); w.Write((byte)0);
-            w.Write((byte)11); w.Write((byte)0); w.Write(218u); w.Write((ushort)0); w.Write((byte)12); w.Write(branch);
+            w.Write((byte)11); w.Write((byte)0); w.Write(228u); w.Write((ushort)0); w.Write((byte)12); w.Write(branch);
             foreach (ushort v in new ushort[] { 2, 16, 2, 92, 96, 3, 0, 112, 118, 2, 154 }) w.Write(v);
-            w.Write((byte)6); w.Write((byte)3); w.Write((byte)0); w.Write((byte)1);
+            w.Write((byte)6); w.Write((byte)4); w.Write((byte)0); w.Write((byte)1);
             foreach (ushort v in new ushort[] { 56, 184, 0, 176, 1 }) w.Write(v);
             w.Write((byte)0); w.Write((byte)0); w.Write((ushort)0);
             foreach (var d in new[] { "0 0 ", "0 0 ", "1 0 _C", "1 0 _F", "2 1 bar", "2 0 psi" })
@@ -70,12 +70,13 @@ namespace FenteVo.Tests
             w.Write((ushort)0); w.Write((ushort)1); w.Write(1u);
             w.Write((byte)TableCode.IntroText); w.Write((byte)0x10); w.Write((ushort)178); w.Write((ushort)1); w.Write(0u);
             w.Write((byte)TableCode.UserCurves); w.Write((byte)0x10); w.Write((ushort)194); w.Write((ushort)2); w.Write(0u);
-            w.Write((byte)TableCode.LogicalInputs); w.Write((byte)0x30); w.Write((ushort)4); w.Write((ushort)1); w.Write(214u);
+            w.Write((byte)TableCode.LogicalInputs); w.Write((byte)0x30); w.Write((ushort)4); w.Write((ushort)1); w.Write(224u);
+            w.Write((byte)TableCode.SupportedIcons); w.Write((byte)0x30); w.Write((ushort)6); w.Write((ushort)0); w.Write(228u);
             w.Write(new byte[] { 0xFF, 0, 25, 1 | 1 << 3 });
             return stream.ToArray();
         }
 
-        private static string ControllerXml(byte branch)
+        internal static string ControllerXml(byte branch)
         {
             byte[] image = Image(branch);
             var curves = new MemoryStream();

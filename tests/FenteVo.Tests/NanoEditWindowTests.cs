@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FenteVo.Cooperation;
 using FenteVo.NanoEdit.Shared;
@@ -40,6 +41,9 @@ namespace FenteVo.Tests
             NanoEditPaths.Product = ProgramCode.NanoEdit;
             Directory.CreateDirectory(NanoEditPaths.GetDefaultArchivesDir());
             Directory.CreateDirectory(NanoEditPaths.GetCurvesDir());
+            Environment.SetEnvironmentVariable("NANOUSB_DEVICES", Path.Combine(dir, "usb.txt"));
+            Environment.SetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE", Path.Combine(dir, "controller.xml"));
+            Environment.SetEnvironmentVariable("LMDFU_DEVICES", Path.Combine(dir, "dfu.txt"));
         }
 
         public void Dispose()
@@ -61,6 +65,33 @@ namespace FenteVo.Tests
             return Path.Combine(new[] { NanoEditPaths.GetProductDocumentsDir() }.Concat(path).ToArray());
         }
 
+        /// <summary>
+        /// A controller of the given branch in serial mode on USB (COM7, serial number 1002), as
+        /// NanoEditConfigurationTests simulates it, with running hours and the DFU switch object.
+        /// </summary>
+        private void Controller(byte branch = 1)
+        {
+            File.WriteAllText(Path.Combine(dir, "controller.xml"), NanoEditConfigurationTests.ControllerXml(branch).Replace("</Controller>",
+                "<Object Number=\"8206\">E8030000</Object><Object Number=\"24546\">01</Object></Controller>"));
+            File.WriteAllText(Path.Combine(dir, "usb.txt"), "{86e0d1e0-8089-11d0-9ce4-08003e301f73} 0x1cc9 0x0015 1002 COM" + NanoEditConfigurationTests.Com);
+            File.WriteAllText(NanoEditPaths.GetUsbDevicesFile(), "<USBDevices><USBDevice VID=\"0x1CC9\" PID=\"0x0015\" DFU=\"false\"/></USBDevices>");
+        }
+
+        private string Stored(int number)
+        {
+            var document = new System.Xml.XmlDocument();
+            document.Load(Path.Combine(dir, "controller.xml"));
+            return document.SelectSingleNode("//Object[@Number='" + number + "']").InnerText;
+        }
+
+        /// <summary>
+        /// Lets the window run, answering dialogs, until the condition holds.
+        /// </summary>
+        private void WaitUntil(Func<bool> condition)
+        {
+            Ui(() => Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return condition(); }, 30000)));
+        }
+
         private void Start(params string[] args)
         {
             Ui(() => { form = FenteVo.NanoEdit.Program.CreateMainForm(args); form.Show(); });
@@ -73,7 +104,7 @@ namespace FenteVo.Tests
         {
             IAsyncResult run = WindowThread.Window.BeginInvoke(new Action(() =>
             {
-                var timer = new Timer { Interval = 50 };
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => AnswerDialogs();
                 timer.Start();
                 try
@@ -338,6 +369,18 @@ namespace FenteVo.Tests
             Ui(() => Find<TextBox>(View<FenteVo.NanoEdit.Shared.IntroTextEdit.IntroTextEdit>()).First().Text = "GENSET 1");
             Assert.Equal("GENSET 1", form.Archive.Cfg.SubTables.IntroText.Lines[0].Text.Trim());
             Assert.True(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void ArchiveIsDownloadedFromTheSelectedController()
+        {
+            Controller();
+            Start();
+            Click("downloadToolStripButton");
+            Assert.Equal(0x01020304u, form.Archive.SerialNumber);
+            Assert.Equal(80m, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
+            Assert.Contains(Find<TreeView>(form).Single().Nodes.Cast<TreeNode>(), n => n.Text == "Setpoints");
+            Assert.Empty(messages);
         }
     }
 }
