@@ -104,6 +104,8 @@ namespace FenteVo.Tests
         {
             IAsyncResult run = WindowThread.Window.BeginInvoke(new Action(() =>
             {
+                // A dialog shown again (file dialogs are reused) is answered again.
+                answered.RemoveWhere(f => !f.Visible);
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => AnswerDialogs();
                 timer.Start();
@@ -187,6 +189,17 @@ namespace FenteVo.Tests
                 foreach (Keys key in keys)
                     onKeyDown.Invoke(form, new object[] { new KeyEventArgs(key | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Alt) });
             });
+        }
+
+        /// <summary>
+        /// Ctrl+Shift held or released, in the key state that Mono's X11 driver keeps for
+        /// Control.ModifierKeys.
+        /// </summary>
+        private static void CtrlShift(bool held)
+        {
+            object keyboard = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var state = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+            state[0x10] = state[0x11] = (byte)(held ? 0x80 : 0);
         }
 
         private void Drop(string file)
@@ -381,6 +394,86 @@ namespace FenteVo.Tests
             Assert.Equal(80m, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
             Assert.Contains(Find<TreeView>(form).Single().Nodes.Cast<TreeNode>(), n => n.Text == "Setpoints");
             Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void UploadBlanksABadIntroTextRefusesAnotherBranchAndCtrlShiftSkipsTheCheck()
+        {
+            Controller();
+            Start();
+            Click("downloadToolStripButton");
+            form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal = 95;
+            form.Archive.Cfg.SubTables.IntroText.Lines[0].Text = "T\u00fcr";
+            Controller(2);
+            Click("uploadToolStripButton");
+            Assert.StartsWith("The intro text holds characters", messages[0]);
+            Assert.EndsWith("does not take an archive of AMF.", messages[1]);
+            Assert.Equal("5000", Stored(8300));
+
+            CtrlShift(true);
+            try
+            {
+                Click("uploadToolStripButton");
+            }
+            finally
+            {
+                CtrlShift(false);
+            }
+            Assert.Equal("The configuration has been written to controller 1002.", messages.Last());
+            Assert.Equal("5F00", Stored(8300));
+            Assert.DoesNotContain("4E616E6F", Stored(65529));
+            Assert.Equal("T\u00fcr", form.Archive.Cfg.SubTables.IntroText.Lines[0].Text);
+        }
+
+        [Fact]
+        public void HiddenSetpointsAreReadChangedAndUploaded()
+        {
+            Controller();
+            Start();
+            Keys(System.Windows.Forms.Keys.H);
+            NumericUpDown hours = Find<NumericUpDown>(View<HiddenSetpoints>()).Single(n => n.Visible);
+            Assert.Equal(100, hours.Value);
+            Ui(() => hours.Value = 250);
+            Click("uploadToolStripButton");
+            Assert.Equal("C4090000", Stored(8206));
+            Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void ControllerIsSwitchedToDfuModeByShiftAltSThenD()
+        {
+            Controller();
+            Start();
+            Keys(System.Windows.Forms.Keys.D);
+            Assert.Equal("01", Stored(24546));
+            Keys(System.Windows.Forms.Keys.S, System.Windows.Forms.Keys.D);
+            Assert.Equal("00000000", Stored(24546));
+        }
+
+        [Fact]
+        public void FirmwareIsProgrammedAndItsArchiveIsUploadedToTheControllerAgain()
+        {
+            Controller();
+            string flash = Path.Combine(dir, "flash.bin");
+            File.WriteAllText(Path.Combine(dir, "dfu.txt"), "0x1cc9 0x0016 1002 1 0x1800 0x40000 " + flash);
+            Start();
+            Click("downloadToolStripButton");
+            form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal = 95;
+            Click("firmwareUpdateToolStripButton");
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(Documents("App", "IN-NT-1.2.nfw")));
+            string custom = Documents("App", "Custom.nfw");
+            Answer(custom);
+            Click("saveAsToolStripMenuItem");
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
+
+            Click("programFirmwareToolStripButton");
+            WaitUntil(() => form.Enabled);
+            Assert.Equal("00000000", Stored(24546));
+            var firmware = new InteliNanoFirmware();
+            firmware.LoadFromXml(custom, true);
+            Assert.Equal(firmware.Firmware.ToArray(), File.ReadAllBytes(flash).Skip((int)firmware.FlashAddress).ToArray());
+            Assert.Equal("5F00", Stored(8300));
+            Assert.Single(messages);
         }
     }
 }
