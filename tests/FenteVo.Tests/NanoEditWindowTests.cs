@@ -475,5 +475,44 @@ namespace FenteVo.Tests
             Assert.Equal("5F00", Stored(8300));
             Assert.Single(messages);
         }
+
+        [Fact]
+        public void LanguageIsSwitchedFromTheMenu()
+        {
+            Start();
+            var language = (ToolStripMenuItem)Item("languageToolStripMenuItem");
+            Ui(() => language.DropDownItems.Cast<ToolStripItem>().Single(i => ((System.Globalization.RegionInfo)i.Tag).Name == "DE").PerformClick());
+            Assert.Equal("Datei", Item("fileToolStripMenuItem").Text);
+            Assert.Equal("DE", form.UserTexts.SelectedRegion.Name);
+        }
+
+        [Fact]
+        public void HelpIsOfferedOnlyWhereItsFileExists()
+        {
+            string controllerHelp = NanoEditPaths.ControllerHelp;
+            NanoEditPaths.ControllerHelp = Path.Combine(dir, "InteliNano.chm");
+            File.WriteAllText(NanoEditPaths.ControllerHelp, "");
+            try
+            {
+                Start();
+                Assert.False(form.ApplicationHelpExists);
+                Assert.False(Item("applicationHelpToolStripMenuItem").Enabled);
+                Assert.True(Item("controllerHelpToolStripMenuItem").Enabled);
+                Click("controllerHelpToolStripMenuItem");
+            }
+            finally
+            {
+                NanoEditPaths.ControllerHelp = controllerHelp;
+            }
+        }
+
+        [Fact]
+        public void AboutDialogShowsTheProgramsTitle()
+        {
+            Start();
+            Click("aboutToolStripMenuItem");
+            Assert.Equal("About FenteVo.NanoEdit.Shared", messages.Single());
+            Assert.Contains("www.fentevo.cz", Find<Control>(form.AboutDialog).Select(c => c.Text));
+        }
     }
 }
