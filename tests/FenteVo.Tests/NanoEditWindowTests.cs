@@ -514,5 +514,24 @@ namespace FenteVo.Tests
             Assert.Equal("About FenteVo.NanoEdit.Shared", messages.Single());
             Assert.Contains("www.fentevo.cz", Find<Control>(form.AboutDialog).Select(c => c.Text));
         }
+
+        [Fact]
+        public void EcuIsChosenFromTheEcuList()
+        {
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(NanoEditPaths.GetEcuListName()), "engine.esf"), EngineControlUnitTests.Esf);
+            File.WriteAllText(NanoEditPaths.GetContrSpecFile(), EngineControlUnitTests.ContrSpec);
+            File.WriteAllText(NanoEditPaths.GetEcuListName(), "<esflist code='7' major='1' minor='0'><esfitem code='5' name='Engine' description='Diesel' major='2' minor='1' file='engine.esf'/></esflist>");
+            string archive = Path.Combine(dir, "Ecu.ain");
+            string table = "<SubTable Code=\"{0}\" Version=\"0\" Type=\"ReadGroupWrite\" ItemSize=\"8\" MaxItems=\"8\" Offset=\"0\">{1}</SubTable>";
+            File.WriteAllText(archive, File.ReadAllText(example).Replace("</SubTables>", string.Format(table, "J1939Ecu", "<J1939Ecu EngineCode=\"0\" Name=\"\" MajorVersion=\"1\" MinorVersion=\"0\" />") +
+                string.Format(table, "J1939Frames", "") + string.Format(table, "J1939Values", "") + "</SubTables>"));
+            Start(archive);
+            Select("Engine (ECU)");
+            Ui(() => Find<ListBox>(View<EcuConfiguration>()).Single().SelectedIndex = 0);
+            Assert.Equal(5, form.Archive.Cfg.SubTables.ConfiguredEcu.EngineCode);
+            Assert.True(form.Archive.Cfg.SubTables.ConfiguredEcu.Configured);
+            Assert.Empty(messages);
+            Assert.True(form.Archive.Changed);
+        }
     }
 }
