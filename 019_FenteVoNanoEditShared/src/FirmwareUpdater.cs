@@ -49,11 +49,19 @@ namespace FenteVo.NanoEdit.Shared
 
         /// <summary>
         /// Starts the programming; it goes on in the background and ends with ProgrammingFinished.
+        /// A firmware that the compatible-firmware list does not give for the controller's DFU mode
+        /// is refused.
         /// </summary>
         public void Program()
         {
             try
             {
+                if (CompatibleFirmwaresXml.IsFwCompatibleDfuMode(_firmware.ControllerId, _firmware.ApplicationBranch, NanoProperties.ProductID) != CompatibleFirmware.Compatibility.Compatible)
+                {
+                    ShowError(UserTexts.GetText(ExternalTextCode.ErrorIncompatibleFirmware));
+                    Finish();
+                    return;
+                }
                 if (!_device.DFU && _device.COMPort >= 1)
                 {
                     DirectArchiveManipulator manipulator = new DirectArchiveManipulator((uint)_device.COMPort, DeviceAddress);

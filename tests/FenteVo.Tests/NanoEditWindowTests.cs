@@ -464,8 +464,15 @@ namespace FenteVo.Tests
             string custom = Documents("App", "Custom.nfw");
             Answer(custom);
             Click("saveAsToolStripMenuItem");
-            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
+            string other = Documents("App", "Other.nfw");
+            File.WriteAllText(other, File.ReadAllText(custom).Replace("ApplicationBranch=\"1\"", "ApplicationBranch=\"2\""));
+            Ui(() => { View<FirmwareUpdate>().RefreshFirmwares(); View<FirmwareUpdate>().SelectFirwmareFile(other); });
+            Click("programFirmwareToolStripButton");
+            Assert.Equal("The firmware is not for this controller.", messages.Last());
+            Assert.True(form.Enabled);
+            Assert.False(File.Exists(flash));
 
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
             Click("programFirmwareToolStripButton");
             WaitUntil(() => form.Enabled);
             Assert.Equal("00000000", Stored(24546));
@@ -473,7 +480,7 @@ namespace FenteVo.Tests
             firmware.LoadFromXml(custom, true);
             Assert.Equal(firmware.Firmware.ToArray(), File.ReadAllBytes(flash).Skip((int)firmware.FlashAddress).ToArray());
             Assert.Equal("5F00", Stored(8300));
-            Assert.Single(messages);
+            Assert.Equal(2, messages.Count);
         }
 
         [Fact]
