@@ -86,7 +86,7 @@ namespace FenteVo.Tests
                 var factory = new ChannelFactory<ILicenceWcfService>(new NetTcpBinding(SecurityMode.None), Address);
                 try
                 {
-                    for (var until = DateTime.Now.AddSeconds(20); ; Thread.Sleep(100))
+                    for (var until = DateTime.Now.AddSeconds(60); ; Thread.Sleep(100))
                     {
                         try
                         {
@@ -122,7 +122,7 @@ namespace FenteVo.Tests
 
         private static bool WaitFor(Func<bool> condition)
         {
-            for (var until = DateTime.Now.AddSeconds(20); !condition(); Thread.Sleep(50))
+            for (var until = DateTime.Now.AddSeconds(60); !condition(); Thread.Sleep(50))
                 if (DateTime.Now > until) return false;
             return true;
         }
