@@ -15,7 +15,7 @@ namespace FenteVo.Tests
     /// The PS client (025) and the configuration tool's helpers as LiteEditClient registers them,
     /// against the tests' PS server (PsTestServer).
     /// </summary>
-    public class PersistentStorageClientTests
+    public class PersistentStorageClientTests : IDisposable
     {
         private static PsClient NewClient(WcfEventClient events = null)
         {
@@ -29,6 +29,11 @@ namespace FenteVo.Tests
         public PersistentStorageClientTests()
         {
             _liteEdit = new LiteEditClient(_client);
+        }
+
+        public void Dispose()
+        {
+            _client.Dispose();
         }
 
         private static ArchiveDto NewArchive(string name)
@@ -200,7 +205,7 @@ namespace FenteVo.Tests
             var added = new ManualResetEventSlim();
             var archive = NewArchive("announced");
             events.DataAdded += (type, id) => { if (type == CoreObjectType.Archive && id == archive.Id) added.Set(); };
-            using (var listener = System.Threading.Tasks.Task.Run(() => NewClient(events)).Result)
+            using (var listener = NewClient(events))
             {
                 Assert.True(listener.ServerActive);
                 Assert.True(_client.Add(CoreObjectType.Archive, archive, null, new byte[] { 1 }));

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -8,7 +10,10 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using System.Threading;
+using FenteVo.Cooperation;
 using FenteVo.Cooperation.Logging;
+using FenteVo.PersistentStorage.Server.PasswordManager;
+using FenteVo.PersistentStorage.Service;
 using FenteVo.PersistentStorage.Server.ServerWcfLib;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorageModules.Dto.PsParametrization;
@@ -58,7 +63,13 @@ namespace FenteVo.Tests
             var address = Address;
             var parametrization = PsInitialization.PsParametrization;
             var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
-            return new ChannelFactory<IWcfService>(binding, parametrization.WcfPipeAddress).CreateChannel();
+            var channel = new ChannelFactory<IWcfService>(binding, parametrization.WcfPipeAddress).CreateChannel();
+            // Mono's TCP channel connects when it is created but sends its preamble only when it
+            // opens, and the server's listener reads the preambles of its connections one at a time:
+            // a channel left unopened would hold back every later connection, and a test that
+            // waits on one of those would hang.
+            ((ICommunicationObject)channel).Open();
+            return channel;
         }
 
         public static byte[] Serialize(object item)
@@ -76,9 +87,14 @@ namespace FenteVo.Tests
         }
     }
 
-    public class PersistentStorageServerTests
+    public class PersistentStorageServerTests : IDisposable
     {
         private readonly IWcfService _service = PsTestServer.Connect();
+
+        public void Dispose()
+        {
+            ((ICommunicationObject)_service).Abort();
+        }
 
         private static SerializableDictionary<CoreObjectType, List<Guid>> Links(CoreObjectType type, Guid id)
         {
@@ -156,6 +172,29 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void LargeFieldDataIsSavedFromAFileAndHandedOutAsAFile()
+        {
+            var path = Path.Combine(PsTestServer.Address, Guid.NewGuid().ToString("N"));
+            File.WriteAllBytes(path, new byte[] { 5, 6, 7 });
+            var document = new GeneralFileDto(Guid.NewGuid()) { Name = "manual", FdFileName = "manual.pdf" };
+            Assert.True(_service.SaveFieldDataAsFile(CoreObjectType.GeneralFile, PsTestServer.Serialize(document), null, path));
+            File.WriteAllBytes(path, new byte[] { 8, 9 });
+            Assert.True(_service.SaveFieldDataAsFile(CoreObjectType.GeneralFile, PsTestServer.Serialize(document), null, path));
+
+            string copy;
+            byte[] data;
+            Assert.True(_service.GetFieldDataAsFile(CoreObjectType.GeneralFile, document.Id, out copy));
+            Assert.Equal("manual.pdf", Path.GetFileName(copy));
+            Assert.Equal(new byte[] { 8, 9 }, File.ReadAllBytes(copy));
+            Directory.Delete(Path.GetDirectoryName(copy), true);
+            Assert.False(_service.GetFieldDataByGuid(CoreObjectType.GeneralFile, out data, document.Id));
+            Assert.False(_service.Add(CoreObjectType.GeneralFile, PsTestServer.Serialize(new GeneralFileDto(Guid.NewGuid())), null, new byte[] { 1 }));
+
+            Assert.True(_service.Del(CoreObjectType.GeneralFile, document.Id));
+            Assert.False(_service.GetFieldDataAsFile(CoreObjectType.GeneralFile, document.Id, out copy));
+        }
+
+        [Fact]
         public void SettingsAreKeptPerProduct()
         {
             var product = Guid.NewGuid();
@@ -226,6 +265,97 @@ namespace FenteVo.Tests
             var unknown = Guid.NewGuid();
             Assert.False(manager.ChangePsw(unknown, new Password("x")));
             Assert.Null(manager.GetPassword(unknown));
+            Assert.Equal(PmConstants.PmOperationStatus.ItemNotFound, manager.LastOperationStatus);
+        }
+
+        /// <summary>
+        /// Records the server's callbacks as text.
+        /// </summary>
+        [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple)]
+        public sealed class CallbackRecorder : IPsWcfCallback
+        {
+            public readonly BlockingCollection<string> Received = new BlockingCollection<string>();
+
+            public void OnGeneralCallback(WcfConst.CallbackTypes callbackType, CoreObjectType type, Guid itemId, SerializableDictionary<CoreObjectType, List<Guid>> links = null) => Received.Add(callbackType + " " + itemId);
+            public void OnGeneralBulkCallback(WcfConst.CallbackTypes callbackType, SerializableDictionary<CoreObjectType, List<Guid>> items) => Received.Add(callbackType.ToString());
+            public void OnLinkMoved(CoreObjectType type, Guid itemId, CoreObjectType fromType, Guid fromItemId, CoreObjectType toType, Guid toItemId) => Received.Add("LinkMoved " + itemId);
+            public void OnAddSetting(string itemId, Guid productGuid) => Received.Add("Setting " + itemId);
+            public void OnGeneralNoteCallback(WcfConst.CallbackNoteTypes callbackNoteType, Guid noteId = default(Guid), Guid dataId = default(Guid)) => Received.Add(callbackNoteType + " " + noteId);
+            public void OnGeneralNoteItemCallback(WcfConst.CallbackNoteTypes callbackNoteType, CoreObjectType type, Guid itemId) => Received.Add(callbackNoteType + " " + itemId);
+        }
+
+        [Fact]
+        public void SubscribedClientHearsAnotherClientsChanges()
+        {
+            var recorder = new CallbackRecorder();
+            var id = Guid.NewGuid();
+            var callbacks = new DuplexChannelFactory<IWcfServiceCallback>(new InstanceContext(recorder), new NetTcpBinding(SecurityMode.None), PsInitialization.PsParametrization.WcfPipeCallbackAddress);
+            var listener = PsTestServer.Connect();
+            try
+            {
+                callbacks.CreateChannel().SubscribeClient(id);
+                // The subscription is one-way; the listener's own channel is registered once it has arrived.
+                var watch = Stopwatch.StartNew();
+                while (!listener.SubscribeClient(id) && watch.ElapsedMilliseconds < 5000) Thread.Sleep(10);
+                var plant = new ControllerDto(Guid.NewGuid()) { Name = "announced plant" };
+                var controller = new ControllerDto(Guid.NewGuid()) { Name = "announced" };
+                var note = new Note { Id = Guid.NewGuid(), Name = "announced" };
+                Assert.True(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(plant)));
+                Assert.True(_service.Add(CoreObjectType.Controller, PsTestServer.Serialize(controller)));
+                Assert.True(_service.AddChilds(CoreObjectType.Controller, plant.Id, Links(CoreObjectType.Controller, controller.Id)));
+                Assert.True(_service.SaveSettings(PsTestServer.Serialize("on"), "Announced", false, Guid.NewGuid()));
+                Assert.True(_service.AddNote(PsTestServer.Serialize(note), CoreObjectType.Controller, plant.Id));
+
+                var expected = new[] { "DataAdd " + plant.Id, "LinksAdd " + plant.Id, "Setting Announced", "NoteAdd " + plant.Id };
+                var heard = new List<string>();
+                string received;
+                while (!expected.All(heard.Contains) && recorder.Received.TryTake(out received, 5000)) heard.Add(received);
+                Assert.Subset(new HashSet<string>(heard), new HashSet<string>(expected));
+            }
+            finally
+            {
+                ((ICommunicationObject)listener).Abort();
+                callbacks.Abort();
+            }
+        }
+
+        [Fact]
+        public void ClearSwitchDeletesTheDataFolderAndStopsTheService()
+        {
+            var suite = Paths.FenteVoPcSuite;
+            var service = new ClearingService();
+            var root = Path.Combine(Path.GetTempPath(), "ps-clear-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // An absolute suite name puts the product's data folder under the temp folder.
+                Paths.FenteVoPcSuite = root;
+                var data = Paths.GetProductDataDir(service.Parametrization.ProgramCode, false);
+                Directory.CreateDirectory(data);
+                File.WriteAllText(Path.Combine(data, "item"), "x");
+                service.Start(new[] { "clear" });
+                Assert.True(service.Stopped.Wait(5000));
+                Assert.False(Directory.Exists(data));
+            }
+            finally
+            {
+                Paths.FenteVoPcSuite = suite;
+                if (Directory.Exists(root)) Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// The PS service as its start makes it, with OnStart callable and the stop recorded (the server
+        /// never starts with clear, so there is nothing to close).
+        /// </summary>
+        private sealed class ClearingService : PersistentStorageService
+        {
+            public readonly ManualResetEventSlim Stopped = new ManualResetEventSlim();
+
+            public IPsParametrization Parametrization => PsParametrizationFactory.GetInstance().Create(CustomizationMode);
+
+            public void Start(string[] args) => OnStart(args);
+
+            protected override void OnStop() => Stopped.Set();
         }
 
         [Fact]

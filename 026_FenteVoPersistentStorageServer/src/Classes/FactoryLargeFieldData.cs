@@ -78,6 +78,25 @@ namespace FenteVo.PersistentStorage.Server.Classes
             return false;
         }
 
+        /// <summary>
+        /// Adds or updates the item; the file's content is kept as the storage item of the same id.
+        /// </summary>
+        public override bool SaveFieldDataAsFile(object item, Dictionary<CoreObjectType, List<ItemDto>> parents = null, string filePath = null)
+        {
+            if (string.IsNullOrEmpty(filePath))
+            {
+                return base.SaveFieldDataAsFile(item, parents);
+            }
+            var itemId = ((T)item).Id;
+            var fileBytes = GetItemBytes(filePath);
+            if (fileBytes == null || !base.SaveFieldDataAsFile(item, parents))
+            {
+                return false;
+            }
+            return Storage.IsItemRegistred(ModuleId, itemId)
+                ? Storage.UpdateItemBytes(ModuleId, itemId, fileBytes)
+                : Storage.SaveItemBytes(ModuleId, ref itemId, fileBytes);
+        }
 
         private byte[] GetItemBytes(string filePath)
         {

@@ -22,8 +22,8 @@ namespace FenteVo.PersistentStorageModules.Dto.Factory
         public static FactoryType GetFactoryTypeByCoreObjectType(CoreObjectType coreObjectType)
         {
             // Any kind without its own case falls to the default, so a newly added CoreObjectType
-            // gets FactoryWithFieldData unless a case is added here. FactoryWithLargeFieldData is
-            // never returned by this method.
+            // gets FactoryWithFieldData unless a case is added here. General files (documents of
+            // any type and size) are kept and handed out as files.
             switch (coreObjectType)
             {
                 case CoreObjectType.Controller:
@@ -37,6 +37,8 @@ namespace FenteVo.PersistentStorageModules.Dto.Factory
                 case CoreObjectType.Connection:
                 case CoreObjectType.Password:
                     return FactoryType.FactoryPsw;
+                case CoreObjectType.GeneralFile:
+                    return FactoryType.FactoryWithLargeFieldData;
                 default:
                     return FactoryType.FactoryWithFieldData;
             }
