@@ -320,6 +320,59 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void ServiceStartsUnderMonoServiceAndStopsOnKill()
+        {
+            // The README's start, on a free port; its data are the suite's common data folder.
+            var exe = typeof(PersistentStorageService).Assembly.Location;
+            var address = "net.tcp://localhost:" + PsTestServer.FreePort() + "/FenteVoServiceTest/PersistentStorage";
+            var lockFile = Path.Combine(PsTestServer.Address, Guid.NewGuid().ToString("N") + ".lock");
+            var start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + lockFile + " -d:" + Path.GetDirectoryName(exe) + " " + Path.GetFileName(exe)) { UseShellExecute = false };
+            start.EnvironmentVariables[PsParametrizationFactory.AddressVariable] = address.Substring(0, address.Length - "PersistentStorage".Length);
+            var stopped = false;
+            using (var process = Process.Start(start))
+            {
+                try
+                {
+                    var answered = false;
+                    for (var until = DateTime.Now.AddSeconds(20); !answered && !process.HasExited && DateTime.Now < until; Thread.Sleep(100))
+                    {
+                        answered = Pings(address);
+                    }
+                    Assert.True(answered);
+                }
+                finally
+                {
+                    if (!process.HasExited)
+                        using (var kill = Process.Start("kill", process.Id.ToString())) kill.WaitForExit();
+                    stopped = process.WaitForExit(10000);
+                    if (!stopped) process.Kill();
+                }
+            }
+            Assert.True(stopped);
+            Assert.False(Pings(address));
+        }
+
+        /// <summary>
+        /// Whether a server answers Ping at the address (Mono's channel connects when it is created).
+        /// </summary>
+        private static bool Pings(string address)
+        {
+            var factory = new ChannelFactory<IWcfService>(new NetTcpBinding(SecurityMode.None), address);
+            try
+            {
+                return factory.CreateChannel().Ping();
+            }
+            catch (Exception ex) when (ex is CommunicationException || ex is SocketException)
+            {
+                return false;
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+
+        [Fact]
         public void ClearSwitchDeletesTheDataFolderAndStopsTheService()
         {
             var suite = Paths.FenteVoPcSuite;
