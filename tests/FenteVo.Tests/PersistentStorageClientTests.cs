@@ -31,6 +31,10 @@ namespace FenteVo.Tests
             _liteEdit = new LiteEditClient(_client);
         }
 
+        /// <summary>
+        /// Mono's WCF serves at most 10 sessions at a time (ServiceThrottlingBehavior's default): a
+        /// client left open holds one, and once ten are held the server accepts no more connections.
+        /// </summary>
         public void Dispose()
         {
             _client.Dispose();
