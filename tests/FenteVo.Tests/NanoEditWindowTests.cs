@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FenteVo.Cooperation;
 using FenteVo.NanoEdit.Shared;
@@ -40,6 +41,9 @@ namespace FenteVo.Tests
             NanoEditPaths.Product = ProgramCode.NanoEdit;
             Directory.CreateDirectory(NanoEditPaths.GetDefaultArchivesDir());
             Directory.CreateDirectory(NanoEditPaths.GetCurvesDir());
+            Environment.SetEnvironmentVariable("NANOUSB_DEVICES", Path.Combine(dir, "usb.txt"));
+            Environment.SetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE", Path.Combine(dir, "controller.xml"));
+            Environment.SetEnvironmentVariable("LMDFU_DEVICES", Path.Combine(dir, "dfu.txt"));
         }
 
         public void Dispose()
@@ -61,6 +65,33 @@ namespace FenteVo.Tests
             return Path.Combine(new[] { NanoEditPaths.GetProductDocumentsDir() }.Concat(path).ToArray());
         }
 
+        /// <summary>
+        /// A controller of the given branch in serial mode on USB (COM7, serial number 1002), as
+        /// NanoEditConfigurationTests simulates it, with running hours and the DFU switch object.
+        /// </summary>
+        private void Controller(byte branch = 1)
+        {
+            File.WriteAllText(Path.Combine(dir, "controller.xml"), NanoEditConfigurationTests.ControllerXml(branch).Replace("</Controller>",
+                "<Object Number=\"8206\">E8030000</Object><Object Number=\"24546\">01</Object></Controller>"));
+            File.WriteAllText(Path.Combine(dir, "usb.txt"), "{86e0d1e0-8089-11d0-9ce4-08003e301f73} 0x1cc9 0x0015 1002 COM" + NanoEditConfigurationTests.Com);
+            File.WriteAllText(NanoEditPaths.GetUsbDevicesFile(), "<USBDevices><USBDevice VID=\"0x1CC9\" PID=\"0x0015\" DFU=\"false\"/></USBDevices>");
+        }
+
+        private string Stored(int number)
+        {
+            var document = new System.Xml.XmlDocument();
+            document.Load(Path.Combine(dir, "controller.xml"));
+            return document.SelectSingleNode("//Object[@Number='" + number + "']").InnerText;
+        }
+
+        /// <summary>
+        /// Lets the window run, answering dialogs, until the condition holds.
+        /// </summary>
+        private void WaitUntil(Func<bool> condition)
+        {
+            Ui(() => Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return condition(); }, 30000)));
+        }
+
         private void Start(params string[] args)
         {
             Ui(() => { form = FenteVo.NanoEdit.Program.CreateMainForm(args); form.Show(); });
@@ -73,7 +104,9 @@ namespace FenteVo.Tests
         {
             IAsyncResult run = WindowThread.Window.BeginInvoke(new Action(() =>
             {
-                var timer = new Timer { Interval = 50 };
+                // A dialog shown again (file dialogs are reused) is answered again.
+                answered.RemoveWhere(f => !f.Visible);
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => AnswerDialogs();
                 timer.Start();
                 try
@@ -156,6 +189,17 @@ namespace FenteVo.Tests
                 foreach (Keys key in keys)
                     onKeyDown.Invoke(form, new object[] { new KeyEventArgs(key | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Alt) });
             });
+        }
+
+        /// <summary>
+        /// Ctrl+Shift held or released, in the key state that Mono's X11 driver keeps for
+        /// Control.ModifierKeys.
+        /// </summary>
+        private static void CtrlShift(bool held)
+        {
+            object keyboard = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var state = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+            state[0x10] = state[0x11] = (byte)(held ? 0x80 : 0);
         }
 
         private void Drop(string file)
@@ -337,6 +381,163 @@ namespace FenteVo.Tests
             Select("Intro text");
             Ui(() => Find<TextBox>(View<FenteVo.NanoEdit.Shared.IntroTextEdit.IntroTextEdit>()).First().Text = "GENSET 1");
             Assert.Equal("GENSET 1", form.Archive.Cfg.SubTables.IntroText.Lines[0].Text.Trim());
+            Assert.True(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void ArchiveIsDownloadedFromTheSelectedController()
+        {
+            Controller();
+            Start();
+            Click("downloadToolStripButton");
+            Assert.Equal(0x01020304u, form.Archive.SerialNumber);
+            Assert.Equal(80m, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
+            Assert.Contains(Find<TreeView>(form).Single().Nodes.Cast<TreeNode>(), n => n.Text == "Setpoints");
+            Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void UploadBlanksABadIntroTextRefusesAnotherBranchAndCtrlShiftSkipsTheCheck()
+        {
+            Controller();
+            Start();
+            Click("downloadToolStripButton");
+            form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal = 95;
+            form.Archive.Cfg.SubTables.IntroText.Lines[0].Text = "T\u00fcr";
+            Controller(2);
+            Click("uploadToolStripButton");
+            Assert.StartsWith("The intro text holds characters", messages[0]);
+            Assert.EndsWith("does not take an archive of AMF.", messages[1]);
+            Assert.Equal("5000", Stored(8300));
+
+            CtrlShift(true);
+            try
+            {
+                Click("uploadToolStripButton");
+            }
+            finally
+            {
+                CtrlShift(false);
+            }
+            Assert.Equal("The configuration has been written to controller 1002.", messages.Last());
+            Assert.Equal("5F00", Stored(8300));
+            Assert.DoesNotContain("4E616E6F", Stored(65529));
+            Assert.Equal("T\u00fcr", form.Archive.Cfg.SubTables.IntroText.Lines[0].Text);
+        }
+
+        [Fact]
+        public void HiddenSetpointsAreReadChangedAndUploaded()
+        {
+            Controller();
+            Start();
+            Keys(System.Windows.Forms.Keys.H);
+            NumericUpDown hours = Find<NumericUpDown>(View<HiddenSetpoints>()).Single(n => n.Visible);
+            Assert.Equal(100, hours.Value);
+            Ui(() => hours.Value = 250);
+            Click("uploadToolStripButton");
+            Assert.Equal("C4090000", Stored(8206));
+            Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void ControllerIsSwitchedToDfuModeByShiftAltSThenD()
+        {
+            Controller();
+            Start();
+            Keys(System.Windows.Forms.Keys.D);
+            Assert.Equal("01", Stored(24546));
+            Keys(System.Windows.Forms.Keys.S, System.Windows.Forms.Keys.D);
+            Assert.Equal("00000000", Stored(24546));
+        }
+
+        [Fact]
+        public void FirmwareIsProgrammedAndItsArchiveIsUploadedToTheControllerAgain()
+        {
+            Controller();
+            string flash = Path.Combine(dir, "flash.bin");
+            File.WriteAllText(Path.Combine(dir, "dfu.txt"), "0x1cc9 0x0016 1002 1 0x1800 0x40000 " + flash);
+            Start();
+            Click("downloadToolStripButton");
+            form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal = 95;
+            Click("firmwareUpdateToolStripButton");
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(Documents("App", "IN-NT-1.2.nfw")));
+            string custom = Documents("App", "Custom.nfw");
+            Answer(custom);
+            Click("saveAsToolStripMenuItem");
+            string other = Documents("App", "Other.nfw");
+            File.WriteAllText(other, File.ReadAllText(custom).Replace("ApplicationBranch=\"1\"", "ApplicationBranch=\"2\""));
+            Ui(() => { View<FirmwareUpdate>().RefreshFirmwares(); View<FirmwareUpdate>().SelectFirwmareFile(other); });
+            Click("programFirmwareToolStripButton");
+            Assert.Equal("The firmware is not for this controller.", messages.Last());
+            Assert.True(form.Enabled);
+            Assert.False(File.Exists(flash));
+
+            Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
+            Click("programFirmwareToolStripButton");
+            WaitUntil(() => form.Enabled);
+            Assert.Equal("00000000", Stored(24546));
+            var firmware = new InteliNanoFirmware();
+            firmware.LoadFromXml(custom, true);
+            Assert.Equal(firmware.Firmware.ToArray(), File.ReadAllBytes(flash).Skip((int)firmware.FlashAddress).ToArray());
+            Assert.Equal("5F00", Stored(8300));
+            Assert.Equal(2, messages.Count);
+        }
+
+        [Fact]
+        public void LanguageIsSwitchedFromTheMenu()
+        {
+            Start();
+            var language = (ToolStripMenuItem)Item("languageToolStripMenuItem");
+            Ui(() => language.DropDownItems.Cast<ToolStripItem>().Single(i => ((System.Globalization.RegionInfo)i.Tag).Name == "DE").PerformClick());
+            Assert.Equal("Datei", Item("fileToolStripMenuItem").Text);
+            Assert.Equal("DE", form.UserTexts.SelectedRegion.Name);
+        }
+
+        [Fact]
+        public void HelpIsOfferedOnlyWhereItsFileExists()
+        {
+            string controllerHelp = NanoEditPaths.ControllerHelp;
+            NanoEditPaths.ControllerHelp = Path.Combine(dir, "InteliNano.chm");
+            File.WriteAllText(NanoEditPaths.ControllerHelp, "");
+            try
+            {
+                Start();
+                Assert.False(form.ApplicationHelpExists);
+                Assert.False(Item("applicationHelpToolStripMenuItem").Enabled);
+                Assert.True(Item("controllerHelpToolStripMenuItem").Enabled);
+                Click("controllerHelpToolStripMenuItem");
+            }
+            finally
+            {
+                NanoEditPaths.ControllerHelp = controllerHelp;
+            }
+        }
+
+        [Fact]
+        public void AboutDialogShowsTheProgramsTitle()
+        {
+            Start();
+            Click("aboutToolStripMenuItem");
+            Assert.Equal("About FenteVo.NanoEdit.Shared", messages.Single());
+            Assert.Contains("www.fentevo.cz", Find<Control>(form.AboutDialog).Select(c => c.Text));
+        }
+
+        [Fact]
+        public void EcuIsChosenFromTheEcuList()
+        {
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(NanoEditPaths.GetEcuListName()), "engine.esf"), EngineControlUnitTests.Esf);
+            File.WriteAllText(NanoEditPaths.GetContrSpecFile(), EngineControlUnitTests.ContrSpec);
+            File.WriteAllText(NanoEditPaths.GetEcuListName(), "<esflist code='7' major='1' minor='0'><esfitem code='5' name='Engine' description='Diesel' major='2' minor='1' file='engine.esf'/></esflist>");
+            string archive = Path.Combine(dir, "Ecu.ain");
+            string table = "<SubTable Code=\"{0}\" Version=\"0\" Type=\"ReadGroupWrite\" ItemSize=\"8\" MaxItems=\"8\" Offset=\"0\">{1}</SubTable>";
+            File.WriteAllText(archive, File.ReadAllText(example).Replace("</SubTables>", string.Format(table, "J1939Ecu", "<J1939Ecu EngineCode=\"0\" Name=\"\" MajorVersion=\"1\" MinorVersion=\"0\" />") +
+                string.Format(table, "J1939Frames", "") + string.Format(table, "J1939Values", "") + "</SubTables>"));
+            Start(archive);
+            Select("Engine (ECU)");
+            Ui(() => Find<ListBox>(View<EcuConfiguration>()).Single().SelectedIndex = 0);
+            Assert.Equal(5, form.Archive.Cfg.SubTables.ConfiguredEcu.EngineCode);
+            Assert.True(form.Archive.Cfg.SubTables.ConfiguredEcu.Configured);
+            Assert.Empty(messages);
             Assert.True(form.Archive.Changed);
         }
     }
