@@ -15,7 +15,7 @@ namespace FenteVo.Tests
     /// The PS client (025) and the configuration tool's helpers as LiteEditClient registers them,
     /// against the tests' PS server (PsTestServer).
     /// </summary>
-    public class PersistentStorageClientTests
+    public class PersistentStorageClientTests : IDisposable
     {
         private static PsClient NewClient(WcfEventClient events = null)
         {
@@ -29,6 +29,15 @@ namespace FenteVo.Tests
         public PersistentStorageClientTests()
         {
             _liteEdit = new LiteEditClient(_client);
+        }
+
+        /// <summary>
+        /// Mono's WCF serves at most 10 sessions at a time (ServiceThrottlingBehavior's default): a
+        /// client left open holds one, and once ten are held the server accepts no more connections.
+        /// </summary>
+        public void Dispose()
+        {
+            _client.Dispose();
         }
 
         private static ArchiveDto NewArchive(string name)
@@ -200,7 +209,7 @@ namespace FenteVo.Tests
             var added = new ManualResetEventSlim();
             var archive = NewArchive("announced");
             events.DataAdded += (type, id) => { if (type == CoreObjectType.Archive && id == archive.Id) added.Set(); };
-            using (var listener = System.Threading.Tasks.Task.Run(() => NewClient(events)).Result)
+            using (var listener = NewClient(events))
             {
                 Assert.True(listener.ServerActive);
                 Assert.True(_client.Add(CoreObjectType.Archive, archive, null, new byte[] { 1 }));
