@@ -148,6 +148,7 @@ namespace FenteVo.ControllerStandIn
             if (communicationObject == C.ConnectedPeripheryList && _archive.ConnectedModules?.Length > 0) return _archive.ConnectedModules;
             if (communicationObject == C.HistoryLength) return BitConverter.GetBytes((ushort)HistoryRecords().Count);
             if (communicationObject == C.ReadIndexInHistory) return BitConverter.GetBytes(_readIndex);
+            if (communicationObject == C.EventHistoryRequestedRecords) return _archive.History.Data;
             if (communicationObject == C.ActualHistoryRecord) return HistoryRecord(_readIndex);
             if (communicationObject == C.YoungestHistoryRecord)
             {

@@ -42,12 +42,13 @@ namespace FenteVo.Tests
             public readonly string Path = System.IO.Path.GetTempFileName();
             public readonly StandIn StandIn;
 
-            public ArchivedController(Action<StandIn> configure = null)
+            public ArchivedController(Action<StandIn> configure = null, Action<MemoryArchive> change = null)
             {
                 File.WriteAllBytes(Path, ConnectionManagerTests.IdArchive(archive =>
                 {
                     archive.IdString = "Genset 7";
                     archive.AlarmList[0] = 0x21;
+                    change?.Invoke(archive);
                 }));
 
                 StandIn = new StandIn { ArchivePath = Path, AccessCode = AccessCode };
@@ -163,6 +164,33 @@ namespace FenteVo.Tests
                 }
 
                 Assert.Contains($"Command {(int)KnownCommands.ClearHistory.Number}, argument 0x{KnownCommands.ClearHistory.Argument:X8}", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void OpenEthernetGivesTheHistoryRecordsAndAlarmsOfTheArchive()
+        {
+            // An IGS-NT table names the reasons (as in ParserTests): two history records, one alarm.
+            byte[] Record(byte reason) => new byte[] { reason, 0, 0x12, 0x34, 0x56, 0x13, 0x12, 0x26, 0 }.Concat(new byte[57]).ToArray();
+            using (var controller = new ArchivedController(change: archive =>
+            {
+                archive.Controller = ControllerType.IGSNT;
+                archive.ConfigurationTable = ControllerConfigurationTests.IgsntTable(ControllerType.IGSNT, "Low oil", "Overspeed");
+                archive.ValuesData.Clear();
+                archive.SetpointsData.Clear();
+                archive.History.Columns.Clear();
+                archive.History.Data = Record(0).Concat(Record(1)).ToArray();
+                archive.AlarmList = Enumerable.Repeat((byte)0xFF, 32).ToArray();
+                BitConverter.GetBytes((1u << 31) | (3u << 24)).CopyTo(archive.AlarmList, 0);
+                BitConverter.GetBytes((ushort)(7 | (1 << 3) | (1 << 14))).CopyTo(archive.AlarmList, 4);
+            }))
+            {
+                var callbacks = new ChangeCallbacks();
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, context, null), callbacks);
+                Assert.Equal("Overspeed", connection.GetAlarmList().Records.Single().Reason.Name);
+                Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
+                Assert.Null(callbacks.HistoryError);
+                Assert.Equal(new[] { "Low oil", "Overspeed" }, connection.GetHistory().Records.Select(record => record.Reason.Name));
             }
         }
 
