@@ -100,6 +100,9 @@ namespace FenteVo.Communication.ConnectionManager
         {
             connection.RefreshManager.StopRefreshing();
             connection.StopReenteringAccessCode();
+            // The archive is saved after the refresh has stopped, so no refresh runs while it is
+            // being written, and before its proxy closes.
+            connection.RefreshManager.SaveArchiveToPersistentStorage();
 
             var proxy = connection.Proxy;
             var proxyUsers = FindAll(con => con.Proxy.Equals(proxy));
@@ -116,9 +119,6 @@ namespace FenteVo.Communication.ConnectionManager
                 _connectionProxies.Remove(proxy);
             }
 
-            // The archive is saved after the refresh has stopped, so no refresh runs while it is
-            // being written.
-            connection.RefreshManager.SaveArchiveToPersistentStorage();
             Log.Info($"{nameof(ControllerConnection)} {connection.Identifier} disposed");
         }
     }

@@ -19,13 +19,19 @@ namespace FenteVo.Tests
 
     public class ConnectionManagerTests
     {
-        internal class RecordingCallbacks : ProxyCallbacks
+        internal class RecordingCallbacks : ProxyCallbacks, ICallbacks
         {
             public readonly List<ConnectionState> States = new List<ConnectionState>();
+            public readonly List<CommunicationObject> Changed = new List<CommunicationObject>();
             public RecordingCallbacks() : base(null) { }
             public override void OnConnectionStateChanged(Guid connectionId, ConnectionState state, string methodName = null, CommunicationObject communicationObject = null, ConnectionException exception = null)
             {
                 lock (States) States.Add(state);
+            }
+
+            public new void OnValuesOrParametersChanged(Guid connectionId, CommunicationObject[] communicationObjects)
+            {
+                lock (Changed) Changed.AddRange(communicationObjects);
             }
         }
 
@@ -115,11 +121,11 @@ namespace FenteVo.Tests
             var second = new RecordingCallbacks();
             var connection = Open(manager, "Monitor", IdArchive(), out _, first);
             Assert.Same(connection, Open(manager, "Scada", IdArchive(), out _, second));
-            lock (first.States) first.States.Clear();
+            lock (first.States) Assert.Contains(ConnectionState.Connected, first.States);
 
             connection.WriteObject((CommunicationObject)8276, BitConverter.GetBytes((short)60));
-            lock (first.States) Assert.NotEmpty(first.States);
-            lock (second.States) Assert.NotEmpty(second.States);
+            lock (first.Changed) Assert.Equal(new[] { (CommunicationObject)8276 }, first.Changed);
+            lock (second.Changed) Assert.Equal(new[] { (CommunicationObject)8276 }, second.Changed);
         }
 
         [Fact]

@@ -11,7 +11,10 @@ using FenteVo.Communication.Core.Programming;
 using FenteVo.Controller.Archives;
 using FenteVo.Controller.Common;
 using FenteVo.ControllerStandIn;
+using FenteVo.Cooperation;
 using FenteVo.GlobalShared;
+using FenteVo.PersistentStorage.PSClient;
+using FenteVo.PersistentStorageModules.Dto;
 using Xunit;
 
 namespace FenteVo.Tests
@@ -92,16 +95,10 @@ namespace FenteVo.Tests
         }
 
         /// <summary>
-        /// Records the values and parameters that the refresh reports changed.
+        /// Records the end of the history loading, besides the values and parameters reported changed.
         /// </summary>
         private class ChangeCallbacks : ConnectionManagerTests.RecordingCallbacks, ICallbacks
         {
-            public readonly List<CommunicationObject> Changed = new List<CommunicationObject>();
-            public new void OnValuesOrParametersChanged(Guid connectionId, CommunicationObject[] communicationObjects)
-            {
-                lock (Changed) Changed.AddRange(communicationObjects);
-            }
-
             public readonly System.Threading.ManualResetEvent HistoryLoaded = new System.Threading.ManualResetEvent(false);
             public Exception HistoryError;
             public new void OnHistoryLoadingCompleted(Guid connectionId, Exception exception)
@@ -191,6 +188,48 @@ namespace FenteVo.Tests
                 Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
                 Assert.Null(callbacks.HistoryError);
                 Assert.Equal(new[] { "Low oil", "Overspeed" }, connection.GetHistory().Records.Select(record => record.Reason.Name));
+            }
+        }
+
+        [Fact]
+        public void ClosedConnectionLeavesItsArchiveInThePersistentStorageWhereTheNextOpeningFindsItsConfiguration()
+        {
+            Assert.NotNull(PsTestServer.Address);
+            var serialNumber = (uint)new Random().Next(1, int.MaxValue);
+            // The stored archive names the hardware after the identification chip (an ID dongle EEPROM with its CRC).
+            var eeprom = new byte[32];
+            Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
+            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
+            using (var controller = new ArchivedController(change: archive =>
+            {
+                archive.SerialNumber = serialNumber;
+                archive.IdentificationChip = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(eeprom).ToArray();
+            }))
+            {
+                var manager = new ConnectionManager();
+                var context = new ConnectionManagerTests.TestContext(new ConnectionManagerTests.RecordingCallbacks());
+                var clientId = manager.RegisterNewClient(context, "Monitor");
+                manager.CloseConnection(manager.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, clientId, context, null), clientId);
+
+                using (var storage = new PsClient(null, CustomizationMode.UnitTests))
+                {
+                    var stored = storage.Select(CoreObjectType.BufferedArchive, (Func<BufferedArchiveDto, bool>)(a => a.SerialNumber == serialNumber)).Cast<BufferedArchiveDto>().Single();
+                    Assert.Equal("IC-NT", stored.HwName);
+                    Assert.True(storage.GetFieldDataByGuid(CoreObjectType.BufferedArchive, out var data, stored.Id));
+                    var archive = new MemoryArchiveBinarySerializer().Deserialize(new MemoryStream(data));
+                    Assert.Equal(BitConverter.GetBytes((short)55), archive.SetpointsData.Find(Setpoint).Storage);
+
+                    // The storage's table for the same CRC and length is taken in place of the controller's: here one whose setpoint has another high limit.
+                    var table = new ControllerConfigurationTests.TableBuilder(400, ControllerType.ID, 0);
+                    archive.ConfigurationTable.CopyTo(table.Bytes, 0);
+                    archive.ConfigurationTable = table.U16(238, 200).Finish();
+                    var stream = new MemoryStream();
+                    new MemoryArchiveBinarySerializer().Serialize(stream, archive, archive.ProgramIdentification);
+                    Assert.True(storage.Update(CoreObjectType.BufferedArchive, stored, stream.ToArray()));
+                }
+
+                var connection = controller.Open((m, client, c) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, c, null));
+                Assert.Equal(200, connection.Configuration.ParametersDescription.Single().HighLimit.ConstValue);
             }
         }
 
