@@ -17,8 +17,21 @@ namespace FenteVo.Tests
 {
     using Entities = FenteVo.Controller.Entities;
 
-    public class ConnectionManagerTests
+    public class ConnectionManagerTests : IDisposable
     {
+        private readonly List<Action> _closes = new List<Action>();
+
+        /// <summary>
+        /// Closes the connections that the test opened and that are still open.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var close in _closes)
+            {
+                try { close(); } catch (ConnectionException) { }
+            }
+        }
+
         internal class RecordingCallbacks : ProxyCallbacks, ICallbacks
         {
             public readonly List<ConnectionState> States = new List<ConnectionState>();
@@ -74,11 +87,13 @@ namespace FenteVo.Tests
             return stream.ToArray();
         }
 
-        private static ControllerConnection Open(ConnectionManager manager, string application, byte[] archive, out Guid clientId, RecordingCallbacks callbacks = null)
+        private ControllerConnection Open(ConnectionManager manager, string application, byte[] archive, out Guid clientId, RecordingCallbacks callbacks = null)
         {
             var context = new TestContext(callbacks ?? new RecordingCallbacks());
-            clientId = manager.RegisterNewClient(context, application);
-            return manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(archive), "archive", context, null));
+            var client = clientId = manager.RegisterNewClient(context, application);
+            var connectionId = manager.OpenArchive(clientId, new MemoryStream(archive), "archive", context, null);
+            _closes.Add(() => manager.CloseConnection(connectionId, client));
+            return manager.GetConnection(connectionId);
         }
 
         /// <summary>
@@ -163,9 +178,9 @@ namespace FenteVo.Tests
         public void ConnectionsCloseWhenNobodyKeepsThemOpen()
         {
             var manager = new ConnectionManager(TimeSpan.FromMilliseconds(300));
-            var kept = Open(manager, "Monitor", IdArchive(), out var clientId);
             var context = new TestContext(new RecordingCallbacks());
-            var left = manager.GetConnection(manager.OpenArchive(clientId, new MemoryStream(IdArchive()), "other archive", context, null));
+            var left = manager.GetConnection(manager.OpenArchive(manager.RegisterNewClient(context, "Monitor"), new MemoryStream(IdArchive()), "other archive", context, null));
+            var kept = Open(manager, "Monitor", IdArchive(), out var clientId);
 
             for (var i = 0; i < 10; i++)
             {

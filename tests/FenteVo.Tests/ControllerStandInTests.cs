@@ -47,6 +47,8 @@ namespace FenteVo.Tests
 
             public ArchivedController(Action<StandIn> configure = null, Action<MemoryArchive> change = null)
             {
+                // A closing connection saves its archive in the persistent storage: the tests' server.
+                Assert.NotNull(PsTestServer.Address);
                 File.WriteAllBytes(Path, ConnectionManagerTests.IdArchive(archive =>
                 {
                     archive.IdString = "Genset 7";
@@ -194,7 +196,6 @@ namespace FenteVo.Tests
         [Fact]
         public void ClosedConnectionLeavesItsArchiveInThePersistentStorageWhereTheNextOpeningFindsItsConfiguration()
         {
-            Assert.NotNull(PsTestServer.Address);
             var serialNumber = (uint)new Random().Next(1, int.MaxValue);
             // The stored archive names the hardware after the identification chip (an ID dongle EEPROM with its CRC).
             var eeprom = new byte[32];

@@ -13,7 +13,19 @@ namespace FenteVo.Tests
             var manager = new ConnectionManager();
             var context = new ConnectionManagerTests.TestContext(new ConnectionManagerTests.RecordingCallbacks());
             var clientId = manager.RegisterNewClient(context, "Monitor");
-            var connection = manager.GetConnection(manager.OpenArchive(clientId, new System.IO.MemoryStream(ConnectionManagerTests.IdArchive()), "archive", context, null));
+            var connectionId = manager.OpenArchive(clientId, new System.IO.MemoryStream(ConnectionManagerTests.IdArchive()), "archive", context, null);
+            try
+            {
+                Convert(manager.GetConnection(connectionId));
+            }
+            finally
+            {
+                manager.CloseConnection(connectionId, clientId);
+            }
+        }
+
+        private static void Convert(ControllerConnection connection)
+        {
             var conversion = new ConversionManager(connection.Configuration);
 
             var voltage = Assert.IsType<ControllerValue>(conversion.ConvertComObjectDescription(connection.Configuration.ValuesDescription.FindComObject(8202)));
