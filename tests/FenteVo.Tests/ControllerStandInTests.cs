@@ -140,13 +140,13 @@ namespace FenteVo.Tests
                 Assert.Equal(BitConverter.GetBytes((short)75), new MemoryArchiveBinarySerializer().Load(controller.Path).SetpointsData.Find(Setpoint).Storage);
 
                 // Another client changes the setpoint: the refresh reports it.
-                lock (callbacks.Changed) callbacks.Changed.Clear();
+                lock (callbacks.ChangedObjects) callbacks.ChangedObjects.Clear();
                 var other = controller.OpenEthernet();
                 other.WriteObject(Setpoint, 1, BitConverter.GetBytes((short)80), new EmptyContext());
                 other.Close();
 
-                for (int i = 0; i < 50 && !callbacks.Changed.Contains(Setpoint); i++) System.Threading.Thread.Sleep(100);
-                Assert.Contains(Setpoint, callbacks.Changed);
+                for (int i = 0; i < 50 && !callbacks.ChangedObjects.Contains(Setpoint); i++) System.Threading.Thread.Sleep(100);
+                Assert.Contains(Setpoint, callbacks.ChangedObjects);
                 Assert.Equal(BitConverter.GetBytes((short)80), connection.ReadObject(Setpoint));
 
                 // The stand-in tells the commands it runs.
