@@ -15,7 +15,7 @@ namespace FenteVo.Tests
     /// The PS client (025) and the configuration tool's helpers as LiteEditClient registers them,
     /// against the tests' PS server (PsTestServer).
     /// </summary>
-    public class PersistentStorageClientTests
+    public class PersistentStorageClientTests : IDisposable
     {
         private static PsClient NewClient(WcfEventClient events = null)
         {
@@ -30,6 +30,11 @@ namespace FenteVo.Tests
         {
             _liteEdit = new LiteEditClient(_client);
         }
+
+        /// <summary>
+        /// Ends the test's session: the server serves a limited number of sessions at once.
+        /// </summary>
+        public void Dispose() => _client.Dispose();
 
         private static ArchiveDto NewArchive(string name)
         {

@@ -76,9 +76,14 @@ namespace FenteVo.Tests
         }
     }
 
-    public class PersistentStorageServerTests
+    public class PersistentStorageServerTests : IDisposable
     {
         private readonly IWcfService _service = PsTestServer.Connect();
+
+        /// <summary>
+        /// Ends the test's session: the server serves a limited number of sessions at once.
+        /// </summary>
+        public void Dispose() => ((IClientChannel)_service).Close();
 
         private static SerializableDictionary<CoreObjectType, List<Guid>> Links(CoreObjectType type, Guid id)
         {
