@@ -11,7 +11,10 @@ using FenteVo.Communication.Core.Programming;
 using FenteVo.Controller.Archives;
 using FenteVo.Controller.Common;
 using FenteVo.ControllerStandIn;
+using FenteVo.Cooperation;
 using FenteVo.GlobalShared;
+using FenteVo.PersistentStorage.PSClient;
+using FenteVo.PersistentStorageModules.Dto;
 using Xunit;
 
 namespace FenteVo.Tests
@@ -42,12 +45,15 @@ namespace FenteVo.Tests
             public readonly string Path = System.IO.Path.GetTempFileName();
             public readonly StandIn StandIn;
 
-            public ArchivedController(Action<StandIn> configure = null)
+            public ArchivedController(Action<StandIn> configure = null, Action<MemoryArchive> change = null)
             {
+                // A closing connection saves its archive in the persistent storage: the tests' server.
+                Assert.NotNull(PsTestServer.Address);
                 File.WriteAllBytes(Path, ConnectionManagerTests.IdArchive(archive =>
                 {
                     archive.IdString = "Genset 7";
                     archive.AlarmList[0] = 0x21;
+                    change?.Invoke(archive);
                 }));
 
                 StandIn = new StandIn { ArchivePath = Path, AccessCode = AccessCode };
@@ -91,16 +97,10 @@ namespace FenteVo.Tests
         }
 
         /// <summary>
-        /// Records the values and parameters that the refresh reports changed.
+        /// Records the end of the history loading, besides the values and parameters reported changed.
         /// </summary>
         private class ChangeCallbacks : ConnectionManagerTests.RecordingCallbacks, ICallbacks
         {
-            public readonly List<CommunicationObject> Changed = new List<CommunicationObject>();
-            public new void OnValuesOrParametersChanged(Guid connectionId, CommunicationObject[] communicationObjects)
-            {
-                lock (Changed) Changed.AddRange(communicationObjects);
-            }
-
             public readonly System.Threading.ManualResetEvent HistoryLoaded = new System.Threading.ManualResetEvent(false);
             public Exception HistoryError;
             public new void OnHistoryLoadingCompleted(Guid connectionId, Exception exception)
@@ -140,13 +140,13 @@ namespace FenteVo.Tests
                 Assert.Equal(BitConverter.GetBytes((short)75), new MemoryArchiveBinarySerializer().Load(controller.Path).SetpointsData.Find(Setpoint).Storage);
 
                 // Another client changes the setpoint: the refresh reports it.
-                lock (callbacks.Changed) callbacks.Changed.Clear();
+                lock (callbacks.ChangedObjects) callbacks.ChangedObjects.Clear();
                 var other = controller.OpenEthernet();
                 other.WriteObject(Setpoint, 1, BitConverter.GetBytes((short)80), new EmptyContext());
                 other.Close();
 
-                for (int i = 0; i < 50 && !callbacks.Changed.Contains(Setpoint); i++) System.Threading.Thread.Sleep(100);
-                Assert.Contains(Setpoint, callbacks.Changed);
+                for (int i = 0; i < 50 && !callbacks.ChangedObjects.Contains(Setpoint); i++) System.Threading.Thread.Sleep(100);
+                Assert.Contains(Setpoint, callbacks.ChangedObjects);
                 Assert.Equal(BitConverter.GetBytes((short)80), connection.ReadObject(Setpoint));
 
                 // The stand-in tells the commands it runs.
@@ -163,6 +163,74 @@ namespace FenteVo.Tests
                 }
 
                 Assert.Contains($"Command {(int)KnownCommands.ClearHistory.Number}, argument 0x{KnownCommands.ClearHistory.Argument:X8}", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void OpenEthernetGivesTheHistoryRecordsAndAlarmsOfTheArchive()
+        {
+            // An IGS-NT table names the reasons (as in ParserTests): two history records, one alarm.
+            byte[] Record(byte reason) => new byte[] { reason, 0, 0x12, 0x34, 0x56, 0x13, 0x12, 0x26, 0 }.Concat(new byte[57]).ToArray();
+            using (var controller = new ArchivedController(change: archive =>
+            {
+                archive.Controller = ControllerType.IGSNT;
+                archive.ConfigurationTable = ControllerConfigurationTests.IgsntTable(ControllerType.IGSNT, "Low oil", "Overspeed");
+                archive.ValuesData.Clear();
+                archive.SetpointsData.Clear();
+                archive.History.Columns.Clear();
+                archive.History.Data = Record(0).Concat(Record(1)).ToArray();
+                archive.AlarmList = Enumerable.Repeat((byte)0xFF, 32).ToArray();
+                BitConverter.GetBytes((1u << 31) | (3u << 24)).CopyTo(archive.AlarmList, 0);
+                BitConverter.GetBytes((ushort)(7 | (1 << 3) | (1 << 14))).CopyTo(archive.AlarmList, 4);
+            }))
+            {
+                var callbacks = new ChangeCallbacks();
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, context, null), callbacks);
+                Assert.Equal("Overspeed", connection.GetAlarmList().Records.Single().Reason.Name);
+                Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
+                Assert.Null(callbacks.HistoryError);
+                Assert.Equal(new[] { "Low oil", "Overspeed" }, connection.GetHistory().Records.Select(record => record.Reason.Name));
+            }
+        }
+
+        [Fact]
+        public void ClosedConnectionLeavesItsArchiveInThePersistentStorageWhereTheNextOpeningFindsItsConfiguration()
+        {
+            var serialNumber = (uint)new Random().Next(1, int.MaxValue);
+            // The stored archive names the hardware after the identification chip (an ID dongle EEPROM with its CRC).
+            var eeprom = new byte[32];
+            Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
+            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
+            using (var controller = new ArchivedController(change: archive =>
+            {
+                archive.SerialNumber = serialNumber;
+                archive.IdentificationChip = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(eeprom).ToArray();
+            }))
+            {
+                var manager = new ConnectionManager();
+                var context = new ConnectionManagerTests.TestContext(new ConnectionManagerTests.RecordingCallbacks());
+                var clientId = manager.RegisterNewClient(context, "Monitor");
+                manager.CloseConnection(manager.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, clientId, context, null), clientId);
+
+                using (var storage = new PsClient(null, CustomizationMode.UnitTests))
+                {
+                    var stored = storage.Select(CoreObjectType.BufferedArchive, (Func<BufferedArchiveDto, bool>)(a => a.SerialNumber == serialNumber)).Cast<BufferedArchiveDto>().Single();
+                    Assert.Equal("IC-NT", stored.HwName);
+                    Assert.True(storage.GetFieldDataByGuid(CoreObjectType.BufferedArchive, out var data, stored.Id));
+                    var archive = new MemoryArchiveBinarySerializer().Deserialize(new MemoryStream(data));
+                    Assert.Equal(BitConverter.GetBytes((short)55), archive.SetpointsData.Find(Setpoint).Storage);
+
+                    // The storage's table for the same CRC and length is taken in place of the controller's: here one whose setpoint has another high limit.
+                    var table = new ControllerConfigurationTests.TableBuilder(400, ControllerType.ID, 0);
+                    archive.ConfigurationTable.CopyTo(table.Bytes, 0);
+                    archive.ConfigurationTable = table.U16(238, 200).Finish();
+                    var stream = new MemoryStream();
+                    new MemoryArchiveBinarySerializer().Serialize(stream, archive, archive.ProgramIdentification);
+                    Assert.True(storage.Update(CoreObjectType.BufferedArchive, stored, stream.ToArray()));
+                }
+
+                var connection = controller.Open((m, client, c) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, AccessCode, 1, client, c, null));
+                Assert.Equal(200, connection.Configuration.ParametersDescription.Single().HighLimit.ConstValue);
             }
         }
 
