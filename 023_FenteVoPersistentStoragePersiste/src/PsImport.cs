@@ -62,7 +62,7 @@ namespace FenteVo.PersistentStorage.PersistentStorageImportShared
             }
         }
 
-        public PSImport(bool consoleVersion = false, CustomizationMode mode = CustomizationMode.Default)
+        public PSImport(bool consoleVersion = false, CustomizationMode mode = CustomizationMode.FenteVo)
         {
             _logger = PsLogger.Instance;
 
@@ -78,7 +78,7 @@ namespace FenteVo.PersistentStorage.PersistentStorageImportShared
 
             if (IsConsoleVersion)
             {
-                _logger.AddInternalLogger(InternalLoggerType.Console);
+                _logger.AddInternalLogger(InternalLoggerType.ConsoleLogger);
             }
             else
             {

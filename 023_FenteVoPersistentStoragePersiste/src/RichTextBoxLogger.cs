@@ -88,9 +88,6 @@ namespace FenteVo.PersistentStorage.PersistentStorageImportShared
                     return MessageColor.Warning;
                 case LogLevel.Info:
                     return MessageColor.Info;
-                // Success uses the same colour as Info.
-                case LogLevel.Success:
-                    return MessageColor.Info;
                 default:
                     // Any level added to LogLevel without a case here fails at log time instead of
                     // choosing a colour.
