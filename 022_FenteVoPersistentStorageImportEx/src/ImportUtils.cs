@@ -36,9 +36,9 @@ namespace FenteVo.PersistentStorage.ImportExport
 
         internal static string PreparePath(string originalPath, bool fullPath = false)
         {
-            // Unless fullPath is set, only relative paths are allowed, and they are resolved under
-            // the temporary import directory.
-            if (!fullPath && Path.IsPathRooted(originalPath))
+            // Unless fullPath is set, only paths inside the temporary import directory are allowed:
+            // relative ones are resolved under it, and full ones must lie in it.
+            if (!fullPath && Path.IsPathRooted(originalPath) && !IsInsideImportDir(originalPath))
             {
                 LogMessage(LogLevel.Error, string.Format(Resources.EntityPathRelative, originalPath));
                 return null;

@@ -157,8 +157,8 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         private void Init()
         {
-            // AppSwitchBoard is the single allowed parent type, mapped to zero.
-            _getMaxParentType = new SerializableDictionary<CoreObjectType, int> {{CoreObjectType.AppSwitchBoard, 0}};
+            // AppSwitchBoard and the ECU lists that hold the file (022's import, 025's EcuFileHelper), each mapped to zero.
+            _getMaxParentType = new SerializableDictionary<CoreObjectType, int> {{CoreObjectType.AppSwitchBoard, 0}, {CoreObjectType.EcuList, 0}};
         }
 
         /// <inherited />

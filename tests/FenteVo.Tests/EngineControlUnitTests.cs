@@ -13,7 +13,7 @@ namespace FenteVo.Tests
 {
     public class EngineControlUnitTests
     {
-        private const string Esf =
+        internal const string Esf =
             "<esf code='5' name='Engine' major='2' minor='1' protocol='1'><values>" +
             "<value id='rpm' bitindex='24' numbits='16' logioindex='1'><format kind='uns' dim='RPM' dec='0' low='0' high='8000' factor='0.125' unittype='met'/>" +
             "<altformats><altformat kind='int' dim='rpm' dec='1' low='0' high='800' unittype='us'/></altformats>" +

@@ -9,9 +9,11 @@ using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.Xml;
+using FenteVo.Cooperation;
 using FenteVo.PersistentStorage.ImportExport;
 using FenteVo.PersistentStorage.PersistentStorageImportShared;
 using FenteVo.PersistentStorage.PSClient;
+using FenteVo.PersistentStorage.Logging;
 using FenteVo.PersistentStorage.PSClient.Exceptions;
 using FenteVo.PersistentStorageModules.Dto;
 using Xunit;
@@ -26,17 +28,42 @@ namespace FenteVo.Tests
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "psimport-" + Guid.NewGuid().ToString("N"));
         private readonly PsClient client;
+        private readonly Log log = new Log();
+        private readonly string suite = Paths.FenteVoPcSuite;
+
+        /// <summary>
+        /// The import's log, as the program's loggers get it.
+        /// </summary>
+        private class Log : ILogger
+        {
+            public readonly List<string> Lines = new List<string>();
+
+            public void LogMessage(object sender, LogLevel level, string message, LoggerSetting setting = null)
+            {
+                Lines.Add(level + " " + message);
+            }
+
+            public override string ToString() => string.Join(Environment.NewLine, Lines);
+        }
 
         public PersistentStorageImportExportTests()
         {
             Assert.NotNull(PsTestServer.Address);
             client = new PsClient(null, CustomizationMode.UnitTests);
             Directory.CreateDirectory(dir);
+            // The documents folder, where curves, help and manuals are copied, as a full path (off
+            // Windows the system has no common documents folder).
+            Paths.FenteVoPcSuite = Path.Combine(dir, "FenteVo PC Suite");
+            ImportUtils.MessageLogger = log;
+            FenteVo.PersistentStorage.ImportExport.Entities.ImportItemDto.MessageLogger = log;
         }
 
         public void Dispose()
         {
+            ImportUtils.MessageLogger = null;
+            FenteVo.PersistentStorage.ImportExport.Entities.ImportItemDto.MessageLogger = null;
             client.Dispose();
+            Paths.FenteVoPcSuite = suite;
             Directory.Delete(dir, true);
         }
 
@@ -83,14 +110,178 @@ namespace FenteVo.Tests
             }
         }
 
+        private static XmlDocument Xml(string unpacked)
+        {
+            var doc = new XmlDocument();
+            doc.Load(Directory.GetFiles(unpacked, "*.xml").Single());
+            return doc;
+        }
+
+        private static string Parameter(XmlNode node, string name)
+        {
+            return node.SelectSingleNode("Parameter[@name='" + name + "']")?.Attributes["value"].Value;
+        }
+
+        private T Named<T>(CoreObjectType type, Func<T, bool> predicate)
+        {
+            return client.SelectAll(type).OfType<T>().Single(predicate);
+        }
+
         [Fact]
         public void ExportWritesItemsWithChildrenNotesFieldDataAndSettings()
         {
             var items = new Items(client);
+            FileCompressor.Decompress(items.Export(client, dir), Path.Combine(dir, "plain"));
+            XmlDocument doc = Xml(Path.Combine(dir, "plain"));
+            XmlNode ast = doc.SelectSingleNode("//Entity[@name='AstArchive']");
+            XmlNode archive = doc.SelectSingleNode("//Entity[@name='Archive']");
+            XmlNode connection = doc.SelectSingleNode("//Entity[@name='Connection']");
+            Assert.Equal(items.Name, Parameter(ast, "Name"));
+            Assert.Equal(ast.Attributes["id"].Value, Parameter(archive.SelectSingleNode("InnerType"), "Parent"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dir, "plain", Parameter(archive, "FieldData"))));
+            Assert.Equal("oil changed", archive.SelectSingleNode("Note/Description").InnerText);
+            XmlNode settings = doc.SelectSingleNode("//SettingsManager/Settings");
+            Assert.Equal("Theme", Parameter(settings, "ItemId"));
+            Assert.True(File.Exists(Path.Combine(dir, "plain", Parameter(settings, "FieldData"))));
+            Assert.Null(Parameter(connection, "AccessCode"));
+            Assert.Null(Parameter(connection, "UserPassword"));
+
+            File.Delete(Path.Combine(dir, items.Name + ".psi"));
+            FileCompressor.Decompress(items.Export(client, dir, true, true), Path.Combine(dir, "sensitive"));
+            connection = Xml(Path.Combine(dir, "sensitive")).SelectSingleNode("//Entity[@name='Connection']");
+            Assert.Equal("0000", Parameter(connection, "AccessCode"));
+            Assert.Equal("secret", Parameter(connection, "UserPassword"));
+
+            // XML only, as the licence service exports a buffered archive's data.
+            var buffered = new BufferedArchiveDto(Guid.NewGuid()) { SerialNumber = 77, HwName = items.Name };
+            Assert.True(client.Add(CoreObjectType.BufferedArchive, buffered, null, new byte[] { 9 }));
+            var xmlOnly = new ExportFile(client, dir, "meta");
+            Assert.True(xmlOnly.PrepareExportObject(CoreObjectType.BufferedArchive, false, buffered.Id));
+            Assert.True(xmlOnly.Save(false, false, false, true));
+            var meta = new XmlDocument();
+            meta.Load(Path.Combine(dir, "meta.xml"));
+            Assert.Equal("77", Parameter(meta.SelectSingleNode("//Entity[@name='BufferedArchive']"), "SerialNumber"));
+            Assert.False(File.Exists(Path.Combine(dir, "meta")));
+        }
+
+        /// <summary>
+        /// A folder as a package's source: images, curves and templates named in an xml file, an
+        /// ECU list with its file, and the given packages.
+        /// </summary>
+        private string Folder(string name, string curveVersion, params string[] packages)
+        {
+            string folder = Path.Combine(dir, "folder");
+            Write("folder/index.xml",
+                "<PersistentStorageData><Images><ImageFile><Parameter name='Path' value='images'/><Parameter name='Type' value='Preview'/></ImageFile></Images>" +
+                "<Curves><CurveFile><Parameter name='Path' value='curves'/><Parameter name='Type' value='Input'/><Parameter name='FilesVersion' value='" + curveVersion + "'/></CurveFile></Curves>" +
+                "<Templates><TemplateDescriptionFile><Parameter name='Path' value='templates/modules.xml'/></TemplateDescriptionFile></Templates></PersistentStorageData>");
+            File.WriteAllBytes(Path.Combine(Path.GetDirectoryName(Write("folder/images/" + name + ".png", "")), name + ".png"), new byte[] { 0x89, 0x50 });
+            Write("folder/curves/" + name + ".crv", "curve " + curveVersion);
+            Write("folder/templates/modules.xml", "<MODULES version='1.0' isDefault='false'><MODULE name='" + name + ".tpl'/></MODULES>");
+            Write("folder/templates/" + name + ".tpl", "template");
+            Write("folder/engine.esf", EngineControlUnitTests.Esf);
+            Write("folder/list.esl", "<esflist code='7' major='1' minor='0'><esfitem code='5' name='Engine' description='Diesel' major='2' minor='1' file='engine.esf'/></esflist>");
+            foreach (string package in packages)
+                File.Move(package, Path.Combine(folder, Path.GetFileName(package)));
+            return folder;
+        }
+
+        [Fact]
+        public void ImportOfAFolderBringsBackItsPackageWithLinksNotesAndSettingsAndItsFiles()
+        {
+            var items = new Items(client);
             string package = items.Export(client, dir);
-            FileCompressor.Decompress(package, Path.Combine(dir, "plain"));
-            string xml = File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "plain"), "*.xml").Single());
-            Console.WriteLine(xml);
+            Assert.True(client.Del(CoreObjectType.Archive, items.Archive.Id));
+            Assert.True(client.Del(CoreObjectType.AstArchive, items.Ast.Id));
+            Assert.True(client.Del(CoreObjectType.Connection, items.Connection.Id));
+
+            // The package inside a package inside the folder; its setting under a new product, so
+            // that the server has none yet.
+            string outer = Path.Combine(dir, "outer");
+            FileCompressor.Decompress(package, Path.Combine(dir, "inner"));
+            string xml = Directory.GetFiles(Path.Combine(dir, "inner"), "*.xml").Single();
+            var product = Guid.NewGuid();
+            File.WriteAllText(xml, File.ReadAllText(xml).Replace(items.Product.ToString(), product.ToString()));
+            Directory.CreateDirectory(outer);
+            FileCompressor.Compress(Path.Combine(dir, "inner"), Path.Combine(outer, "inner.psi"));
+            FileCompressor.Compress(outer, Path.Combine(dir, "outer.psi"));
+            string folder = Folder(items.Name, "2.0", Path.Combine(dir, "outer.psi"));
+
+            using (var import = new ImportFile(folder, client))
+                Assert.True(import.Import(), log.ToString());
+
+            var ast = Named<AstArchiveDto>(CoreObjectType.AstArchive, a => a.Name == items.Name);
+            var archive = Named<ArchiveDto>(CoreObjectType.Archive, a => a.Name == items.Name);
+            Assert.Equal(new[] { ast.Id }, archive.Parents[CoreObjectType.AstArchive]);
+            byte[] data;
+            Assert.True(client.GetFieldDataByGuid(CoreObjectType.Archive, out data, archive.Id));
+            Assert.Equal(new byte[] { 1, 2, 3 }, data);
+            List<Note> notes;
+            Assert.True(client.GetNotes(out notes, CoreObjectType.Archive, archive.Id));
+            Assert.Equal("oil changed", notes.Single().Description);
+            Named<ConnectionDto>(CoreObjectType.Connection, c => c.Name == items.Name);
+            byte[] theme, original;
+            Assert.True(client.GetByteArraySettings(out original, "Theme", items.Product));
+            Assert.True(client.GetByteArraySettings(out theme, "Theme", product));
+            Assert.Equal(original, theme);
+
+            Named<ImageDto>(CoreObjectType.Image, i => i.Name == items.Name && i.ImageType == ImageUseTypes.Preview);
+            Named<CurvesDto>(CoreObjectType.Curve, c => c.Name == items.Name && c.DtoFdDataVersion == new Version(2, 0));
+            Named<TemplateDto>(CoreObjectType.Template, t => t.Name == items.Name);
+            var list = Named<EcuListDto>(CoreObjectType.EcuList, l => l.EcuListType == 7);
+            Assert.Contains(Named<EcuFileDto>(CoreObjectType.EcuFile, f => f.EcuType == 5).Id, list.Childs[CoreObjectType.EcuFile]);
+        }
+
+        [Fact]
+        public void CheckAllowedTypesRefusesAForbiddenTypeAndADamagedPackageIsAnImportError()
+        {
+            var items = new Items(client);
+            string package = items.Export(client, dir);
+            using (var import = new ImportFile(package, client))
+            {
+                SerializableDictionary<CoreObjectType, int> contained;
+                Assert.True(import.CheckAllowedTypes(new SerializableDictionary<CoreObjectType, int> { { CoreObjectType.AstArchive, 1 }, { CoreObjectType.Archive, 0 }, { CoreObjectType.Connection, 1 } }, out contained));
+                Assert.Equal(1, contained[CoreObjectType.Archive]);
+                Assert.False(import.CheckAllowedTypes(new SerializableDictionary<CoreObjectType, int> { { CoreObjectType.AstArchive, 1 }, { CoreObjectType.Archive, 0 } }, out contained));
+            }
+
+            // An entity the server does not take, and an xml file that is none.
+            Write("damaged/package.xml", "<PersistentStorageData><Entities><Entity name='Archive' id='1'><Parameter name='FieldData' value='../../outside'/></Entity></Entities></PersistentStorageData>");
+            Write("damaged/broken.xml", "<PersistentStorageData><Entities>");
+            FileCompressor.Compress(Path.Combine(dir, "damaged"), Path.Combine(dir, "damaged.psi"));
+            using (var import = new ImportFile(Path.Combine(dir, "damaged.psi"), client))
+            {
+                var error = Assert.Throws<AggregatePSException>(() => import.Import());
+                Assert.NotEmpty(error.InnerExceptions);
+            }
+        }
+
+        [Fact]
+        public void FileCompressorPacksAFolderAndRefusesAnEntryLeavingTheTarget()
+        {
+            var big = new byte[300000];
+            new Random(1).NextBytes(big);
+            File.WriteAllBytes(Path.Combine(Path.GetDirectoryName(Write("in/sub/big.bin", "")), "big.bin"), big);
+            Write("in/top.txt", "top");
+            FileCompressor.Compress(Path.Combine(dir, "in"), Path.Combine(dir, "in.psi"));
+            FileCompressor.Decompress(Path.Combine(dir, "in.psi"), Path.Combine(dir, "out"));
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(dir, "out", "sub", "big.bin")));
+            Assert.Equal("top", File.ReadAllText(Path.Combine(dir, "out", "top.txt")));
+
+            // A package whose entry's folder is "../escaped", written as Compress writes one.
+            Type entry = typeof(FileCompressor).Assembly.GetType("FenteVo.PersistentStorageModules.ImportExportDll.CompressedFile");
+            object file = entry.GetConstructors()[0].Invoke(new object[] { new FileInfo(Path.Combine(dir, "in", "top.txt")), Path.Combine(dir, "in") });
+            entry.GetProperty("RelativePath").SetValue(file, ".." + Path.DirectorySeparatorChar + "escaped");
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entry));
+            list.Add(file);
+            using (var stream = File.Create(Path.Combine(dir, "evil.psi")))
+            using (var deflate = new DeflateStream(stream, CompressionMode.Compress))
+            {
+                new BinaryFormatter().Serialize(deflate, list);
+                deflate.Write(new byte[] { 116, 111, 112 }, 0, 3);
+            }
+            Assert.Throws<InvalidDataException>(() => FileCompressor.Decompress(Path.Combine(dir, "evil.psi"), Path.Combine(dir, "target")));
+            Assert.False(Directory.Exists(Path.Combine(dir, "escaped")));
         }
     }
 }
