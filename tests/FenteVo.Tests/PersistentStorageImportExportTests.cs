@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using System.Xml;
 using FenteVo.Cooperation;
 using FenteVo.PersistentStorage.ImportExport;
@@ -16,6 +17,7 @@ using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorage.Logging;
 using FenteVo.PersistentStorage.PSClient.Exceptions;
 using FenteVo.PersistentStorageModules.Dto;
+using FenteVo.PersistentStorageModules.Dto.PsParametrization;
 using Xunit;
 
 namespace FenteVo.Tests
@@ -282,6 +284,136 @@ namespace FenteVo.Tests
             }
             Assert.Throws<InvalidDataException>(() => FileCompressor.Decompress(Path.Combine(dir, "evil.psi"), Path.Combine(dir, "target")));
             Assert.False(Directory.Exists(Path.Combine(dir, "escaped")));
+        }
+
+        /// <summary>
+        /// Runs the PS Import program (039) from its folder in its console mode, against the tests'
+        /// server. A path given to it is relative to that folder: a leading '/' marks a switch.
+        /// </summary>
+        private static int RunProgram(out string output, params string[] args)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+            string exe = "FenteVo.PersistentStorage.Import.exe";
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var start = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, exe), (mono ? exe + " " : "") + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                WorkingDirectory = bin,
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables[PsParametrizationFactory.AddressVariable] = Environment.GetEnvironmentVariable(PsParametrizationFactory.AddressVariable);
+            using (Process process = Process.Start(start))
+            {
+                output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(60000));
+                return process.ExitCode;
+            }
+        }
+
+        private static string FromProgram(string path)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory.Trim('/');
+            return path.StartsWith("/") ? string.Concat(Enumerable.Repeat("../", bin.Split('/').Length)) + path.TrimStart('/') : path;
+        }
+
+        [Fact]
+        public void ConsoleModeImportsThePathOnlyNewerWhenAskedAndAnswersHelpAndAMissingPath()
+        {
+            string output;
+            Assert.Equal(0, RunProgram(out output, "-help"));
+            Assert.Contains("-newer", output);
+            Assert.Equal(1, RunProgram(out output, "-p"));
+            Assert.Contains("missing", output);
+
+            Write("v2/engine.esf", EngineControlUnitTests.Esf);
+            Write("v2/list.esl", "<esflist code='8' major='2' minor='0'><esfitem code='5' name='Engine' major='2' minor='1' file='engine.esf'/></esflist>");
+            using (var import = new ImportFile(Path.Combine(dir, "v2"), client))
+                Assert.True(import.Import());
+            Write("v1/engine.esf", EngineControlUnitTests.Esf);
+            Write("v1/list.esl", "<esflist code='8' major='1' minor='0'><esfitem code='5' name='Engine' major='2' minor='1' file='engine.esf'/></esflist>");
+            Assert.Equal(0, RunProgram(out output, "-p", FromProgram(Path.Combine(dir, "v1")), "-newer"));
+            Assert.Equal(new Version(2, 0), Named<EcuListDto>(CoreObjectType.EcuList, l => l.EcuListType == 8).DtoFdDataVersion);
+            using (var import = new ImportFile(Path.Combine(dir, "v1"), client))
+                Assert.True(import.Import());
+            Assert.Equal(new Version(1, 0), Named<EcuListDto>(CoreObjectType.EcuList, l => l.EcuListType == 8).DtoFdDataVersion);
+            Assert.Contains("completed", output);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Runs the action on the shared window thread, answering a file dialog that it opens with
+        /// the given file.
+        /// </summary>
+        private static void Ui(Action action, string file = null)
+        {
+            IAsyncResult run = WindowThread.Window.BeginInvoke(new Action(() =>
+            {
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                    ComboBox name = dialog?.Controls.OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                    Button open = dialog?.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Open");
+                    if (name != null && open != null && file != null)
+                    {
+                        name.Text = file;
+                        file = null;
+                        dialog.BeginInvoke(new Action(open.PerformClick));
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    action();
+                    Application.DoEvents();
+                }
+                finally
+                {
+                    timer.Dispose();
+                }
+            }));
+            Assert.True(run.AsyncWaitHandle.WaitOne(30000));
+            WindowThread.Window.EndInvoke(run);
+        }
+
+        [Fact]
+        public void WindowImportsThePackageChosenInItAndLogsTheResult()
+        {
+            var items = new Items(client);
+            string package = items.Export(client, dir);
+            Assert.True(client.Del(CoreObjectType.Archive, items.Archive.Id));
+            PSImport form = null;
+            try
+            {
+                Ui(() => { form = new PSImport(false, CustomizationMode.UnitTests); form.Show(); });
+                Assert.False(form.IsConsoleVersion);
+                Assert.NotNull(Field<Button>(form, "openFileButton").Image);
+                // Otherwise Mono's file dialog opens in the desktop folder, which a test machine may lack.
+                Field<OpenFileDialog>(form, "openFileDialog").InitialDirectory = dir;
+                Ui(Field<Button>(form, "openFileButton").PerformClick, package);
+                Assert.Equal(package, Field<TextBox>(form, "fileTextBox").Text);
+                Ui(Field<Button>(form, "importFileButton").PerformClick);
+                string text = null;
+                Ui(() => text = Field<RichTextBox>(form, "messagesRtb").Text);
+                Assert.Contains("Entity successfully inserted", text);
+                Assert.Contains(string.Format("import of {0} was completed", package), text);
+                Named<ArchiveDto>(CoreObjectType.Archive, a => a.Name == items.Name);
+            }
+            finally
+            {
+                if (form != null)
+                {
+                    Ui(form.Close);
+                    Field<PsClient>(form, "_psClient")?.Dispose();
+                    var loggers = Field<ISet<ILogger>>(PsLogger.Instance, "_internalLoggers");
+                    foreach (ILogger logger in loggers.Where(l => l.GetType().Name == "RichTextBoxLogger").ToArray())
+                        PsLogger.Instance.RemoveCustomLogger(logger);
+                }
+            }
         }
     }
 }
