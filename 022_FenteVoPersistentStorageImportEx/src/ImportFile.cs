@@ -143,8 +143,8 @@ namespace FenteVo.PersistentStorage.ImportExport
             var checkDir = new DirectoryInfo(importFile);
             if (checkDir.Exists)
             {
-                //no all we just need to retur folder path
-                return importFile;
+                //no all we just need to retur folder path (in full: curves, help and manuals are copied from it)
+                return checkDir.FullName;
             }
 
             // Set only for package files, not for folders, which decides both what ImportXmls

@@ -78,7 +78,9 @@ namespace FenteVo.PersistentStorage.ImportExport
             var trimEnd = originalPath.TrimEnd(Path.DirectorySeparatorChar);
             var path = Path.GetFileName(trimEnd);
 
-            return Path.Combine(Paths.GetFenteVoPcSuiteDocumentsDir(), specificDir, path);
+            // Off Windows the system has no common documents folder: the suite's folder is then
+            // taken in the working folder.
+            return Path.GetFullPath(Path.Combine(Paths.GetFenteVoPcSuiteDocumentsDir(), specificDir, path));
         }
 
         /// <summary>
