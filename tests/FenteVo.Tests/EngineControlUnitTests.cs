@@ -24,7 +24,7 @@ namespace FenteVo.Tests
             "<item master='speed' kind='LogicalOutput'><itemframe frame='tsc1' value='stop'/></item></items>" +
             "<diagcodes><diagcode spn='190' name='Engine speed'/></diagcodes></esf>";
 
-        private static readonly string ContrSpec =
+        internal static readonly string ContrSpec =
             "<CONTRSPECS><CONTRSPEC id='base'><CONTROLLER contrtype='" + (byte)ControllerType.IGSNT + "'>" +
             "<CONDITION format='2' formatto='3'><BRANCH br='1' swver='1.2' swverto='1.4'/></CONDITION>" +
             "<EXCLUSION><BRANCH br='1' swver='1.3' swverto='1.3'/></EXCLUSION></CONTROLLER></CONTRSPEC>" +
