@@ -304,8 +304,12 @@ namespace FenteVo.Tests
             start.EnvironmentVariables[PsParametrizationFactory.AddressVariable] = Environment.GetEnvironmentVariable(PsParametrizationFactory.AddressVariable);
             using (Process process = Process.Start(start))
             {
-                output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(60000));
+                var read = process.StandardOutput.ReadToEndAsync();
+                bool exited = process.WaitForExit(60000);
+                if (!exited)
+                    process.Kill();
+                Assert.True(exited);
+                output = read.Result;
                 return process.ExitCode;
             }
         }
