@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
@@ -393,7 +394,25 @@ namespace FenteVo.Tests
             PSImport form = null;
             try
             {
-                Ui(() => { form = new PSImport(false, CustomizationMode.UnitTests); form.Show(); });
+                Ui(() =>
+                {
+                    // The form's PS client connects in its constructor; Mono's WCF may wait there for
+                    // completions posted to the window thread's context, which is blocked, so the
+                    // form is made without one.
+                    SynchronizationContext context = SynchronizationContext.Current;
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    try
+                    {
+                        form = new PSImport(false, CustomizationMode.UnitTests);
+                    }
+                    finally
+                    {
+                        SynchronizationContext.SetSynchronizationContext(context);
+                        WindowsFormsSynchronizationContext.AutoInstall = true;
+                    }
+                    form.Show();
+                });
                 Assert.False(form.IsConsoleVersion);
                 Assert.NotNull(Field<Button>(form, "openFileButton").Image);
                 // Otherwise Mono's file dialog opens in the desktop folder, which a test machine may lack.
