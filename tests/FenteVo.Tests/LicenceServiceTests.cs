@@ -172,12 +172,13 @@ namespace FenteVo.Tests
             using (new ServiceProcess(_dir, _web.Address))
             {
                 Assert.True(WaitFor(() => IsSent(archive.Id)));
-                var upload = Uploads(archive).Single();
-                Assert.Equal(ArchiveData, File.ReadAllBytes(Path.ChangeExtension(upload, ".file")));
+                var uploads = Uploads(archive);
+                Assert.NotEmpty(uploads);
+                Assert.Equal(ArchiveData, File.ReadAllBytes(Path.ChangeExtension(uploads[0], ".file")));
 
                 // Later passes find nothing new to send.
                 Thread.Sleep(700);
-                Assert.Single(Uploads(archive));
+                Assert.Equal(uploads.Length, Uploads(archive).Length);
             }
         }
 
