@@ -61,7 +61,7 @@ namespace FenteVo.Controller.Configuration
                         // 0/2, 4/6 and so on up to 20/22. Command names take their count from the
                         // header at 78, the same position as NumCommandsOffset, so keep the two
                         // equal when either moves.
-                        NamesCategory = NamesCategory.ValueNames,
+                        NamesCategory = NamesCategory.Names,
                         NumNamesIsInHeader = false,
                         NumNamesOffset = 0,
                         TabNamesOffset = 2,

@@ -59,7 +59,7 @@ namespace FenteVo.Controller.Configuration
                     {
                         // Counts and table positions match IDDCU. Command names take their count
                         // from 78, equal to NumCommandsOffset, so move both together.
-                        NamesCategory = NamesCategory.ValueNames,
+                        NamesCategory = NamesCategory.Names,
                         NumNamesIsInHeader = false,
                         NumNamesOffset = 0,
                         TabNamesOffset = 2,

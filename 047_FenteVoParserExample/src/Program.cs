@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using FenteVo.Controller.Common;
 
 namespace FenteVo.Parser.Example
 {
@@ -24,7 +25,7 @@ namespace FenteVo.Parser.Example
             var values = manager.ParseValuesData((ushort)ConfigurationTable.ValuesData, File.ReadAllBytes(args[1]));
 
             var document = new XElement("Values",
-                new XAttribute("ControllerType", manager.ControllerType),
+                new XAttribute("ControllerType", manager.ControllerType.GetControllerName()),
                 values.Select(value => new XElement("Value",
                     new XAttribute("Number", value.Description.Number),
                     value.Description.Name != null ? new XAttribute("Name", value.Description.Name) : null,

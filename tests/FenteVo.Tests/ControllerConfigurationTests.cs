@@ -53,7 +53,7 @@ namespace FenteVo.Tests
             t.U16(18, 2).U16(28, 3).U16(38, 1).U16(46, 100).U16(48, 200).U16(50, 300).U16(52, 200).U16(54, 210);
             t.U16(200, 8202).U16(202, 8203);
             t.U32(210, (511u << 19) | (1u << 29)).U8(214, 0x02).U16(216, 0).U16(218, 1000);   // Unsigned16, 1 decimal, no state, 0..1000
-            t.U32(220, 2u << 10).U8(224, 0x01).U16(226, 0).U16(228, 255);                       // Unsigned8 at data index 2, state 0
+            t.U32(220, (2u << 10) | 1).U8(224, 0x01).U16(226, 0).U16(228, 255);                   // Unsigned8 at data index 2, state 0, name 1
             // setpoints: P 1, R 0; lengths 2,0; pointers
             t.U16(56, 1).U16(62, 2).U16(68, 230).U16(70, 232);
             t.U16(230, 8276).U16(232, 0x8000 | 4).U8(234, 0x03).U8(235, (1 << 3) | 2).U16(236, 0xFFF6).U16(238, 100);
@@ -63,7 +63,7 @@ namespace FenteVo.Tests
             t.U16(78, 1).U16(80, 280).U8(280, 5).U8(281, 1);                                    // commands
             // language item at 100, its names block at 300: value names (fixed 14 bytes), command names (length, number, text)
             t.U16(92, 100).Text(100, "English").U32(114, 0x0409).U8(118, 1).U8(119, 0x80).U32(126, 300);
-            t.U16(300, 1).U16(302, 70).Text(370, "Voltage").U16(362, 90);
+            t.U16(300, 2).U16(302, 30).Text(330, "Voltage").Text(344, "Current").U16(362, 90);
             t.U8(390, 0x15).U16(391, 8202).Text(393, "Start");
             change?.Invoke(t);
             return t.Finish();
@@ -116,18 +116,20 @@ namespace FenteVo.Tests
             Assert.Equal("English", language.Name);
             Assert.Equal(0x0409u, language.Identification);
             Assert.Equal(LocalSettings.TimeFormat24Hour, language.DateTimeFormat);
-            Assert.Equal("Voltage", cfg.AllNamesCategories[NamesCategory.ValueNames].Single().Name);
+            Assert.Equal(new[] { "Voltage", "Current" }, cfg.AllNamesCategories[NamesCategory.CommonNames].Select(name => name.Name));
             var commandName = (CommandName)cfg.AllNamesCategories[NamesCategory.CommandNames].Single();
             Assert.Equal("Start", commandName.Name);
             Assert.Equal(8202, commandName.ComObjNumber);
 
             var voltage = terminal.ValuesDescription.FindComObject(8202);
+            Assert.Equal("Voltage", voltage.Name);
             Assert.Equal(DataTypeIdentifier.Unsigned16, voltage.DataTypeIdentifier);
             Assert.Equal(2, voltage.DataLength);
             Assert.Equal(1, voltage.DecimalPlaces);
             Assert.False(voltage.HasState);
             Assert.Equal(1000, voltage.HighLimit.ConstValue);
             var second = cfg.ValuesDescription[1];
+            Assert.Equal("Current", second.Name);
             Assert.Equal(2, second.DataIndex);
             Assert.Equal(0, second.StateIndex);
             Assert.Equal(200, cfg.ValuesDescription.GetPeriodByCategory(ValueCategory.Second));

@@ -65,6 +65,13 @@ namespace FenteVo.Tests
             Assert.Equal(new TimeSpan(1234, 5, 0), record.TimeStamp.EngineHours);
             Assert.Null(record.TimeStamp.RealTimeClock);
             Assert.False(history.IsRecordIndexSupported);
+
+            // ID layout: the reasons are the table's value names, as the values' own names are.
+            manager = new ConfigurationTableManager();
+            manager.LoadFromStream(new MemoryStream(ControllerConfigurationTests.IdTable()));
+            history = new History(manager.Configuration);
+            history.Load(new byte[9 + manager.Configuration.HistoryDescription.Sum((HistoryDescriptionItem item) => item.ComObject.DataLength)]);
+            Assert.Equal("Voltage", history.Records.Single().Reason.Name);
         }
 
         [Fact]
