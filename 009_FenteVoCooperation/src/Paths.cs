@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using FenteVoProduct = FenteVo.Cooperation.ProgramCode;
 
 namespace FenteVo.Cooperation
 {
@@ -196,7 +197,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool"> Defines the product as a tool.</param>
         /// <returns> Returns the path to the product root directory.</returns>
         /// <example> [drive]:\ProgramData\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDataDir(ProgramCode product, bool productIsTool)
+        public static string GetProductDataDir(FenteVoProduct product, bool productIsTool)
         {
             // A tool gets an extra Tools level, e.g. ...\FenteVo PC Suite\Tools\GenConfig, while a
             // non-tool gets ...\FenteVo PC Suite\GenConfig. Callers must pass the same flag
@@ -219,7 +220,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool"> Defines the product as a tool.</param>
         /// <returns> Returns the path to the product root directory.</returns>
         /// <example> [drive]:\Program Files\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDir(ProgramCode product, bool productIsTool)
+        public static string GetProductDir(FenteVoProduct product, bool productIsTool)
         {
             // Same layout as GetProductDataDir, but under Program Files instead of the common
             // application data folder.
@@ -241,7 +242,7 @@ namespace FenteVo.Cooperation
         /// <remarks> This directory is used for LiteEdit 2.x.</remarks>
         /// <returns> Returns the path to the app directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\LiteEdit\App\ </example>
-        public static string GetProductAppDir(ProgramCode product, bool productIsTool)
+        public static string GetProductAppDir(FenteVoProduct product, bool productIsTool)
         {
             // Always builds from the non-tool documents folder, whatever productIsTool is. So a
             // tool's App folder is never under Tools.
@@ -256,7 +257,7 @@ namespace FenteVo.Cooperation
         /// <remarks> This directory is used for LiteEdit 2.x.</remarks>
         /// <returns> Returns the path to Displays directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\LiteEdit\App\Displays\ </example>
-        public static string GetProductDisplaysDir(ProgramCode product, bool productIsTool)
+        public static string GetProductDisplaysDir(FenteVoProduct product, bool productIsTool)
         {
             // productIsTool is forwarded, but GetProductAppDir does not use it. The Displays
             // folder is therefore always under the non-tool App folder.
@@ -270,7 +271,7 @@ namespace FenteVo.Cooperation
         /// <param name="productIsTool">Defines the product as a tool.</param>
         /// <returns> Returns the path to the product document directory.</returns>
         /// <example> [drive]:\Documents and Settings\All users\Documents\FenteVo PC Suite\Tools\GenConfig\ </example>
-        public static string GetProductDocumentsDir(ProgramCode product, bool productIsTool)
+        public static string GetProductDocumentsDir(FenteVoProduct product, bool productIsTool)
         {
             // Same Tools rule as the data and install folders, rooted at the common documents
             // folder.
@@ -299,97 +300,97 @@ namespace FenteVo.Cooperation
         #region Methods: Product To String
 
         /// <summary>
-        /// Maps each product to its folder and display name. A product added to ProgramCode
+        /// Maps each product to its folder and display name. A product added to FenteVoProduct
         /// without a case here falls back to NoneProduct. It then needs a matching case in
         /// GetProductFromName to round-trip.
         /// </summary>
-        public static string GetProductName(ProgramCode product)
+        public static string GetProductName(FenteVoProduct product)
         {
             switch (product)
             {
-                case ProgramCode.IGSNTConfig:
+                case FenteVoProduct.IGSNTConfig:
                     return Paths.IGSNTConfigProduct;
-                case ProgramCode.GenConfig:
+                case FenteVoProduct.GenConfig:
                     return Paths.GenConfigProduct;
-                case ProgramCode.InteliMonitor:
+                case FenteVoProduct.InteliMonitor:
                     return Paths.InteliMonitorProduct;
-                case ProgramCode.SuperHyperVisor:
+                case FenteVoProduct.SuperHyperVisor:
                     return Paths.SuperHyperVisorProduct;
-                case ProgramCode.ArchiveEdit:
+                case FenteVoProduct.ArchiveEdit:
                     return Paths.ArchiveEditProduct;
-                case ProgramCode.IDConfig:
+                case FenteVoProduct.IDConfig:
                     return Paths.IDConfigProduct;
-                case ProgramCode.DriveConfig:
+                case FenteVoProduct.DriveConfig:
                     return Paths.DriveConfigProduct;
-                case ProgramCode.LiteEdit:
+                case FenteVoProduct.LiteEdit:
                     return Paths.LiteEditProduct;
-                case ProgramCode.ILNTConfig:
+                case FenteVoProduct.ILNTConfig:
                     return Paths.ILNTConfigProduct;
-                case ProgramCode.IGSNTAutGenerArchive:
+                case FenteVoProduct.IGSNTAutGenerArchive:
                     return Paths.IGSNTAutGenerArchiveProduct;
-                case ProgramCode.MPConfig:
+                case FenteVoProduct.MPConfig:
                     return Paths.MPConfigProduct;
-                case ProgramCode.ImportArchive:
+                case FenteVoProduct.ImportArchive:
                     return Paths.ImportArchiveProduct;
-                case ProgramCode.DriveMonitor:
+                case FenteVoProduct.DriveMonitor:
                     return Paths.DriveMonitorProduct;
-                case ProgramCode.IV8:
+                case FenteVoProduct.IV8:
                     return Paths.IV8Product;
-                case ProgramCode.GenConfigIS3:
+                case FenteVoProduct.GenConfigIS3:
                     return Paths.GenConfigIS3Product;
-                case ProgramCode.NanoEdit:
+                case FenteVoProduct.NanoEdit:
                     return Paths.NanoEditProduct;
-                case ProgramCode.DriveEdit:
+                case FenteVoProduct.DriveEdit:
                     return Paths.DriveEditProduct;
-                case ProgramCode.MPNano:
+                case FenteVoProduct.MPNano:
                     return Paths.MPNanoProduct;
-                case ProgramCode.APM303Configurator:
+                case FenteVoProduct.APM303Configurator:
                     return Paths.APM303Configurator;
-                case ProgramCode.IS3Config:
+                case FenteVoProduct.IS3Config:
                     return Paths.IS3ConfigProduct;
-                case ProgramCode.LiteEdit3:
+                case FenteVoProduct.LiteEdit3:
                     return Paths.LiteEdit3Product;
-                case ProgramCode.IL3Config:
+                case FenteVoProduct.IL3Config:
                     return Paths.IL3ConfigProduct;
-                case ProgramCode.IvProg:
+                case FenteVoProduct.IvProg:
                     return Paths.IvProgProduct;
-                case ProgramCode.InteliDDE:
+                case FenteVoProduct.InteliDDE:
                     return Paths.InteliDDEProduct;
-                case ProgramCode.WinScope:
+                case FenteVoProduct.WinScope:
                     return Paths.WinScopeProduct;
-                case ProgramCode.EsfDebug:
+                case FenteVoProduct.EsfDebug:
                     return Paths.EsfDebugProduct;
-                case ProgramCode.USBDeviceManager:
+                case FenteVoProduct.USBDeviceManager:
                     return Paths.USBDeviceManagerProduct;
-                case ProgramCode.FenteVoPersistentStorage:
+                case FenteVoProduct.FenteVoPersistentStorage:
                     return Paths.FenteVoPersistentStorageProduct;
-                case ProgramCode.IBConfig:
+                case FenteVoProduct.IBConfig:
                     return Paths.IBConfigProduct;
-                case ProgramCode.IBNTConfig:
+                case FenteVoProduct.IBNTConfig:
                     return Paths.IBNTConfigProduct;
-                case ProgramCode.ICBEdit:
+                case FenteVoProduct.ICBEdit:
                     return Paths.ICBEditProduct;
-                case ProgramCode.IGSLog:
+                case FenteVoProduct.IGSLog:
                     return Paths.IGSLogProduct;
-                case ProgramCode.ImageManager:
+                case FenteVoProduct.ImageManager:
                     return Paths.ImageManagerProduct;
-                case ProgramCode.InteliComServer:
+                case FenteVoProduct.InteliComServer:
                     return Paths.InteliComServerProduct;
-                case ProgramCode.PLCMonitor:
+                case FenteVoProduct.PLCMonitor:
                     return Paths.PLCMonitorProduct;
-                case ProgramCode.FirmwareImport:
+                case FenteVoProduct.FirmwareImport:
                     return Paths.FirmwareImportProduct;
-                case ProgramCode.GmSetup:
+                case FenteVoProduct.GmSetup:
                     return Paths.GmSetupProduct;
-                case ProgramCode.UserManagement:
+                case FenteVoProduct.UserManagement:
                     return Paths.UserManagementProduct;
-                case ProgramCode.ScadaRuntime:
+                case FenteVoProduct.ScadaRuntime:
                     return ScadaRuntimeProduct;
-                case ProgramCode.ScadaEditor:
+                case FenteVoProduct.ScadaEditor:
                     return Paths.ScadaEditorProduct;
-                case ProgramCode.ApplicationManager:
+                case FenteVoProduct.ApplicationManager:
                     return Paths.ApplicationManagerProduct;
-                case ProgramCode.LicenceService:
+                case FenteVoProduct.LicenceService:
                     return Paths.LicenceServiceProduct;
 
                 default:
@@ -401,99 +402,99 @@ namespace FenteVo.Cooperation
         /// The switch is an exact, case-sensitive match, so "genconfig" or a name with surrounding
         /// spaces gives None. A null string also reaches the default branch and gives None.
         /// </summary>
-        public static ProgramCode GetProductFromName(string productNameText)
+        public static FenteVoProduct GetProductFromName(string productNameText)
         {
             switch (productNameText)
             {
                 case Paths.IGSNTConfigProduct:
-                    return ProgramCode.IGSNTConfig;
+                    return FenteVoProduct.IGSNTConfig;
                 case Paths.GenConfigProduct:
-                    return ProgramCode.GenConfig;
+                    return FenteVoProduct.GenConfig;
                 case Paths.InteliMonitorProduct:
-                    return ProgramCode.InteliMonitor;
+                    return FenteVoProduct.InteliMonitor;
                 case Paths.SuperHyperVisorProduct:
-                    return ProgramCode.SuperHyperVisor;
+                    return FenteVoProduct.SuperHyperVisor;
                 case Paths.ArchiveEditProduct:
-                    return ProgramCode.ArchiveEdit;
+                    return FenteVoProduct.ArchiveEdit;
                 case Paths.IDConfigProduct:
-                    return ProgramCode.IDConfig;
+                    return FenteVoProduct.IDConfig;
                 case Paths.DriveConfigProduct:
-                    return ProgramCode.DriveConfig;
+                    return FenteVoProduct.DriveConfig;
                 case Paths.LiteEditProduct:
-                    return ProgramCode.LiteEdit;
+                    return FenteVoProduct.LiteEdit;
                 case Paths.ILNTConfigProduct:
-                    return ProgramCode.ILNTConfig;
+                    return FenteVoProduct.ILNTConfig;
                 case Paths.IGSNTAutGenerArchiveProduct:
-                    return ProgramCode.IGSNTAutGenerArchive;
+                    return FenteVoProduct.IGSNTAutGenerArchive;
                 case Paths.MPConfigProduct:
-                    return ProgramCode.MPConfig;
+                    return FenteVoProduct.MPConfig;
                 case Paths.ImportArchiveProduct:
-                    return ProgramCode.ImportArchive;
+                    return FenteVoProduct.ImportArchive;
                 case Paths.DriveMonitorProduct:
-                    return ProgramCode.DriveMonitor;
+                    return FenteVoProduct.DriveMonitor;
                 case Paths.IV8Product:
-                    return ProgramCode.IV8;
+                    return FenteVoProduct.IV8;
                 case Paths.GenConfigIS3Product:
-                    return ProgramCode.GenConfigIS3;
+                    return FenteVoProduct.GenConfigIS3;
                 case Paths.NanoEditProduct:
-                    return ProgramCode.NanoEdit;
+                    return FenteVoProduct.NanoEdit;
                 case Paths.DriveEditProduct:
-                    return ProgramCode.DriveEdit;
+                    return FenteVoProduct.DriveEdit;
                 case Paths.MPNanoProduct:
-                    return ProgramCode.MPNano;
+                    return FenteVoProduct.MPNano;
                 case Paths.APM303Configurator:
-                    return ProgramCode.APM303Configurator;
+                    return FenteVoProduct.APM303Configurator;
                 case Paths.IS3ConfigProduct:
-                    return ProgramCode.IS3Config;
+                    return FenteVoProduct.IS3Config;
                 case Paths.LiteEdit3Product:
-                    return ProgramCode.LiteEdit3;
+                    return FenteVoProduct.LiteEdit3;
                 case Paths.IL3ConfigProduct:
-                    return ProgramCode.IL3Config;
+                    return FenteVoProduct.IL3Config;
                 case Paths.IvProgProduct:
-                    return ProgramCode.IvProg;
+                    return FenteVoProduct.IvProg;
                 case Paths.InteliDDEProduct:
-                    return ProgramCode.InteliDDE;
+                    return FenteVoProduct.InteliDDE;
                 case Paths.WinScopeProduct:
-                    return ProgramCode.WinScope;
+                    return FenteVoProduct.WinScope;
                 case Paths.EsfDebugProduct:
-                    return ProgramCode.EsfDebug;
+                    return FenteVoProduct.EsfDebug;
                 case Paths.USBDeviceManagerProduct:
-                    return ProgramCode.USBDeviceManager;
+                    return FenteVoProduct.USBDeviceManager;
                 case Paths.FenteVoPersistentStorageProduct:
-                    return ProgramCode.FenteVoPersistentStorage;
+                    return FenteVoProduct.FenteVoPersistentStorage;
                 case Paths.IBConfigProduct:
-                    return ProgramCode.IBConfig;
+                    return FenteVoProduct.IBConfig;
                 case Paths.IBNTConfigProduct:
-                    return ProgramCode.IBNTConfig;
+                    return FenteVoProduct.IBNTConfig;
                 case Paths.ICBEditProduct:
-                    return ProgramCode.ICBEdit;
+                    return FenteVoProduct.ICBEdit;
                 case Paths.IGSLogProduct:
-                    return ProgramCode.IGSLog;
+                    return FenteVoProduct.IGSLog;
                 case Paths.ImageManagerProduct:
-                    return ProgramCode.ImageManager;
+                    return FenteVoProduct.ImageManager;
                 case Paths.InteliComServerProduct:
-                    return ProgramCode.InteliComServer;
+                    return FenteVoProduct.InteliComServer;
                 case Paths.PLCMonitorProduct:
-                    return ProgramCode.PLCMonitor;
+                    return FenteVoProduct.PLCMonitor;
                 case Paths.FirmwareImportProduct:
-                    return ProgramCode.FirmwareImport;
+                    return FenteVoProduct.FirmwareImport;
                 case Paths.GmSetupProduct:
-                    return ProgramCode.GmSetup;
+                    return FenteVoProduct.GmSetup;
                 case Paths.UserManagementProduct:
-                    return ProgramCode.UserManagement;
+                    return FenteVoProduct.UserManagement;
                 case Paths.ScadaRuntimeProduct:
-                    return ProgramCode.ScadaRuntime;
+                    return FenteVoProduct.ScadaRuntime;
                 case Paths.ScadaEditorProduct:
-                    return ProgramCode.ScadaEditor;
+                    return FenteVoProduct.ScadaEditor;
                 case Paths.ApplicationManagerProduct:
-                    return ProgramCode.ApplicationManager;
+                    return FenteVoProduct.ApplicationManager;
                 case Paths.LicenceServiceProduct:
-                    return ProgramCode.LicenceService;
+                    return FenteVoProduct.LicenceService;
 
                 // None is also the result for NoneProduct text, for ConnectionManager, and for any
                 // name not listed above.
                 default:
-                    return ProgramCode.None;
+                    return FenteVoProduct.None;
             }
         }
 

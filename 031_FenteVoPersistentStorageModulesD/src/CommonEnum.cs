@@ -131,8 +131,6 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         DeviceResourceGroup,
 
-        PlantType,
-
         Language,
 
         FixedGroup,

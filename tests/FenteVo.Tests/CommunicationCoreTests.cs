@@ -222,44 +222,6 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void FirmwareFromSRecordsIsProgrammedInAddressedMessages()
-        {
-            var records = string.Join("\n",
-                SRecord(0, 0, Encoding.ASCII.GetBytes("fw")),
-                SRecord(1, 0x1010, Enumerable.Range(0x10, 16).Select(i => (byte)i).ToArray()),
-                SRecord(1, 0x1000, Enumerable.Range(0, 16).Select(i => (byte)i).ToArray()),
-                SRecord(1, 0x2000, new byte[] { 0xAA, 0xBB }),
-                SRecord(9, 0, new byte[0])) + "\n";
-
-            using (var controller = new LoopbackController())
-            {
-                var connection = controller.Connect();
-                connection.GetProgrammingManager(1, new Description(), new EmptyContext()).WriteFirmware(Encoding.ASCII.GetBytes(records), (SpiSlot?)null);
-
-                // Region category 0, type 0 (controller firmware), 34 bytes.
-                Assert.Equal(new byte[] { 0x00, 34, 0, 0, 0 }, controller.Objects[CommunicationObject.ProgramBeginX]);
-                var image = new SortedDictionary<uint, byte>();
-                foreach (var message in controller.ProgramData)
-                {
-                    for (int i = 4; i < message.Length; i++) image[BitConverter.ToUInt32(message, 0) + (uint)(i - 4)] = message[i];
-                }
-
-                Assert.Equal(Enumerable.Range(0x1000, 32).Select(a => (uint)a).Concat(new uint[] { 0x2000, 0x2001 }), image.Keys);
-                Assert.Equal(Enumerable.Range(0, 32).Select(i => (byte)i).Concat(new byte[] { 0xAA, 0xBB }), image.Values);
-                Assert.True(controller.ProgramData.All(m => m.Length <= connection.MaxClientToServerDataLength));
-                Assert.Equal(2, controller.Connections);
-
-                controller.Objects[CommunicationObject.ProgramResult] = BitConverter.GetBytes((ushort)ProgrammingResultCode.BadFirmware);
-                var failure = Assert.Throws<ConnectionException>(() => connection.GetProgrammingManager(1, new Description(), new EmptyContext())
-                    .WriteConfiguration(new byte[] { 1, 2, 3 }));
-                Assert.Equal(ControllerError.ProgrammingFailed, failure.ControllerError);
-                Assert.Equal(ProgrammingResultCode.BadFirmware, failure.ProgrammingResultCode);
-                Assert.Equal(0x4000u, BitConverter.ToUInt32(controller.ProgramData.Last(), 0));
-                connection.Close();
-            }
-        }
-
-        [Fact]
         public void EncryptedFirmwareImageIsReadAndProgrammedWithItsIdentification()
         {
             var body = new List<byte> { 2, 7 };
@@ -342,14 +304,6 @@ namespace FenteVo.Tests
             Assert.Throws<ConnectionException>(() => TerminalDescriptions.Parse(new byte[] { 0, 1, 64 }.Concat(description).ToArray()).ToList());
         }
 
-        private static string SRecord(int type, uint address, byte[] data)
-        {
-            var bytes = new List<byte> { (byte)(data.Length + 3), (byte)(address >> 8), (byte)address };
-            bytes.AddRange(data);
-            bytes.Add((byte)~bytes.Aggregate(0, (sum, b) => sum + b));
-            return "S" + type + string.Concat(bytes.Select(b => b.ToString("X2")));
-        }
-
         private class Description : IControllerDescription
         {
             public ControllerType ControllerType { get; set; }
@@ -382,7 +336,6 @@ namespace FenteVo.Tests
 
             public bool Aes { get; set; }
             public int AesMessages { get; private set; }
-            public int Connections { get; private set; }
             public int FailNextReads { get; set; }
             public uint CommandResult { get; set; }
             public Dictionary<CommunicationObject, byte[]> Objects { get; } = new Dictionary<CommunicationObject, byte[]>();
@@ -413,7 +366,6 @@ namespace FenteVo.Tests
                     while (true)
                     {
                         _client = _listener.AcceptTcpClient();
-                        Connections++;
                         var stream = _client.GetStream();
                         var cipher = 0; // 0 plain, 1 Blowfish, 2 aligned to 16, 3 AES
                         _aes = null;

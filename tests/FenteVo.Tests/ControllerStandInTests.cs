@@ -149,20 +149,9 @@ namespace FenteVo.Tests
                 Assert.Contains(Setpoint, callbacks.ChangedObjects);
                 Assert.Equal(BitConverter.GetBytes((short)80), connection.ReadObject(Setpoint));
 
-                // The stand-in tells the commands it runs.
-                var output = new StringWriter();
-                var console = Console.Out;
-                Console.SetOut(output);
-                try
-                {
-                    connection.ClearHistory();
-                }
-                finally
-                {
-                    Console.SetOut(console);
-                }
-
-                Assert.Contains($"Command {(int)KnownCommands.ClearHistory.Number}, argument 0x{KnownCommands.ClearHistory.Argument:X8}", output.ToString());
+                // The history clearing command clears the controller's history.
+                connection.ClearHistory();
+                Assert.Empty(new MemoryArchiveBinarySerializer().Load(controller.Path).History.Data);
             }
         }
 
@@ -278,6 +267,12 @@ namespace FenteVo.Tests
                 connection.WriteFirmware(Encoding.ASCII.GetBytes(string.Join("\n", records) + "\n"), null, null, true, new EmptyContext());
 
                 Assert.Equal(firmware, File.ReadAllBytes(controller.Path + ".region-0-0.bin"));
+
+                // A firmware whose only data record is empty is refused by the controller: its result is the error.
+                var failure = Assert.Throws<ConnectionException>(() => connection.WriteFirmware(Encoding.ASCII.GetBytes(
+                    string.Join("\n", SRecord(0, 0, new byte[0]), SRecord(1, 0x1000, new byte[0]), SRecord(9, 0, new byte[0])) + "\n"), null, null, true, new EmptyContext()));
+                Assert.Equal(ControllerError.ProgrammingFailed, failure.ControllerError);
+                Assert.Equal(ProgrammingResultCode.InvalidData, failure.ProgrammingResultCode);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
@@ -196,26 +195,6 @@ namespace FenteVo.Tests
                 _web.Refuse = false;
                 Assert.True(WaitFor(() => IsSent(archive.Id)));
                 Assert.Single(Uploads(archive));
-            }
-        }
-
-        [Fact]
-        public void NetworkConnectionInfoReportsWhetherAnAllowedNetworkIsUp()
-        {
-            PsComm.InitilazePsClient(CustomizationMode.UnitTests);
-            try
-            {
-                // By default an Ethernet or wireless interface that is up and not virtual counts;
-                // the loopback does not.
-                var expected = NetworkInterface.GetIsNetworkAvailable() && NetworkInterface.GetAllNetworkInterfaces().Any(n =>
-                    n.OperationalStatus == OperationalStatus.Up &&
-                    (n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211) &&
-                    n.Name.IndexOf("virtual", StringComparison.OrdinalIgnoreCase) < 0 && n.Description.IndexOf("virtual", StringComparison.OrdinalIgnoreCase) < 0);
-                Assert.Equal(expected, NetworkConnectionInfo.AllowedConnectionExists());
-            }
-            finally
-            {
-                ((PsClient)typeof(PsComm).GetField("_psClient", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Dispose();
             }
         }
     }

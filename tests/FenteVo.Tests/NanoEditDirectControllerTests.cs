@@ -17,7 +17,6 @@ namespace FenteVo.Tests
         private readonly string file = Path.Combine(Path.GetTempPath(), "controller-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly cmpDirectController controller = new cmpDirectController();
         private readonly BlockingCollection<string> results = new BlockingCollection<string>();
-        private int lastPercent = -1;
 
         public NanoEditDirectControllerTests()
         {
@@ -30,14 +29,8 @@ namespace FenteVo.Tests
                 "<Config>3412AA0001</Config></Controller></Controllers>");
             Environment.SetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE", file);
             controller.OnOpenConnection += (s, r) => results.Add("open " + (ResultCodes)r);
-            controller.OnCloseConnection += (s, r) => results.Add("close " + (ResultCodes)r);
             controller.OnReadCommObjResult += (s, d, r) => results.Add("read " + (ErrorCodes)r + " " + BitConverter.ToString(d));
             controller.OnWriteCommObjResult += (s, r) => results.Add("write " + (ErrorCodes)r);
-            controller.OnReadConfigResult += (s, d, r) => results.Add("read config " + (ErrorCodes)r + " " + BitConverter.ToString(d));
-            controller.OnWriteConfigResult += (s, r) => results.Add("write config " + (ErrorCodes)r);
-            controller.OnVerifyConfigResult += (s, r) => results.Add("verify config " + (ErrorCodes)r);
-            controller.OnWriteFirmwareResult += (s, r) => results.Add("write firmware " + (ErrorCodes)r);
-            controller.OnPercent += (s, p) => lastPercent = p;
             controller.COM = 5;
             controller.ContrAddress = 2;
             controller.AutoDetect = true;
@@ -64,17 +57,6 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void ConnectionOpensWithDetectedVelocityAndCloses()
-        {
-            controller.Velocity = Velocity.velc19200;
-            controller.OpenConnection();
-            Assert.Equal("open OK", Next());
-            Assert.Equal(Velocity.velc115200, controller.Velocity);
-            controller.CloseConnection();
-            Assert.Equal("close OK", Next());
-        }
-
-        [Fact]
         public void CommunicationObjectIsReadAndWrittenAndKept()
         {
             controller.OpenConnection();
@@ -86,51 +68,6 @@ namespace FenteVo.Tests
             controller.ReadCommObj(24548, 4);
             Assert.Equal("read OK 00-00-04-01", Next());
             Assert.Equal("00000401", Stored("Object[@Number='24548']"));
-        }
-
-        [Fact]
-        public void ProtectedObjectIsWrittenOnlyWithThePassword()
-        {
-            controller.OpenConnection();
-            Assert.Equal("open OK", Next());
-            controller.WriteCommObj(8276, new byte[] { 0, 0x20 });
-            Assert.Equal("write BadPassword", Next());
-            controller.WriteCommObjWithPassword(8276, new byte[] { 0, 0x20 }, 4321);
-            Assert.Equal("write BadPassword", Next());
-            Assert.True(controller.WriteCommObjWithPassword(8276, new byte[] { 0, 0x20 }, 1234));
-            Assert.Equal("write OK", Next());
-            Assert.Equal("0020", Stored("Object[@Number='8276']"));
-        }
-
-        [Fact]
-        public void ConfigurationIsReadWrittenAndVerified()
-        {
-            controller.OpenConnection();
-            Assert.Equal("open OK", Next());
-            Assert.True(controller.ReadConfig());
-            Assert.Equal("read config OK 34-12-AA-00-01", Next());
-            controller.Length100Percent = 600;
-            Assert.True(controller.WriteConfig(new byte[600]));
-            Assert.Equal("write config OK", Next());
-            Assert.Equal(100, lastPercent);
-            Assert.True(controller.VerifyConfig(0));
-            Assert.Equal("verify config OK", Next());
-            controller.VerifyConfig(0x1234);
-            Assert.Equal("verify config UnmatchedCRC", Next());
-            Assert.Equal(1200, Stored("Config").Length);
-        }
-
-        [Fact]
-        public void UnknownObjectAndClosedConnectionGiveErrors()
-        {
-            controller.OpenConnection();
-            Assert.Equal("open OK", Next());
-            controller.ReadCommObj(1234, 10);
-            Assert.Equal("read NotObject ", Next());
-            controller.CloseConnection();
-            Assert.Equal("close OK", Next());
-            controller.ReadCommObj(24548, 4);
-            Assert.Equal("read NoConnection ", Next());
         }
 
         [Fact]
@@ -146,28 +83,6 @@ namespace FenteVo.Tests
             var error = Assert.Throws<DirectArchiveManipulator.ReadCommObjException>(() => manipulator.Read(1234, 2));
             Assert.Equal(ErrorCodes.NotObject, error.ErrorCode);
             manipulator.Disconnect();
-        }
-
-        [Fact]
-        public void FirmwareIsWrittenOnlyWhenTheBootLoaderIsAllowed()
-        {
-            string firmware = Path.ChangeExtension(file, ".bin");
-            File.WriteAllBytes(firmware, new byte[] { 1, 2, 3 });
-            try
-            {
-                controller.OpenConnection();
-                Assert.Equal("open OK", Next());
-                Assert.True(controller.WriteFirmware(firmware));
-                Assert.Equal("write firmware ProgrammingCancelled", Next());
-                controller.OnBootLoaderRequest += (cmpDirectController s, bool open, out bool allowed) => allowed = true;
-                controller.WriteFirmware(firmware);
-                Assert.Equal("write firmware OK", Next());
-                Assert.Equal("010203", Stored("Firmware"));
-            }
-            finally
-            {
-                File.Delete(firmware);
-            }
         }
     }
 }

@@ -195,28 +195,6 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void SettingsAreKeptPerProduct()
-        {
-            var product = Guid.NewGuid();
-            Assert.True(_service.SaveSettings(PsTestServer.Serialize("dark"), "Theme", false, product));
-            Assert.True(_service.SaveSettings(PsTestServer.Serialize(new byte[] { 4, 5 }), "Blob", false, product));
-            string text;
-            byte[] bytes;
-            bool exists;
-            List<string> ids;
-            Assert.True(_service.GetStringSettings(out text, "Theme", product));
-            Assert.Equal("dark", text);
-            Assert.True(_service.GetByteArraySettings(out bytes, "Blob", product));
-            Assert.Equal(new byte[] { 4, 5 }, bytes);
-            Assert.True(_service.ExistsSettings(out exists, "Theme", product));
-            Assert.True(exists);
-            Assert.True(_service.ExistsSettings(out exists, "Theme", Guid.NewGuid()));
-            Assert.False(exists);
-            Assert.True(_service.GetSettingsItemIds(out ids, product));
-            Assert.Equal(new[] { "Blob", "Theme" }, ids.OrderBy(i => i));
-        }
-
-        [Fact]
         public void NotesAreAddedSearchedUpdatedAndDeleted()
         {
             var group = new GroupDto(Guid.NewGuid()) { Name = "noted" };

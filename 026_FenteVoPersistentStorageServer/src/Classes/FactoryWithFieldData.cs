@@ -17,6 +17,12 @@ namespace FenteVo.PersistentStorage.Server.Classes
         /// Deletes the item first; its binary data is removed only if that succeeds, and a missing
         /// binary entry still counts as success.
         /// </summary>
+        public override bool Delete(Guid itemId)
+        {
+            return base.Delete(itemId)
+                && ((!Storage.IsItemRegistred(ModuleId, itemId)) || Storage.RemoveItem(ModuleId, itemId, true));
+        }
+
         /// <summary>
         /// Adds the item; its field data is kept as the storage item of the same id.
         /// </summary>
@@ -60,12 +66,6 @@ namespace FenteVo.PersistentStorage.Server.Classes
             return Storage.IsItemRegistred(ModuleId, itemId)
                 ? Storage.UpdateItemBytes(ModuleId, itemId, fieldData)
                 : Storage.SaveItemBytes(ModuleId, ref itemId, fieldData);
-        }
-
-        public override bool Delete(Guid itemId)
-        {
-            return base.Delete(itemId)
-                && ((!Storage.IsItemRegistred(ModuleId, itemId)) || Storage.RemoveItem(ModuleId, itemId, true));
         }
 
         public override bool GetFieldDataByGuid(out byte[] fieldData, Guid itemId)
