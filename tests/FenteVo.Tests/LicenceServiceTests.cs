@@ -166,19 +166,19 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void BufferedArchiveIsUploadedOnceAndMarkedAsSent()
+        public void BufferedArchivesAreUploadedOnceAndMarkedAsSent()
         {
-            var archive = AddBufferedArchive();
+            // More than two in one run: a finished upload's connection is given back.
+            var archives = new[] { AddBufferedArchive(), AddBufferedArchive(), AddBufferedArchive() };
             using (new ServiceProcess(_dir, _web.Address))
             {
-                Assert.True(WaitFor(() => IsSent(archive.Id)));
-                var uploads = Uploads(archive);
-                Assert.NotEmpty(uploads);
-                Assert.Equal(ArchiveData, File.ReadAllBytes(Path.ChangeExtension(uploads[0], ".file")));
+                Assert.True(WaitFor(() => archives.All(a => IsSent(a.Id))));
+                var uploads = archives.Select(Uploads).ToArray();
+                Assert.All(uploads, u => Assert.Equal(ArchiveData, File.ReadAllBytes(Path.ChangeExtension(u[0], ".file"))));
 
                 // Later passes find nothing new to send.
                 Thread.Sleep(700);
-                Assert.Equal(uploads.Length, Uploads(archive).Length);
+                Assert.Equal(uploads.Select(u => u.Length), archives.Select(a => Uploads(a).Length));
             }
         }
 

@@ -111,7 +111,8 @@ namespace FenteVo.LicenceService.WebLayer
                 bool IsSentFieldData = UploadFile(out response, WebCommConst.FieldDataUri, fieldData, parameters);
 
                 if (IsSentFieldData && (response != null))
-                    return (response.StatusCode == HttpStatusCode.Created);
+                    using (response)
+                        return (response.StatusCode == HttpStatusCode.Created);
 
                 if (!IsSentFieldData && (response != null) && (response.StatusCode == HttpStatusCode.BadRequest))
                     using (Stream responseStream = response.GetResponseStream())
