@@ -217,14 +217,15 @@ namespace FenteVo.DataCollectionServer
 
                 int headersEnd = IndexOf(body, Encoding.ASCII.GetBytes("\n\n"), start);
                 int crlf = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), start);
-                int contentStart = (crlf >= 0 && (headersEnd < 0 || crlf < headersEnd)) ? crlf + 4 : headersEnd + 2;
+                bool crlfLines = crlf >= 0 && (headersEnd < 0 || crlf < headersEnd);
+                int contentStart = crlfLines ? crlf + 4 : headersEnd + 2;
                 if (headersEnd >= 0 || crlf >= 0)
                 {
                     string headers = Encoding.UTF8.GetString(body, start, contentStart - start);
                     int name = headers.IndexOf("name=\"", StringComparison.Ordinal);
                     int contentEnd = end;
                     if (contentEnd > contentStart && body[contentEnd - 1] == '\n') contentEnd--;
-                    if (contentEnd > contentStart && body[contentEnd - 1] == '\r') contentEnd--;
+                    if (crlfLines && contentEnd > contentStart && body[contentEnd - 1] == '\r') contentEnd--;
                     if (name >= 0 && contentStart <= contentEnd)
                     {
                         string partName = headers.Substring(name + 6, headers.IndexOf('"', name + 6) - name - 6);

@@ -127,7 +127,7 @@ namespace FenteVo.Tests
             return true;
         }
 
-        private static readonly byte[] ArchiveData = { 0x41, 0x52, 0x0D, 0x0A, 0x00, 0xFF, 0x2D, 0x2D };
+        private static readonly byte[] ArchiveData = { 0x41, 0x52, 0x0D, 0x0A, 0x00, 0xFF, 0x2D, 0x2D, 0x0D };
 
         /// <summary>A buffered archive whose configuration last changed long ago: the first to send.</summary>
         private BufferedArchiveDto AddBufferedArchive()
