@@ -319,10 +319,13 @@ namespace FenteVo.Tests
             }
         }
 
-        [Fact]
-        public void ServiceStartsUnderMonoServiceAndStopsOnKill()
+        /// <summary>
+        /// Starts the service from its program under mono-service (the README's start, on a free
+        /// port; its data beside the program), runs the calls on a client of it and stops it with
+        /// kill. Returns its address.
+        /// </summary>
+        private static string WithService(Action<IWcfService> calls)
         {
-            // The README's start, on a free port; its data are the suite's common data folder.
             var exe = typeof(PersistentStorageService).Assembly.Location;
             var address = "net.tcp://localhost:" + PsTestServer.FreePort() + "/FenteVoServiceTest/PersistentStorage";
             var lockFile = Path.Combine(PsTestServer.Address, Guid.NewGuid().ToString("N") + ".lock");
@@ -331,6 +334,7 @@ namespace FenteVo.Tests
             var stopped = false;
             using (var process = Process.Start(start))
             {
+                var factory = new ChannelFactory<IWcfService>(new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue }, address);
                 try
                 {
                     var answered = false;
@@ -339,9 +343,11 @@ namespace FenteVo.Tests
                         answered = Pings(address);
                     }
                     Assert.True(answered);
+                    calls(factory.CreateChannel());
                 }
                 finally
                 {
+                    factory.Abort();
                     if (!process.HasExited)
                         using (var kill = Process.Start("kill", process.Id.ToString())) kill.WaitForExit();
                     stopped = process.WaitForExit(10000);
@@ -349,7 +355,32 @@ namespace FenteVo.Tests
                 }
             }
             Assert.True(stopped);
-            Assert.False(Pings(address));
+            return address;
+        }
+
+        [Fact]
+        public void ServiceStartsUnderMonoServiceAndStopsOnKill()
+        {
+            Assert.False(Pings(WithService(service => Assert.True(service.Ping()))));
+        }
+
+        [Fact]
+        public void PasswordsOfAConnectionSurviveARestartOfTheService()
+        {
+            var connection = new ConnectionDto(Guid.NewGuid()) { AccessCode = new Password("4321"), UserPassword = new Password("Tr1cky-Pw") };
+            WithService(service =>
+            {
+                Assert.True(service.Add(CoreObjectType.Connection, PsTestServer.Serialize(connection)));
+                connection.UserPassword = new Password("changed");
+                Assert.True(service.Update(CoreObjectType.Connection, PsTestServer.Serialize(connection)));
+            });
+            WithService(service =>
+            {
+                var stored = PsTestServer.Deserialize<ConnectionDto>(service.GetSingle(CoreObjectType.Connection, connection.Id));
+                Assert.Equal("4321", stored.AccessCode.ToString());
+                Assert.Equal("changed", stored.UserPassword.ToString());
+                Assert.True(service.Del(CoreObjectType.Connection, connection.Id));
+            });
         }
 
         /// <summary>

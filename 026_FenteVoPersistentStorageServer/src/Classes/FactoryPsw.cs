@@ -175,6 +175,55 @@ namespace FenteVo.PersistentStorage.Server.Classes
         }
 
         /// <summary>
+        /// Adds the item and puts its passwords into the password manager; the item keeps their ids.
+        /// The added passwords are removed again when the item cannot be added.
+        /// </summary>
+        public override bool Add(object item, Dictionary<CoreObjectType, List<ItemDto>> parents = null, byte[] fieldData = null)
+        {
+            var addedIds = EncryptDataAddedPmAdd(new Dictionary<int, EncryptData>(), ((T)item).GetAll(), (T)item);
+            if (addedIds == null)
+            {
+                return false;
+            }
+            if (!base.Add(item, parents, fieldData))
+            {
+                DeleteAddedIds(addedIds);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Updates the item with its passwords: kept slots keep their stored ids (their changed
+        /// passwords are changed in the password manager), new slots are added, and slots the new
+        /// item no longer has are deleted once the item is updated. The added passwords are
+        /// removed again when the update fails.
+        /// </summary>
+        public override bool Update(object item, byte[] dataField = null)
+        {
+            var newItem = (T)item;
+            var actItem = GetItem(newItem);
+            if (actItem == null)
+            {
+                return base.Update(item, dataField);
+            }
+            // A copy, since the update changes the stored item's own map.
+            var actualData = new Dictionary<int, EncryptData>(actItem.GetAll());
+            var newData = newItem.GetAll();
+            var addedIds = EncDataIdChangeBack(actualData, newData, newItem) ? EncryptDataAddedPmAdd(actualData, newData, newItem) : null;
+            if (addedIds == null)
+            {
+                return false;
+            }
+            if (!EncryptDataChangedPmUpdate(actualData, newItem) || !base.Update(item, dataField))
+            {
+                DeleteAddedIds(addedIds);
+                return false;
+            }
+            return EncryptDataDeletedPmDel(actualData, newData);
+        }
+
+        /// <summary>
         /// Metoda vymaze zaznam z persistent storage a vsechny s ni spojene Dto.EncryptData v password manageru.
         /// </summary>
         /// <param name="itemId">Id zaznamu v persistent storage</param>
