@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using FenteVo.Cooperation;
 using FenteVo.PersistentStorage.PersistentStorageServiceShared;
 using FenteVo.PersistentStorageModules.Dto;
 
@@ -14,6 +16,13 @@ namespace FenteVo.PersistentStorage.Service
         public PersistentStorageService()
         {
             ServiceName = Name;
+            // As NanoEdit's start: where the system has no common documents folder (off Windows),
+            // the suite's folder is the one beside the program, so the files of field data that the
+            // service hands out (its Temp folder) have full paths; its data lie there too.
+            if (Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) == string.Empty)
+            {
+                Paths.FenteVoPcSuite = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Paths.FenteVoPcSuite);
+            }
         }
 
         public override CustomizationMode CustomizationMode => CustomizationMode.FenteVo;

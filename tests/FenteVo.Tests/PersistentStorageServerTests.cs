@@ -383,6 +383,21 @@ namespace FenteVo.Tests
             });
         }
 
+        [Fact]
+        public void FieldDataOfTheServiceOpensAsAFileInTheClient()
+        {
+            var archive = new ArchiveDto(Guid.NewGuid()) { Name = "as file" };
+            WithService(service =>
+            {
+                string path;
+                Assert.True(service.Add(CoreObjectType.Archive, PsTestServer.Serialize(archive), null, new byte[] { 1, 2, 3 }));
+                Assert.True(service.GetFieldDataAsFile(CoreObjectType.Archive, archive.Id, out path));
+                // As a client whose working folder is another than the service's opens it.
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(Path.GetTempPath(), path)));
+                Assert.True(service.Del(CoreObjectType.Archive, archive.Id));
+            });
+        }
+
         /// <summary>
         /// Whether a server answers Ping at the address (Mono's channel connects when it is created).
         /// </summary>
