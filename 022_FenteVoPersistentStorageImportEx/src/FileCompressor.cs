@@ -66,7 +66,14 @@ namespace FenteVo.PersistentStorage.ImportExport
 						// Reads each file's bytes in list order, using the size stored in its
 						// entry; the stream position has to line up with Compress.
 						var buffer = new byte[file.Size];
-							if (archive.Read(buffer, 0, file.Size) != -1) {
+						// Read may give fewer bytes than asked, and 0 where the data end: a package
+						// that ends before the entry's size is not a valid package.
+						var read = 0;
+						int count;
+						while (read < file.Size && (count = archive.Read(buffer, read, file.Size - read)) > 0) {
+							read += count;
+						}
+						if (read == file.Size) {
 							// Both the folder and the target path go through GetPathInside, so an
 							// entry such as "..\x" that would land outside the target folder
 							// aborts the unpack.
@@ -76,6 +83,8 @@ namespace FenteVo.PersistentStorage.ImportExport
 								Directory.CreateDirectory(directoryPath);
 							}
 							File.WriteAllBytes(targetFilePath, buffer);
+						} else {
+							throw new InvalidDataException(Resources.InvalidPackage);
 						}
 					}
 				}

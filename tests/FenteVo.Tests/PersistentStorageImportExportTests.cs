@@ -260,6 +260,18 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void APackageCutShortIsAnInvalidPackageAndNothingIsStored()
+        {
+            var items = new Items(client);
+            string package = items.Export(client, dir);
+            Assert.True(client.Del(CoreObjectType.Archive, items.Archive.Id));
+            byte[] bytes = File.ReadAllBytes(package);
+            File.WriteAllBytes(package, bytes.Take(bytes.Length - 9).ToArray());
+            Assert.Equal("Invalid package", Assert.Throws<InvalidDataException>(() => new ImportFile(package, client)).Message);
+            Assert.DoesNotContain(client.SelectAll(CoreObjectType.Archive).OfType<ArchiveDto>(), a => a.Name == items.Name);
+        }
+
+        [Fact]
         public void FileCompressorPacksAFolderAndRefusesAnEntryLeavingTheTarget()
         {
             var big = new byte[300000];
