@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using FenteVo.Controller.Common;
 using FenteVo.Controller.Configuration.EcuUnit;
 using FenteVo.Controller.Configuration.ExtensionModule;
@@ -69,10 +71,18 @@ namespace FenteVo.Controller.Configuration
 
         public INameDescriptionCollection CommonNamesDescription => AllNamesCategories?[NamesCategory.CommonNames];
 
-        public INameDescriptionCollection FixedNamesDescription => AllNamesCategories?[NamesCategory.FixedNames];
+        /// <summary>
+        /// The table's fixed names; where it holds none (no loader reads such a table), the configuration's own,
+        /// named as <see cref="FixedName"/> and shared by all configurations, so that a record's prefix compares equal.
+        /// </summary>
+        public INameDescriptionCollection FixedNamesDescription => AllNamesCategories?[NamesCategory.FixedNames] ?? OwnFixedNames;
+
+        private static readonly NameDescriptionCollection OwnFixedNames = new NameDescriptionCollection();
+
+        static ConfigurationTableTerminal() => OwnFixedNames.AddRange(Enum.GetNames(typeof(FixedName)).Select(name => new NameDescription(new List<string> { name }, null)));
 
         /// <summary>
-        /// The fixed name at the position of <paramref name="fixedName"/>; null when the table has none.
+        /// The fixed name at the position of <paramref name="fixedName"/>.
         /// </summary>
         public IName GetFixedName(FixedName fixedName) => GetName(FixedNamesDescription, (int)fixedName);
 

@@ -53,10 +53,6 @@ namespace FenteVo.Tests
         }
 
         /// <summary>
-        /// An archive of the ID controller of <see cref="ControllerConfigurationTests.IdTable"/>: voltage 8202 = 2300
-        /// (230.0), 8203 = 7 with state 1, setpoint 8276 = 55, one history record, the alarm list.
-        /// </summary>
-        /// <summary>
         /// <see cref="ControllerConfigurationTests.IdTable"/> with its setpoint at the start of the setpoint data.
         /// </summary>
         internal static byte[] IdTable()
@@ -66,6 +62,20 @@ namespace FenteVo.Tests
             return table.U16(232, 0x8000).Finish();
         }
 
+        /// <summary>
+        /// Two history records of the ID table (reason, time stamp 13.12.2026 12:34:56 and 12:40:00, voltage):
+        /// Voltage at 230.0, Current at 229.5.
+        /// </summary>
+        internal static readonly byte[] IdHistory =
+        {
+            0, 0, 0x12, 0x34, 0x56, 0x13, 0x12, 0x26, 0, 0xFC, 0x08,
+            1, 0, 0x12, 0x40, 0x00, 0x13, 0x12, 0x26, 0, 0xF7, 0x08,
+        };
+
+        /// <summary>
+        /// An archive of the ID controller of <see cref="IdTable"/>: voltage 8202 = 2300 (230.0), 8203 = 7 with
+        /// state 1, setpoint 8276 = 55, the alarm list, the history <see cref="IdHistory"/>.
+        /// </summary>
         internal static byte[] IdArchive(Action<MemoryArchive> change = null)
         {
             var archive = new MemoryArchive
@@ -80,6 +90,7 @@ namespace FenteVo.Tests
             archive.SetpointsData.Add(new SetpointData((CommunicationObject)8276, BitConverter.GetBytes((short)55)));
             archive.AlarmList = AlarmListHelper.GetStandardEmptyAlarmList(AlarmListType.Standard);
             archive.History.Columns.Add(new BinaryHistoryColumn(8202));
+            archive.History.Data = IdHistory;
             change?.Invoke(archive);
             var stream = new MemoryStream();
             new MemoryArchiveBinarySerializer().Serialize(stream, archive, new ProgramIdentification(ProgramCode.InteliMonitor, new ApplicationVersion(1, 0, 0)));
@@ -124,7 +135,14 @@ namespace FenteVo.Tests
             Assert.Equal(BitConverter.GetBytes((short)55), connection.ReadObject((CommunicationObject)8276));
             Assert.Equal("Genset 1", connection.GetIdentificationString());
             Assert.Empty(connection.GetAlarmList().Records);
-            Assert.Same(connection.Configuration, WaitForHistory(connection).Configuration);
+            var history = WaitForHistory(connection);
+            Assert.Same(connection.Configuration, history.Configuration);
+            Assert.Equal(new[] { "Voltage", "Current" }, history.Records.Select(record => record.Reason.Name));
+
+            // The records go back into the connection's archive as they came.
+            var stream = connection.GetBinaryArchive(ArchiveContentType.ArchiveWithoutLogs);
+            stream.Position = 0;
+            Assert.Equal(IdHistory, new MemoryArchiveBinarySerializer().Deserialize(stream).History.Data);
         }
 
         [Fact]
@@ -219,6 +237,7 @@ namespace FenteVo.Tests
             {
                 archive.Controller = ControllerType.IL3;
                 archive.ConfigurationTable = Il3TableWithVisibility();
+                archive.History.Data = new byte[0];
                 archive.SetpointsData.Clear();
                 archive.SetpointsData.Add(new SetpointData((CommunicationObject)8276, BitConverter.GetBytes(setpoint)));
             });

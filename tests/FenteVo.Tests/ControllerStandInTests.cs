@@ -130,7 +130,7 @@ namespace FenteVo.Tests
                 Assert.Empty(connection.GetAlarmList().Records);
                 Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
                 Assert.Null(callbacks.HistoryError);
-                Assert.Empty(connection.GetHistory().Records);
+                Assert.Equal(2, connection.GetHistory().Records.Count);
 
                 // A wrong password is refused; a setpoint written is read back and kept in the archive file.
                 Assert.Equal(ControllerError.InvalidPassword, Assert.Throws<ConnectionException>(() => connection.UserAccessManager.EnterPassword("4321", null)).ControllerError);
