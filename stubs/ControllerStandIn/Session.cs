@@ -1,8 +1,9 @@
 // Stand-in controller (see Controller.cs): one connection to it. A serial line reaches the
 // controller itself; a TCP connection reaches it through its Ethernet module, which answers its
 // version to a read of object 0 (bit 15 set for AES), negotiates the cipher (Blowfish from the
-// client, or AES after an ECDH key exchange), checks the access code and states its message
-// lengths before any controller object is served. Frames are 002's own message classes.
+// client, or AES after an ECDH key exchange), checks the access code (a module without one asks
+// for none) and states its message lengths before any controller object is served. Frames are
+// 002's own message classes.
 namespace FenteVo.ControllerStandIn
 {
     using System;
@@ -101,6 +102,7 @@ namespace FenteVo.ControllerStandIn
         {
             _standIn = standIn;
             _stream = stream;
+            _accessGranted = string.IsNullOrEmpty(standIn.AccessCode);
         }
 
         /// <summary>

@@ -288,5 +288,18 @@ namespace FenteVo.Tests
             bytes.Add((byte)~bytes.Aggregate(0, (sum, b) => sum + b));
             return "S" + type + string.Concat(bytes.Select(b => b.ToString("X2")));
         }
+
+        [Fact]
+        public void WriteFirmwareReachesAControllerWithoutAnAccessCode()
+        {
+            // Its module asks for none, also when the connection reconnects after programming.
+            using (var controller = new ArchivedController(s => s.AccessCode = ""))
+            {
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, "", 1, client, context, null));
+                connection.WriteFirmware(Encoding.ASCII.GetBytes(string.Join("\n", SRecord(0, 0, Encoding.ASCII.GetBytes("fw")), SRecord(1, 0x1000, new byte[] { 1, 2, 3 }), SRecord(9, 0, new byte[0]), "")), null, null, true, new EmptyContext());
+
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(controller.Path + ".region-0-0.bin"));
+            }
+        }
     }
 }
