@@ -40,7 +40,7 @@ namespace FenteVo.Tests
 
             var history = conversion.ConvertHistory(ConnectionManagerTests.WaitForHistory(connection));
             Assert.Equal(8202, history.Columns.Single().ComObject.Number);
-            Assert.Empty(history.Records);
+            Assert.Equal(new[] { "Voltage", "Current" }, history.Records.Select(record => record.Reason.SelectedName));
         }
     }
 }
