@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using FenteVo.Communication.ConnectionManager;
 using FenteVo.Communication.ConnectionManager.Database;
 using FenteVo.Communication.Core;
@@ -74,12 +75,17 @@ namespace FenteVo.Tests
 
         /// <summary>
         /// An archive of the ID controller of <see cref="IdTable"/>: voltage 8202 = 2300 (230.0), 8203 = 7 with
-        /// state 1, setpoint 8276 = 55, the alarm list, the history <see cref="IdHistory"/>.
+        /// state 1, setpoint 8276 = 55, the alarm list, the history <see cref="IdHistory"/>, an identification chip
+        /// (an ID dongle EEPROM with its CRC, naming the hardware IC-NT, as dongle and chip).
         /// </summary>
         internal static byte[] IdArchive(Action<MemoryArchive> change = null)
         {
+            var eeprom = new byte[32];
+            Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
+            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
             var archive = new MemoryArchive
             {
+                IdentificationChip = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(eeprom).ToArray(),
                 Controller = ControllerType.ID,
                 ConfigurationTable = IdTable(),
                 IdString = "Genset 1",

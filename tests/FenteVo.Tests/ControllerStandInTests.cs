@@ -197,15 +197,8 @@ namespace FenteVo.Tests
         public void ClosedConnectionLeavesItsArchiveInThePersistentStorageWhereTheNextOpeningFindsItsConfiguration()
         {
             var serialNumber = (uint)new Random().Next(1, int.MaxValue);
-            // The stored archive names the hardware after the identification chip (an ID dongle EEPROM with its CRC).
-            var eeprom = new byte[32];
-            Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
-            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
-            using (var controller = new ArchivedController(change: archive =>
-            {
-                archive.SerialNumber = serialNumber;
-                archive.IdentificationChip = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(eeprom).ToArray();
-            }))
+            // The stored archive names the hardware after the identification chip.
+            using (var controller = new ArchivedController(change: archive => archive.SerialNumber = serialNumber))
             {
                 var manager = new ConnectionManager();
                 var context = new ConnectionManagerTests.TestContext(new ConnectionManagerTests.RecordingCallbacks());
