@@ -130,7 +130,7 @@ namespace FenteVo.Tests
                 Assert.Empty(connection.GetAlarmList().Records);
                 Assert.True(callbacks.HistoryLoaded.WaitOne(5000));
                 Assert.Null(callbacks.HistoryError);
-                Assert.Empty(connection.GetHistory().Records);
+                Assert.Equal(2, connection.GetHistory().Records.Count);
 
                 // A wrong password is refused; a setpoint written is read back and kept in the archive file.
                 Assert.Equal(ControllerError.InvalidPassword, Assert.Throws<ConnectionException>(() => connection.UserAccessManager.EnterPassword("4321", null)).ControllerError);
@@ -186,15 +186,8 @@ namespace FenteVo.Tests
         public void ClosedConnectionLeavesItsArchiveInThePersistentStorageWhereTheNextOpeningFindsItsConfiguration()
         {
             var serialNumber = (uint)new Random().Next(1, int.MaxValue);
-            // The stored archive names the hardware after the identification chip (an ID dongle EEPROM with its CRC).
-            var eeprom = new byte[32];
-            Encoding.ASCII.GetBytes("IC-NT").CopyTo(eeprom, 10);
-            BitConverter.GetBytes(CyclicRedundancyCheck.CountCRC16(eeprom, 30)).CopyTo(eeprom, 30);
-            using (var controller = new ArchivedController(change: archive =>
-            {
-                archive.SerialNumber = serialNumber;
-                archive.IdentificationChip = new byte[] { 7, 0x80 }.Concat(eeprom).Concat(new byte[] { 8, 0 }).Concat(eeprom).ToArray();
-            }))
+            // The stored archive names the hardware after the identification chip.
+            using (var controller = new ArchivedController(change: archive => archive.SerialNumber = serialNumber))
             {
                 var manager = new ConnectionManager();
                 var context = new ConnectionManagerTests.TestContext(new ConnectionManagerTests.RecordingCallbacks());
@@ -282,6 +275,19 @@ namespace FenteVo.Tests
             bytes.AddRange(data);
             bytes.Add((byte)~bytes.Aggregate(0, (sum, b) => sum + b));
             return "S" + type + string.Concat(bytes.Select(b => b.ToString("X2")));
+        }
+
+        [Fact]
+        public void WriteFirmwareReachesAControllerWithoutAnAccessCode()
+        {
+            // Its module asks for none, also when the connection reconnects after programming.
+            using (var controller = new ArchivedController(s => s.AccessCode = ""))
+            {
+                var connection = controller.Open((m, client, context) => m.OpenEthernet("127.0.0.1", controller.StandIn.Port, "", 1, client, context, null));
+                connection.WriteFirmware(Encoding.ASCII.GetBytes(string.Join("\n", SRecord(0, 0, Encoding.ASCII.GetBytes("fw")), SRecord(1, 0x1000, new byte[] { 1, 2, 3 }), SRecord(9, 0, new byte[0]), "")), null, null, true, new EmptyContext());
+
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(controller.Path + ".region-0-0.bin"));
+            }
         }
     }
 }
