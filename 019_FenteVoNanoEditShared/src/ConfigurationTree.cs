@@ -470,7 +470,6 @@ namespace FenteVo.NanoEdit.Shared
 
 					case NodeType.Icons:
 						DataGridView iconGrid = new DataGridView();
-						iconGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 						iconGrid.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
 						iconGrid.AutoSize = true;
 
@@ -512,6 +511,9 @@ namespace FenteVo.NanoEdit.Shared
 						{
 							col.HeaderText = col.DataPropertyName;
 						}
+						// Set once the columns are there: Mono's grid sizes on each Columns.Add, over the
+						// new-row placeholder's missing cells (ArgumentOutOfRangeException).
+						iconGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 
 						_selectedControl = iconGrid;
 						break;
@@ -760,7 +762,11 @@ namespace FenteVo.NanoEdit.Shared
 
 			try
 			{
+				// Mono selects a neighbour of each node that Clear removes and raises AfterSelect,
+				// which would build a view for each in turn: the handler is off meanwhile.
+				configurationTreeView.AfterSelect -= configurationTreeView_AfterSelect;
 				configurationTreeView.Nodes.Clear();
+				configurationTreeView.AfterSelect += configurationTreeView_AfterSelect;
 
 				InitTreeNodes(configurationTreeView.Nodes, TreeXml.Nodes);
 				treeState.Load(configurationTreeView);
@@ -1026,7 +1032,11 @@ namespace FenteVo.NanoEdit.Shared
 			{
 				// The tree is cleared even when it cannot be rebuilt, so a null Archive leaves it
 				// empty. The early return still runs EndUpdate and skips the initial states.
+				// AfterSelect is off as in UpdateTree, or Mono's neighbours would get views of the old
+				// or of no archive.
+				configurationTreeView.AfterSelect -= configurationTreeView_AfterSelect;
 				configurationTreeView.Nodes.Clear();
+				configurationTreeView.AfterSelect += configurationTreeView_AfterSelect;
 
 				if (TreeXml == null || Archive == null)
 				{
