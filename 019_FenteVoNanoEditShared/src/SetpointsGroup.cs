@@ -78,10 +78,12 @@ namespace FenteVo.NanoEdit.Shared
 				}
 				this._mask = this.Group.Cfg.ShowMask.Mask;
 
-				// Update configuration tree (group and subgroups).
+				// Update configuration tree (group and subgroups), after this handler: the rebuild
+				// replaces this view, which Mono's spin box still uses in its mouse handler, and the
+				// rebuilt view is to show the values converted below.
 				if (this.UpdateConfigurationTree != null)
 				{
-					this.UpdateConfigurationTree(this, new EventArgs());
+					this.BeginInvoke(this.UpdateConfigurationTree, this, new EventArgs());
 				}
 			}
 
