@@ -15,6 +15,17 @@ namespace FenteVo.NanoEdit.Controls.Components
 
         public event MouseEventHandler MouseWheelOnNoScrollUpDown;
 
+        /// <summary>
+        /// Mono's Text setter, unlike .NET's, leaves ChangingText set when the text stays the same
+        /// (a value or decimal places set again), so the first key typed was not taken as an edit
+        /// and was lost when the field was left.
+        /// </summary>
+        protected override void UpdateEditText()
+        {
+            base.UpdateEditText();
+            ChangingText = false;
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             if (!NoScrollUpDown)
