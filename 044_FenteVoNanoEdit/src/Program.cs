@@ -20,7 +20,8 @@ namespace FenteVo.NanoEdit
         }
 
         /// <summary>
-        /// Sets the product and the file extensions that NanoEditPaths and MainForm read, and
+        /// Sets the product, its help file (NanoEdit.chm in the suite's Help documents) and the
+        /// file extensions that NanoEditPaths and MainForm read, and
         /// creates the window with the file of the command line. Where the system has no common
         /// documents folder (off Windows), the suite's data and documents are the folder shipped
         /// beside the program, unless the suite's folder is set to a full path already.
@@ -32,6 +33,7 @@ namespace FenteVo.NanoEdit
                 Paths.FenteVoPcSuite = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Paths.FenteVoPcSuite);
             }
             NanoEditPaths.Product = ProgramCode.NanoEdit;
+            NanoEditPaths.ApplicationHelp = Path.Combine(NanoEditPaths.GetFenteVoPcSuiteDocumentsDir(), Paths.HelpDir, Paths.GetProductName(NanoEditPaths.Product) + ".chm");
             Extensions.InitFromSettings();
             return new MainForm(args.Length > 0 ? args[0] : null);
         }
