@@ -328,6 +328,44 @@ namespace FenteVo.Tests
             Assert.Equal("Clear the alarm history of the archive?", messages.Single());
             Assert.Empty(form.Archive.History);
         }
+
+        [Fact]
+        public void IconsViewOpensAndTheTreeIsRebuiltWithATopLevelNodeSelected()
+        {
+            Start(example);
+            Select("Icons");
+            DataGridView icons = Find<DataGridView>(form).Single();
+            Assert.Equal(form.Archive.Cfg.SubTables.SupportedIcons.Items.Count, icons.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+            int views = 0;
+            Find<ConfigurationTree>(form).Single().SelectionChanged += (sender, e) => views++;
+            var language = (ToolStripMenuItem)Item("languageToolStripMenuItem");
+            Ui(() => language.DropDownItems.Cast<ToolStripItem>().Single(i => ((System.Globalization.RegionInfo)i.Tag).Name == "DE").PerformClick());
+            Assert.Equal(1, views);
+
+            Drop(example);
+            Select("Sollwerte");
+            Click("closeToolStripMenuItem");
+            Assert.Null(form.Archive);
+            Assert.True(View<StartSelector>().Visible);
+            Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void InformationHistoryAndControllerErrorsAreShownInWords()
+        {
+            Controller();
+            File.WriteAllText(Path.Combine(dir, "usb.txt"), "{86e0d1e0-8089-11d0-9ce4-08003e301f73} 0x1cc9 0x0015 1002 COM5");
+            Start(example);
+            Select("Extended information");
+            ListView info = Find<ListView>(View<ArchiveInfoListView>()).Single();
+            Assert.Equal("Item|Value|Serial number|Configuration created by", string.Join("|", info.Columns[0].Text, info.Columns[1].Text, info.Items[0].Text, info.Items[6].Text));
+            Select("Alarm history");
+            Assert.Equal("No.|Date and time|Reason|Type|Active|Not confirmed", string.Join("|", View<HistoryGrid>().Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText)));
+
+            Click("downloadToolStripButton");
+            Assert.Equal("Reading from the controller failed: The COM port is not valid.", messages.Single());
+        }
+
         [Fact]
         public void SetpointIsEditedWithinItsLimits()
         {
@@ -338,6 +376,43 @@ namespace FenteVo.Tests
             Ui(() => temperature.Value = 100);
             Assert.Equal(100, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
             Assert.True(form.Archive.Changed);
+        }
+
+        [Fact]
+        public void UnitsChangedByTheArrowShowTheConvertedLimits()
+        {
+            Start(example);
+            Select("Basic settings");
+            NumericUpDown units = Find<NumericUpDown>(View<SetpointsGroup>()).Single(n => n.Visible && n.Maximum == 1);
+            Control arrow = units.Controls.Cast<Control>().Single(c => c.GetType().Name == "UpDownSpinner");
+            var press = new object[] { new MouseEventArgs(MouseButtons.Left, 1, arrow.Width / 2, 1, 0) };
+            Ui(() =>
+            {
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(arrow, press);
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(arrow, press);
+            });
+            Assert.Equal(1, form.Archive.Cfg.Parameters.Find(24252).DataAsDecimal);
+            Assert.Equal(176, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
+            Assert.Contains(Find<NumericUpDown>(View<SetpointsGroup>()), n => n.Visible && n.Value == 176);
+        }
+
+        [Fact]
+        public void OneCharacterSetpointEditIsKeptWhenTheFieldIsLeft()
+        {
+            Start(example);
+            Select("Basic settings");
+            NumericUpDown[] fields = Find<NumericUpDown>(View<SetpointsGroup>()).Where(n => n.Visible).ToArray();
+            NumericUpDown temperature = fields.Single(n => n.Maximum == 120), units = fields.Single(n => n.Maximum == 1);
+            Action<NumericUpDown, string, NumericUpDown> typeAndLeave = (edited, text, next) => Ui(() =>
+            {
+                edited.Focus();
+                Find<TextBox>(edited).Single().Text = text;
+                next.Focus();
+            });
+            typeAndLeave(temperature, "7", units);
+            Assert.Equal(7, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
+            typeAndLeave(units, "1", temperature);
+            Assert.Equal(1, form.Archive.Cfg.Parameters.Find(24252).DataAsDecimal);
         }
 
         [Fact]
@@ -407,7 +482,7 @@ namespace FenteVo.Tests
             Controller(2);
             Click("uploadToolStripButton");
             Assert.StartsWith("The intro text holds characters", messages[0]);
-            Assert.EndsWith("does not take an archive of AMF.", messages[1]);
+            Assert.Equal("The controller (MRS) does not take an archive of AMF.", messages[1]);
             Assert.Equal("5000", Stored(8300));
 
             CtrlShift(true);
@@ -432,6 +507,7 @@ namespace FenteVo.Tests
             Start();
             Keys(System.Windows.Forms.Keys.H);
             NumericUpDown hours = Find<NumericUpDown>(View<HiddenSetpoints>()).Single(n => n.Visible);
+            Assert.Contains("Running hours", Find<Label>(View<HiddenSetpoints>()).Select(l => l.Text));
             Assert.Equal(100, hours.Value);
             Ui(() => hours.Value = 250);
             Click("uploadToolStripButton");
@@ -506,6 +582,13 @@ namespace FenteVo.Tests
                 Assert.False(Item("applicationHelpToolStripMenuItem").Enabled);
                 Assert.True(Item("controllerHelpToolStripMenuItem").Enabled);
                 Click("controllerHelpToolStripMenuItem");
+                Ui(form.Dispose);
+
+                Directory.CreateDirectory(Path.Combine(dir, "FenteVo PC Suite", "Help"));
+                File.WriteAllText(Path.Combine(dir, "FenteVo PC Suite", "Help", "NanoEdit.chm"), "");
+                Start();
+                Assert.True(Item("applicationHelpToolStripMenuItem").Enabled);
+                Click("applicationHelpToolStripMenuItem");
             }
             finally
             {
@@ -535,6 +618,7 @@ namespace FenteVo.Tests
             Start(archive);
             Select("Engine (ECU)");
             Ui(() => Find<ListBox>(View<EcuConfiguration>()).Single().SelectedIndex = 0);
+            Assert.Equal("Engine configured", Find<CheckBox>(View<EcuConfiguration>()).Single().Text);
             Assert.Equal(5, form.Archive.Cfg.SubTables.ConfiguredEcu.EngineCode);
             Assert.True(form.Archive.Cfg.SubTables.ConfiguredEcu.Configured);
             Assert.Empty(messages);
