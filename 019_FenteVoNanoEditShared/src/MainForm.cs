@@ -1211,7 +1211,7 @@ namespace FenteVo.NanoEdit.Shared
             }
         }
 
-        private bool IsBranchAllowed(uint com)
+        private bool IsBranchAllowed(InteliNanoArchive archive, uint com)
         {
             DirectArchiveManipulator manip = new DirectArchiveManipulator(com, DeviceAddress, true);
             manip.Connect();
@@ -1219,7 +1219,7 @@ namespace FenteVo.NanoEdit.Shared
             // Both branches are read before Disconnect, so the comparison below needs no open
             // connection.
             Int16 controllerArchiveBranch = manip.CfgHeader().ApplicationBranch;
-            Int16 archiveBranch = this._archive.Cfg.Header.ApplicationBranch;
+            Int16 archiveBranch = archive.Cfg.Header.ApplicationBranch;
 
             manip.Disconnect();
 
@@ -1294,7 +1294,7 @@ namespace FenteVo.NanoEdit.Shared
                 // branch, and canSkip is true only when that branch accepts this archive. The flag
                 // is then passed to WriteToController.
                 bool canSkip = (Control.ModifierKeys == (Keys.Control | Keys.Shift));
-                if (!canSkip && IsBranchAllowed((uint)com))
+                if (!canSkip && IsBranchAllowed(archive, (uint)com))
                 {
                     canSkip = true;
                 }

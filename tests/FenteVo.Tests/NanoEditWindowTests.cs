@@ -451,7 +451,7 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void FirmwareIsProgrammedAndItsArchiveIsUploadedToTheControllerAgain()
+        public void FirmwareFileIsProgrammedWithNoArchiveOpenAndItsArchiveUploadedAgain()
         {
             Controller();
             string flash = Path.Combine(dir, "flash.bin");
@@ -472,6 +472,8 @@ namespace FenteVo.Tests
             Assert.True(form.Enabled);
             Assert.False(File.Exists(flash));
 
+            Ui(() => { Application.Idle -= form.UpdateUi; form.Dispose(); });
+            Start(custom);
             Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
             Click("programFirmwareToolStripButton");
             WaitUntil(() => form.Enabled);
