@@ -11,7 +11,7 @@
 //       <Config>…</Config> <Firmware>…</Firmware>
 //     </Controller>
 //   </Controllers>
-// What is written is kept in the file.
+// What is written is kept in the file. Without the file no controller is there: an open fails.
 namespace FenteVo.zalleVik
 {
     using System;
@@ -78,7 +78,11 @@ namespace FenteVo.zalleVik
                 else
                 {
                     var file = new XmlDocument();
-                    file.Load(Environment.GetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE"));
+                    string path = Environment.GetEnvironmentVariable("DIRECTCONTROLLERCOM_FILE");
+                    if (File.Exists(path))
+                    {
+                        file.Load(path);
+                    }
                     XmlElement found = (XmlElement)file.SelectSingleNode("/Controllers/Controller[@COM='" + COM + "']");
                     if (found == null)
                     {
