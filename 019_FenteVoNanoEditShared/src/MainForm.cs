@@ -24,7 +24,7 @@ namespace FenteVo.NanoEdit.Shared
         private UserTextsXml _userTexts;
         private InteliNanoArchive _archive;
         private ExtraSettings _extraSettings = new ExtraSettings();
-        private string _openFileName;
+        private string _openFileName = string.Empty;
         private FirmwareUpdate _firmwareUpdate;
         ArchiveInfoListView _archiveInformation;
         private HiddenSetpoints _hiddenSetpoints;

@@ -129,6 +129,8 @@ namespace FenteVo.Tests
             answered.RemoveWhere(f => !f.Visible);
             foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && answered.Add(f)).ToArray())
             {
+                // The window's idle work runs while a dialog is up, as under Mono while the dialog is read.
+                form?.UpdateUi(null, EventArgs.Empty);
                 string answer = answers.Count > 0 ? answers.Dequeue() : "OK";
                 var text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string;
                 messages.Add(text ?? dialog.Text);
@@ -394,6 +396,17 @@ namespace FenteVo.Tests
             Assert.Equal(80m, form.Archive.Cfg.Parameters.Find(8300).DataAsDecimal);
             Assert.Contains(Find<TreeView>(form).Single().Nodes.Cast<TreeNode>(), n => n.Text == "Setpoints");
             Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void DownloadFromAPortWithNoControllerEndsInItsMessage()
+        {
+            Controller();
+            File.Delete(Path.Combine(dir, "controller.xml"));
+            Start();
+            Click("downloadToolStripButton");
+            Assert.StartsWith("Reading from the controller failed", messages.Single());
+            Assert.Null(form.Archive);
         }
 
         [Fact]
