@@ -129,6 +129,8 @@ namespace FenteVo.Tests
             answered.RemoveWhere(f => !f.Visible);
             foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && answered.Add(f)).ToArray())
             {
+                // The window's idle work runs while a dialog is up, as under Mono while the dialog is read.
+                form?.UpdateUi(null, EventArgs.Empty);
                 string answer = answers.Count > 0 ? answers.Dequeue() : "OK";
                 var text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string;
                 messages.Add(text ?? dialog.Text);
@@ -472,6 +474,17 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void DownloadFromAPortWithNoControllerEndsInItsMessage()
+        {
+            Controller();
+            File.Delete(Path.Combine(dir, "controller.xml"));
+            Start();
+            Click("downloadToolStripButton");
+            Assert.StartsWith("Reading from the controller failed", messages.Single());
+            Assert.Null(form.Archive);
+        }
+
+        [Fact]
         public void UploadBlanksABadIntroTextRefusesAnotherBranchAndCtrlShiftSkipsTheCheck()
         {
             Controller();
@@ -527,7 +540,7 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void FirmwareIsProgrammedAndItsArchiveIsUploadedToTheControllerAgain()
+        public void FirmwareFileIsProgrammedWithNoArchiveOpenAndItsArchiveUploadedAgain()
         {
             Controller();
             string flash = Path.Combine(dir, "flash.bin");
@@ -548,6 +561,8 @@ namespace FenteVo.Tests
             Assert.True(form.Enabled);
             Assert.False(File.Exists(flash));
 
+            Ui(() => { Application.Idle -= form.UpdateUi; form.Dispose(); });
+            Start(custom);
             Ui(() => View<FirmwareUpdate>().SelectFirwmareFile(custom));
             Click("programFirmwareToolStripButton");
             WaitUntil(() => form.Enabled);
