@@ -353,19 +353,14 @@ namespace FenteVo.Tests
         }
 
         [Fact]
-        public void InformationHistoryAndControllerErrorsAreShownInWords()
+        public void InformationAndHistoryAreShownInWords()
         {
-            Controller();
-            File.WriteAllText(Path.Combine(dir, "usb.txt"), "{86e0d1e0-8089-11d0-9ce4-08003e301f73} 0x1cc9 0x0015 1002 COM5");
             Start(example);
             Select("Extended information");
             ListView info = Find<ListView>(View<ArchiveInfoListView>()).Single();
             Assert.Equal("Item|Value|Serial number|Configuration created by", string.Join("|", info.Columns[0].Text, info.Columns[1].Text, info.Items[0].Text, info.Items[6].Text));
             Select("Alarm history");
             Assert.Equal("No.|Date and time|Reason|Type|Active|Not confirmed", string.Join("|", View<HistoryGrid>().Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText)));
-
-            Click("downloadToolStripButton");
-            Assert.Equal("Reading from the controller failed: The COM port is not valid.", messages.Single());
         }
 
         [Fact]
@@ -480,7 +475,7 @@ namespace FenteVo.Tests
             File.Delete(Path.Combine(dir, "controller.xml"));
             Start();
             Click("downloadToolStripButton");
-            Assert.StartsWith("Reading from the controller failed", messages.Single());
+            Assert.Equal("Reading from the controller failed: The COM port is not valid.", messages.Single());
             Assert.Null(form.Archive);
         }
 
