@@ -83,9 +83,9 @@ namespace FenteVo.Communication.ConnectionManager.Archive
                         return new byte[0];
                     }
 
-                    // Sets the read index to Count - 1, which maps to list position 0, the oldest
-                    // record, not the newest.
-                    _readIndex = (ushort)(_history.Records.Count - 1);
+                    // Sets the read index to 0, which maps to the last list position, the newest
+                    // record.
+                    _readIndex = 0;
                     return GetRecordAtReadIndex();
                 }}
             };
