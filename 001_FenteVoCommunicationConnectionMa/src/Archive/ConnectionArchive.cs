@@ -179,7 +179,7 @@ namespace FenteVo.Communication.ConnectionManager.Archive
             if (communicationObjectData is SetpointData)
             {
                 var comObjectDescription = (IParameterDescription) Configuration.ParametersDescription.FindComObject(communicationObjectData.CommunicationObject.Number);
-                communicationObjectData.Storage = GetDataWithConvertedUnit(comObjectDescription, data, true);
+                communicationObjectData.Storage = comObjectDescription == null ? data.ToArray() : GetDataWithConvertedUnit(comObjectDescription, data, true);
             }
             else
             {
