@@ -331,13 +331,13 @@ namespace FenteVo.Communication.ConnectionManager.Archive
 					{
 						if (valueData.StateStorage != null)
 						{
-							if (valueData.StateStorage.Length != 0)
+							if (valueData.StateStorage.Length != 0 && valueData.StateStorage.Length <= valueDescription.StateLength)
 							{
 								int? index = category != null
 										? valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndexInCategory)
 										: valueDescription.GetDataIndex(CommunicationObjectDataIndexType.StateIndex);
 
-								var lenght = valueData.StateStorage.Length;
+								var lenght = index != null ? valueData.StateStorage.Length : 0;
 								for (int i = 0; i < lenght; i++)
 								{
 									// Each state block is copied at the index that the description
