@@ -326,7 +326,12 @@ namespace FenteVo.Communication.ConnectionManager
 					throw new OpenConnectionException();
 				}
 				// Rejects a second concurrent open that asked for the same identifier.
-				if (!_openingConnections.Add(info.ConnectionIdentifier))
+				bool isNewOpening;
+				lock (_lock)
+				{
+					isNewOpening = _openingConnections.Add(info.ConnectionIdentifier);
+				}
+				if (!isNewOpening)
 				{
 					throw new OpenConnectionException();
 				}
@@ -412,7 +417,10 @@ namespace FenteVo.Communication.ConnectionManager
 	            {
 		            // Runs on success and failure alike, so a failed open can be retried with the
 		            // same identifier.
-		            _openingConnections.Remove(info.ConnectionIdentifier);
+		            lock (_lock)
+		            {
+			            _openingConnections.Remove(info.ConnectionIdentifier);
+		            }
 	            }
             }
         }
