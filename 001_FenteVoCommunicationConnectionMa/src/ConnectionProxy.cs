@@ -73,8 +73,8 @@ namespace FenteVo.Communication.ConnectionManager
         }
 
         /// <summary>
-        /// A NotExist controller error counts as existing, not as missing, so only a null read
-        /// result yields false. Other exceptions propagate to the caller.
+        /// A null read result or a NotExist controller error yields false. Other exceptions
+        /// propagate to the caller.
         /// </summary>
         internal static bool DoesObjectExist(Func<byte[]> readObjectIfExistsFunc)
         {
@@ -84,7 +84,7 @@ namespace FenteVo.Communication.ConnectionManager
             }
             catch (ConnectionException ex) when (ex.ControllerError == GlobalShared.ControllerError.NotExist)
             {
-                return true;
+                return false;
             }
         }
 
