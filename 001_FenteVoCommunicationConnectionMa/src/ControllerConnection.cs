@@ -753,7 +753,11 @@ namespace FenteVo.Communication.ConnectionManager
                 Thread.Sleep(MillisecondsInSecond);
                 if (i == AllowProgrammingTimeoutInSeconds) throw new ConnectionException(InternalError.AcknowledgeTimeout);
                 if (i == AllowProgrammingCallbackAfterInSeconds) result = shouldWaitUntilControllerModeIsOff.BeginInvoke(null, null);
-                if (result != null && result.IsCompleted && !shouldWaitUntilControllerModeIsOff.EndInvoke(result)) throw new ConnectionException(InternalError.AcknowledgeNotReceived);
+                if (result != null && result.IsCompleted)
+                {
+                    if (!shouldWaitUntilControllerModeIsOff.EndInvoke(result)) throw new ConnectionException(InternalError.AcknowledgeNotReceived);
+                    result = null;
+                }
 
                 i++;
             }
