@@ -88,13 +88,13 @@ namespace FenteVo.Communication.ConnectionManager.Database
                                 if (c.ControllerIdentifier is int contrIdCond      && contrIdCond != controllerId)  { return false; }
                                 if (c.Application is int appCond                   && appCond     != application)   { return false; }
                                 if (c.Branch is int brCond                         && brCond      != branch)        { return false; }
-                                // Major and minor bounds are checked independently, not as one
-                                // combined version. With a from-bound of 1.5, firmware 2.0 fails
-                                // because minor 0 is below 5, although 2.0 is later than 1.5.
+                                // Major and minor bounds are checked as one combined version: the
+                                // minor bound applies only when the major equals the bound's major,
+                                // so with a from-bound of 1.5, firmware 2.0 matches.
                                 if (c.SwVersionMajorFrom is int swMajorFromCond    && swMajorFromCond > major)      { return false; }
-                                if (c.SwVersionMinorFrom is int swMinorFromCond    && swMinorFromCond > minor)      { return false; }
+                                if (c.SwVersionMinorFrom is int swMinorFromCond    && (c.SwVersionMajorFrom == null || c.SwVersionMajorFrom == major) && swMinorFromCond > minor)      { return false; }
                                 if (c.SwVersionMajorTo is int swMajorToCond        && swMajorToCond < major)        { return false; }
-                                if (c.SwVersionMinorTo is int swMinorToCond        && swMinorToCond < minor)        { return false; }
+                                if (c.SwVersionMinorTo is int swMinorToCond        && (c.SwVersionMajorTo == null || c.SwVersionMajorTo == major) && swMinorToCond < minor)        { return false; }
                                 return true;
                             }
                             // Exclusion conditions never count towards inclusion, so a group made
@@ -108,9 +108,9 @@ namespace FenteVo.Communication.ConnectionManager.Database
                                 if (c.Application is int appCond                   && appCond     != application)   { return false; }
                                 if (c.Branch is int brCond                         && brCond      != branch)        { return false; }
                                 if (c.SwVersionMajorFrom is int swMajorFromCond    && swMajorFromCond > major)      { return false; }
-                                if (c.SwVersionMinorFrom is int swMinorFromCond    && swMinorFromCond > minor)      { return false; }
+                                if (c.SwVersionMinorFrom is int swMinorFromCond    && (c.SwVersionMajorFrom == null || c.SwVersionMajorFrom == major) && swMinorFromCond > minor)      { return false; }
                                 if (c.SwVersionMajorTo is int swMajorToCond        && swMajorToCond < major)        { return false; }
-                                if (c.SwVersionMinorTo is int swMinorToCond        && swMinorToCond < minor)        { return false; }
+                                if (c.SwVersionMinorTo is int swMinorToCond        && (c.SwVersionMajorTo == null || c.SwVersionMajorTo == major) && swMinorToCond < minor)        { return false; }
                                 return true;
                             }
                             return false;
