@@ -128,9 +128,9 @@ namespace FenteVo.Communication.ConnectionManager.HistoryLoading
         {
             var historyLength = ReadUInt16Object(CommunicationObject.HistoryLength);
 
-            // Fewer stored records than the already known ones plus the new ones means the
-            // controller history shrank, so it was cleared.
-            return RecordCount + newRecordCount > historyLength;
+            // Fewer stored records than the already known ones plus the new ones, capped at the
+            // maximum, means the controller history shrank, so it was cleared.
+            return Math.Min(RecordCount + newRecordCount, MaxRecordsCount) > historyLength;
         }
     }
 }
