@@ -1138,8 +1138,11 @@ namespace FenteVo.Communication.ConnectionManager
                 // one action never overlap, and the gap between runs is Interval plus the action's
                 // run time. Example: Interval 500 ms and an action taking 200 ms give about 700 ms
                 // from start to start.
-                if (_isRefreshing)
-                    refreshData.Timer.Change(refreshData.Interval, DoNotRepeat);
+                lock (Lock)
+                {
+                    if (_isRefreshing)
+                        refreshData.Timer.Change(refreshData.Interval, DoNotRepeat);
+                }
             }
         }
 
