@@ -171,13 +171,21 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                 // Periodic writing stops before the change so the old password is not sent again
                 // meanwhile; the Password setter restarts it.
                 _controllerPasswordWriter.StopPeriodicalWriting();
-                _controllerConnection.WriteObject(GetCommunicationObjectForPasswordChange(passwordLevel), BitConverter.GetBytes(newPasswordInWords));
-
-                // The cached password changes only when the changed level is the one in use, or in
-                // user mode where only one password exists.
-                if (_userIdentifier.HasValue || (accessInformation != null && accessInformation.PasswordLevel == passwordLevel))
+                var passwordToCache = Password;
+                try
                 {
-                    Password = newPasswordInWords;
+                    _controllerConnection.WriteObject(GetCommunicationObjectForPasswordChange(passwordLevel), BitConverter.GetBytes(newPasswordInWords));
+
+                    // The cached password changes only when the changed level is the one in use, or in
+                    // user mode where only one password exists.
+                    if (_userIdentifier.HasValue || (accessInformation != null && accessInformation.PasswordLevel == passwordLevel))
+                    {
+                        passwordToCache = newPasswordInWords;
+                    }
+                }
+                finally
+                {
+                    Password = passwordToCache;
                 }
             }
         }
