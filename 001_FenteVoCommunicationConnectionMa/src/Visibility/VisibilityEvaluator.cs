@@ -80,9 +80,8 @@ namespace FenteVo.Communication.ConnectionManager.Visibility
                     return GetValueValue(state.ItemIndex).GetBit(GetConstantValue(state.Operand));
 
                 case VisibilityInputOperation.ValueIsNotEmpty:
-                    // The result is the empty-string test itself, without the negation used for
-                    // WildcardParameterIsLinked.
-                    return GetValueValue(state.ItemIndex).IsEmptyString();
+                    // The result is the negated empty-string test, as for WildcardParameterIsLinked.
+                    return !GetValueValue(state.ItemIndex).IsEmptyString();
 
                 case VisibilityInputOperation.ValueIsEqualToValue:
                     return GetValueValue(state.ItemIndex) == GetValueValue(state.Operand);
