@@ -169,7 +169,14 @@ namespace FenteVo.Communication.Core
             }
             catch
             {
-                Close();
+                if (Monitor.IsEntered(_reconnectLock))
+                {
+                    ClosePrivate();
+                }
+                else
+                {
+                    Close();
+                }
                 throw;
             }
         }
