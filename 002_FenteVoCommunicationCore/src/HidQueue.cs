@@ -75,7 +75,7 @@ namespace FenteVo.Communication.Core
             else
             {
                 // Other platforms open the device node directly, with exclusive access.
-                return new System.IO.FileStream(devicePath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, HidQueue.DeviceBufferSize, true);
+                return new System.IO.FileStream(devicePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, HidQueue.DeviceBufferSize, true);
             }
         }
 
@@ -162,6 +162,8 @@ namespace FenteVo.Communication.Core
                 {
                     var packet = new byte[PacketLength];
                     int bytesRead = _deviceStream.Read(packet, 0, PacketLength);
+                    if (bytesRead == 0)
+                        throw new System.IO.EndOfStreamException("The device stream has ended.");
 
                     // Windows returns the report id byte in front of the payload. Here that is 65
                     // bytes with the payload at offset 1, while other platforms return the 64
