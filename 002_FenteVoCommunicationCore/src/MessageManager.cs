@@ -87,6 +87,7 @@ namespace FenteVo.Communication.Core
                           but when already sent to controller were Block operations */
 
                         _blockOperationProgress.Clear();
+                        _serverToClientData.Clear();
                         clientToServer = PrepareMessageToController(_clientToServerData);
                     }
                 }
