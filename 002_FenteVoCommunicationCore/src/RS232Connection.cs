@@ -188,7 +188,7 @@ namespace FenteVo.Communication.Core
             public void StoreDetectedBaudRate()
             {
                 _isDetected = true;
-                _detectedBaudRate = _detectedBaudRate ?? BaudRates[_index];
+                _detectedBaudRate = _detectedBaudRate ?? FixedBaudRate ?? BaudRates[_index];
             }
         }
     }
