@@ -198,11 +198,17 @@ namespace FenteVo.Communication.Core
                     discoveredDevices.Add(eventArgs.Device);
                 }
             };
-            discoveryManager.SendDiscoveryRequest();
-            // Discovery is purely time-bounded; devices answering after the timeout are lost. The
-            // result contains duplicates if a device answers on several interfaces.
-            Thread.Sleep(discoveryTimeout);
-            discoveryManager.StopListening();
+            try
+            {
+                discoveryManager.SendDiscoveryRequest();
+                // Discovery is purely time-bounded; devices answering after the timeout are lost. The
+                // result contains duplicates if a device answers on several interfaces.
+                Thread.Sleep(discoveryTimeout);
+            }
+            finally
+            {
+                discoveryManager.StopListening();
+            }
             return discoveredDevices;
         }
     }
