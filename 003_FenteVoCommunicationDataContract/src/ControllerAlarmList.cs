@@ -88,6 +88,6 @@ namespace FenteVo.Communication.DataContracts
 		/// Returned zero to N records.
 		/// </summary>
 		[DataMember]
-		public List<ControllerAlarm> Records { get; } = new List<ControllerAlarm>();
+		public List<ControllerAlarm> Records { get; private set; } = new List<ControllerAlarm>();
 	}
 }
