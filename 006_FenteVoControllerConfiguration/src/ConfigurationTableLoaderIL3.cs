@@ -296,8 +296,8 @@ namespace FenteVo.Controller.Configuration
                         ConversionFunction = (ConversionFunctionType)conversionFunction,
                         DecimalPlaces = decimalPlaces,
                         DecimalPlacesAlternative = decimalPlacesAlternative,
-                        Dimension = InternalGetNameReference(NamesCategory.Values, dimension),
-                        DimensionAlternative = InternalGetNameReference(NamesCategory.Values, dimensionAlternative)
+                        Dimension = InternalGetNameReference(NamesCategory.Units, dimension),
+                        DimensionAlternative = InternalGetNameReference(NamesCategory.Units, dimensionAlternative)
                     };
                     result.Add(formatSwitchDescr);
                 }
