@@ -122,16 +122,15 @@ namespace FenteVo.Controller.Configuration
                     // Command numbers are the same in every language, so they are collected only
                     // once, from the first language. This keeps listComObjects index-aligned with
                     // the names.
-                    if (loadInfo.FirstLangIndex)
+                    if (loadInfo.FirstLangIndex && index >= loadInfo.FirstNameIndex)
                     {
                         listComObjects?.Add(comNumber);
                     }
                 }
 
                 // Entries before FirstNameIndex are still read, because the stream has to advance
-                // past them, but they are left out of the list. Their command numbers were already
-                // added above, so with a nonzero FirstNameIndex the two lists are offset from each
-                // other.
+                // past them, but they are left out of the list. Their command numbers are skipped
+                // above as well, so the two lists stay aligned.
                 if (index >= loadInfo.FirstNameIndex)
                 {
                     if (loadInfo.ReplaceUnderscores)
@@ -176,8 +175,8 @@ namespace FenteVo.Controller.Configuration
                     // This gathers one name's text in every language, in language order.
                     List<string> nameCollection = list.Select(listItem => listItem[nameIndex]).ToList();
                     // listComObjects is filled only by the per-language layout. For command names
-                    // in the other layouts, this index would be out of range.
-                    var newName = nameType == typeof(CommandName) ? BuildNewCommandName(nameCollection, listComObjects[nameIndex]) : BuildNewName(nameCollection);
+                    // in the other layouts, -1 (no valid command number) is used.
+                    var newName = nameType == typeof(CommandName) ? BuildNewCommandName(nameCollection, nameIndex < listComObjects.Count ? listComObjects[nameIndex] : -1) : BuildNewName(nameCollection);
                     collection.Add(newName);
                 }
             }
