@@ -677,7 +677,7 @@ namespace FenteVo.Controller.Configuration
 
         public void CopyTo(IParameterDescription[] array, int arrayIndex)
         {
-            base.CopyTo(array as ParameterDescriptionProxy[], arrayIndex);
+            base.ToArray().CopyTo(array, arrayIndex);
         }
 
         public bool Remove(IParameterDescription item)
