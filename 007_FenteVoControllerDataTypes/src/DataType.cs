@@ -158,14 +158,17 @@ namespace FenteVo.Controller.DataTypes
 
         /// <summary>
         /// Zeroing first means a short stream leaves the tail at zero instead of old bytes;
-        /// Stream.Read may also return fewer bytes than asked.
+        /// Stream.Read may return fewer bytes than asked, so it is repeated until Data is full.
         /// </summary>
         private void Read(Stream stream, bool isValue, byte[] states = null)
         {
             IsValue = isValue;
             for (int i = 0; i < Data.Length; ++i)
                 Data[i] = 0x00;
-            stream.Read(Data, 0, Data.Length);
+            int offset = 0;
+            int read;
+            while (offset < Data.Length && (read = stream.Read(Data, offset, Data.Length - offset)) > 0)
+                offset += read;
             // Without states, the previous States list is kept as it was.
             if (states != null)
                 ReadState(states); 
