@@ -110,6 +110,7 @@ namespace FenteVo.Controller.Entities
 
             try
             {
+                Records.Clear();
                 IsExtendedAlarmList = AlarmListHelper.IsExtended(data);
                 IsUnifiedAlarmList = AlarmListHelper.GetStandardAlarmListType(data) != AlarmListType.Standard;
 
