@@ -478,9 +478,8 @@ namespace FenteVo.Controller.Entities
 			}
 			else
 			{
-				// The unused marker written here is 0xFF00, while LoadIsCu treats only 0xF000 as
-				// empty.
-				value = 65280;
+				// The unused marker written here is 0xF000, which LoadIsCu treats as empty.
+				value = 61440;
 			}
 			binaryWriter.Write(value);
 		}
@@ -592,9 +591,8 @@ namespace FenteVo.Controller.Entities
 			}
 			else
 			{
-				// The unused marker written here is 0xFFFF, while LoadIlNt treats only 0xF000 as
-				// empty.
-				value = 65535;
+				// The unused marker written here is 0xF000, which LoadIlNt treats as empty.
+				value = 61440;
 			}
 			binaryWriter.Write(value);
 		}
