@@ -134,6 +134,12 @@ namespace FenteVo.Controller.Entities {
             // controller type.
             switch (ConfigurationVersion.ControllerType) {
                 case ControllerType.IM:
+                    if (ConfigurationVersion.ConfigFormatTerminal >= 3) {
+                        SaveHeaderIdFormat3(binaryWriter);
+                    } else {
+                        SaveHeaderIdOrIdMobile(binaryWriter);
+                    }
+                    break;
                 case ControllerType.InteliMobile:
                     SaveHeaderIdOrIdMobile(binaryWriter);
                     break;
@@ -592,6 +598,40 @@ namespace FenteVo.Controller.Entities {
             binaryWriter.Write(id);
             //Time stamp
             byte[] timeStamp = HistoryTimeStamp.Save(TimeStamp, 7, TimeStampType.None, ConfigurationVersion);
+            binaryWriter.Write(timeStamp);
+        }
+
+        private void SaveHeaderIdFormat3(BinaryWriter binaryWriter) {
+            byte? prefixIdx = null;
+            ushort? reasonIdx = null;
+            // The fixed ECU prefix is carried by bit 14 and selects EcuPiif for the reason index
+            // instead of a prefix index.
+            bool ecuCheckPreMortem = Prefix == _history.Configuration.GetFixedName(FixedName.Ecu);
+            if (!ecuCheckPreMortem) {
+                prefixIdx = (byte?)_history.Configuration.GetPrefixIndex(Prefix);
+            }
+            if (IsInvalid && prefixIdx == null) {
+                prefixIdx = 0x1F;
+            } else if (_isTextRecord && prefixIdx == null) {
+                prefixIdx = 0x1E;
+            }
+            NamesCategory category = ecuCheckPreMortem ? NamesCategory.EcuPiif : NamesCategory.EvTable;
+            int idxOf = _history.Configuration.AllNamesCategories[category].IndexOf(Reason);
+            if (idxOf > -1) {
+                reasonIdx = (ushort)idxOf;
+            }
+
+            ushort id = 0;
+            id = id.SetBits(reasonIdx ?? ushort.MaxValue, 0, 14);
+            id = id.SetBit(ecuCheckPreMortem, 14);
+            binaryWriter.Write(id);
+
+            byte prefIdLevel = 0;
+            prefIdLevel = prefIdLevel.SetBits(prefixIdx ?? 0, 0, 5);
+            prefIdLevel = prefIdLevel.SetBits((byte?)Level ?? 0, 5, 3);
+            binaryWriter.Write(prefIdLevel);
+            //Time stamp
+            byte[] timeStamp = HistoryTimeStamp.Save(TimeStamp, 9, TimeStampType.None, ConfigurationVersion);
             binaryWriter.Write(timeStamp);
         }
 
