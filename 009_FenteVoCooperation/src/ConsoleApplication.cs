@@ -71,7 +71,7 @@ namespace FenteVo.Cooperation
 
         public void Write(string value, ConsoleColor foregroundColor)
         {
-            this.Write(foregroundColor, value, null);
+            this.Write(foregroundColor, "{0}", value);
         }
 
         public void Write(string format, params object[] args)
@@ -100,7 +100,7 @@ namespace FenteVo.Cooperation
 
         public void WriteLine(string value, ConsoleColor foregroundColor)
         {
-            this.WriteLine(foregroundColor, value, null);
+            this.WriteLine(foregroundColor, "{0}", value);
         }
 
         public void WriteLine(string format, params object[] args)
