@@ -67,7 +67,8 @@ namespace FenteVo.Cooperation
         /// </summary>
         public static byte[] FromHexString(string value)
         {
-            return FromHexString(value, new char[] { BitSpaceChar });
+            string trimmed = value.TrimEnd(BitSpaceChar);
+            return trimmed.Length == 0 ? new byte[0] : FromHexString(trimmed, new char[] { BitSpaceChar });
         }
         #endregion
 
