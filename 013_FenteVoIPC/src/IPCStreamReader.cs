@@ -47,7 +47,7 @@ namespace FenteVo.IPC
                        
             byte[] subsequentReceivedBytesBuffer = new byte[RECEIVED_BUFFER];
             IPCStreamState ipcStreamState2 = new IPCStreamState(readFromStream, new MemoryStream(), subsequentReceivedBytesBuffer, realDataLen, 0);
-            ipcStreamState2.IPCStream.BeginRead(subsequentReceivedBytesBuffer, 0, subsequentReceivedBytesBuffer.Length, AsyncReadDataDone, ipcStreamState2);
+            ipcStreamState2.IPCStream.BeginRead(subsequentReceivedBytesBuffer, 0, Math.Min(subsequentReceivedBytesBuffer.Length, realDataLen), AsyncReadDataDone, ipcStreamState2);
 
             if (!waitAnswerEvent.WaitOne(ReadTimeOut))
             {
@@ -88,7 +88,7 @@ namespace FenteVo.IPC
                         // Not all data has come yet, read next part
                         byte[] subsequentReceivedBytesBuffer = new byte[RECEIVED_BUFFER];
                         IPCStreamState ipcStreamState2 = new IPCStreamState(ipcStreamState.IPCStream, ipcStreamState.Data, subsequentReceivedBytesBuffer, ipcStreamState.NumAllBytesToRead, numAllReadBytes);
-                        ipcStreamState.IPCStream.BeginRead(subsequentReceivedBytesBuffer, 0, subsequentReceivedBytesBuffer.Length, AsyncReadDataDone, ipcStreamState2);
+                        ipcStreamState.IPCStream.BeginRead(subsequentReceivedBytesBuffer, 0, Math.Min(subsequentReceivedBytesBuffer.Length, ipcStreamState.NumAllBytesToRead - numAllReadBytes), AsyncReadDataDone, ipcStreamState2);
                     }
                     else
                     {
