@@ -109,6 +109,8 @@ namespace FenteVo.LicenceService.WebLayer
             {
                 HttpWebResponse response;
                 bool IsSentFieldData = UploadFile(out response, WebCommConst.FieldDataUri, fieldData, parameters);
+                using (response)
+                {
 
                 if (IsSentFieldData && (response != null))
                     using (response)
@@ -126,6 +128,7 @@ namespace FenteVo.LicenceService.WebLayer
                         }
 
                 return false;
+                }
             }
 
             catch
