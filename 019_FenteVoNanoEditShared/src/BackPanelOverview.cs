@@ -77,6 +77,9 @@ namespace FenteVo.NanoEdit.Shared
 		/// </summary>
 		public void UpdateSelectedTerminal()
 		{
+			if (SelectedIO == null)
+				return;
+
 			IEnumerable<GraphicTerminal> terminalQuery =
 				from terminal in graphicBackPanel.Terminals
 				where terminal.BackPanelTerminal.Identifier.Equals(SelectedIO.ControllerName)
