@@ -171,7 +171,8 @@ namespace FenteVo.NanoEdit.Shared
 			this.imageList.Images.Clear();
 			this._imageIndices.Clear();
 
-			this.imageList.ImageSize = imageSize;
+			// With no icons at all the current image size is kept.
+			if (imageSize.Width > 0 && imageSize.Height > 0) this.imageList.ImageSize = imageSize;
 			int imageIdex = 0;
 
 			// Images and index entries are added in the same order, so each stored index is the
