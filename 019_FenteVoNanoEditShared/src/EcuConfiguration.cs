@@ -427,7 +427,7 @@ namespace FenteVo.NanoEdit.Shared
         ecuIsConfiguredCheckBox.Text = _userTexts.GetText("netEcuIsConfigured");
         groupBoxECU.Text = _userTexts.GetText("netEcuType");
         groupBoxECUDescription.Text = _userTexts.GetText("netEcuDescription");
-        if (_unknownEcuFormat != string.Empty)
+        if (!string.IsNullOrEmpty(_unknownEcuFormat))
         {
           unknownEcuLabel.Text = string.Format(_userTexts.GetText(_unknownEcuFormat), _unknownEcuFormatArguments);
         }
