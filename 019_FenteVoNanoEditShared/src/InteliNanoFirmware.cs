@@ -45,7 +45,10 @@ namespace FenteVo.NanoEdit.Shared
 
         private void SaveFirmwareToFile(string targetTileName)
         {
-            LoadFromXml(FileName, true);
+            if (!LoadFromXml(FileName, true))
+            {
+                throw new InvalidDataException("Firmware file could not be loaded.");
+            }
             FileStream fileStream = File.OpenWrite(targetTileName);
             Firmware.Position = 0;
             Firmware.CopyTo(fileStream);
@@ -184,7 +187,7 @@ namespace FenteVo.NanoEdit.Shared
             node = firmwareNode.SelectSingleNode("data");
             if (readFirmware && node != null)
             {
-                _firmware.Capacity = 0;
+                _firmware.SetLength(0);
                 BinaryWriter writer = new BinaryWriter(_firmware);
                 writer.Write(Convert.FromBase64String(node.InnerXml));
             }
