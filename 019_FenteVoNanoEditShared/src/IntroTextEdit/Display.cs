@@ -68,8 +68,7 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             public new void AddRange(IEnumerable<Line> collection)
             {
                 base.AddRange(collection);
-                // -1 marks "many lines changed"; it gives a rectangle above the control rather
-                // than a full repaint.
+                // -1 marks "many lines changed"; it leads to a full repaint.
                 DoUpdate(-1);
             }
 
@@ -155,7 +154,10 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             if (_updating)
                 return;
 
-            Invalidate(GetLineRect(e.Index));
+            if (e.Index < 0)
+                Invalidate();
+            else
+                Invalidate(Rectangle.FromLTRB(0, GetLineRect(e.Index).Y, Width, Height));
         }
         #endregion
 
@@ -272,6 +274,8 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
                 }
             }
             pe.Graphics.DrawImage(img, rect, new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
+            graphic.Dispose();
+            img.Dispose();
         }
         #endregion
 
