@@ -530,7 +530,7 @@ namespace FenteVo.NanoEdit.Shared
 
         private void configurationTree_SelectionChanged(object sender, ConfigurationTreeSelectionChangeArgs e)
         {
-            Control.ControlCollection controls = panelConfiguration.Controls;
+            Control[] controls = panelConfiguration.Controls.Cast<Control>().ToArray();
             
             try
             {
