@@ -235,7 +235,9 @@ namespace FenteVo.NanoEdit.Shared.NanoCurveEdit
 
                     // Returning here still runs the finally block, so the button states and the
                     // remembered folder are updated even when the import is declined.
-                    if (!IsPrimaryDimensionAccepted(userCurve.LogicalInput, xMLCurve.MinimumX, xMLCurve.MaximumX))
+                    if (!IsPrimaryDimensionAccepted(userCurve.LogicalInput,
+                        DecimalsConverter.ConvertUint(xMLCurve.DecimalPlacesX, curveManager.DecimalPlacesX, xMLCurve.MinimumX),
+                        DecimalsConverter.ConvertUint(xMLCurve.DecimalPlacesX, curveManager.DecimalPlacesX, xMLCurve.MaximumX)))
                     {
                         return;
                     }
