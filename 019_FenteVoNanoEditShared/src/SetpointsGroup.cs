@@ -40,9 +40,18 @@ namespace FenteVo.NanoEdit.Shared
 			_mask = group.Cfg.ShowMask.Mask;
 			foreach (SetpointEdit item in Edits)
 			{
-				// Old edits are removed before the group is rebuilt, so repeated calls do not
-				// stack rows.
+				// Old edits are unhooked, removed and disposed before the group is rebuilt, so
+				// repeated calls do not stack rows.
+				item.AfterChange -= new SetpointEdit.SetpointEditChange(edit_AfterChange);
+				item.PaintSetpointEditBackgroundImage -= edit_PaintSetpointEditBackgroundImage;
+				item.MouseWheel -= new MouseEventHandler(edit_MouseWheel);
 				Controls.Remove(item);
+				// The edit that raised AfterChange is still in its own handler, so it is disposed
+				// once that has returned.
+				if (item.IsHandleCreated)
+					item.BeginInvoke(new MethodInvoker(item.Dispose));
+				else
+					item.Dispose();
 			}
 			_edits.Clear();
 			for (int i = 0; i < group.Items.Count; i++)
