@@ -118,7 +118,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             {
                 // Child nodes without a name attribute, including text and comment nodes, are
                 // skipped.
-                if (XmlFileConsts.AttributeIsOk(node.Attributes["name"]))
+                if (node.Attributes != null && XmlFileConsts.AttributeIsOk(node.Attributes["name"]))
                 {
                     string name = node.Attributes["name"].Value;
 
