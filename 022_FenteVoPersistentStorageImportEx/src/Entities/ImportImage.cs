@@ -86,7 +86,8 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         {
             ImageDto image = (ImageDto)item;
             // Only background images are checked against engine unit files, and the match list is
-            // left from the previous item for the rest.
+            // cleared for the rest.
+            _ecuMatchList = null;
             if (image.ImageType != ImageUseTypes.Background)
                 return true;
             Func<EcuFileDto, bool> ecuPredicate =
