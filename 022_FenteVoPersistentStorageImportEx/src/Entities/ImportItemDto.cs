@@ -396,16 +396,17 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         private TResult MatchWithPs<TResult>(XmlNode itemNode, Func<Guid, TResult, TResult> functionOnMatch, TResult initValue = default(TResult))
         {
             var items = Client.SelectAll(GetItemType(), Guid.Empty);
-            if (items == null)
+            if (items == null || !itemNode.ChildNodes.Cast<XmlNode>().Any(node => node.NodeType == XmlNodeType.Element))
             {
                 return initValue;
             }
             
-            // An item matches when no child node differs from the property of the same name. Each
-            // child node must carry name and value attributes, and the name must be an existing
-            // property.
+            // An item matches when no child node differs from the property of the same name. Only
+            // element children are compared (with none, nothing matches): one without a name never
+            // matches, and a missing value or a name without a matching property counts as a
+            // missing value.
             return items
-                .Select(item => new { item, matched = !itemNode.ChildNodes.Cast<XmlNode>().Select(node => new { node, nodeName = node.Attributes["name"].Value }).Select(t => new { t, nodeValue = t.node.Attributes["value"].Value }).Select(t => new { t, itemValue = item.GetType().GetProperty(t.t.nodeName, BindingFlags.Public | BindingFlags.IgnoreCase | BindingFlags.Instance).GetValue(item, null) }).Where(t => !ParametersAreSameOrExists(t.t.nodeValue, t.itemValue)).Select(t => t.t.nodeValue).Any() })
+                .Select(item => new { item, matched = !itemNode.ChildNodes.Cast<XmlNode>().Where(node => node.NodeType == XmlNodeType.Element).Select(node => new { node, nodeName = node.Attributes["name"]?.Value }).Select(t => new { t, nodeValue = t.node.Attributes["value"]?.Value }).Select(t => new { t, itemValue = t.t.nodeName == null ? null : item.GetType().GetProperty(t.t.nodeName, BindingFlags.Public | BindingFlags.IgnoreCase | BindingFlags.Instance)?.GetValue(item, null) }).Where(t => t.t.t.nodeName == null || !ParametersAreSameOrExists(t.t.nodeValue, t.itemValue)).Select(t => t.t.nodeValue).Any() })
                 .Where(t => t.matched)
                 .Select(t => t.item)
                 .Aggregate(initValue, (current, item) => functionOnMatch(((ItemDto) item).Id, current));
