@@ -18,7 +18,23 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         {
             // Only paths inside the temporary import directory that point to an existing file are
             // accepted.
-            return string.IsNullOrEmpty(path) == false && path.Contains(ImportFile.TempImportDir) && FileExist(path) == true;
+            return string.IsNullOrEmpty(path) == false && IsInsideTempImportDir(path) && FileExist(path) == true;
+        }
+
+        private static bool IsInsideTempImportDir(string path)
+        {
+            try
+            {
+                char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+                string fullPath = Path.GetFullPath(path).TrimEnd(separators);
+                string baseDir = Path.GetFullPath(ImportFile.TempImportDir).TrimEnd(separators);
+                return string.Equals(fullPath, baseDir, StringComparison.OrdinalIgnoreCase)
+                    || fullPath.StartsWith(baseDir + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         internal static bool FileExist(string path)
@@ -29,7 +45,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         internal static bool CheckDirectoryPath(string pathToDir)
         {
             // Same rule as CheckFilePath, but the path must be an existing directory.
-            return string.IsNullOrEmpty(pathToDir) == false && pathToDir.Contains(ImportFile.TempImportDir) && Directory.Exists(pathToDir) == true;
+            return string.IsNullOrEmpty(pathToDir) == false && IsInsideTempImportDir(pathToDir) && Directory.Exists(pathToDir) == true;
         }
 
         /// <summary>
