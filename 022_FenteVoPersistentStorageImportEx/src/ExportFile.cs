@@ -101,6 +101,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 // Parents found in the same selection are added before the item itself, so
                 // GetInsertIndex can place the item under an already prepared parent.
                 var itemToAdd = MakeExportItemDto(type, item.Id);
+                if (itemToAdd == null) continue;
                 var parents = itemToAdd.Entity.Parents;
 
                 foreach (var parentGroup in parents)
@@ -109,7 +110,9 @@ namespace FenteVo.PersistentStorage.ImportExport
                     {
                         if (items.Any(x => x.Id.Equals(parentId)))
                         {
-                            AddToPrepared(MakeExportItemDto(type, items.First(x => x.Id.Equals(parentId)).Id));
+                            var parentToAdd = MakeExportItemDto(type, items.First(x => x.Id.Equals(parentId)).Id);
+                            if (parentToAdd != null)
+                                AddToPrepared(parentToAdd);
                         }
                     }
                 }
@@ -201,8 +204,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                 {
                     string settingValue;
                     // Strings are only tried when no byte data was returned; an empty or missing
-                    // string ends the whole call with false, leaving the remaining ids unprocessed
-                    // and skipping the buffered exceptions.
+                    // string skips this id and the remaining ids are still processed.
                     _psClient.GetStringSettings(out settingValue, currentItemId, productGuid);
 
                     if (!string.IsNullOrEmpty(settingValue))
@@ -212,7 +214,7 @@ namespace FenteVo.PersistentStorage.ImportExport
                         _exportedSettingsItemIds.Add(currentItemId);
                     }
                     else
-                        return false;
+                        continue;
                 }
 
                 _settingManagerNode.AppendChild(settingsNode);
@@ -228,9 +230,9 @@ namespace FenteVo.PersistentStorage.ImportExport
             var toAdd = new List<ExportItemDto>();
             foreach (var childGroup in parent.Childs)
             {
-                // MakeExportItemDto returns null when construction fails; the loops below read
-                // Entity on every item without checking for that.
-                toAdd.AddRange(childGroup.Value.Select(childGuid => MakeExportItemDto(childGroup.Key, childGuid)));
+                // MakeExportItemDto returns null when construction fails; such items are left
+                // out of the batch.
+                toAdd.AddRange(childGroup.Value.Select(childGuid => MakeExportItemDto(childGroup.Key, childGuid)).Where(x => x != null));
             }
 
             foreach (var item in toAdd)
