@@ -51,9 +51,9 @@ namespace FenteVo.PersistentStorage.ImportExport
                     }
                     try
                     {
-                        // result is overwritten on each pass, so only the last folder's outcome is
-                        // returned. A failed folder in the middle does not stop the loop.
-                        result = ImportCurvesInOneFolder(fileDirectoryNode);
+                        // Every folder is imported and any failure is kept in result. A failed
+                        // folder in the middle does not stop the loop.
+                        result = ImportCurvesInOneFolder(fileDirectoryNode) && result;
                     }
                     catch (Exception ex)
                     {
