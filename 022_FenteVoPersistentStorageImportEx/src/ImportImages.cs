@@ -35,9 +35,8 @@ namespace FenteVo.PersistentStorage.ImportExport {
 							return false;
 						}
 						try {
-							// Only the result of the last folder is kept, so an earlier failure is
-							// overwritten when a later folder succeeds.
-							result = ImportImagesInOneFolder(xmlSubNode);
+							// Every folder is imported; a failure in any folder fails the whole import.
+							result &= ImportImagesInOneFolder(xmlSubNode);
 						}
 						catch (Exception ex) {
 							ImportUtils.LogMessage(LogLevel.Error, string.Format(Resources.ImportImagesError, ex.Message));
