@@ -58,9 +58,8 @@ namespace FenteVo.PersistentStorage.ImportExport
 
                     try
                     {
-                        // allOk holds only the result of the last file, so an earlier failure is
-                        // overwritten by a later success.
-                        allOk = ImportOneTemplateFile(templateXmlNode);
+                        // allOk stays false once any file has failed, even if a later one succeeds.
+                        allOk = ImportOneTemplateFile(templateXmlNode) && allOk;
                     }
                     catch (Exception e)
                     {
@@ -158,8 +157,9 @@ namespace FenteVo.PersistentStorage.ImportExport
                         // Module paths are relative to the folder of the description file; only
                         // successful modules advance the order, so orders stay consecutive: 0, 1,
                         // 2.
-                        allOk = ImportSpecificTemplateModule(childNode, version, isDefault, templateOrderId, Path.GetDirectoryName(templatePath));
-                        if (allOk)
+                        var moduleOk = ImportSpecificTemplateModule(childNode, version, isDefault, templateOrderId, Path.GetDirectoryName(templatePath));
+                        allOk = moduleOk && allOk;
+                        if (moduleOk)
                         {
                             templateOrderId++;
                         }
