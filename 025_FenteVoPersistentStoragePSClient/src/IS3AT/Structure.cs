@@ -74,11 +74,11 @@ namespace FenteVo.PersistentStorage.PSClient.IS3AT
 					if (!grp.Parents.ContainsKey(CoreObjectType.Group))
 					{
 						// The group is removed before recursing so nested calls cannot pick it
-						// again; i-- keeps the loop from skipping the item that shifts into this
-						// slot.
+						// again; the scan restarts from the start because nested calls may also
+						// remove items before this slot.
 						groups.RemoveAt(i);
 						ChildGroups.Add(new Structure(grp, groups, controllers));
-						i--;
+						i = -1;
 					}
 				}
 			}
