@@ -128,12 +128,16 @@ namespace FenteVo.PersistentStorage.PSClient.IS3AT
 		{
 			// Only the first group in the links is used; it is taken as the destination and
 			// Guid.Empty stands for no source.
+			if (!links.ContainsKey(CoreObjectType.Group) || links[CoreObjectType.Group].Count == 0)
+				return;
 			CallLinkMovedStructureChanged(type, itemId, Guid.Empty, links[CoreObjectType.Group][0], WcfConst.CallbackTypes.GroupLinkAdded);
 		}
 
 		private void EventClient_LinksDeleted(CoreObjectType type, Guid itemId, SerializableDictionary<CoreObjectType, List<Guid>> links)
 		{
 			// The first linked group is the source and Guid.Empty stands for no destination.
+			if (!links.ContainsKey(CoreObjectType.Group) || links[CoreObjectType.Group].Count == 0)
+				return;
 			CallLinkMovedStructureChanged(type, itemId, links[CoreObjectType.Group][0], Guid.Empty, WcfConst.CallbackTypes.GroupLinkDeleted);
 		}
 
