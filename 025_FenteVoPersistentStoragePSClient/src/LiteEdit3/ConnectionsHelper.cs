@@ -72,7 +72,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // Selection names which connection member is filled in, so it is kept in step with the
             // Direct member set below.
             item.Selection = ConnectionTypes.Direct;
-            if (comPort < 0 && comPort > 255)
+            if (comPort < 0 || comPort > 255)
             {
                 throw new ArgumentOutOfRangeException(nameof(comPort));
             }
@@ -210,7 +210,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
 
         private static ConnectionDto CreateConnectionItem(string name = "", int controllerAddress = -1, string userPassword = null)
         {
-            if (controllerAddress < 1 && controllerAddress > 32)
+            if (controllerAddress < 1 || controllerAddress > 32)
                 throw new ArgumentOutOfRangeException(nameof(controllerAddress));
             var item = new ConnectionDto
             {
