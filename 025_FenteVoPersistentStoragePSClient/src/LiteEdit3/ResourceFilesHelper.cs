@@ -335,9 +335,9 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             }
             if ((confFiles == null || confFiles.Count == 0) && languageLcid != null)
             {
-                // tryAlsoDefault is not passed on, so the recursive call uses its default of
-                // false.
-                return GetOneSpecificConfFile(confFileGroup, keyName, out data, (languageLcid == 1033) ? null : (int?)1033, leClient);
+                // tryAlsoDefault is passed on, so the Default key is also tried in the fallback
+                // language.
+                return GetOneSpecificConfFile(confFileGroup, keyName, out data, (languageLcid == 1033) ? null : (int?)1033, leClient, tryAlsoDefault);
             }
             else
             {
