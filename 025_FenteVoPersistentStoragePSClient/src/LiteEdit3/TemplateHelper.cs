@@ -89,9 +89,8 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                 leClient);
             if (template == null) return null;
 
-            // Template data is fetched with the default client, not with leClient, because the
-            // overload call passes no client.
-            data = GetTemplateData(template);
+            // Template data is fetched with the same client that was used to find the template.
+            data = GetTemplateData(template, leClient);
             return template;
 
         }
