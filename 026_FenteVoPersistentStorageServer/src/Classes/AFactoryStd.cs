@@ -232,6 +232,10 @@ namespace FenteVo.PersistentStorage.Server.Classes
             }
 
             actual.StorageModifiedDateUtc = System.DateTime.Now.ToUniversalTime();
+            if (actual.Parents == null)
+            {
+                actual.Parents = new SerializableDictionary<CoreObjectType, List<Guid>>();
+            }
             AddNewLinks(actual.Id, actual.Parents, true, parents, actual.StorageModifiedDateUtc);
 
             return SaveIndex();
@@ -257,6 +261,10 @@ namespace FenteVo.PersistentStorage.Server.Classes
             }
 
             actual.StorageModifiedDateUtc = System.DateTime.Now.ToUniversalTime();
+            if (actual.Childs == null)
+            {
+                actual.Childs = new SerializableDictionary<CoreObjectType, List<Guid>>();
+            }
             AddNewLinks(actual.Id, actual.Childs, false, childs, actual.StorageModifiedDateUtc);
 
             return SaveIndex();
@@ -468,11 +476,19 @@ namespace FenteVo.PersistentStorage.Server.Classes
                     actual[dictionaryItem.Key].Add(newItem.Id);
                     if (inChild)
                     {
+                        if (newItem.Childs == null)
+                        {
+                            newItem.Childs = new SerializableDictionary<CoreObjectType, List<Guid>>();
+                        }
                         InitType(newItem.Childs, FactoryType);
                         newItem.Childs[FactoryType].Add(itemId);
                     }
                     else
                     {
+                        if (newItem.Parents == null)
+                        {
+                            newItem.Parents = new SerializableDictionary<CoreObjectType, List<Guid>>();
+                        }
                         InitType(newItem.Parents, FactoryType);
                         newItem.Parents[FactoryType].Add(itemId);
                     }
