@@ -20,6 +20,14 @@ namespace FenteVo.PersistentStorage.Server.Manager
         private readonly Guid _moduleId = new Guid("B6C80D46-1F21-41DC-A454-26F4271C0B68");
 
         /// <summary>
+        /// Id of the module that holds the additional data items.
+        /// </summary>
+        internal Guid ModuleId
+        {
+            get { return _moduleId; }
+        }
+
+        /// <summary>
         /// Base constructor
         /// </summary>
         /// <param name="storage">Impelmetation of IPersistentStorage interface, manager distributes functions as SaveBytes to save bytes on IO</param>

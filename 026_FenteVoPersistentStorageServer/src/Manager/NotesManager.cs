@@ -23,8 +23,8 @@ namespace FenteVo.PersistentStorage.Server.Manager
         internal const string ManagerUri = "notesManager";
         private const string ManagerExtension = "note";
         /// <summary>
-        /// Fixed id of the notes module; additional data items are also stored and removed under
-        /// this id.
+        /// Fixed id of the notes module; additional data items are stored and removed under the
+        /// id of NotesDataManager.
         /// </summary>
         private readonly Guid _moduleId = new Guid("62cb65af-0154-4442-a1a6-807646293033");
 
@@ -237,11 +237,11 @@ namespace FenteVo.PersistentStorage.Server.Manager
         private bool DeleteAddtionalDataFromNotes(ref List<AdditionalData> addtionalDataList)
         {
             var listNotDeleted = new List<AdditionalData>();
-            if (addtionalDataList != null && addtionalDataList.Count > 1)
+            if (addtionalDataList != null && addtionalDataList.Count > 0)
             {
                 foreach (var additionalData in addtionalDataList)
                 {
-                    if (!_storage.IsItemRegistred(_moduleId, additionalData.Data) && !_storage.RemoveItem(_moduleId, additionalData.Data, true))
+                    if (_storage.IsItemRegistred(_notesDataManager.ModuleId, additionalData.Data) && !_storage.RemoveItem(_notesDataManager.ModuleId, additionalData.Data, true))
                     {
                         _storage.LogObjectMessage(this,
                                                   string.Format(Properties.Resources.CanNotRemoveAdditionalDataError, additionalData.Data),
