@@ -236,7 +236,7 @@ namespace FenteVo.PersistentStorage.Server.Manager
             // registration of the rest.
             foreach (var module in AllTypes)
             {
-                if (module.RegisterMe(storage))
+                if (!module.RegisterMe(storage))
                 {
                     retVal = false;
                 }
