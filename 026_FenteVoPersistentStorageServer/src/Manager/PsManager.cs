@@ -800,6 +800,11 @@ namespace FenteVo.PersistentStorage.Server.Manager
                         }
                     }
                 }
+
+                if (!SaveManagers(new List<CoreObjectType> { type }))
+                {
+                    return false;
+                }
             }
             return true;
         }
