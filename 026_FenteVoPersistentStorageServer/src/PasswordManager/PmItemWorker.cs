@@ -105,8 +105,10 @@ namespace FenteVo.PersistentStorage.Server.PasswordManager
         /// <returns></returns>
         public bool Update(Guid pswId, string userName, Guid[] roles)
         {
-            // Update is a delete followed by a fresh add. If the add fails, the entry stays
-            // deleted from both the list and the XML, and only the error is logged.
+            // Update is a delete followed by a fresh add. If the add fails, the error is logged
+            // and the original entry is added back.
+            var oldId = pswId;
+            var oldItem = _passwordItems.Find(ByItemId(pswId));
             if (!Del(pswId))
             {
                 return false;
@@ -114,6 +116,7 @@ namespace FenteVo.PersistentStorage.Server.PasswordManager
             if (!Add(ref pswId, userName, roles))
             {
                 LogMessage(string.Format(Resources.rsPMWorkerUpdateError, pswId), LogLevel.Error);
+                Add(ref oldId, oldItem.UserName, oldItem.Roles == null ? null : oldItem.Roles.ToArray());
                 return false;
             }
             return true;
