@@ -770,7 +770,7 @@ namespace FenteVo.PersistentStorage.Server.PersistentStorageIOLayer
                 return null;
             }
 
-            string uri = this.Modules.Find(ByModuleID(moduleId)).GetUri(itemId, false);
+            string uri = this.Modules.Find(ByModuleID(moduleId)).GetUri(itemId, uriAsFileSystem);
             if (string.IsNullOrEmpty(uri))
             {
                 this.LogMessage(string.Format(Properties.Resources.rsPSItemUriError, moduleId), LogLevel.Error);
