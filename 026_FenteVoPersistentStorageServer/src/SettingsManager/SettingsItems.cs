@@ -51,7 +51,8 @@ namespace FenteVo.PersistentStorage.Server.SettingsManager
         {
             if (_dataByStringItem.ContainsKey(itemId))
             {
-                _dataByStringItem[itemId].Dispose();
+                if (_dataByStringItem[itemId] != null)
+                    _dataByStringItem[itemId].Dispose();
                 _dataByStringItem.Remove(itemId);
             }
             _dataByStringItem.Add(itemId, ms);
