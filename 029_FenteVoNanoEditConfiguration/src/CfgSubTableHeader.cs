@@ -77,7 +77,7 @@ namespace FenteVo.NanoEdit.Configuration
             Type = (TableType)Enum.Parse(typeof(TableType), Node.Attributes["Type"].Value);
             ItemSize = XmlConvert.ToUInt16(Node.Attributes["ItemSize"].Value);
             MaxItems = XmlConvert.ToUInt16(Node.Attributes["MaxItems"].Value);
-            Offset = XmlConvert.ToUInt16(Node.Attributes["Offset"].Value);
+            Offset = XmlConvert.ToUInt32(Node.Attributes["Offset"].Value);
         }
 
         /// <summary>
