@@ -102,8 +102,8 @@ namespace FenteVo.PersistentStorageModules.Dto
         /// </returns>
         public override int GetHashCode()
         {
-            // Reference-based hash, which disagrees with the value-based Equals above.
-            return base.GetHashCode();
+            // Value-based hash over the same three values that Equals compares.
+            return unchecked((((AirgateId?.GetHashCode() ?? 0) * 397) ^ (AirgateServerAddress?.GetHashCode() ?? 0)) * 397 ^ Port);
         }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
