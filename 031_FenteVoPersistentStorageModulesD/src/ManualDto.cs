@@ -182,11 +182,11 @@ namespace FenteVo.PersistentStorageModules.Dto
             base.GetDtoObjectData(info, context);
             var version = _currentVersion;
 
-            // With a ContextInfo the layout follows the requested DtoVersion, matching the
-            // MyVersion that ItemDto wrote when the request is not newer. Example: 1.0.1 requested
-            // omits FdFileSystemPath.
+            // With a ContextInfo the layout follows the requested DtoVersion when it is not newer,
+            // matching the MyVersion that ItemDto wrote; a newer request uses the current layout.
+            // Example: 1.0.1 requested omits FdFileSystemPath.
             var ctx = context.Context as ContextInfo;
-            if (ctx != null)
+            if (ctx != null && ctx.DtoVersion != null && ctx.DtoVersion <= _currentVersion)
             {
                 version = ctx.DtoVersion;
             }
