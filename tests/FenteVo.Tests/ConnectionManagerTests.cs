@@ -152,6 +152,14 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void YoungestHistoryRecordOfAnArchiveIsItsNewest()
+        {
+            var connection = Open(new ConnectionManager(), "Monitor", IdArchive(), out _);
+
+            Assert.Equal(IdHistory.Skip(11).ToArray(), connection.ReadObject(CommunicationObject.YoungestHistoryRecord));
+        }
+
+        [Fact]
         public void ClientsSharingAConnectionGetItsCallbacks()
         {
             var manager = new ConnectionManager();
