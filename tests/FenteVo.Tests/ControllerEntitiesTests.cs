@@ -75,6 +75,34 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void HistoryOfAnIdFormat3TableIsSavedAsItWasLoaded()
+        {
+            // ID terminal format 3: 12-byte header (14-bit reason, prefix and level byte, nine time-stamp bytes).
+            var configuration = new ConfigurationTableTerminal
+            {
+                ConfigurationVersion = new ConfigurationVersion(1, null, 3, ControllerType.ID),
+                AllNamesCategories = new AllNamesCategories
+                {
+                    [NamesCategory.EvTable] = Names("Low oil", "Overspeed"),
+                    [NamesCategory.HistoryPrefixNames] = Names("", "Wrn", "Sd"),
+                }
+            };
+            configuration.HistoryDescription = new HistoryDescriptionCollection(configuration);
+            var data = BitConverter.GetBytes((ushort)1).Concat(new byte[] { 2 | (3 << 5), 0x12, 0x30, 0x45, 0x15, 0x06, 0x24, 0, 0, 0 }).ToArray();
+
+            var history = new History(configuration);
+            history.Load(data);
+            var record = history.Records.Single();
+            Assert.Equal("Overspeed", record.Reason.Name);
+            Assert.Equal("Sd", record.Prefix.Name);
+            Assert.Equal(new DateTime(2024, 6, 15, 12, 30, 45), record.TimeStamp.RealTimeClock);
+
+            Assert.Equal(data, history.Save());
+            history.Load(history.Save());
+            Assert.Equal("Overspeed", history.Records.Single().Reason.Name);
+        }
+
+        [Fact]
         public void IdentificationKeepsTheEepromsWhoseCrcIsRight()
         {
             var eeprom = new byte[32];
