@@ -188,7 +188,9 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             ControllerChar ch = _font[charNumber];
 
             // x and y are in device pixels; the glyph bitmap is already scaled by PixelSize.
-            graphics.DrawImageUnscaled(ch.GetBitmap(DisplayFontColor, PixelSize), x * PixelSize, y * PixelSize);
+            Bitmap bitmap = ch.GetBitmap(DisplayFontColor, PixelSize);
+            graphics.DrawImageUnscaled(bitmap, x * PixelSize, y * PixelSize);
+            bitmap.Dispose();
         }
 
         private void PaintChar(Graphics graphics, char ch, int x, int y)
@@ -240,6 +242,7 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             rect.Height = (int)Math.Round(ClientRectangle.Height * _scaleFactor.Height);
             Brush br = new SolidBrush(DisplayColor);
             pe.Graphics.FillRectangle(br, rect);
+            br.Dispose();
 
             // Text is drawn into an image the size of the client area and stretched to the scaled
             // rectangle below, which scales the glyphs with the DPI.
