@@ -435,6 +435,30 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void CurveOfAnotherXResolutionIsImportedWithinTheInputsRange()
+        {
+            Start(example);
+            Select("User curve 1");
+            var curve = View<FenteVo.NanoEdit.Shared.NanoCurveEdit.NanoCurveEdit>();
+            Func<string, ToolStripItem> button = name => Find<ToolStrip>(curve).SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == name);
+            uint[] xs = form.Archive.Cfg.SubTables.Curves.Items[0].Points.Select(p => p.X).ToArray();
+            string file = Path.Combine(dir, "curve.xml");
+            Answer(file);
+            Ui(() => button("curveEditToolStripExportPoints").PerformClick());
+
+            // The same curve with two more decimal places on X: the same range as before.
+            var document = System.Xml.Linq.XDocument.Load(file);
+            document.Root.SetAttributeValue("decimalplacesx", (int)document.Root.Attribute("decimalplacesx") + 2);
+            foreach (var point in document.Root.Elements("point"))
+                point.SetAttributeValue("x", (uint)point.Attribute("x") * 100);
+            document.Save(file);
+            Answer(file, "Yes");
+            Ui(() => button("curveEditToolStripImportPoints").PerformClick());
+            Assert.Equal("Save As|Open|" + form.UserTexts.GetText("curveEditIncorrectResolutionMessage"), string.Join("|", messages));
+            Assert.Equal(xs, form.Archive.Cfg.SubTables.Curves.Items[0].Points.Select(p => p.X).ToArray());
+        }
+
+        [Fact]
         public void InputFunctionIsChosenOnTheBackPanel()
         {
             Start(example);
