@@ -345,8 +345,8 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
                     }
 
                     //note and fielddata doesn't make sense when searching 
-                    string propertyName = node.Attributes["name"].Value;
-                    if (propertyName.Equals("Note", StringComparison.InvariantCultureIgnoreCase) || propertyName.Equals("FieldData", StringComparison.InvariantCultureIgnoreCase))
+                    string propertyName = node.Attributes["name"]?.Value;
+                    if (propertyName == null || propertyName.Equals("Note", StringComparison.InvariantCultureIgnoreCase) || propertyName.Equals("FieldData", StringComparison.InvariantCultureIgnoreCase))
                     {
                         continue;
                     }
