@@ -179,6 +179,16 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void ConnectionsWithAnAddressOrComPortOutOfRangeAreRefusedAndNotSaved()
+        {
+            var helper = ConnectionsHelper.GetInstance();
+            Assert.Throws<ArgumentOutOfRangeException>(() => helper.AddDirectConnection("address 33", 33, 3));
+            Assert.Throws<ArgumentOutOfRangeException>(() => helper.AddHidConnection("address 0", 0, "SN-0043"));
+            Assert.Throws<ArgumentOutOfRangeException>(() => helper.AddDirectConnection("port -1", 1, -1));
+            Assert.DoesNotContain(helper.GetConnections(), c => c.Name == "address 33" || c.Name == "address 0" || c.Name == "port -1");
+        }
+
+        [Fact]
         public void ClientWithoutServerReportsServerNotResponding()
         {
             var address = Environment.GetEnvironmentVariable(PsParametrizationFactory.AddressVariable);

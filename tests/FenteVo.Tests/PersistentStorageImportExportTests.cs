@@ -17,6 +17,7 @@ using FenteVo.PersistentStorage.PersistentStorageImportShared;
 using FenteVo.PersistentStorage.PSClient;
 using FenteVo.PersistentStorage.Logging;
 using FenteVo.PersistentStorage.PSClient.Exceptions;
+using FenteVo.PersistentStorage.PSClient.Exceptions.IndividualTypes;
 using FenteVo.PersistentStorageModules.Dto;
 using FenteVo.PersistentStorageModules.Dto.PsParametrization;
 using Xunit;
@@ -233,6 +234,52 @@ namespace FenteVo.Tests
             Named<TemplateDto>(CoreObjectType.Template, t => t.Name == items.Name);
             var list = Named<EcuListDto>(CoreObjectType.EcuList, l => l.EcuListType == 7);
             Assert.Contains(Named<EcuFileDto>(CoreObjectType.EcuFile, f => f.EcuType == 5).Id, list.Childs[CoreObjectType.EcuFile]);
+        }
+
+        [Fact]
+        public void AFolderWhoseEarlierImagesCurvesOrTemplatesFailIsAnImportErrorThoughLaterOnesAreImported()
+        {
+            string name = "late-" + Guid.NewGuid().ToString("N");
+            File.WriteAllBytes(Path.Combine(Path.GetDirectoryName(Write("failing/images/" + name + ".png", "")), name + ".png"), new byte[] { 0x89, 0x50 });
+            Write("failing/curves/" + name + ".crv", "curve");
+            Write("failing/templates/modules.xml", "<MODULES version='1.0' isDefault='false'><MODULE name='" + name + ".tpl'/></MODULES>");
+            Write("failing/templates/partial.xml", "<MODULES version='1.0' isDefault='false'><MODULE name='missing.tpl'/><MODULE name='" + name + ".tpl'/></MODULES>");
+            Write("failing/templates/" + name + ".tpl", "template");
+            // In each file a first folder, description or module that cannot be imported, then a
+            // good one.
+            Write("failing/images.xml", "<PersistentStorageData><Images><ImageFile><Parameter name='Path' value='none'/><Parameter name='Type' value='Preview'/></ImageFile>" +
+                "<ImageFile><Parameter name='Path' value='images'/><Parameter name='Type' value='Preview'/></ImageFile></Images></PersistentStorageData>");
+            Write("failing/curves.xml", "<PersistentStorageData><Curves><CurveFile><Parameter name='Path' value='none'/><Parameter name='Type' value='Input'/><Parameter name='FilesVersion' value='1.0'/></CurveFile>" +
+                "<CurveFile><Parameter name='Path' value='curves'/><Parameter name='Type' value='Input'/><Parameter name='FilesVersion' value='1.0'/></CurveFile></Curves></PersistentStorageData>");
+            Write("failing/templates.xml", "<PersistentStorageData><Templates><TemplateDescriptionFile><Parameter name='File' value='templates/modules.xml'/></TemplateDescriptionFile>" +
+                "<TemplateDescriptionFile><Parameter name='Path' value='templates/modules.xml'/></TemplateDescriptionFile></Templates></PersistentStorageData>");
+            Write("failing/partial.xml", "<PersistentStorageData><Templates><TemplateDescriptionFile><Parameter name='Path' value='templates/partial.xml'/></TemplateDescriptionFile></Templates></PersistentStorageData>");
+
+            using (var import = new ImportFile(Path.Combine(dir, "failing"), client))
+            {
+                var error = Assert.Throws<AggregatePSException>(() => import.Import());
+                Assert.Equal(new[] { "curves.xml", "images.xml", "partial.xml", "templates.xml" },
+                    error.InnerExceptions.OfType<ImportXmlFileProcessingPSException>().Select(e => Path.GetFileName(e.XmlFile)).OrderBy(f => f));
+            }
+            Named<ImageDto>(CoreObjectType.Image, i => i.Name == name);
+            Named<CurvesDto>(CoreObjectType.Curve, c => c.Name == name);
+            Named<TemplateDto>(CoreObjectType.Template, t => t.Name == name);
+        }
+
+        [Fact]
+        public void AUniqueItemWithANoteIsFoundAgainAndUpdatedOnImport()
+        {
+            string name = "unique-" + Guid.NewGuid().ToString("N");
+            var archive = new ArchiveDto(Guid.NewGuid()) { Name = name, ControllerType = 1, IsUnique = true };
+            Assert.True(client.Add(CoreObjectType.Archive, archive, null, new byte[] { 1 }));
+            Assert.True(client.AddNote(new Note { Id = Guid.NewGuid(), Name = name, Description = "checked", User = "tech" }, CoreObjectType.Archive, archive.Id));
+            var export = new ExportFile(client, dir, name + ".psi");
+            Assert.True(export.PrepareExportObject(CoreObjectType.Archive, false, archive.Id));
+            Assert.True(export.Save(false, false));
+
+            using (var import = new ImportFile(Path.Combine(dir, name + ".psi"), client))
+                Assert.True(import.Import(), log.ToString());
+            Assert.Equal(archive.Id, Named<ArchiveDto>(CoreObjectType.Archive, a => a.Name == name).Id);
         }
 
         [Fact]
