@@ -283,6 +283,30 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void ARemovingEntityDeletesOnlyTheItemsItsMatchNames()
+        {
+            string name = "match-" + Guid.NewGuid().ToString("N");
+            var a1 = new ArchiveDto(Guid.NewGuid()) { Name = name, ControllerType = 1 };
+            var a2 = new ArchiveDto(Guid.NewGuid()) { Name = name + "b", ControllerType = 1 };
+            Assert.True(client.Add(CoreObjectType.Archive, a1, null, new byte[] { 1 }));
+            Assert.True(client.Add(CoreObjectType.Archive, a2, null, new byte[] { 1 }));
+            // A parameter without a value names items with an empty value, and a match of only a
+            // comment names none; neither names every item.
+            Write("m1/package.xml", "<PersistentStorageData><Entities><Entity name='Archive' id='1' removeEntity='true'><Match><Parameter name='Name'/></Match></Entity>" +
+                "<Entity name='Archive' id='2' removeEntity='true'><Match><!-- none --></Match></Entity></Entities></PersistentStorageData>");
+            FileCompressor.Compress(Path.Combine(dir, "m1"), Path.Combine(dir, "m1.psi"));
+            using (var import = new ImportFile(Path.Combine(dir, "m1.psi"), client))
+                import.Import();
+            Assert.Equal(2, client.SelectAll(CoreObjectType.Archive).OfType<ArchiveDto>().Count(a => a.Name.StartsWith(name)));
+            // A comment in the match is no criterion.
+            Write("m2/package.xml", "<PersistentStorageData><Entities><Entity name='Archive' id='1' removeEntity='true'><Match><!-- only this one --><Parameter name='Name' value='" + name + "'/></Match></Entity></Entities></PersistentStorageData>");
+            FileCompressor.Compress(Path.Combine(dir, "m2"), Path.Combine(dir, "m2.psi"));
+            using (var import = new ImportFile(Path.Combine(dir, "m2.psi"), client))
+                Assert.True(import.Import(), log.ToString());
+            Assert.Equal(new[] { a2.Id }, client.SelectAll(CoreObjectType.Archive).OfType<ArchiveDto>().Where(a => a.Name.StartsWith(name)).Select(a => a.Id));
+        }
+
+        [Fact]
         public void CheckAllowedTypesRefusesAForbiddenTypeAndADamagedPackageIsAnImportError()
         {
             var items = new Items(client);
