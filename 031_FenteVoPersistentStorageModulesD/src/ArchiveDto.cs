@@ -153,7 +153,7 @@ namespace FenteVo.PersistentStorageModules.Dto
             base.GetDtoObjectData(info, context);
             
             var version = _currentVersion;
-            if (context.Context is ContextInfo result)
+            if (context.Context is ContextInfo result && result.DtoVersion != null && result.DtoVersion <= _currentVersion)
             {
                 version = result.DtoVersion;
             }

@@ -104,7 +104,7 @@ namespace FenteVo.PersistentStorageModules.Dto
         public override void GetDtoObjectData(SerializationInfo info, StreamingContext context)
         {
             var version = _currentVersion;
-            if (context.Context is ContextInfo result)
+            if (context.Context is ContextInfo result && result.DtoVersion != null && result.DtoVersion <= _currentVersion)
             {
                 version = result.DtoVersion;
             }

@@ -212,11 +212,11 @@ namespace FenteVo.PersistentStorageModules.Dto
         {
             base.GetDtoObjectData(info, context);
 
-            // Without a ContextInfo the current format is written; with one, the caller's
-            // DtoVersion decides which fields are emitted.
+            // Without a ContextInfo, or with a newer DtoVersion, the current format is written;
+            // otherwise the caller's DtoVersion decides which fields are emitted.
             Version myVersion = _currentVersion;
             ContextInfo contextInfo = context.Context as ContextInfo;
-            if (contextInfo != null)
+            if (contextInfo != null && contextInfo.DtoVersion != null && contextInfo.DtoVersion <= _currentVersion)
             {
                 myVersion = contextInfo.DtoVersion;
             }

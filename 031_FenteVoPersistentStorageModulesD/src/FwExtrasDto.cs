@@ -191,10 +191,10 @@ namespace FenteVo.PersistentStorageModules.Dto
 
         public override void GetDtoObjectData(SerializationInfo info, StreamingContext context)
         {
-            // A ContextInfo DtoVersion other than 1.0 makes the write emit none of these fields.
+            // A ContextInfo DtoVersion older than 1.0 makes the write emit none of these fields.
             Version myVersion = _currentVersion;
             ContextInfo contextInfo = context.Context as ContextInfo;
-            if (contextInfo != null)
+            if (contextInfo != null && contextInfo.DtoVersion != null && contextInfo.DtoVersion <= _currentVersion)
             {
                 myVersion = contextInfo.DtoVersion;
             }

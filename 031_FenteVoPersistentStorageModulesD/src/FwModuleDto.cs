@@ -193,7 +193,7 @@ namespace FenteVo.PersistentStorageModules.Dto
             // drops SupportedBootloaders.
             Version myVersion = _currentVersion;
             ContextInfo contextInfo = context.Context as ContextInfo;
-            if (contextInfo != null)
+            if (contextInfo != null && contextInfo.DtoVersion != null && contextInfo.DtoVersion <= _currentVersion)
             {
                 myVersion = contextInfo.DtoVersion;
             }

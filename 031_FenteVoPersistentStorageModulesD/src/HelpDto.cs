@@ -173,11 +173,11 @@ namespace FenteVo.PersistentStorageModules.Dto
 		{
 			base.GetDtoObjectData(info, context);
 
-			// The target format comes from ContextInfo when present, and otherwise is the current
-			// 1.1.0.
+			// The target format comes from ContextInfo when present and not newer, and otherwise is
+			// the current 1.1.0.
 			Version myVersion = _currentVersion;
 			ContextInfo contextInfo = context.Context as ContextInfo;
-			if (contextInfo != null)
+			if (contextInfo != null && contextInfo.DtoVersion != null && contextInfo.DtoVersion <= _currentVersion)
 			{
 				myVersion = contextInfo.DtoVersion;
 			}              
