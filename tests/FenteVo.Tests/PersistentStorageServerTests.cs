@@ -223,6 +223,30 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void DeletingNotesRemovesTheirAttachments()
+        {
+            var group = new GroupDto(Guid.NewGuid()) { Name = "noted twice" };
+            Assert.True(_service.Add(CoreObjectType.Group, PsTestServer.Serialize(group)));
+            var note = new Note { Id = Guid.NewGuid(), Name = "one photo" };
+            var other = new Note { Id = Guid.NewGuid(), Name = "two photos" };
+            Assert.True(_service.AddNote(PsTestServer.Serialize(note), CoreObjectType.Group, group.Id));
+            Assert.True(_service.AddNote(PsTestServer.Serialize(other), CoreObjectType.Group, group.Id));
+            var photo = new AdditionalData { Data = Guid.NewGuid(), Name = "photo", DefaultExtension = "jpg" };
+            var front = new AdditionalData { Data = Guid.NewGuid(), Name = "front", DefaultExtension = "jpg" };
+            var back = new AdditionalData { Data = Guid.NewGuid(), Name = "back", DefaultExtension = "jpg" };
+            Assert.True(_service.AddDataToNote(note.Id, PsTestServer.Serialize(photo), new byte[] { 1 }));
+            Assert.True(_service.AddDataToNote(other.Id, PsTestServer.Serialize(front), new byte[] { 2 }));
+            Assert.True(_service.AddDataToNote(other.Id, PsTestServer.Serialize(back), new byte[] { 3 }));
+
+            byte[] raw;
+            Assert.True(_service.DeleteNote(note.Id));
+            Assert.False(_service.GetNotesRawData(photo.Data, out raw));
+            Assert.True(_service.DeleteNotes(CoreObjectType.Group, group.Id));
+            Assert.False(_service.GetNotesRawData(front.Data, out raw));
+            Assert.False(_service.GetNotesRawData(back.Data, out raw));
+        }
+
+        [Fact]
         public void PasswordsOfConnectionsAndProfilesAreKeptInTheVault()
         {
             var connection = new ConnectionDto(Guid.NewGuid()) { AccessCode = new Password("0000"), UserPassword = new Password("secret") };
