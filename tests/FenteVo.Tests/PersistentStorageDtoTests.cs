@@ -86,6 +86,20 @@ namespace FenteVo.Tests
             }
         }
 
+        [Theory]
+        [MemberData(nameof(Kinds))]
+        public void EveryDtoKindReachesAClientThatAsksForANewerVersion(string kind)
+        {
+            var dto = (ItemDto)Activator.CreateInstance(DtoKinds.Single(t => t.Name == kind));
+            dto.Parents.Add(CoreObjectType.Group, new List<Guid> { Guid.NewGuid() });
+
+            var copy = RoundTrip(dto, new ContextInfo { WcfSerialization = true, DtoVersion = new Version(9, 0) });
+
+            Assert.Equal(dto.GetType(), copy.GetType());
+            Assert.Equal(dto.Id, copy.Id);
+            Assert.Equal(dto.Parents[CoreObjectType.Group], copy.Parents[CoreObjectType.Group]);
+        }
+
         [Fact]
         public void UpdateMeCopiesTheDataOfOneDtoIntoAnotherAndKeepsItsId()
         {
