@@ -386,6 +386,28 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void ChildLinksOfACopySurviveARestartOfTheService()
+        {
+            var plant = new AstArchiveDto(Guid.NewGuid()) { Name = "plant" };
+            var archive = new ArchiveDto(Guid.NewGuid()) { Name = "archive" };
+            var copyId = Guid.Empty;
+            WithService(service =>
+            {
+                Assert.True(service.Add(CoreObjectType.AstArchive, PsTestServer.Serialize(plant)));
+                Assert.True(service.Add(CoreObjectType.Archive, PsTestServer.Serialize(archive), Links(CoreObjectType.AstArchive, plant.Id), new byte[] { 1 }));
+                Assert.True(service.Copy(CoreObjectType.AstArchive, plant.Id, out copyId));
+            });
+            WithService(service =>
+            {
+                var copy = PsTestServer.Deserialize<AstArchiveDto>(service.GetSingle(CoreObjectType.AstArchive, copyId));
+                Assert.Single(copy.Childs[CoreObjectType.Archive]);
+                Assert.NotEqual(archive.Id, copy.Childs[CoreObjectType.Archive].Single());
+                Assert.True(service.Del(CoreObjectType.AstArchive, copyId));
+                Assert.True(service.Del(CoreObjectType.AstArchive, plant.Id));
+            });
+        }
+
+        [Fact]
         public void FieldDataOfTheServiceOpensAsAFileInTheClient()
         {
             var archive = new ArchiveDto(Guid.NewGuid()) { Name = "as file" };
