@@ -153,7 +153,7 @@ namespace FenteVo.ControllerStandIn
             if (communicationObject == C.YoungestHistoryRecord)
             {
                 var count = HistoryRecords().Count;
-                _readIndex = (ushort)Math.Max(0, count - 1);
+                _readIndex = 0;
                 return count == 0 ? new byte[0] : HistoryRecord(_readIndex);
             }
 
