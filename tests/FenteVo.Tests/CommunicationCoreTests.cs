@@ -130,6 +130,9 @@ namespace FenteVo.Tests
                 Assert.Equal(40, connection.MaxClientToServerDataLength);
                 Assert.Equal(Security.GetHashedCredentials(Encoding.ASCII.GetBytes("nonce"), AccessCode), controller.Objects[CommunicationObject.VerifyAccessHash]);
                 Assert.Equal(big, connection.ReadObject(CommunicationObject.TerminalDescriptions, 1, context));
+                // A read in blocks that fails half-way starts again from its first block; each block counts once.
+                controller.FailNextBlockReads = 1;
+                Assert.Equal(big, connection.ReadObject(CommunicationObject.TerminalDescriptions, 1, new EmptyContext { IsMessageRetryAllowed = true }));
                 connection.WriteObject(CommunicationObject.ConfigurationTable, 1, big, context);
                 Assert.Equal(big, controller.Objects[CommunicationObject.ConfigurationTable]);
                 controller.Objects[CommunicationObject.MemoryAvailableForBlockWrite] = BitConverter.GetBytes((ushort)100);
@@ -337,6 +340,7 @@ namespace FenteVo.Tests
             public bool Aes { get; set; }
             public int AesMessages { get; private set; }
             public int FailNextReads { get; set; }
+            public int FailNextBlockReads { get; set; }
             public uint CommandResult { get; set; }
             public Dictionary<CommunicationObject, byte[]> Objects { get; } = new Dictionary<CommunicationObject, byte[]>();
             public List<byte[]> ProgramData { get; } = new List<byte[]>();
@@ -427,6 +431,12 @@ namespace FenteVo.Tests
                 }
                 else if (request.MessageOperation == Message.Operation.Start || request.MessageOperation == Message.Operation.GetFromBlock)
                 {
+                    if (request.MessageOperation == Message.Operation.GetFromBlock && FailNextBlockReads > 0)
+                    {
+                        FailNextBlockReads--;
+                        return Error(reply, ControllerError.UnexpectedMessage);
+                    }
+
                     if (request.MessageOperation == Message.Operation.Start)
                     {
                         if (FailNextReads > 0)
