@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Runtime.Serialization;
 using FenteVo.Communication.ConnectionManager;
 using FenteVo.Communication.DataContracts;
 using Xunit;
@@ -37,6 +38,11 @@ namespace FenteVo.Tests
 
             var alarms = conversion.ConvertAlarmList(connection.GetAlarmList(), null, null);
             Assert.Equal(0, alarms.GlobalRecordsCount);
+            var serializer = new DataContractSerializer(typeof(ControllerAlarmList));
+            var stream = new System.IO.MemoryStream();
+            serializer.WriteObject(stream, alarms);
+            stream.Position = 0;
+            Assert.Empty(((ControllerAlarmList)serializer.ReadObject(stream)).Records);
 
             var history = conversion.ConvertHistory(ConnectionManagerTests.WaitForHistory(connection));
             Assert.Equal(8202, history.Columns.Single().ComObject.Number);
