@@ -68,8 +68,7 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             public new void AddRange(IEnumerable<Line> collection)
             {
                 base.AddRange(collection);
-                // -1 marks "many lines changed"; it gives a rectangle above the control rather
-                // than a full repaint.
+                // -1 marks "many lines changed"; it leads to a full repaint.
                 DoUpdate(-1);
             }
 
@@ -155,7 +154,10 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             if (_updating)
                 return;
 
-            Invalidate(GetLineRect(e.Index));
+            if (e.Index < 0)
+                Invalidate();
+            else
+                Invalidate(Rectangle.FromLTRB(0, GetLineRect(e.Index).Y, Width, Height));
         }
         #endregion
 
@@ -186,7 +188,9 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             ControllerChar ch = _font[charNumber];
 
             // x and y are in device pixels; the glyph bitmap is already scaled by PixelSize.
-            graphics.DrawImageUnscaled(ch.GetBitmap(DisplayFontColor, PixelSize), x * PixelSize, y * PixelSize);
+            Bitmap bitmap = ch.GetBitmap(DisplayFontColor, PixelSize);
+            graphics.DrawImageUnscaled(bitmap, x * PixelSize, y * PixelSize);
+            bitmap.Dispose();
         }
 
         private void PaintChar(Graphics graphics, char ch, int x, int y)
@@ -238,6 +242,7 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
             rect.Height = (int)Math.Round(ClientRectangle.Height * _scaleFactor.Height);
             Brush br = new SolidBrush(DisplayColor);
             pe.Graphics.FillRectangle(br, rect);
+            br.Dispose();
 
             // Text is drawn into an image the size of the client area and stretched to the scaled
             // rectangle below, which scales the glyphs with the DPI.
@@ -272,6 +277,8 @@ namespace FenteVo.NanoEdit.Shared.IntroTextEdit
                 }
             }
             pe.Graphics.DrawImage(img, rect, new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
+            graphic.Dispose();
+            img.Dispose();
         }
         #endregion
 
