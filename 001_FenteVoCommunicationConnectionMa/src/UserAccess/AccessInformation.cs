@@ -56,7 +56,7 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
         /// </summary>
         private static PasswordLevel ConvertAccessToPasswordLevel(ushort access, ControllerType controllerType)
         {
-            byte accessLove = (byte) access;
+            byte accessLow = (byte) access;
             switch (controllerType)
             {
                 case ControllerType.Undefined:
@@ -73,7 +73,7 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                 case ControllerType.InteliSlc:
                     // These controller types encode levels as cumulative bits: 0, 1, 3 and 7 map
                     // to the anonymous user and levels 1 to 3.
-                    switch(accessLove)
+                    switch(accessLow)
                     {
                         case 0:
                             return UserAccess.PasswordLevel.AnonymousUser;
@@ -88,7 +88,7 @@ namespace FenteVo.Communication.ConnectionManager.UserAccess
                     }
                 default:
                     // All other controller types encode levels as consecutive numbers 0 to 3.
-                    switch (accessLove)
+                    switch (accessLow)
                     {
                         case 0:
                             return UserAccess.PasswordLevel.AnonymousUser;
