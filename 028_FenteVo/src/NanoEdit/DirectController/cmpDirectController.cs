@@ -231,7 +231,7 @@ namespace FenteVo.NanoEdit.DirectController
 		/// <summary>
 		/// Created in the constructor and owned by this instance; Dispose disposes it.
 		/// </summary>
-		private zalleVikSink directControllerCOMSing;
+		private zalleVikSink directControllerCOMSink;
 		#endregion
 		
 		#region Public destructor
@@ -254,7 +254,7 @@ namespace FenteVo.NanoEdit.DirectController
 				if(disposing)
 				{
 					// Dispose.
-                    directControllerCOMSing.Dispose();
+                    directControllerCOMSink.Dispose();
 				}
 				disposed = true;			
 			}
@@ -283,19 +283,19 @@ namespace FenteVo.NanoEdit.DirectController
 		/// </summary>
 		public cmpDirectController()
 		{
-			directControllerCOMSing = new zalleVikSink();
-			directControllerCOMSing.Percent += new cmpDirectController.percentDelegate(onPercent);
-			directControllerCOMSing.ReadCommObjResult += new cmpDirectController.commObjReadResultDelegate(onReadCommObjResult);
-			directControllerCOMSing.WriteCommObjResult +=  new cmpDirectController.commObjResultDelegate(onWriteCommObjResult);
-			directControllerCOMSing.ReadConfigResult +=  new cmpDirectController.commObjReadResultDelegate(onReadConfigResult);
-			directControllerCOMSing.WriteConfigResult +=  new cmpDirectController.commObjResultDelegate(onWriteConfigResult);
-			directControllerCOMSing.VerifyConfigResult +=  new cmpDirectController.commObjResultDelegate(onVerifyConfigResult);
-			directControllerCOMSing.WriteFirmwareResult += new cmpDirectController.commObjResultDelegate(onWriteFirmwareResult);
-			directControllerCOMSing.BootLoaderRequest +=  new cmpDirectController.bootLoaderRequestDelegate(onBootLoaderRequest);
-			directControllerCOMSing.OpenConnection += new cmpDirectController.commObjResultDelegate(onOpenConnection);
-			directControllerCOMSing.CloseConnection += new cmpDirectController.commObjResultDelegate(onCloseConnection);
-			directControllerCOMSing.ConnectionState += new cmpDirectController.commObjResultDelegate(onConnectionState);
-			directControllerCOMSing.CommObjRequest += new cmpDirectController.commObjRequestDelegate(onCommObjRequest);			
+			directControllerCOMSink = new zalleVikSink();
+			directControllerCOMSink.Percent += new cmpDirectController.percentDelegate(onPercent);
+			directControllerCOMSink.ReadCommObjResult += new cmpDirectController.commObjReadResultDelegate(onReadCommObjResult);
+			directControllerCOMSink.WriteCommObjResult +=  new cmpDirectController.commObjResultDelegate(onWriteCommObjResult);
+			directControllerCOMSink.ReadConfigResult +=  new cmpDirectController.commObjReadResultDelegate(onReadConfigResult);
+			directControllerCOMSink.WriteConfigResult +=  new cmpDirectController.commObjResultDelegate(onWriteConfigResult);
+			directControllerCOMSink.VerifyConfigResult +=  new cmpDirectController.commObjResultDelegate(onVerifyConfigResult);
+			directControllerCOMSink.WriteFirmwareResult += new cmpDirectController.commObjResultDelegate(onWriteFirmwareResult);
+			directControllerCOMSink.BootLoaderRequest +=  new cmpDirectController.bootLoaderRequestDelegate(onBootLoaderRequest);
+			directControllerCOMSink.OpenConnection += new cmpDirectController.commObjResultDelegate(onOpenConnection);
+			directControllerCOMSink.CloseConnection += new cmpDirectController.commObjResultDelegate(onCloseConnection);
+			directControllerCOMSink.ConnectionState += new cmpDirectController.commObjResultDelegate(onConnectionState);
+			directControllerCOMSink.CommObjRequest += new cmpDirectController.commObjRequestDelegate(onCommObjRequest);			
 		}
 		
 		~cmpDirectController()
@@ -421,12 +421,12 @@ namespace FenteVo.NanoEdit.DirectController
 		/// </summary>
 		public void CloseConnection()
 		{
-			this.directControllerCOMSing.DirectControllerCOM.CloseConnection();
+			this.directControllerCOMSink.DirectControllerCOM.CloseConnection();
 		}
 		
 		public void OpenConnection()
 		{
-			this.directControllerCOMSing.DirectControllerCOM.OpenConnection();
+			this.directControllerCOMSink.DirectControllerCOM.OpenConnection();
 		}
 		
 		/// <summary>
@@ -436,7 +436,7 @@ namespace FenteVo.NanoEdit.DirectController
 		public bool ReadCommObj(ushort ACommObj, int AMaxLen)
 		{
 			bool lResult;
-			this.directControllerCOMSing.DirectControllerCOM.ReadCommObj(ACommObj, AMaxLen, out lResult);
+			this.directControllerCOMSink.DirectControllerCOM.ReadCommObj(ACommObj, AMaxLen, out lResult);
 			return lResult;
 		}
 
@@ -446,7 +446,7 @@ namespace FenteVo.NanoEdit.DirectController
 		public bool ReadConfig()
 		{
 			bool lResult;		
-			this.directControllerCOMSing.DirectControllerCOM.ReadConfig(out lResult);		
+			this.directControllerCOMSink.DirectControllerCOM.ReadConfig(out lResult);		
 			return lResult;
 		}
 		
@@ -457,14 +457,14 @@ namespace FenteVo.NanoEdit.DirectController
 		public bool VerifyConfig(ushort ACrc)
 		{
 			bool lResult;		
-			this.directControllerCOMSing.DirectControllerCOM.VerifyConfig(ACrc, out lResult);		
+			this.directControllerCOMSink.DirectControllerCOM.VerifyConfig(ACrc, out lResult);		
 			return lResult;
 		}
 		
 		public bool WriteCommObj(ushort ACommObj, byte[] AData)
 		{
 			bool lResult;
-			this.directControllerCOMSing.DirectControllerCOM.WriteCommObj(ACommObj, AData, out lResult);
+			this.directControllerCOMSink.DirectControllerCOM.WriteCommObj(ACommObj, AData, out lResult);
 			return lResult;
 		}
 		
@@ -474,14 +474,14 @@ namespace FenteVo.NanoEdit.DirectController
 		public bool WriteCommObjWithPassword(ushort ACommObj, byte[] AData, ushort APassword)
 		{
 			bool lResult;
-			this.directControllerCOMSing.DirectControllerCOM.WriteCommObjWithPassword(ACommObj, AData, APassword, out lResult);
+			this.directControllerCOMSink.DirectControllerCOM.WriteCommObjWithPassword(ACommObj, AData, APassword, out lResult);
 			return lResult;
 		}
 
 		public bool WriteConfig(byte[] AData)
 		{
 			bool lResult;
-			this.directControllerCOMSing.DirectControllerCOM.WriteConfig(AData, out lResult);
+			this.directControllerCOMSink.DirectControllerCOM.WriteConfig(AData, out lResult);
 			return lResult;
 		}
 		
@@ -492,7 +492,7 @@ namespace FenteVo.NanoEdit.DirectController
 		public bool WriteFirmware(string AFWFileName)
 		{
 			bool lResult;
-			this.directControllerCOMSing.DirectControllerCOM.WriteFirmware(AFWFileName, out lResult);
+			this.directControllerCOMSink.DirectControllerCOM.WriteFirmware(AFWFileName, out lResult);
 			return lResult;
 		}
 		#endregion
@@ -501,12 +501,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get 
             {
-                return this.directControllerCOMSing.DirectControllerCOM.AutoDetect;
+                return this.directControllerCOMSink.DirectControllerCOM.AutoDetect;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.AutoDetect = value;
+                this.directControllerCOMSink.DirectControllerCOM.AutoDetect = value;
             }
         }
 
@@ -514,12 +514,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.COM;
+                return this.directControllerCOMSink.DirectControllerCOM.COM;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.COM = value;
+                this.directControllerCOMSink.DirectControllerCOM.COM = value;
             }
         }
 
@@ -527,12 +527,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.CommCanRepeat;
+                return this.directControllerCOMSink.DirectControllerCOM.CommCanRepeat;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.CommCanRepeat = value;
+                this.directControllerCOMSink.DirectControllerCOM.CommCanRepeat = value;
             }
         }
 
@@ -540,12 +540,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.CommMaxRepeat;
+                return this.directControllerCOMSink.DirectControllerCOM.CommMaxRepeat;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.CommMaxRepeat = value;
+                this.directControllerCOMSink.DirectControllerCOM.CommMaxRepeat = value;
             }
         }
 
@@ -556,7 +556,7 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.CommRunning;
+                return this.directControllerCOMSink.DirectControllerCOM.CommRunning;
             }
         }
 
@@ -564,12 +564,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.CommTimeout;
+                return this.directControllerCOMSink.DirectControllerCOM.CommTimeout;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.CommTimeout = value;
+                this.directControllerCOMSink.DirectControllerCOM.CommTimeout = value;
             }
         }
 
@@ -581,12 +581,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return this.directControllerCOMSing.DirectControllerCOM.ContrAddress;
+                return this.directControllerCOMSink.DirectControllerCOM.ContrAddress;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.ContrAddress = value;
+                this.directControllerCOMSink.DirectControllerCOM.ContrAddress = value;
             }
         }
 
@@ -598,7 +598,7 @@ namespace FenteVo.NanoEdit.DirectController
         {
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.Length100Percent = value;
+                this.directControllerCOMSink.DirectControllerCOM.Length100Percent = value;
             }
         }
 
@@ -610,12 +610,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return (Parity)this.directControllerCOMSing.DirectControllerCOM.Parity;
+                return (Parity)this.directControllerCOMSink.DirectControllerCOM.Parity;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.Parity = (TParityCOM)value;
+                this.directControllerCOMSink.DirectControllerCOM.Parity = (TParityCOM)value;
             }
         }
 
@@ -627,12 +627,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return (ThreadPriority)this.directControllerCOMSing.DirectControllerCOM.Priority;
+                return (ThreadPriority)this.directControllerCOMSink.DirectControllerCOM.Priority;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.Priority = (TThreadPriorityCOM)value;
+                this.directControllerCOMSink.DirectControllerCOM.Priority = (TThreadPriorityCOM)value;
             }
         }
 
@@ -643,7 +643,7 @@ namespace FenteVo.NanoEdit.DirectController
         {
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.ReadFirstBlockOnly = value;
+                this.directControllerCOMSink.DirectControllerCOM.ReadFirstBlockOnly = value;
             }
         }
 
@@ -654,12 +654,12 @@ namespace FenteVo.NanoEdit.DirectController
         {
             get
             {
-                return (Velocity)this.directControllerCOMSing.DirectControllerCOM.Velocity;
+                return (Velocity)this.directControllerCOMSink.DirectControllerCOM.Velocity;
             }
 
             set
             {
-                this.directControllerCOMSing.DirectControllerCOM.Velocity = (TVelocityCOM)value;
+                this.directControllerCOMSink.DirectControllerCOM.Velocity = (TVelocityCOM)value;
             }
         }
         #endregion
