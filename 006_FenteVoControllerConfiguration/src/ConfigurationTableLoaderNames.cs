@@ -35,7 +35,7 @@ namespace FenteVo.Controller.Configuration
             public UInt32 OfsHeapNames;
             public UInt32 OfsNames;
             public Encoding Encoding;
-            public bool FirstLangIndex;
+            public bool IsFirstLanguage;
             public Int32 FirstNameIndex;
             public Int32 MaxNameLength;
             public bool HasLongerPcTexts;
@@ -122,7 +122,7 @@ namespace FenteVo.Controller.Configuration
                     // Command numbers are the same in every language, so they are collected only
                     // once, from the first language. This keeps listComObjects index-aligned with
                     // the names.
-                    if (loadInfo.FirstLangIndex && index >= loadInfo.FirstNameIndex)
+                    if (loadInfo.IsFirstLanguage && index >= loadInfo.FirstNameIndex)
                     {
                         listComObjects?.Add(comNumber);
                     }
@@ -285,7 +285,7 @@ namespace FenteVo.Controller.Configuration
                     OfsHeapNames = ofsHeapNames,
                     OfsNames = ofsNames,
                     Encoding = encoding,
-                    FirstLangIndex = langIndex == 0,
+                    IsFirstLanguage = langIndex == 0,
                     FirstNameIndex = firstNameIndex,
                     MaxNameLength = namesOffsets.MaxNameLength,
                     HasLongerPcTexts = namesOffsets.HasLongerPcTexts,
@@ -377,7 +377,7 @@ namespace FenteVo.Controller.Configuration
                 OfsHeapNames = 0,
                 OfsNames = 0,
                 Encoding = encoding,
-                FirstLangIndex = true,
+                IsFirstLanguage = true,
                 FirstNameIndex = 0,
                 MaxNameLength = namesOffsets.MaxNameLength,
                 HasLongerPcTexts = namesOffsets.HasLongerPcTexts,
