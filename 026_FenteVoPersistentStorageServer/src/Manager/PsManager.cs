@@ -427,13 +427,13 @@ namespace FenteVo.PersistentStorage.Server.Manager
             {
                 // If any extra predicate matches nothing, the result is empty no matter what
                 // matched the main predicate.
-                var acllParents = _factories[item.TypePredicate].Select(item.Predicate);
-                if (acllParents == null || acllParents.Count == 0)
+                var foundParents = _factories[item.TypePredicate].Select(item.Predicate);
+                if (foundParents == null || foundParents.Count == 0)
                 {
                     return new List<object>();
                 }
 
-                var allParents = acllParents.Cast<ItemDto>().ToList();
+                var allParents = foundParents.Cast<ItemDto>().ToList();
 
                 // IsChild keeps items that have at least one matching child of that type.
                 // Otherwise it keeps items that have at least one matching parent.
