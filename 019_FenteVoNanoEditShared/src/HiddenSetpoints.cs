@@ -30,33 +30,33 @@ namespace FenteVo.NanoEdit.Shared
                 // Must run before the reads below, because each read is gated on the Visible flag
                 // set here.
                 InitVisibilityForSetpoints( manipulator );
-                byte[] rawData = manipulator.Read( 8206, 4 );
+                byte[] rawData = manipulator.Read( CommunicationObject.RunningHours, CommunicationObjectSize.RunningHours );
                 // Read and write use the same type and last argument for each object, so values
                 // round-trip.
                 RunningHoursNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns32, 1 );
                 if ( PowerConsumptionNumericUpDown.Visible )
                 {
-                    rawData = manipulator.Read( 8205, 4 );
+                    rawData = manipulator.Read( CommunicationObject.PowerConsumption, CommunicationObjectSize.PowerConsumption );
                     PowerConsumptionNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
                 if ( NumberOfStartsNumericUpDown.Visible )
                 {
-                    rawData = manipulator.Read( 8207, 2 );
+                    rawData = manipulator.Read( CommunicationObject.NumberOfStarts, CommunicationObjectSize.NumberOfStarts );
                     NumberOfStartsNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns16, 0 );
                 }
                 if ( APMSerialNumberNumericUpDown.Visible )
                 {
-                    rawData = manipulator.Read( 24219, 4 );
+                    rawData = manipulator.Read( CommunicationObject.APMSerialNumber, CommunicationObjectSize.APMSerialNumber );
                     APMSerialNumberNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Uns32, 0 );
                 }
                 if ( RealPowerCounterNumericUpDown.Visible )
                 {
-                    rawData = manipulator.Read( 8205, 4 );
+                    rawData = manipulator.Read( CommunicationObject.PowerConsumption, CommunicationObjectSize.PowerConsumption );
                     RealPowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
                 if ( ReactivePowerCounterNumericUpDown.Visible )
                 {
-                    rawData = manipulator.Read( 8539, 4 );
+                    rawData = manipulator.Read( CommunicationObject.ReactivePowerConsumption, CommunicationObjectSize.ReactivePowerConsumption );
                     ReactivePowerCounterNumericUpDown.Value = DataParser.ToDecimal( rawData, DataType.Int32, 1 );
                 }
             }
@@ -72,18 +72,18 @@ namespace FenteVo.NanoEdit.Shared
             // Each shown row moves the next down by 30 and hidden rows take no space. With
             // consumption hidden, number of starts sits at 40 right after running hours at 10.
             int top = 10;                                            //first coordinate for first control
-            Initialize( true, ref top, 8206, RunningHoursLabel, RunningHoursNumericUpDown, RunningHoursDimLabel );
+            Initialize( true, ref top, CommunicationObject.RunningHours, RunningHoursLabel, RunningHoursNumericUpDown, RunningHoursDimLabel );
             bool visible = settings.GetValueByNameAsBool( "enableComsuptionHiddenSetpoint" );
-            Initialize( visible, ref top, 8205, PowerConsumptionLabel, PowerConsumptionNumericUpDown, PowerConsumptionDimLabel );
+            Initialize( visible, ref top, CommunicationObject.PowerConsumption, PowerConsumptionLabel, PowerConsumptionNumericUpDown, PowerConsumptionDimLabel );
             visible = settings.GetValueByNameAsBool( "enableNumberOfStartsHiddenSetpoint" );
-            Initialize( visible, ref top, 8207, NumberOfStartsLabel, NumberOfStartsNumericUpDown );
+            Initialize( visible, ref top, CommunicationObject.NumberOfStarts, NumberOfStartsLabel, NumberOfStartsNumericUpDown );
             visible = settings.GetValueByNameAsBool( "enableAPMSerialNumberHiddenSetpoints" );
-            Initialize( visible, ref top, 24219, APMSerialNumberLabel, APMSerialNumberNumericUpDown );
+            Initialize( visible, ref top, CommunicationObject.APMSerialNumber, APMSerialNumberLabel, APMSerialNumberNumericUpDown );
             CfgHeader header = manipulator.CfgHeader();
             // A null header makes this comparison false, so both energy counters stay hidden.
             visible = header?.ApplicationBranchType == CfgHeader.BranchType.Sprinter;
-            Initialize( visible, ref top, 8205, RealPowerCounterLabel, RealPowerCounterNumericUpDown, RealPowerCounterDimLabel );
-            Initialize( visible, ref top, 8539, ReactivePowerCounterLabel, ReactivePowerCounterNumericUpDown, ReactivePowerCounterDimLabel );
+            Initialize( visible, ref top, CommunicationObject.PowerConsumption, RealPowerCounterLabel, RealPowerCounterNumericUpDown, RealPowerCounterDimLabel );
+            Initialize( visible, ref top, CommunicationObject.ReactivePowerConsumption, ReactivePowerCounterLabel, ReactivePowerCounterNumericUpDown, ReactivePowerCounterDimLabel );
         }
 
         private void Initialize( bool visible, ref int top, ushort communicationObject, Label label, NumericUpDown numericUpDown, Label dimLabel = null )
@@ -104,12 +104,12 @@ namespace FenteVo.NanoEdit.Shared
         public void UpdateTexts( UserTextsXml userTexts )
         {
             _userTexts = userTexts;
-            SetTexts( 8206, RunningHoursLabel, RunningHoursDimLabel );
-            SetTexts( 8205, PowerConsumptionLabel, PowerConsumptionDimLabel );
-            SetTexts( 8207, NumberOfStartsLabel );
-            SetTexts( 24219, APMSerialNumberLabel );
-            SetTexts( 8205, RealPowerCounterLabel, RealPowerCounterDimLabel );
-            SetTexts( 8539, ReactivePowerCounterLabel, ReactivePowerCounterDimLabel );
+            SetTexts( CommunicationObject.RunningHours, RunningHoursLabel, RunningHoursDimLabel );
+            SetTexts( CommunicationObject.PowerConsumption, PowerConsumptionLabel, PowerConsumptionDimLabel );
+            SetTexts( CommunicationObject.NumberOfStarts, NumberOfStartsLabel );
+            SetTexts( CommunicationObject.APMSerialNumber, APMSerialNumberLabel );
+            SetTexts( CommunicationObject.PowerConsumption, RealPowerCounterLabel, RealPowerCounterDimLabel );
+            SetTexts( CommunicationObject.ReactivePowerConsumption, ReactivePowerCounterLabel, ReactivePowerCounterDimLabel );
         }
 
         private void SetTexts( ushort communicationObject, Label label, Label dimLabel = null )
@@ -138,31 +138,31 @@ namespace FenteVo.NanoEdit.Shared
                 manipulator.Connect();
                 manipulator.BeginConfiguration();
                 byte[] rawData = DataParser.ToRawData( RunningHoursNumericUpDown.Value, DataType.Uns32, 1 );
-                manipulator.Write( 8206, rawData );
+                manipulator.Write( CommunicationObject.RunningHours, rawData );
                 if ( PowerConsumptionNumericUpDown.Visible )
                 {
                     rawData = DataParser.ToRawData( PowerConsumptionNumericUpDown.Value, DataType.Int32, 1 );
-                    manipulator.Write( 8205, rawData );
+                    manipulator.Write( CommunicationObject.PowerConsumption, rawData );
                 }
                 if ( NumberOfStartsNumericUpDown.Visible )
                 {
                     rawData = DataParser.ToRawData( NumberOfStartsNumericUpDown.Value, DataType.Uns16, 0 );
-                    manipulator.Write( 8207, rawData );
+                    manipulator.Write( CommunicationObject.NumberOfStarts, rawData );
                 }
                 if ( APMSerialNumberNumericUpDown.Visible )
                 {
                     rawData = DataParser.ToRawData( APMSerialNumberNumericUpDown.Value, DataType.Uns32, 0 );
-                    manipulator.Write( 24219, rawData );
+                    manipulator.Write( CommunicationObject.APMSerialNumber, rawData );
                 }
                 if ( RealPowerCounterNumericUpDown.Visible )
                 {
                     rawData = DataParser.ToRawData( RealPowerCounterNumericUpDown.Value, DataType.Int32, 1 );
-                    manipulator.Write( 8205, rawData );
+                    manipulator.Write( CommunicationObject.PowerConsumption, rawData );
                 }
                 if ( ReactivePowerCounterNumericUpDown.Visible )
                 {
                     rawData = DataParser.ToRawData( ReactivePowerCounterNumericUpDown.Value, DataType.Int32, 1 );
-                    manipulator.Write( 8539, rawData );
+                    manipulator.Write( CommunicationObject.ReactivePowerConsumption, rawData );
                 }
                 manipulator.EndConfiguration();
             }

@@ -605,20 +605,20 @@ namespace FenteVo.NanoEdit.Configuration
         /// </summary>
         public void BeginConfiguration()
         {
-            WriteCommObj((ushort)24249, new byte[] { 0 }, false);
+            WriteCommObj(CommunicationObject.ConfigurationBegin, new byte[] { 0 }, false);
         }
 
         public void EndConfiguration()
         {
-            WriteCommObj((ushort)24248, new byte[] { 0 }, false);
+            WriteCommObj(CommunicationObject.ConfigurationEnd, new byte[] { 0 }, false);
         }
 
         public void Read(InteliNanoArchive Archive)
         {
             // Object 24492 holds the configuration length. That length then sizes the read of the
             // image itself.
-            ReadCommObj(24492, CommunicationObjectSize.CfgLength, false);
-            ReadCommObj(24575, DataParser.ToInt(data), false);
+            ReadCommObj(CommunicationObject.CfgLength, CommunicationObjectSize.CfgLength, false);
+            ReadCommObj(CommunicationObject.CfgTab, DataParser.ToInt(data), false);
 
             MemoryStream cfgStream = new MemoryStream(data);
             // The application id sits at byte 6 of the image. Unsupported controllers are rejected
@@ -648,7 +648,7 @@ namespace FenteVo.NanoEdit.Configuration
                     }
                     else
                     {
-                        ReadCommObj((ushort)(65535 - (int)header.Code), header.Size, false);
+                        ReadCommObj((ushort)(CommunicationObject.CfgSubTables - (int)header.Code), header.Size, false);
                         stream = new MemoryStream(data);
                     }
                     ICfgSubTable table = Archive.Cfg.SubTables.Table(header.Code);
@@ -671,15 +671,15 @@ namespace FenteVo.NanoEdit.Configuration
                 Archive.ParametersData.AddRawData((byte[])data.Clone());
             }
 
-            ReadCommObj(24555, Archive.Cfg.StatesCount, false);
+            ReadCommObj(CommunicationObject.States, Archive.Cfg.StatesCount, false);
             // The states count serves as the byte length of the read and as the number of items to
             // parse.
             Archive.States.ReadFromStream(new MemoryStream(data), Archive.Cfg.StatesCount);
 
-            ReadCommObj(24564, CommunicationObjectSize.HistoryCount, false);
+            ReadCommObj(CommunicationObject.HistoryCount, CommunicationObjectSize.HistoryCount, false);
             // Object 24564 gives the history record count. The count times the record size gives
             // the byte length to read.
-            ReadCommObj(24570, DataParser.ToInt(data) * Archive.History.ItemSize, false);
+            ReadCommObj(CommunicationObject.History, DataParser.ToInt(data) * Archive.History.ItemSize, false);
             Archive.History.ReadFromStream(new MemoryStream(data));
 
             Archive.SerialNumber = this.SerialNumber();
@@ -707,14 +707,14 @@ namespace FenteVo.NanoEdit.Configuration
                     table.SaveToStream(tableStream);
                     // Table objects are numbered downward from 65535 by table code. This matches
                     // the read path in Read.
-                    WriteCommObjCfgTable((ushort)(65535 - (ushort)table.TabCode), tableStream);
+                    WriteCommObjCfgTable((ushort)(CommunicationObject.CfgSubTables - (ushort)table.TabCode), tableStream);
                 }
             }
             foreach (ICfgSubTable table in Archive.Cfg.SubTables.SubTablesByType(CfgSubTableHeader.TableType.ReadWrite))
             {
                 tableStream = new MemoryStream();
                 table.SaveToStream(tableStream);
-                WriteCommObjCfgTable((ushort)(65535 - (ushort)table.TabCode), tableStream);
+                WriteCommObjCfgTable((ushort)(CommunicationObject.CfgSubTables - (ushort)table.TabCode), tableStream);
             }
 
             // Every item must be a CfgGroupParameters, otherwise the cast throws partway through
@@ -733,8 +733,8 @@ namespace FenteVo.NanoEdit.Configuration
 
         public CfgHeader CfgHeader()
         {
-            ReadCommObj(24492, CommunicationObjectSize.CfgLength, false);
-            ReadCommObj(24575, DataParser.ToInt(data), false);
+            ReadCommObj(CommunicationObject.CfgLength, CommunicationObjectSize.CfgLength, false);
+            ReadCommObj(CommunicationObject.CfgTab, DataParser.ToInt(data), false);
 
             MemoryStream cfgStream = new MemoryStream(data);
             CfgHeader cfgHeader = new CfgHeader();
@@ -745,7 +745,7 @@ namespace FenteVo.NanoEdit.Configuration
 
         public uint SerialNumber()
         {
-            ReadCommObj(24548, CommunicationObjectSize.SerialNumber, false);
+            ReadCommObj(CommunicationObject.SerialNumber, CommunicationObjectSize.SerialNumber, false);
             uint result = 0;
             // Reads the first 4 bytes as big-endian. For example, 01 02 03 04 gives 0x01020304.
             for (int i = 0; i < 4; i++)
@@ -757,14 +757,14 @@ namespace FenteVo.NanoEdit.Configuration
 
         public byte ControllerHWType()
         {
-            ReadCommObj(24438, CommunicationObjectSize.DongleAndIDChip, false);
+            ReadCommObj(CommunicationObject.DongleAndIDChip, CommunicationObjectSize.DongleAndIDChip, false);
             // The hardware type is byte 34 of the 68-byte dongle/ID chip object.
             return data[34];
         }
 
         public string IdString()
         {
-            ReadCommObj(24501, CommunicationObjectSize.ControllerIdString, false);
+            ReadCommObj(CommunicationObject.ControllerIdString, CommunicationObjectSize.ControllerIdString, false);
             string result = "";
             // Stops at the first zero byte. Each byte maps straight to a character, with no code
             // page.
@@ -781,7 +781,7 @@ namespace FenteVo.NanoEdit.Configuration
 
         public void SwitchToDfuMode()
         {
-            WriteCommObj((ushort)24546, new byte[4], false);
+            WriteCommObj(CommunicationObject.ProgrammBegin, new byte[4], false);
         }
     }
 }

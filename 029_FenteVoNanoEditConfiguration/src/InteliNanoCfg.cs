@@ -170,7 +170,7 @@ namespace FenteVo.NanoEdit.Configuration
             get
             {
                 // False when the parameter is absent; true only when its value is exactly 1.
-                CfgParameter p = Parameters.Find(24252);
+                CfgParameter p = Parameters.Find(CommunicationObject.UnitsFormat);
                 return p != null && p.DataAsInt == 1;
             }
         }
