@@ -608,8 +608,8 @@ namespace FenteVo.Communication.ConnectionManager
             if (isAlarmListChanged)
             {
                 // The extended list is preferred when reading, with the plain list as fallback.
-                RefreshCommunicationObject(CommunicationObject.AlarmListExtended, new[] { 42, 106, 122, 138 });
-                RefreshCommunicationObject(CommunicationObject.AlarmList, new[] { 32, 96, 112, 128 });
+                RefreshCommunicationObject(CommunicationObject.AlarmListExtended, CommunicationObjectSize.ExtendedAlarmListSizes);
+                RefreshCommunicationObject(CommunicationObject.AlarmList, CommunicationObjectSize.StandardAlarmListSizes);
             }
             if (areDiagnosticCodesChanged)
                 RefreshCommunicationObject(CommunicationObject.DiagnosticCodes);

@@ -31,14 +31,14 @@ namespace FenteVo.Controller.Common
         /// </summary>
         private static readonly Dictionary<AlarmListType, int> AlarmListSizes = new Dictionary<AlarmListType, int>()
         {
-            {AlarmListType.Standard, 32 },
-            {AlarmListType.StandardUnified, 96 },
-            {AlarmListType.StandardUnifiedWithSource, 112 },
-            {AlarmListType.StandardUnifiedWithSourceAnd14BitNameIndex, 128 },
-            {AlarmListType.Extended, 42 },
-            {AlarmListType.ExtendedUnified, 106 },
-            {AlarmListType.ExtendedUnifiedWithSource, 122 },
-            {AlarmListType.ExtendedUnifiedWithSourceAnd14BitNameIndex, 138 },
+            {AlarmListType.Standard, CommunicationObjectSize.StandardAlarmListSize },
+            {AlarmListType.StandardUnified, CommunicationObjectSize.StandardUnifiedAlarmListSize },
+            {AlarmListType.StandardUnifiedWithSource, CommunicationObjectSize.StandardUnifiedAlarmListWithSourceSize },
+            {AlarmListType.StandardUnifiedWithSourceAnd14BitNameIndex, CommunicationObjectSize.StandardUnifiedAlarmListWithSourceAnd14BitNameIndexSize },
+            {AlarmListType.Extended, CommunicationObjectSize.ExtendedAlarmListSize },
+            {AlarmListType.ExtendedUnified, CommunicationObjectSize.ExtendedUnifiedAlarmListSize },
+            {AlarmListType.ExtendedUnifiedWithSource, CommunicationObjectSize.ExtendedUnifiedAlarmListWithSourceSize },
+            {AlarmListType.ExtendedUnifiedWithSourceAnd14BitNameIndex, CommunicationObjectSize.ExtendedUnifiedAlarmListWithSourceAnd14BitNameIndexSize },
         };
 
         /// <summary>
