@@ -160,7 +160,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             item.Selection = ConnectionTypes.Airgate;
             // The server port is always 44445 and no parameter changes it. The id comes before the
             // server in this call, the reverse of the method's parameter order.
-            item.Airgate = new ConnAirgate(airGateId, airgateServer, 44445);
+            item.Airgate = new ConnAirgate(airGateId, airgateServer, ConnAirgate.DefaultPort);
             return AddConnection(item, leClient) ? item.Id : Guid.Empty;
         }
 

@@ -64,7 +64,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
                    // The recursion ends: a non-1033 language falls back to 1033, 1033 falls back
                    // to null, and null stops.
                    return GetControlWindowTemplate(controllerType, applicationType, applicationBranch, applicationVersion, gaugeControlsVersion, 
-                       out data, languageLcid == 1033 ? null : (int?)1033, leClient);
+                       out data, languageLcid == LeConsts.LcidEnglish ? null : (int?)LeConsts.LcidEnglish, leClient);
                 }
 
                 data = null;

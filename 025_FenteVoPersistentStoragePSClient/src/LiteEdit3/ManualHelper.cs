@@ -83,7 +83,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // The recursion ends because a null LCID never recurses.
             if ((appGuides == null || appGuides.Count == 0) && languageLcid != null)
             {
-                return GetAppGuide(out filePath, (languageLcid == 1033) ? null : (int?)1033, leClient);
+                return GetAppGuide(out filePath, (languageLcid == LeConsts.LcidEnglish) ? null : (int?)LeConsts.LcidEnglish, leClient);
             }
             else
             {
@@ -146,7 +146,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // Same English-then-any-language fallback as GetAppGuide.
             if ((refGuides == null || refGuides.Count == 0) && languageLcid != null)
             {
-                return GetReferenceGuide(controllerType, applicationType, applicationBranch, out filePath, (languageLcid == 1033) ? null : (int?)1033, leClient);
+                return GetReferenceGuide(controllerType, applicationType, applicationBranch, out filePath, (languageLcid == LeConsts.LcidEnglish) ? null : (int?)LeConsts.LcidEnglish, leClient);
             }
             else
             {

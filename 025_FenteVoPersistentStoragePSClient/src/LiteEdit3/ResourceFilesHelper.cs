@@ -187,7 +187,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // Same English-then-any-language fallback as the manual lookups.
             if ((resourceFiles == null || resourceFiles.Count == 0) && languageLcid != null)
             {
-                return GetHowToResources(resourceKey, out data, (languageLcid == 1033) ? null : (int?)1033, leClient);
+                return GetHowToResources(resourceKey, out data, (languageLcid == LeConsts.LcidEnglish) ? null : (int?)LeConsts.LcidEnglish, leClient);
             }
             else
             {
@@ -272,7 +272,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             // Language fallback restarts the whole key chain from its most specific level.
             if ((confFiles == null || confFiles.Count == 0) && languageLcid != null)
             {
-                return GetOneConfFileKeyControllerInfo(groupName, out data, controllerType, applicationType, applicationBranch, (languageLcid == 1033) ? null : (int?)1033, leClient);
+                return GetOneConfFileKeyControllerInfo(groupName, out data, controllerType, applicationType, applicationBranch, (languageLcid == LeConsts.LcidEnglish) ? null : (int?)LeConsts.LcidEnglish, leClient);
             }
             else
             {
@@ -337,7 +337,7 @@ namespace FenteVo.PersistentStorage.PSClient.LiteEdit3
             {
                 // tryAlsoDefault is passed on, so the Default key is also tried in the fallback
                 // language.
-                return GetOneSpecificConfFile(confFileGroup, keyName, out data, (languageLcid == 1033) ? null : (int?)1033, leClient, tryAlsoDefault);
+                return GetOneSpecificConfFile(confFileGroup, keyName, out data, (languageLcid == LeConsts.LcidEnglish) ? null : (int?)LeConsts.LcidEnglish, leClient, tryAlsoDefault);
             }
             else
             {
