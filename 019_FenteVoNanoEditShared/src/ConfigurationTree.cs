@@ -793,7 +793,7 @@ namespace FenteVo.NanoEdit.Shared
 			if (node == null)
 			{
 				applicationHelp = true;
-				return 10002;
+				return ApplicationHelp.TopicId.ConfigurationTree;
 			}
 
 			if (node.Tag is BasicNode)

@@ -145,7 +145,7 @@ namespace FenteVo.PersistentStorage.ImportExport {
 		}
 		
 		private bool ProcessEscEsfFiles(string pathToDir) {
-			return ProcessEcuFile(pathToDir, ".esf") && ProcessEcuFile(pathToDir, ".esc");
+			return ProcessEcuFile(pathToDir, EcuExtensions.Esf) && ProcessEcuFile(pathToDir, EcuExtensions.Esc);
 		}
 		
 		
@@ -253,7 +253,7 @@ namespace FenteVo.PersistentStorage.ImportExport {
 			// A file with no extension keeps the default EcuFileFormat; .esc in any case means
 			// encrypted, and anything else means plain.
 			if (!string.IsNullOrEmpty((extension = Path.GetExtension(ecuFile.FullFileName)))) {
-				ecuFits.EcuFileFormat = extension.Equals(".esc", StringComparison.OrdinalIgnoreCase)
+				ecuFits.EcuFileFormat = extension.Equals(EcuExtensions.Esc, StringComparison.OrdinalIgnoreCase)
 					? EcuFileFormat.Esc
 					: EcuFileFormat.Esf;
 			}
