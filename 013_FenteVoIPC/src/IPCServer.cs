@@ -36,7 +36,9 @@ namespace FenteVo.IPC
             while (running)
             {
 
-                foreach (PipeServerInfo psi in new List<PipeServerInfo>(pipeServerList))
+                List<PipeServerInfo> pipes;
+                lock (pipeServerList) pipes = new List<PipeServerInfo>(pipeServerList);
+                foreach (PipeServerInfo psi in pipes)
                 {
                     if ((psi.State == PipeServerInfo.PipeServerState.ClientConnected) && (psi.PipeServer != null) && (!psi.PipeServer.IsConnected))
                     {
@@ -87,14 +89,14 @@ namespace FenteVo.IPC
                     ? new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE, ps)
                     : new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE);
                 psi = new PipeServerInfo(pipe);
-                pipeServerList.Add(psi);
+                lock (pipeServerList) pipeServerList.Add(psi);
 
                 pipe.BeginWaitForConnection(ClientConnected, psi);
                 waitClientConnected.WaitOne();
             }
             catch
             {
-                pipeServerList.Remove(psi);
+                lock (pipeServerList) pipeServerList.Remove(psi);
                 try
                 {
                     psi.PipeServer.Close();
@@ -125,7 +127,7 @@ namespace FenteVo.IPC
             }
             finally
             {
-                pipeServerList.Remove(psi);
+                lock (pipeServerList) pipeServerList.Remove(psi);
                 try
                 {
                     pipeServer.Close();
@@ -250,7 +252,8 @@ namespace FenteVo.IPC
         {
             running = false;
 
-            List<PipeServerInfo> pipesToDisconnect = new List<PipeServerInfo>(pipeServerList);
+            List<PipeServerInfo> pipesToDisconnect;
+            lock (pipeServerList) pipesToDisconnect = new List<PipeServerInfo>(pipeServerList);
             foreach (PipeServerInfo pipeServer in pipesToDisconnect)
             {
                 pipeServer.PipeServer.Close();
