@@ -81,8 +81,10 @@ namespace FenteVo.IPC
             {
                 PipeSecurity ps = new PipeSecurity();
                 
-                // Allow Everyone read and write access to the pipe.
-                ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite | PipeAccessRights.CreateNewInstance, AccessControlType.Allow));
+                // Allow Everyone read and write access to the pipe; only the server's own account may create its instances.
+                ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT) // the rules are used only there, and Mono cannot give the account (WindowsIdentity.User throws)
+                    ps.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.FullControl, AccessControlType.Allow));
 
                 // Pipe access rules exist only on Windows; elsewhere the pipe is made without them.
                 NamedPipeServerStream pipe = Environment.OSVersion.Platform == PlatformID.Win32NT
