@@ -316,8 +316,9 @@ namespace FenteVo.PersistentStorage.PSClient
         #region Settings
 
         /// <summary>
-        /// Strings, byte arrays and ISerializable objects are kept by the server as such; any other
-        /// value is kept as the client's serialized object (read back by GetObjectSettings).
+        /// Strings, byte arrays and ISerializable objects are kept by the server as such (objects only of
+        /// the types it reads: its DTOs and plain system values and collections; others are refused);
+        /// any other value is kept as the client's serialized object (read back by GetObjectSettings).
         /// </summary>
         public bool SaveSettings(object item, string itemId, Guid productGuid = default(Guid))
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -244,6 +245,14 @@ namespace FenteVo.Tests
             Assert.True(_service.DeleteNotes(CoreObjectType.Group, group.Id));
             Assert.False(_service.GetNotesRawData(front.Data, out raw));
             Assert.False(_service.GetNotesRawData(back.Data, out raw));
+        }
+
+        [Fact]
+        public void ItemsAndSettingsOfOtherTypesThanTheStoragesAreRefused()
+        {
+            var table = PsTestServer.Serialize(new Hashtable { { "plant", 1 } });
+            Assert.False(_service.Add(CoreObjectType.Group, table));
+            Assert.False(_service.SaveSettings(table, "Table", false));
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using FenteVo.PersistentStorage.Logging;
@@ -50,7 +52,7 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
 
 			var stream = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All, context);
 
-			_serializator = new BinaryFormatter(null, stream);
+			_serializator = new BinaryFormatter(null, stream) { Binder = new AllowedTypesBinder() };
 		}
 		#endregion
 
@@ -964,4 +966,39 @@ namespace FenteVo.PersistentStorage.Server.ServerWcfLib
         }
         #endregion
     }
+
+	/// <summary>
+	/// Binds only the types that clients send and settings keep: the types of the DTO assembly, enums, primitives, string, DateTime,
+	/// TimeSpan, decimal, Guid, Version, IPAddress, arrays of these, and lists, dictionaries (with their default comparers),
+	/// key-value pairs and tuples of these.
+	/// </summary>
+	internal sealed class AllowedTypesBinder : SerializationBinder
+	{
+		private static readonly string[] AllowedGenerics = { "List`1", "Dictionary`2", "KeyValuePair`2", "Tuple`2", "GenericEqualityComparer`1", "ObjectEqualityComparer`1", "EnumEqualityComparer`1" };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, false);
+			if (type == null || !IsAllowedType(type))
+			{
+				throw new SerializationException("Type is not allowed: " + typeName);
+			}
+			return type;
+		}
+
+		private static bool IsAllowedType(Type type)
+		{
+			if (type.IsArray)
+			{
+				return IsAllowedType(type.GetElementType());
+			}
+			if (type.IsGenericType)
+			{
+				return (type.Assembly == typeof(ItemDto).Assembly || (type.Assembly == typeof(object).Assembly && AllowedGenerics.Contains(type.Name)))
+					&& type.GetGenericArguments().All(IsAllowedType);
+			}
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(decimal)
+				|| type == typeof(Guid) || type == typeof(Version) || type == typeof(IPAddress) || type.Assembly == typeof(ItemDto).Assembly;
+		}
+	}
 }
