@@ -256,6 +256,15 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void StoredSettingsOfOtherTypesThanTheStoragesAreNotRead()
+        {
+            var settings = PsInitialization.GlobalManager.SettingManager;
+            Hashtable table;
+            Assert.True(settings.SaveSettings(new Hashtable { { "plant", 1 } }, "StoredTable"));
+            Assert.False(settings.GetObjectSettings(out table, "StoredTable"));
+        }
+
+        [Fact]
         public void PasswordsOfConnectionsAndProfilesAreKeptInTheVault()
         {
             var connection = new ConnectionDto(Guid.NewGuid()) { AccessCode = new Password("0000"), UserPassword = new Password("secret") };

@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using FenteVo.PersistentStorage.Server.PersistentStorageIOLayer;
+using FenteVo.PersistentStorage.Server.ServerWcfLib;
 
 namespace FenteVo.PersistentStorage.Server.SettingsManager
 {
@@ -119,7 +120,7 @@ namespace FenteVo.PersistentStorage.Server.SettingsManager
             try
             {
                 ms.Position = 0;
-                var bf = new BinaryFormatter();
+                var bf = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                 item = (T)bf.Deserialize(ms);
                 return true;
             }
@@ -173,7 +174,7 @@ namespace FenteVo.PersistentStorage.Server.SettingsManager
                         if (ms != null)
                         {
                             ms.Position = 0;
-                            var bf = new BinaryFormatter();
+                            var bf = new BinaryFormatter { Binder = new AllowedTypesBinder() };
                             item = (List<T>)bf.Deserialize(ms);
                         }
                         return true;
