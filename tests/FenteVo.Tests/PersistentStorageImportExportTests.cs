@@ -283,6 +283,23 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void BinaryBytesOfAnItemComeBackFromItsPackage()
+        {
+            string name = "bytes-" + Guid.NewGuid().ToString("N");
+            byte[] bytes = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+            var hmi = new HmiProjectDto(Guid.NewGuid()) { Name = name, Preview = bytes, ControllerMappingTable = new List<Tuple<Guid, Guid>>() };
+            Assert.True(client.Add(CoreObjectType.HmiProject, hmi));
+            var export = new ExportFile(client, dir, name + ".psi");
+            Assert.True(export.PrepareExportObject(CoreObjectType.HmiProject, false, hmi.Id));
+            Assert.True(export.Save(false, false));
+            Assert.True(client.Del(CoreObjectType.HmiProject, hmi.Id));
+
+            using (var import = new ImportFile(Path.Combine(dir, name + ".psi"), client))
+                Assert.True(import.Import(), log.ToString());
+            Assert.Equal(bytes, Named<HmiProjectDto>(CoreObjectType.HmiProject, h => h.Name == name).Preview);
+        }
+
+        [Fact]
         public void ARemovingEntityDeletesOnlyTheItemsItsMatchNames()
         {
             string name = "match-" + Guid.NewGuid().ToString("N");

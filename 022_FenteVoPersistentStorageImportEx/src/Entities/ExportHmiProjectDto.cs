@@ -60,9 +60,9 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             EntityParameters.Add(new Parameter("FdDateModified", dto.FdDateModified.ToString("O")));
             if (dto.Preview != null)
             {
-                // Preview bytes are turned into text with the machine's default code page. That
-                // makes the result depend on the exporting machine's locale.
-                EntityParameters.Add(new Parameter("Preview", Encoding.Default.GetString(dto.Preview)));
+                // Preview bytes are turned into text as Latin-1, which the import reads back byte
+                // for byte.
+                EntityParameters.Add(new Parameter("Preview", Validation.BinaryEncoding.GetString(dto.Preview)));
             }
 
             if (dto.DtoFdDataVersion != null)

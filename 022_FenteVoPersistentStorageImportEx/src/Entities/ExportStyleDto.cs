@@ -43,9 +43,8 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             EntityParameters.Add(new Parameter("FdDateModified", dto.FdDateModified.ToString("O")));
             if (dto.Preview != null)
             {
-                // The preview is decoded with the machine's default code page, as in the other
-                // exporters.
-                EntityParameters.Add(new Parameter("Preview", Encoding.Default.GetString(dto.Preview)));
+                // The preview is decoded as Latin-1, as in the other exporters.
+                EntityParameters.Add(new Parameter("Preview", Validation.BinaryEncoding.GetString(dto.Preview)));
             }
 
             if (dto.DtoFdDataVersion != null)

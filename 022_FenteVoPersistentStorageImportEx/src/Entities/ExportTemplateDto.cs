@@ -42,7 +42,7 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
             EntityParameters.Add(new Parameter("FdDateModified", dto.FdDateCreated.ToString("O")));
             if (dto.Preview != null)
             {
-                EntityParameters.Add(new Parameter("Preview", Encoding.Default.GetString(dto.Preview)));
+                EntityParameters.Add(new Parameter("Preview", Validation.BinaryEncoding.GetString(dto.Preview)));
             }
 
             if (dto.DtoFdDataVersion != null)

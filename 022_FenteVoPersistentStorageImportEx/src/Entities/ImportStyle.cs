@@ -52,8 +52,8 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
                 }, value);
                 return;
             }
-            // Preview is stored as the ASCII bytes of the text itself, not decoded from Base64, so
-            // characters above 127 become '?'.
+            // Preview is stored as the Latin-1 bytes of the text itself, not decoded from Base64,
+            // so characters above 255 become '?'.
             if (name.Equals("Preview", StringComparison.InvariantCultureIgnoreCase))
             {
                 Validation.SetValue(delegate (byte[] x)

@@ -14,6 +14,12 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
     /// </summary>
     internal static class Validation
     {
+        /// <summary>
+        /// Latin-1 maps each byte to the character of the same code, so binary values written as
+        /// text with it read back byte for byte, and ASCII text reads as its ASCII bytes.
+        /// </summary>
+        internal static readonly Encoding BinaryEncoding = Encoding.GetEncoding(28591);
+
         internal static bool CheckFilePath(string path)
         {
             // Only paths inside the temporary import directory that point to an existing file are
@@ -149,14 +155,14 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
         }
 
         /// <summary>
-        /// Stores the ASCII bytes of the text, not a decoded payload; a null input throws inside
+        /// Stores the Latin-1 bytes of the text, not a decoded payload; a null input throws inside
         /// GetBytes and returns false.
         /// </summary>
         internal static bool SetValue(Action<byte[]> setParameter, string inputValue)
         {
             try
             {
-                byte[] parsedValue = Encoding.ASCII.GetBytes(inputValue);
+                byte[] parsedValue = BinaryEncoding.GetBytes(inputValue);
                 setParameter(parsedValue);
                 return true;
             }
