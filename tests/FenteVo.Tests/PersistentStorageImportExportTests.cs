@@ -288,15 +288,22 @@ namespace FenteVo.Tests
             string name = "bytes-" + Guid.NewGuid().ToString("N");
             byte[] bytes = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
             var hmi = new HmiProjectDto(Guid.NewGuid()) { Name = name, Preview = bytes, ControllerMappingTable = new List<Tuple<Guid, Guid>>() };
+            var archive = new ArchiveDto(Guid.NewGuid()) { Name = name, ControllerType = 1, HwProperties = bytes, HwFeatures = bytes };
             Assert.True(client.Add(CoreObjectType.HmiProject, hmi));
+            Assert.True(client.Add(CoreObjectType.Archive, archive, null, new byte[] { 1 }));
             var export = new ExportFile(client, dir, name + ".psi");
             Assert.True(export.PrepareExportObject(CoreObjectType.HmiProject, false, hmi.Id));
+            Assert.True(export.PrepareExportObject(CoreObjectType.Archive, false, archive.Id));
             Assert.True(export.Save(false, false));
             Assert.True(client.Del(CoreObjectType.HmiProject, hmi.Id));
+            Assert.True(client.Del(CoreObjectType.Archive, archive.Id));
 
             using (var import = new ImportFile(Path.Combine(dir, name + ".psi"), client))
                 Assert.True(import.Import(), log.ToString());
             Assert.Equal(bytes, Named<HmiProjectDto>(CoreObjectType.HmiProject, h => h.Name == name).Preview);
+            archive = Named<ArchiveDto>(CoreObjectType.Archive, a => a.Name == name);
+            Assert.Equal(bytes, archive.HwProperties);
+            Assert.Equal(bytes, archive.HwFeatures);
         }
 
         [Fact]

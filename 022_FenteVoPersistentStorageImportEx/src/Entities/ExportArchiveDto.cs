@@ -76,13 +76,13 @@ namespace FenteVo.PersistentStorage.ImportExport.Entities
 
             if (item.HwProperties != null)
             {
-                // The bytes are turned into text using the machine's default code page, so the
-                // output depends on the system it runs on.
-                EntityParameters.Add(new Parameter("HwProperties", Encoding.Default.GetString(item.HwProperties)));
+                // The bytes are turned into text as Latin-1, which the import reads back byte for
+                // byte.
+                EntityParameters.Add(new Parameter("HwProperties", Validation.BinaryEncoding.GetString(item.HwProperties)));
             }
             if (item.HwFeatures != null)
             {
-                EntityParameters.Add(new Parameter("HwFeatures", Encoding.Default.GetString(item.HwFeatures)));
+                EntityParameters.Add(new Parameter("HwFeatures", Validation.BinaryEncoding.GetString(item.HwFeatures)));
             }
 
             // BuildType is written as its underlying integer, not as its name.
