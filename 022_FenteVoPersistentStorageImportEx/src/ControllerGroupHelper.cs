@@ -18,7 +18,7 @@ namespace FenteVo.PersistentStorage.ImportExport
         /// OriginalControllerGroup and those that are not. OriginalControllerGroup is then replaced
         /// by a group built from the server, and the already-placed controllers are added to it as
         /// an "Unassigned controllers" subgroup. The method returns without changes if there are no
-        /// parents or nothing is unassigned.
+        /// parents, nothing is unassigned or no replacement group is found.
         /// </summary>
         public static void ActualizeControllerGroup(HmiProjectDto hmiProject, PsClient psClient, SerializableDictionary<CoreObjectType, List<Guid>> parents = null, Dictionary<Guid, Guid> fakeIds = null)
         {
@@ -57,6 +57,10 @@ namespace FenteVo.PersistentStorage.ImportExport
                 if (newControllerGroup != null)
                 {
                     hmiProject.OriginalControllerGroup = newControllerGroup;
+                }
+                else
+                {
+                    return;
                 }
             }
             // Or there is no controller group, create some new and assign unassigned controllers

@@ -307,6 +307,17 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void AProjectsControllerGroupIsKeptAsItIsWhenTheServerHasNoGroupForIt()
+        {
+            var placed = new ControllerDto(Guid.NewGuid());
+            var group = new ControllerGroup { Controllers = new List<ControllerDto> { placed }, Groups = new List<ControllerGroup>() };
+            var hmi = new HmiProjectDto(Guid.NewGuid()) { OriginalControllerGroup = group, ControllerMappingTable = new List<Tuple<Guid, Guid>> { Tuple.Create(placed.Id, Guid.Empty), Tuple.Create(Guid.NewGuid(), Guid.Empty) } };
+            ControllerGroupHelper.ActualizeControllerGroup(hmi, client, new SerializableDictionary<CoreObjectType, List<Guid>> { { CoreObjectType.Group, new List<Guid> { Guid.NewGuid() } } });
+            Assert.Same(group, hmi.OriginalControllerGroup);
+            Assert.Empty(group.Groups);
+        }
+
+        [Fact]
         public void ARemovingEntityDeletesOnlyTheItemsItsMatchNames()
         {
             string name = "match-" + Guid.NewGuid().ToString("N");
