@@ -52,7 +52,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             {
                 // Only the first parent group id is used, and only the unassigned controllers are
                 // pulled into the rebuilt tree.
-                var newControllerGroup = GetControllerGroup(parents[CoreObjectType.Group].First(), unassignedControllers, psClient);
+                var newControllerGroup = GetControllerGroup(parents[CoreObjectType.Group].First(), unassignedControllers, psClient, fakeIds);
 
                 if (newControllerGroup != null)
                 {
@@ -162,8 +162,7 @@ namespace FenteVo.PersistentStorage.ImportExport
             {
                 foreach (Guid childId in @group.Childs[CoreObjectType.Group])
                 {
-                    // fakeIds is not passed on, so ids are remapped at the top level only.
-                    var group1 = GetControllerGroup(childId, assignedList, psClient);
+                    var group1 = GetControllerGroup(childId, assignedList, psClient, fakeIds);
 
                     if (group1 != null)
                     {
