@@ -167,8 +167,8 @@ namespace FenteVo.PersistentStorage.ImportExport
                         CurveType = curveType
                     };
                     // The stored path is relative to the package root: the folder's relative path
-                    // plus the file name only, so subdirectory levels are dropped.
-                    _importDto[CoreObjectType.Curve].ProcessesForFieldData(curvesDto, Path.Combine(relativePath, file));
+                    // plus the file's path inside that folder, so subdirectory levels are kept.
+                    _importDto[CoreObjectType.Curve].ProcessesForFieldData(curvesDto, Path.Combine(relativePath, point.Substring(directoryPath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
                     if (fileTargetPath != null)
                     {
                         _importDto[CoreObjectType.Curve].ProcessesForFdFileSystemPath(curvesDto, Path.Combine(fileTargetPath, file));

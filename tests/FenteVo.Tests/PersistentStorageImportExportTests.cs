@@ -267,6 +267,18 @@ namespace FenteVo.Tests
         }
 
         [Fact]
+        public void ACurveInASubfolderOfItsFolderIsImportedWithItsFile()
+        {
+            string name = "deep-" + Guid.NewGuid().ToString("N");
+            Write("deep/curves.xml", "<PersistentStorageData><Curves><CurveFile><Parameter name='Path' value='curves'/><Parameter name='Type' value='Input'/><Parameter name='FilesVersion' value='1.0'/></CurveFile></Curves></PersistentStorageData>");
+            Write("deep/curves/sub/" + name + ".crv", "deep curve");
+            using (var import = new ImportFile(Path.Combine(dir, "deep"), client))
+                Assert.True(import.Import(), log.ToString());
+            Named<CurvesDto>(CoreObjectType.Curve, c => c.Name == name);
+            Assert.Equal("deep curve", File.ReadAllText(Path.Combine(Paths.FenteVoPcSuite, "Curves", name + ".crv")));
+        }
+
+        [Fact]
         public void AUniqueItemWithANoteIsFoundAgainAndUpdatedOnImport()
         {
             string name = "unique-" + Guid.NewGuid().ToString("N");
