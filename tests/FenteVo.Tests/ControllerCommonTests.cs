@@ -20,6 +20,7 @@ namespace FenteVo.Tests
             var temperature = new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 1, IsSigned = true };
             Assert.Equal(new byte[] { unchecked((byte)-4) }, ConversionManager.Convert(new byte[] { unchecked((byte)-20) }, temperature));
             Assert.Equal(212, ConversionManager.Convert(100, new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 2 }));
+            Assert.Equal(-148, ConversionManager.Convert(-100, new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 4, IsSigned = true }));
 
             // 200 °C is 392 °F, too big for one unsigned byte: the high limit stands in.
             var overflow = new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 1 };

@@ -134,8 +134,8 @@ namespace FenteVo.Controller.Common.Units
 
             valueConvertable = Math.Round(valueConvertable * Math.Pow(10, conversionPair.ToDecimalPlaces));
 
-            var overflowUpperLimit = (uint)Math.Pow(2, 8 * conversionPair.DataSize);
-            var overflowLowerLimit = conversionPair.IsSigned ? (int)-overflowUpperLimit / 2 : 0;
+            var overflowUpperLimit = (long)Math.Pow(2, 8 * conversionPair.DataSize);
+            var overflowLowerLimit = conversionPair.IsSigned ? -overflowUpperLimit / 2 : 0;
             overflowUpperLimit = conversionPair.IsSigned ? (overflowUpperLimit / 2) - 1 : overflowUpperLimit - 1;
 
             var message =
