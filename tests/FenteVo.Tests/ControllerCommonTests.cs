@@ -21,6 +21,7 @@ namespace FenteVo.Tests
             Assert.Equal(new byte[] { unchecked((byte)-4) }, ConversionManager.Convert(new byte[] { unchecked((byte)-20) }, temperature));
             Assert.Equal(212, ConversionManager.Convert(100, new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 2 }));
             Assert.Equal(-148, ConversionManager.Convert(-100, new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 4, IsSigned = true }));
+            Assert.Equal(unchecked((int)2485484000u), ConversionManager.Convert(unchecked((int)4000000000u), new ConversionSettings { From = Unit.Kilometer, To = Unit.Mile, DataSize = 4 }));
 
             // 200 °C is 392 °F, too big for one unsigned byte: the high limit stands in.
             var overflow = new ConversionSettings { From = Unit.Celsius, To = Unit.Fahrenheit, DataSize = 1 };

@@ -147,7 +147,7 @@ namespace FenteVo.Controller.Common.Units
             if (valueConvertable > overflowUpperLimit)
                 throw new OverflowException(message) { Direction = OverflowDirection.Over };
 
-            return (int)valueConvertable;
+            return unchecked((int)(long)valueConvertable);
         }
 
         private delegate double ConversionFunc(double value);
