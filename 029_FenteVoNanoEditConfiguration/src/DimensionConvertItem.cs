@@ -25,7 +25,7 @@ namespace FenteVo.NanoEdit.Configuration
             }
             catch
             {
-                // With 1 as the constant, multiply and divide-by-value leave the value unchanged,
+                // With 1 as the constant, multiply and divide leave the value unchanged,
                 // and add and subtract shift it by 1.
                 Const=1;
             }
@@ -58,9 +58,9 @@ namespace FenteVo.NanoEdit.Configuration
                 case DimensitonConvertType.multiply:
                     return Const * value;
                 case DimensitonConvertType.divide:
-                    // Divides the constant by the value, not the value by the constant. For Const
-                    // 100 and value 4 the result is 25. A zero value throws DivideByZeroException.
-                    return Const / value;
+                    // Divides the value by the constant, the inverse of multiply. For Const 4 and
+                    // value 100 the result is 25. A zero constant throws DivideByZeroException.
+                    return value / Const;
                 case DimensitonConvertType.add:
                     return value + Const;
                 case DimensitonConvertType.subtract:

@@ -218,6 +218,7 @@ namespace FenteVo.Tests
             Assert.Equal(2 * UnitConverter.BarInPsi, conversions.Find("bar", "psi").Convert(2));
             Assert.Equal(12m, conversions.Find("x", "y").Convert(4));
             Assert.True(conversions.Find("x", "y").ResolutionFirst);
+            Assert.Equal(4m, new DimensionConvertItem { Type = DimensitonConvertType.divide, Const = 3 }.Convert(12));
             Assert.Null(conversions.Find("°F", "°C"));
 
             // With the alternative units the raw limits are converted: 120 °C shows as 248 °F.
