@@ -468,6 +468,8 @@ namespace FenteVo.Tests
             Ui(() => function.SelectedItem = other);
             Assert.Same(other, form.Archive.Cfg.SubTables.Inputs.Items[0].LogicalInput);
             Assert.True(form.Archive.Changed);
+            // The redrawn back panel shows the input's terminal selected again.
+            Assert.Single(Find<FenteVo.NanoEdit.Shared.BackPanel.GraphicTerminal>(View<IOEdit>()), t => t.Selected);
         }
 
         [Fact]

@@ -376,14 +376,13 @@ namespace FenteVo.NanoEdit.Shared.BackPanel
 			{
 				return selected;
 			}
-			// When focus can be taken, selecting only calls Focus and returns without setting the
-			// flag; it is set there only when focus cannot be taken, or when clearing.
+			// When focus can be taken, selecting also moves focus to the terminal; the flag is set
+			// either way, without raising TerminalSelected.
 			set
 			{
 				if (value && CanFocus)
 				{
 					Focus();
-					return;
 				}
 				selected = value;
 				Invalidate();
