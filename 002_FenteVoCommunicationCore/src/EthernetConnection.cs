@@ -382,10 +382,11 @@ namespace FenteVo.Communication.Core
                             {
                                 WriteAccessCode(accessCode.Key, accessCode.Value, context);
                             }
-
-                            _reconnectEvent.Set();
-                            return true;
                         }
+
+                        // Set once the lock is released, or the woken request finds it still held and fails as not connected.
+                        _reconnectEvent.Set();
+                        return true;
                     }
                 }
             }
