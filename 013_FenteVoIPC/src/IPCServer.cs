@@ -91,7 +91,12 @@ namespace FenteVo.IPC
                     ? new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE, ps)
                     : new NamedPipeServerStream(PipeName, PipeDirection.InOut, MaxNumClients, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, IN_BUFFER_SIZE, OUT_BUFFER_SIZE);
                 psi = new PipeServerInfo(pipe);
-                lock (pipeServerList) pipeServerList.Add(psi);
+                lock (pipeServerList)
+                {
+                    if (!running) // Stop has closed the listed pipes already; this one would be waited on forever
+                        throw new ObjectDisposedException(PipeName);
+                    pipeServerList.Add(psi);
+                }
 
                 pipe.BeginWaitForConnection(ClientConnected, psi);
                 waitClientConnected.WaitOne();
