@@ -112,6 +112,10 @@ namespace FenteVo.IPC
                 catch
                 {
                 }
+
+                // A pipe that can't be made (e.g. with no name) is tried again after a pause, not in a busy loop.
+                if (running)
+                    Thread.Sleep(200);
             }
         }
 

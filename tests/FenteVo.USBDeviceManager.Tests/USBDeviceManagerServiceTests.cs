@@ -233,5 +233,21 @@ namespace FenteVo.Tests
                 Assert.NotEmpty(errors);
             }
         }
+
+        [Fact]
+        public void AServerWhosePipeCannotBeMadeWaitsBetweenTriesAndStops()
+        {
+            IPCServer server = new IPCServer(); // no pipe name: every try to make the pipe fails
+            System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess();
+            TimeSpan before = process.TotalProcessorTime;
+            server.Start();
+            Thread.Sleep(1000);
+            process.Refresh();
+            Assert.True(process.TotalProcessorTime - before < TimeSpan.FromMilliseconds(500), "the server spins");
+
+            Thread stop = new Thread(server.Stop);
+            stop.Start();
+            Assert.True(stop.Join(TimeSpan.FromSeconds(10)), "Stop did not return");
+        }
     }
 }
